@@ -1,0 +1,16 @@
+namespace Hope.Common.Code
+{
+    /// <summary>
+    /// Byte codes 0-6; a default value reads as Character.
+    /// </summary>
+    public enum TableTypeCode : byte
+    {
+        Character = 0,
+        Prop = 1,
+        Animal = 2,
+        Buddy = 3,
+        Friend = 4,
+        TaskBar = 5,
+        Activity = 6,
+    }
+}

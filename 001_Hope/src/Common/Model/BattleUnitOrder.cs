@@ -1,0 +1,18 @@
+namespace Hope.Common.Model
+{
+    /// <summary>
+    /// Orders run 1-5; 0 has no member.
+    /// </summary>
+    public enum BattleUnitOrder : byte
+    {
+        Order1 = 1,
+
+        Order2 = 2,
+
+        Order3 = 3,
+
+        Order4 = 4,
+
+        Order5 = 5,
+    }
+}

@@ -1,0 +1,40 @@
+using MongoDB.Bson;
+using Hope.Common.Protocol;
+using MongoDB.Bson.Serialization.Attributes;
+using System;
+
+namespace Hope.Common.Model
+{
+    /// <summary>
+    /// One faction's standing in a battle, stored per faction and battle id.
+    /// </summary>
+    public class FactionBattleRankEntity : Header.EntityBase
+    {
+        [NetworkDataMember(Code = (byte)FactionBattleRankSegment.BattleId)]
+        public int BattleId { get; set; }
+
+        [NetworkDataMember(Code = (byte)FactionBattleRankSegment.FactionId)]
+        public ObjectId FactionId { get; set; }
+
+        [NetworkDataMember(Code = (byte)FactionBattleRankSegment.FactionName)]
+        public string FactionName { get; set; }
+
+        [NetworkDataMember(Code = (byte)FactionBattleRankSegment.MemberAmount)]
+        public int MemberAmount { get; set; }
+
+        /// <summary>
+        /// This is int, yet the rank contract sends a long, so the value widens when it is copied
+        /// across.
+        /// </summary>
+        [NetworkDataMember(Code = (byte)FactionBattleRankSegment.TotalScore)]
+        public int TotalScore { get; set; }
+
+        [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
+        [NetworkDataMember(Code = (byte)FactionBattleRankSegment.CreatedAt)]
+        public DateTime CreatedAt { get; set; }
+
+        [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
+        [NetworkDataMember(Code = (byte)FactionBattleRankSegment.UpdatedAt)]
+        public DateTime UpdatedAt { get; set; }
+    }
+}

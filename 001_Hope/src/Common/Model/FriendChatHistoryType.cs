@@ -1,0 +1,13 @@
+namespace Hope.Common.Model
+{
+    /// <summary>
+    /// Byte-backed side marker for a chat history record; the stored value is 0 or 1, so
+    /// renumbering would misread saved history.
+    /// </summary>
+    public enum FriendChatHistoryType : byte
+    {
+        发送方 = 0,
+
+        接收方 = 1,
+    }
+}

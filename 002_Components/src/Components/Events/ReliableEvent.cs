@@ -1,0 +1,13 @@
+using Hope.Common.Protocol;
+
+namespace Components.Events
+{
+    public class ReliableEvent:EventComponent
+    {
+        public override void Invoke()
+        {
+            // This event has no fields, and each arrival only increments the counter.
+            NetworkFactory.Instance.ReliableEvent++;
+        }
+    }
+}

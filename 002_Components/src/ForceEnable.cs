@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ForceEnable : MonoBehaviour
+{
+    private void Awake()
+    {
+        this.gameObject.SetActive(true);
+    }
+}

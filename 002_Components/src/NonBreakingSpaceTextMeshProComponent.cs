@@ -1,0 +1,28 @@
+using TMPro;
+
+using UnityEngine;
+using UnityEngine.Events;
+
+public class NonBreakingSpaceTextMeshProComponent : MonoBehaviour
+{
+    protected TMP_Text text;
+    public static readonly string no_breaking_space = "\u00A0";
+
+    private void Awake()
+    {
+        text = GetComponent<TMP_Text>();
+        text.RegisterDirtyVerticesCallback(this.OnTextChange);
+    }
+
+    /// <summary>
+    /// Setting text dirties the vertices again and calls back here; the Contains check makes that
+    /// second call do nothing.
+    /// </summary>
+    public void OnTextChange()
+    {
+        if (text.text.Contains(" "))
+        {
+            text.text = text.text.Replace(" ", NonBreakingSpaceTextMeshProComponent.no_breaking_space);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Component with no members of its own.
+/// </summary>
+public class PlayerSkillPanel : MonoBehaviour
+{
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using System.Collections;
+using PathologicalGames;
+
+public class ReallySimpleParticleSpawner : MonoBehaviour
+{
+	public string poolName;
+	public float spawnInterval = 1f;
+	public ParticleSystem prefab;
+	
+	void Start()
+	{
+		StartCoroutine(ParticleSpawner());
+	}
+	
+	IEnumerator ParticleSpawner()
+	{
+		while (true)
+		{
+			// The pool is looked up by name on every spawn, so it must exist by each spawn.
+			PoolManager.Pools[poolName].Spawn(prefab, transform.position, transform.rotation);
+			yield return new WaitForSeconds(spawnInterval);
+		}
+	}
+}

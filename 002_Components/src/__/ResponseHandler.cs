@@ -1,0 +1,15 @@
+using DG.Tweening;
+using Hope.Common.Protocol;
+using Hope.Common.Unity;
+using Newtonsoft.Json;
+using Photon.MmoDemo.Server.Tools;
+using UnityEngine;
+using UnityEngine.Networking;
+
+
+namespace 视图
+{
+	public class ResponseHandler
+	{
+	}
+}
