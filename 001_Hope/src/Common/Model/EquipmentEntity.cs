@@ -9,26 +9,26 @@ namespace Hope.Common.Model
     /// </summary>
     public class PlayerEquipmentEntity : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.OwnerId)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.OwnerId)]
         public ObjectId OwnerId { get; set; }
 
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.Part)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.Part)]
         public byte Part { get; set; }
 
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.Level)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.Level)]
         public int Level { get; set; }
 
         /// <summary>
         /// Starts as an empty list, so readers can iterate without a null check when nothing is
         /// pending.
         /// </summary>
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.UnSavedRefineGains)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.UnSavedRefineGains)]
         public List<IntItem> UnSavedRefineGains { get; set; } = new List<IntItem>();
 
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.LevelUpPropList)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.LevelUpPropList)]
         public List<IntIntItem> LevelUpPropList { get; set; } = new List<IntIntItem>();
 
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.GemstoneLevel)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.GemstoneLevel)]
         public int GemstoneLevel { get; set; }
 
         /// <summary>
@@ -45,19 +45,19 @@ namespace Hope.Common.Model
     /// </summary>
     public class AnimalEquipmentEntity : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.OwnerId)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.OwnerId)]
         public ObjectId OwnerId { get; set; }
 
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.Part)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.Part)]
         public byte Part { get; set; }
 
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.Level)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.Level)]
         public int Level { get; set; }
 
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.LevelUpPropList)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.LevelUpPropList)]
         public List<IntIntItem> LevelUpPropList { get; set; } = new List<IntIntItem>();
 
-        [NetworkDataMember(Code = (byte)PlayerEquipmentSegment.GemstoneLevel)]
+        [NetworkDataMember(Code = (byte)PlayerEquipmentEntityTypeCode.GemstoneLevel)]
         public int GemstoneLevel { get; set; }
 
         public PropEntity SBPropEntity { get; set; }

@@ -11,27 +11,27 @@ namespace Hope.Common.Model
     /// </summary>
     public class FactionBattleEntity : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)FactionBattleSegment.BattleId)]
+        [NetworkDataMember(Code = (byte)FactionBattleCode.BattleId)]
         public int BattleId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionBattleSegment.BattleStatus)]
+        [NetworkDataMember(Code = (byte)FactionBattleCode.BattleStatus)]
         public FactionBattleStatus BattleStatus { get; set; }
 
         /// <summary>
         /// TotalScore is 64-bit here, while each faction's rank entry holds an int.
         /// </summary>
-        [NetworkDataMember(Code = (byte)FactionBattleSegment.TotalScore)]
+        [NetworkDataMember(Code = (byte)FactionBattleCode.TotalScore)]
         public long TotalScore { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionBattleSegment.RewardPaid)]
+        [NetworkDataMember(Code = (byte)FactionBattleCode.RewardPaid)]
         public bool RewardPaid { get; set; }
 
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
-        [NetworkDataMember(Code = (byte)FactionBattleSegment.CreatedAt)]
+        [NetworkDataMember(Code = (byte)FactionBattleCode.CreatedAt)]
         public DateTime CreatedAt { get; set; }
 
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
-        [NetworkDataMember(Code = (byte)FactionBattleSegment.UpdatedAt)]
+        [NetworkDataMember(Code = (byte)FactionBattleCode.UpdatedAt)]
         public DateTime UpdatedAt { get; set; }
     }
 }

@@ -12,26 +12,26 @@ namespace Hope.Common.Model
     /// </summary>
     public class FactionCandidate : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.OwnerId)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.OwnerId)]
         public ObjectId OwnerId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.PlayerName)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.PlayerName)]
         public string PlayerName { get; set; }
 
         /// <summary>
         /// Level is a byte here while other records use int, so it caps at 255.
         /// </summary>
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.PlayerLevel)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.PlayerLevel)]
         public byte PlayerLevel { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.PlayerRace)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.PlayerRace)]
         public RaceTypeCode PlayerRace { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.FactionId)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.FactionId)]
         public ObjectId FactionId { get; set; }
 
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.CreatedAt)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.CreatedAt)]
         public DateTime CreatedAt { get; set; }
     }
 }

@@ -11,42 +11,42 @@ namespace Hope.Common.Model
     /// </summary>
     public class FactionEntity : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)FactionSegment.Number)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.Number)]
         public int Number { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionSegment.LeaderId)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.LeaderId)]
         public ObjectId LeaderId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionSegment.LeaderName)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.LeaderName)]
         public string LeaderName { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionSegment.Name)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.Name)]
         public string Name { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionSegment.Level)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.Level)]
         public byte Level { get; set; }
 
 
-        [NetworkDataMember(Code = (byte)FactionSegment.Announcement)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.Announcement)]
         public string Announcement { get; set; }
 
         /// <summary>
         /// Byte counts cap membership at 255; JoinedAmount is meant to stay at or below MaxAmount.
         /// </summary>
-        [NetworkDataMember(Code = (byte)FactionSegment.JoinedAmount)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.JoinedAmount)]
         public byte JoinedAmount { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionSegment.MaxAmount)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.MaxAmount)]
         public byte MaxAmount { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionSegment.Contribution)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.Contribution)]
         public int Contribution { get; set; }
-        [NetworkDataMember(Code = (byte)FactionSegment.Cost)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.Cost)]
         public int Cost { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionSegment.Money)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.Money)]
         public int Money { get; set; }
-        [NetworkDataMember(Code = (byte)FactionSegment.FactionBattleScore)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.FactionBattleScore)]
         public int FactionBattleScore { get; set; }
 
         /// <summary>
@@ -56,9 +56,9 @@ namespace Hope.Common.Model
         public DateTime CreatedAt { get; set; }
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
         public DateTime UpdatedAt { get; set; }
-        [NetworkDataMember(Code = (byte)FactionSegment.ShortName)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.ShortName)]
         public string ShortName { get; set; }
-        [NetworkDataMember(Code = (byte)FactionSegment.AutoReceive)]
+        [NetworkDataMember(Code = (byte)FactionEntityCode.AutoReceive)]
         public bool AutoReceive { get; set; }   
     }
 }

@@ -8,13 +8,13 @@ namespace Hope.Common.Model
     /// </summary>
     public class FactionInvitation : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.OwnerId)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.OwnerId)]
         public ObjectId OwnerId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.FactionId)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.FactionId)]
         public ObjectId FactionId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionCandidateSegment.CreatedAt)]
+        [NetworkDataMember(Code = (byte)FactionCandidateCode.CreatedAt)]
         public string CreatedAt { get; set; }
     }
 }

@@ -11,56 +11,56 @@ namespace Hope.Common.Model
     /// </summary>
     public class FactionMemberEntity : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.FactionId)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.FactionId)]
         public ObjectId FactionId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.Level)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.Level)]
         public byte Level { get; set; }
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.Stage)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.Stage)]
         public byte Stage { get; set; }
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.Race)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.Race)]
         public byte Race { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.Role)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.Role)]
         public FactionRoleType Role { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.Contribution)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.Contribution)]
         public int Contribution { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.KingBattleScore)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.KingBattleScore)]
         public int KingBattleScore { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.ParticipationTimes)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.ParticipationTimes)]
         public int ParticipationTimes { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.TotalScore)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.TotalScore)]
         public int TotalScore { get; set; }
 
         /// <summary>
         /// SingleMaxScore is the best single result, whereas TotalScore adds up every result.
         /// </summary>
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.SingleMaxScore)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.SingleMaxScore)]
         public int SingleMaxScore { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.BattleWinAmount)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.BattleWinAmount)]
         public int BattleWinAmount { get; set; }
 
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.BattleFailAmount)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.BattleFailAmount)]
         public int BattleFailAmount { get; set; }
 
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.CreatedAt)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.CreatedAt)]
         public DateTime CreatedAt { get; set; }
 
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.UpdatedAt)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.UpdatedAt)]
         public DateTime UpdatedAt { get; set; }
 
         /// <summary>
         /// Unlike the other dates here it has no local-kind option, so it reads back in the store's
         /// default kind.
         /// </summary>
-        [NetworkDataMember(Code = (byte)FactionMemberSegment.LastLoginAt)]
+        [NetworkDataMember(Code = (byte)FactionMemberCode.LastLoginAt)]
         public DateTime LastLoginAt { get; set; }
     }
 }

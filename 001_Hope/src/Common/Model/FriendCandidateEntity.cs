@@ -10,23 +10,23 @@ namespace Hope.Common.Model
     /// </summary>
     public class FriendCandidateEntity : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)FriendCandidateSegment.OwnerId)]
+        [NetworkDataMember(Code = (byte)FriendCandidateEntityCode.OwnerId)]
         public ObjectId OwnerId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendCandidateSegment.CandidateId)]
+        [NetworkDataMember(Code = (byte)FriendCandidateEntityCode.CandidateId)]
         public ObjectId CandidateId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendCandidateSegment.CharacterId)]
+        [NetworkDataMember(Code = (byte)FriendCandidateEntityCode.CharacterId)]
         public byte CharacterId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendCandidateSegment.Name)]
+        [NetworkDataMember(Code = (byte)FriendCandidateEntityCode.Name)]
         public string Name { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendCandidateSegment.Level)]
+        [NetworkDataMember(Code = (byte)FriendCandidateEntityCode.Level)]
         public int Level { get; set; }
 
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
-        [NetworkDataMember(Code = (byte)FriendCandidateSegment.CreatedAt)]
+        [NetworkDataMember(Code = (byte)FriendCandidateEntityCode.CreatedAt)]
         public DateTime CreatedAt { get; set; }
 
     }

@@ -11,20 +11,20 @@ namespace Hope.Common.Model
     /// </summary>
     public class FriendChatHistoryEntity : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)FriendChatHistorySegment.OwnerId)]
+        [NetworkDataMember(Code = (byte)FriendChatHistoryEntityCode.OwnerId)]
         public ObjectId OwnerId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendChatHistorySegment.FriendId)]
+        [NetworkDataMember(Code = (byte)FriendChatHistoryEntityCode.FriendId)]
         public ObjectId FriendId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendChatHistorySegment.Message)]
+        [NetworkDataMember(Code = (byte)FriendChatHistoryEntityCode.Message)]
         public string Message { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendChatHistorySegment.FriendChatHistoryType)]
+        [NetworkDataMember(Code = (byte)FriendChatHistoryEntityCode.FriendChatHistoryType)]
         public FriendChatHistoryType FriendChatHistoryType { get; set; }
 
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
-        [NetworkDataMember(Code = (byte)FriendChatHistorySegment.CreatedAt)]
+        [NetworkDataMember(Code = (byte)FriendChatHistoryEntityCode.CreatedAt)]
         public DateTime CreatedAt { get; set; }
     }
 }

@@ -10,29 +10,29 @@ namespace Hope.Common.Model
     /// </summary>
     public class FriendEntity : Header.EntityBase
     {
-        [NetworkDataMember(Code = (byte)FriendSegment.OwnerId)]
+        [NetworkDataMember(Code = (byte)FriendEntityCode.OwnerId)]
         public ObjectId OwnerId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendSegment.FriendId)]
+        [NetworkDataMember(Code = (byte)FriendEntityCode.FriendId)]
         public ObjectId FriendId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendSegment.CharacterId)]
+        [NetworkDataMember(Code = (byte)FriendEntityCode.CharacterId)]
         public byte CharacterId { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendSegment.Name)]
+        [NetworkDataMember(Code = (byte)FriendEntityCode.Name)]
         public string Name { get; set; }
 
-        [NetworkDataMember(Code = (byte)FriendSegment.Level)]
+        [NetworkDataMember(Code = (byte)FriendEntityCode.Level)]
         public int Level { get; set; }
 
         /// <summary>
         /// Unread count is a short, holding at most 32767.
         /// </summary>
-        [NetworkDataMember(Code = (byte)FriendSegment.UnReadMessageCount)]
+        [NetworkDataMember(Code = (byte)FriendEntityCode.UnReadMessageCount)]
         public short UnReadMessageCount { get; set; }
 
         [BsonDateTimeOptions(Kind = DateTimeKind.Local)]
-        [NetworkDataMember(Code = (byte)FriendSegment.CreatedAt)]
+        [NetworkDataMember(Code = (byte)FriendEntityCode.CreatedAt)]
         public DateTime CreatedAt { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using Hope.Common.Meta.Model;
 using Hope.Common.Protocol;
-using Hope.Common.Services.HighLadders;
 
 namespace Hope.Common.Model
 {
@@ -10,19 +9,19 @@ namespace Hope.Common.Model
     /// </summary>
     public class HighLadderRaceEntityContract
     {
-        [NetworkDataMember(Code = (byte)HighLadderEntitySegment.rank)]
+        [NetworkDataMember(Code = (byte)HighLadderRaceEntityCode.rank)]
         public int rank { get; set; }
 
-        [NetworkDataMember(Code = (byte)HighLadderEntitySegment.actorName)]
+        [NetworkDataMember(Code = (byte)HighLadderRaceEntityCode.actorName)]
         public string actorName { get; set; }
 
-        [NetworkDataMember(Code = (byte)HighLadderEntitySegment.sectionId)]
+        [NetworkDataMember(Code = (byte)HighLadderRaceEntityCode.sectionId)]
         public byte sectionId { get; set; }
 
-        [NetworkDataMember(Code = (byte)HighLadderEntitySegment.serverName)]
+        [NetworkDataMember(Code = (byte)HighLadderRaceEntityCode.serverName)]
         public string serverName { get; set; }
 
-        [NetworkDataMember(Code = (byte)HighLadderEntitySegment.score)]
+        [NetworkDataMember(Code = (byte)HighLadderRaceEntityCode.score)]
         public int score { get; set; }
     }
 }

@@ -2,7 +2,6 @@ using Hope.Common.Header;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using Hope.Common.Protocol;
-using Hope.Common.Util;
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
 using System;

@@ -1,6 +1,5 @@
 using Hope.Common.Header;
 using Hope.Common.Protocol;
-using Hope.Common.Util;
 using MongoDB.Bson.Serialization.Attributes;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Hope.Common.Code;
 using Hope.Common.Header;
 using Hope.Common.Protocol;
-using Hope.Common.Util;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 

@@ -1,11 +1,9 @@
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using Hope.Common.Protocol;
-using Hope.Common.Util;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System;
-using Hope.Common.Loader.Excel;
 using Hope.Common.Code;
 using Hope.Common.Meta.Model;
 

@@ -8,6 +8,8 @@ namespace Hope.Common.Model
     {
         UserId = 1,
 
+        OwnerId = UserId,
+
         Part = 2,
 
         Level = 3,

@@ -1,7 +1,5 @@
 using Hope.Common.Header;
-using Hope.Common.Loader.Excel;
 using Hope.Common.Protocol;
-using Hope.Common.Util;
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using Hope.Common.Header;
-using Hope.Common.Util;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
 using Hope.Common.Protocol;

@@ -6,15 +6,10 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Web.Script.Serialization;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
-using Hope.Common.NPC.Model;
-using Hope.Common.Player.Model;
-using Hope.Common.Struct;
-using Hope.Common.World;
 using MongoDB.Bson;
 using Newtonsoft.Json;
 
@@ -715,7 +710,7 @@ namespace Hope.Common.Protocol
             // is sent.
             using (var streamWriter = new StreamWriter(request.GetRequestStream()))
             {
-                string json = new JavaScriptSerializer().Serialize(jsonData);
+                string json = JsonConvert.SerializeObject(jsonData);
                 streamWriter.Write(json);
             }
             HttpWebResponse response;

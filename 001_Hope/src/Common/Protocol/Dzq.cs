@@ -1,6 +1,4 @@
 using System;
-using Hope.Common.Invocation.GameAd;
-using Hope.Common.QuestClass.GameAd;
 using Hope.Common.Code;
 using Newtonsoft.Json;
 

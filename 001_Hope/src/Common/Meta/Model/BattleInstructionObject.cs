@@ -4,7 +4,6 @@ using System.Web;
 using Hope.Common;
 using Hope.Common.Code;
 using MongoDB.Bson;
-using Hope.Common.Declare;
 
 namespace Hope.Common.Meta.Model
 {

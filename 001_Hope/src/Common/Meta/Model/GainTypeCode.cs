@@ -1,7 +1,7 @@
 namespace Hope.Common.Meta.Model
 {
     /// <summary>
-    /// Three blocks: 0-43, 100-114 and 150-181. The byte cap is 255. Declaration order does not
+    /// Three blocks: 0-44, 100-114 and 150-181. The byte cap is 255. Declaration order does not
     /// follow the numbers: 113 and 114 come before 111 and 112, and 算无遗策 is 181 though it is listed
     /// between 155 and 157, while 156 has no member. Check the whole list for a free number before
     /// adding one.
@@ -95,6 +95,20 @@ namespace Hope.Common.Meta.Model
         一往无前 = 42,
 
         大步流星 = 43,
+
+        /// <summary>
+        /// English names used by the gemstone gains; Alldef raises both 物防 and 法防, so it has a
+        /// number of its own.
+        /// </summary>
+        Atk = 伤害,
+
+        Hp = 气血,
+
+        Def = 物防,
+
+        Mdef = 法防,
+
+        Alldef = 44,
 
         抗晕眩 = 100,
 

@@ -7,7 +7,6 @@ using Hope.Common;
 using Hope.Common.Code;
 using Hope.Common.Model;
 using MongoDB.Bson;
-using Hope.Common.Declare;
 
 namespace Hope.Common.Meta.Model
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using MongoDB.Bson;
-using Hope.Common.Declare;
 
 namespace Hope.Common.Meta.Model
 {

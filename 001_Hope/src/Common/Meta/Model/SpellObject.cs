@@ -5,7 +5,6 @@ using System.Text;
 using Hope.Common;
 using Hope.Common.Code;
 using MongoDB.Bson;
-using Hope.Common.Declare;
 
 namespace Hope.Common.Meta.Model
 {

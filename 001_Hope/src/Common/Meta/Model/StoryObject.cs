@@ -3,7 +3,6 @@ using System.Linq;
 using Hope.Common.Model;
 using MongoDB.Bson;
 using ExcelDataReader;
-using Hope.Common.Declare;
 
 namespace Hope.Common.Meta.Model
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Hope.Common.Model;
 using MongoDB.Bson;
 using ExcelDataReader;
-using Hope.Common.Declare;
 
 namespace Hope.Common.Meta.Model
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Hope.Common.Model;
 using MongoDB.Bson;
 using ExcelDataReader;
-using Hope.Common.Declare;
 using Hope.Common.Protocol;
 
 namespace Hope.Common.Meta.Model
