@@ -1,3 +1,4 @@
+using Assets.Scripts.客户端;
 using Assets.Scripts.视图;
 using Components.Battle.Scripts;
 using DG.Tweening;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Hope.Common.Code;
 
 /// <summary>
 /// 用于主角脚本

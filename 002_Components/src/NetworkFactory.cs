@@ -377,7 +377,7 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
         if (statusCode == StatusCode.Connect) {
             GameManager.Instance.OnConnected();
             if (Level3_IPL.Instance != null && Level3_IPL.Instance.Ready) {
-                視图_网络异常.Instance.OnConnected();
+                视图_网络异常.Instance.OnConnected();
             }
         }
         isConnecting = false;

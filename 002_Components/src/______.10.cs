@@ -7,6 +7,7 @@ using ExitGames.Client.Photon;
 using Hope.Common;
 using Hope.Common.Code;
 using Hope.Common.Meta.Model;
+using Hope.Common.Meta;
 using Hope.Common.Model;
 using Hope.Common.Protocol;
 using MongoDB.Bson;

@@ -52,7 +52,7 @@ public class 视图_货币商店 : BaseViewModel<视图_货币商店>
         GraphNodeLoader.LoadNode("其他","货币商店");
 
         // Items are matched to a shop by an exact ShopName string.
-        var modelList = ShopItemObject.ItemList.Where(p => p.ShopName==shopName).ToList();
+        var modelList = MetaTable<ShopItemObject>.ItemList.Where(p => p.ShopName==shopName).ToList();
         
         if (modelList.Count == 0)
         {

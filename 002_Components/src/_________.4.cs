@@ -7,6 +7,7 @@ using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Model;
 using System;
+using Hope.Common.Protocol;
 
 /// <summary>
 /// Guild member list screen: lists members with role, race, level, scores and last activity, and

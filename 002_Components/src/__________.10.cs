@@ -297,9 +297,9 @@ public class 视图_集市_商品列表 : BaseViewModel<视图_集市_商品列�
     private void 交易_购买物品(EventData response)
     {
         string sn;
-        Hope.Common.Meta.GameUtils.TryReadDic<string>(response.Parameters, 1, out sn);
+        GameUtils.TryReadDic<string>(response.Parameters, 1, out sn);
         int amount;
-        Hope.Common.Meta.GameUtils.TryReadDic<int>(response.Parameters, 2, out amount);
+        GameUtils.TryReadDic<int>(response.Parameters, 2, out amount);
 
         //找到该商品，购买后还剩下多少
         var vm = ViewModelList.FirstOrDefault(p =>
@@ -334,26 +334,26 @@ public class 视图_集市_商品列表 : BaseViewModel<视图_集市_商品列�
         Debug.LogFormat("交易_商品列表");
         ViewModelList.Clear();
         IList list;
-        Hope.Common.Meta.GameUtils.TryReadDic<IList>(response.Parameters, 1, out list);
+        GameUtils.TryReadDic<IList>(response.Parameters, 1, out list);
         // Every element is cast to Dictionary<byte, object>, so any other element type throws
         // InvalidCastException.
         foreach (Dictionary<byte, object> d in list)
         {
             string sn;
-            Hope.Common.Meta.GameUtils.TryReadDic<string>(d, 1, out sn);
+            GameUtils.TryReadDic<string>(d, 1, out sn);
             short propTypeId;
-            Hope.Common.Meta.GameUtils.TryReadDic<short>(d, 2, out propTypeId);
+            GameUtils.TryReadDic<short>(d, 2, out propTypeId);
             int amount;
-            Hope.Common.Meta.GameUtils.TryReadDic<int>(d, 3, out amount);
+            GameUtils.TryReadDic<int>(d, 3, out amount);
 
             float price;
-            Hope.Common.Meta.GameUtils.TryReadDic<float>(d, 4, out price);
+            GameUtils.TryReadDic<float>(d, 4, out price);
 
             byte quality;
-            Hope.Common.Meta.GameUtils.TryReadDic<byte>(d, 5, out quality);
+            GameUtils.TryReadDic<byte>(d, 5, out quality);
 
             BazaarStatusTypeCode status;
-            Hope.Common.Meta.GameUtils.TryReadDic<BazaarStatusTypeCode>(d, 6, out status);
+            GameUtils.TryReadDic<BazaarStatusTypeCode>(d, 6, out status);
 
             AddItem(sn, propTypeId, amount, price);
         }

@@ -2,8 +2,6 @@ using System.Linq;
 using Doozy.Engine.Nody;
 using Doozy.Engine.UI;
 using Hope.Common.Meta;
-using Hope.Common.Operation;
-using Hope.Common.Operation.Game.Extend;
 using MongoDB.Bson;
 using Peppermint.DataBinding;
 using UnityEngine;

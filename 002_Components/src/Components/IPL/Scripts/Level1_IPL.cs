@@ -4,8 +4,6 @@ using System.Reflection;
 using Doozy.Engine;
 using Doozy.Engine.UI;
 using Hope.Common.Meta;
-using Hope.Common.Operation;
-using Hope.Common.Operation.Game.Extend;
 using Hope.Common.Protocol;
 using Newtonsoft.Json;
 using Plugins.AntiAddictionUIKit;

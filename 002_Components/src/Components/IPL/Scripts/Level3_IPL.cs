@@ -5,8 +5,6 @@ using Components.Mmo.Scripts;
 using Doozy.Engine.Nody;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.Operation;
-using Hope.Common.Operation.Game.Extend;
 using Plugins.AntiAddictionUIKit;
 using UnityEngine;
 using UnityEngine.AddressableAssets;

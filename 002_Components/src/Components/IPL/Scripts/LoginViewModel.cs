@@ -1,7 +1,5 @@
 using System.Collections;
 using Doozy.Engine.UI;
-using Hope.Common.Operation;
-using Hope.Common.Operation.Game.Extend;
 using Hope.Common.Protocol;
 using Peppermint.DataBinding;
 using UnityEngine;

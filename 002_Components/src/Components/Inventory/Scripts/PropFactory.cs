@@ -5,8 +5,6 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Hope.Common.Meta;
 using Hope.Common.Model;
-using Hope.Common.Operation;
-using Hope.Common.Operation.Game.Extend;
 using Hope.Common.Protocol;
 using MongoDB.Bson;
 using Newtonsoft.Json;

@@ -2,8 +2,6 @@ using Doozy.Engine.UI;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Model;
-using Hope.Common.Operation;
-using Hope.Common.Operation.Game.Extend;
 using MongoDB.Bson;
 using Peppermint.DataBinding;
 using UnityEngine;

@@ -50,7 +50,7 @@ namespace Components.Player.Scripts
             {
                 // Looks up the row for the next level. When none exists, the max is pinned to a
                 // huge value so the bar stays near empty instead of dividing by zero.
-                var ep = ExpMatrixObject.ItemList.FirstOrDefault(p => p.Level == player.Level + 1);
+                var ep = MetaTable<ExpMatrixObject>.ItemList.FirstOrDefault(p => p.Level == player.Level + 1);
                 if (ep == null)
                 {
                     ExpMaxValue = 9999999999999999;
@@ -210,7 +210,7 @@ namespace Components.Player.Scripts
                 Name = player.Name;
                 // If the character type has no metadata, Race and BodySprite keep their previous
                 // values.
-                var character = CharacterObject.ItemList.FirstOrDefault(p => p.Id == player.CharacterType);
+                var character = MetaTable<CharacterObject>.ItemList.FirstOrDefault(p => p.Id == player.CharacterType);
                 if (character != null)
                 {
                     Race = character.Race.ToString();
@@ -433,7 +433,7 @@ namespace Components.Player.Scripts
             GainItemViewModelList.Clear();
             foreach (var item in Model.Gains)
             {
-                var meta = Hope.Common.Meta.Model.GainObject.ItemList.FirstOrDefault(p=>p.Id == item.Id);
+                var meta = MetaTable<Hope.Common.Meta.Model.GainObject>.ItemList.FirstOrDefault(p=>p.Id == item.Id);
                 // If the gain id has no metadata, meta is null and this line throws.
                 if (meta.ShowType == "百分比")
                 {
