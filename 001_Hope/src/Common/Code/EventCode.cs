@@ -75,7 +75,18 @@ namespace Hope.Common.Code
 
         ReliableEvent=53,
         UnreliableEvent=54,
-        OpenAlertPanelEvent=55
-        
+        OpenAlertPanelEvent=55,
+
+        /// <summary>
+        /// Other names the client listens under. Each is set to the member it stands for, so both
+        /// names share one code.
+        /// </summary>
+        战斗=FightChanelEvent,
+        Event34=OpenMessagePop,
+        打开NPC菜单=OpenNpcMenu,
+        英雄操作=SetDestination,
+        Self_OpenConfirmPanel=OpenConfirmPanelEvent,
+        充值消息=CurrencyUpdated,
+        Self_OpenAlertPanel=OpenAlertPanelEvent
     }
 }

@@ -90,8 +90,10 @@ namespace Hope.Common.Code
         PlayerMenuItemOperation=57,//菜单操作项
         ConfirmOperation=58,//确认界面操作
 
+        任务栏_立即完成=59,//任务栏：立即完成任务
+
         /// <summary>
-        /// Codes 59 to 88 are unused. World and interest-area operations start at 89.
+        /// Codes 60 to 88 are unused. World and interest-area operations start at 89.
         /// </summary>
         ChangeWorld=89,
         CreateWorld=90,
@@ -133,6 +135,35 @@ namespace Hope.Common.Code
         /// The work-man and enter-world operations sit at the top of the byte range.
         /// </summary>
         WorkManOperation=188,
-        EnterWorld=189
+        EnterWorld=189,
+
+        /// <summary>
+        /// Other names the client sends or listens under. Each is set to the member it stands for,
+        /// so both names share one code.
+        /// </summary>
+        Event=OperationEvent,
+        SelectServer=EnterGame,            //重新选服后的进入游戏回复
+        CreatePlayer=PlayerCreate,
+        CommitPlayerAttribute=PlayerSavePoint,
+        Team_SceneProcess=TriggerTeleport,
+        PackageAction=PropAction,
+        Prop=PropAction,
+        购买=ShopBuy,
+        购买店铺道具=ShopBuy,
+        购买道具=ShopBuy,
+        获取武将详情=AnimalDetail,
+        设置武将参战=AnimalSetActive,
+        Code_30_TestTriggerDay=AnimalTestAdd,
+        EndBattle=DeleteBattle,
+        播放录像完成=SetBattleVideoDone,
+        开始播放战斗录像=BattleClientReady,
+        读取战斗技能条件=LoadBattleSkill,
+        日常活动_获取所有活动=ActivityList,
+        日常活动_执行日常活动=ActivityInvoke,
+        MoveToRandom=SetDestination,
+        周期性通告位移=MapUpdatePosition,
+        确认框=ConfirmOperation,
+        记录用户选择=ConfirmOperation,
+        移动请求=Move
     }
 }

@@ -85,7 +85,16 @@ namespace Hope.Common.Protocol
             IntIntItem,
             PropRequirementItem,
             LandVector,
-            LandRegion
+            LandRegion,
+
+            /// <summary>
+            /// Other names the client registers under. Each shares the code of the member it is
+            /// set to, so no type gets a second code.
+            /// </summary>
+            ChessItem = Chess,
+            BattleGain = Gain,
+            BattleSpell = Spell,
+            BattleInstruction = BattleClientInput
         }
 
         public static Dictionary<Type, Func<object, byte[]>> SerializeDic = new Dictionary<Type, Func<object, byte[]>>();

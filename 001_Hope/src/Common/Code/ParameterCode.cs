@@ -1,0 +1,55 @@
+namespace Hope.Common.Code
+{
+    /// <summary>
+    /// 参数代码: byte keys of operation and event parameter dictionaries. Id, Default, Message,
+    /// Target, Nickname, Code and LimitDate are also read from serialized faction and faction-member
+    /// entries, so they keep those entries' keys; the others are distinct from them.
+    /// </summary>
+    public enum ParameterCode : byte
+    {
+        /// <summary>
+        /// EntityBase.Id, which NetworkDataContract writes under key 0.
+        /// </summary>
+        Id = 0,
+        /// <summary>
+        /// The main payload; key 1, the first positional key, and FactionEntityCode.Number.
+        /// </summary>
+        Default = (byte)Hope.Common.Model.FactionEntityCode.Number,
+        Message = (byte)Hope.Common.Model.FactionEntityCode.Announcement,
+        Target = (byte)Hope.Common.Model.FactionEntityCode.LeaderId,
+        Nickname = (byte)Hope.Common.Model.FactionMemberCode.PlayerName,
+        Code = (byte)Hope.Common.Model.FactionMemberCode.Race,
+        LimitDate = (byte)Hope.Common.Model.FactionMemberCode.OfflineMinutes,
+
+        List = 20,
+        Param = 21,
+        Param2 = 22,
+        Position = 23,
+        TargetMmoId = 24,
+        LeagueRemainCnt = 25,
+
+        Pre1 = 31,
+        Pre2 = 32,
+        Pre3 = 33,
+        Pre4 = 34,
+        Pre5 = 35,
+        Pre6 = 36,
+
+        成员信息 = 40,
+        帮派信息 = 41,
+
+        事件码 = 50,//战斗事件的FightEventCode
+        战斗阵营 = 51,
+        观战模式 = 52,
+        战斗单位列表 = 53,
+        战斗录像 = 54,
+        战斗单位Id = 55,
+        消息内容 = 56,
+
+        /// <summary>
+        /// The OperationEventCode of an OperationCode.Event request. Its arguments sit on keys 1..n,
+        /// so it takes the top key.
+        /// </summary>
+        SubOperationCode = 255
+    }
+}
