@@ -6,10 +6,7 @@ using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using Peppermint.DataBinding;
-using Junk;
 using MongoDB.Bson;
-using ServerHost.Animal;
-using ServerHost.Player;
 using UnityEngine;
 using DG.Tweening;
 

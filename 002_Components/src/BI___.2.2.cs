@@ -4,7 +4,6 @@ using Hope.Common.Model;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
-using Hope.Common.Extensions;
 /// <summary>
 /// Fleeing needs no target, so the action is sent as soon as the instruction opens.
 /// </summary>

@@ -9,8 +9,6 @@ using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using MongoDB.Bson;
 using Peppermint.DataBinding;
-using ServerHost.Battle;
-using Junk;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,11 +4,9 @@ using MongoDB.Bson;
 using Peppermint.DataBinding;
 using Hope.Common.Model;
 using Hope.Common.Code;
-using Hope.Common.Model.Container;
 using System.Linq;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
-using Hope.Common.Extensions;
 using UnityEngine;
 /// <summary>
 /// Item action: asks the server for the owner's props, lists them, and sends the chosen prop

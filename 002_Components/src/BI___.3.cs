@@ -1,5 +1,4 @@
 using System.Linq;
-using ServerHost.Battle;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;

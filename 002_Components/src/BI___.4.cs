@@ -4,7 +4,6 @@ using Hope.Common.Code;
 using System.Linq;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
-using Hope.Common.Extensions;
 /// <summary>
 /// Defending needs no target and is sent at once, but only when the table has an entry named "防御".
 /// </summary>

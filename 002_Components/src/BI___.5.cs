@@ -2,7 +2,6 @@ using MongoDB.Bson;
 using Peppermint.DataBinding;
 using Hope.Common.Model;
 using Hope.Common.Code;
-using Hope.Common.Model.Container;
 using Hope.Common.Meta;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,7 +9,6 @@ using Hope.Common.Meta.Model;
 using UnityEngine.AddressableAssets;
 using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.ResourceManagement.ResourceProviders;
-using Hope.Common.Extensions;
 /// <summary>
 /// Battle action for one of the hero's two skills; SkillIndex (1 or 2) picks Skill1 or Skill2 from
 /// the character meta.

@@ -4,7 +4,6 @@ using Hope.Common.Code;
 using System.Linq;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
-using Hope.Common.Extensions;
 public class BI_物理攻击 : BattleInstruction
 {
     public override void OnInit()

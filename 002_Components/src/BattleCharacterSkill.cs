@@ -86,7 +86,8 @@ public class BattleCharacterSkill : BindableMonoBehaviour
         {
             // Choosing a skill only selects it and prompts for a target; the battle view model
             // decides what happens next.
-            BattleViewModel.Instance.SetFunctionId(Id, _skill.SkillName, "请选择目标");
+            战斗界面.Instance.SetFunctionId(Id);
+            战斗界面.Instance.ShowSelectTargetNode("选择人物技能目标", _skill.SkillName, "请选择目标");
         }
 
         public int Id => _skill.Id;

@@ -27,6 +27,15 @@ public abstract class BattleClientBehaviour : MonoBehaviour, IEnumerator
 
     public abstract void PreAction();
 
+    /// <summary>
+    /// The step as a coroutine: the behaviour itself, which keeps running until one of the end
+    /// paths marks the step done. BattleGround starts it after PreAction and waits on it.
+    /// </summary>
+    public IEnumerator StartAction()
+    {
+        return this;
+    }
+
     void Awake()
     {
     }

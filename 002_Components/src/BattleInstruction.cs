@@ -21,9 +21,9 @@ public abstract class BattleInstruction : MonoBehaviour
     /// <summary>
     /// Every command is forwarded to 战斗界面.Instance, which must exist before this is called.
     /// </summary>
-    public void SendAction(string displayName, CombatSeat seat, BattleInstructionType instructionType, byte skillId, short propId, ObjectId animalId)
+    public void SendAction(string displayName, CombatSeat seat, BattleInstructionType instructionType, byte skillId, int propId = 0, ObjectId animalId = default)
     {
-        战斗界面.Instance.SendAction(displayName, seat, instructionType, skillId, propId, animalId);
+        战斗界面.Instance.SendAction(displayName, seat, instructionType, skillId, (short)propId, animalId);
     }
 
     public void ShowSelectTarget(string nodeName, string title, string desc)

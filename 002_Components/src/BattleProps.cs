@@ -1,9 +1,7 @@
-using Api.BackEnd;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Peppermint.DataBinding;
 using System.Collections.Generic;
-using Api.Editor;
 using MongoDB.Bson;
 using UnityEngine;
 
@@ -88,7 +86,8 @@ public class BattleProps : BindableMonoBehaviour
     }
     private void OnClickItem(ItemViewModel item) {
         // Starts target selection, using the item's Id as the function id.
-        BattleViewModel.Instance.SetFunctionId(item.Id, item.Name, "请选择目标", false);
+        战斗界面.Instance.SetFunctionId(item.Id);
+        战斗界面.Instance.ShowSelectTargetNode("选择人物道具目标", item.Name, "请选择目标");
 
     }
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Assets.Scripts.视图;
-using Common.TEngine;
 
 using Hope.Common.Code;
 using Peppermint.DataBinding;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Common.GameCamera.Effect;
 using DG.Tweening;
 using Doozy.Engine.UI;
 using UnityEngine;

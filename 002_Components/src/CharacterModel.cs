@@ -1,7 +1,6 @@
 using Animancer;
 using Doozy.Engine.Soundy;
 using Hope.Common.Code;
-using Hope.Common.Meta.Core;
 using Hope.Common.Meta.Model;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Doozy.Engine.UI;
 using Hope.Common.Code;
-using Http;
 using System.ComponentModel.Design.Serialization;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,20 +1,15 @@
-using Assets.Scripts.导表;
-using Assets.Scripts.Attributes;
 using Doozy.Engine.Nody;
 using Doozy.Engine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Data;
-using Common.TEngine;
 
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Protocol;
 using MongoDB.Bson;
-using Networking;
 using Peppermint.DataBinding;
 using Hope.Common.Model;
 using Assets.Scripts.视图;

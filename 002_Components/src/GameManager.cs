@@ -1,6 +1,4 @@
 using System;
-using ViewModel;
-using Browser;
 using Doozy.Engine;
 using Doozy.Engine.UI;
 using ExitGames.Client.Photon;
@@ -13,7 +11,6 @@ using Hope.Common.Protocol;
 using MoreMountains.Tools;
 using Newtonsoft.Json;
 using Plugins.AntiAddictionUIKit;
-using RuntimeDatas;
 using TapTap.Common;
 using TapTap.TapDB;
 using UnityEngine;
@@ -23,12 +20,9 @@ using Object = System.Object;
 using TapTap.Login;
 using TapTap.Bootstrap;
 using Components.IPL.Scripts;
-using PackageProj;
-using Componets;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using DataBase;
 
 public class GameManager : MonoBehaviour
 {
@@ -96,7 +90,13 @@ public class GameManager : MonoBehaviour
         被其他人顶号,
         主动退出,
         进入跨服,
-        返回本服
+        返回本服,
+
+        /// <summary>
+        /// 断开连接 is a disconnect the client did not ask for, so it shares 未知原因, the reason left in
+        /// place when nothing else was set.
+        /// </summary>
+        断开连接 = 未知原因
     }
 
     /// <summary>
@@ -281,7 +281,7 @@ public class GameManager : MonoBehaviour
 
     private void On界面_关闭全部(EventData response)
     {
-        GraphNodeLoader.ResetAllGraph();
+        GraphNodeLoader.ResetAllGraph(null);
     }
 
     private void OnEnable()

@@ -9,9 +9,7 @@ using ExcelDataReader.Log;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Meta;
-using Hope.Common.VO;
 using ICSharpCode.SharpZipLib.Zip;
-using Storage;
 using UnityEngine;
 
 /// <summary>

@@ -44,6 +44,19 @@ public static class GameUtils
     }
 
     /// <summary>
+    /// The same read on an event's parameters, by byte key or by ParameterCode.
+    /// </summary>
+    public static bool TryReadDic<T1>(this ExitGames.Client.Photon.EventData eventData, byte key, out T1 v)
+    {
+        return eventData.Parameters.TryReadDic(key, out v);
+    }
+
+    public static bool TryReadDic<T1>(this ExitGames.Client.Photon.EventData eventData, Hope.Common.Code.ParameterCode key, out T1 v)
+    {
+        return eventData.Parameters.TryReadDic((byte)key, out v);
+    }
+
+    /// <summary>
     /// Negative odd numbers give a remainder of -1 here, so this returns false for them.
     /// </summary>
     public static bool IsOdd(int num)

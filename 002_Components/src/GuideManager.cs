@@ -1,4 +1,3 @@
-using DDebug;
 using Doozy.Engine.UI;
 using Ez.Pooled;
 using ExitGames.Client.Photon;
@@ -12,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using static DataStore;
 
 /// <summary>
 /// 新手指引以服务器为准

@@ -1,4 +1,3 @@
-using DDebug;
 using UnityEngine;
 
 /// <summary>

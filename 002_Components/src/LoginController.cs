@@ -48,7 +48,7 @@ public class LoginController : MonoBehaviour
         var webRequest =
             UnityWebRequest.Get(GameManager.Settings.ApiServer + "/oauth/wechat/user" + "?code=" + code);
         yield return webRequest.SendWebRequest();
-        NetworkFactory.PostRequest(webRequest, failmsg: "微信登录失败", act: (str) =>
+        NetworkFactory.PostRequest(webRequest, defaultErrorMessage: "微信登录失败", callback: (str) =>
         {
             BaseViewModel<视图_用户登录>.Instance.View.Hide(true);
 

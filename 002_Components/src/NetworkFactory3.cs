@@ -8,7 +8,6 @@ using Hope.Common.Meta;
 using Hope.Common.Protocol;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using Version = Common.Version;
 
 /// <summary>
 /// Keeps the Photon connection up. It checks once a second, reconnects on Disconnect, and

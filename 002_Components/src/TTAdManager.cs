@@ -7,7 +7,6 @@ using Hope.Common.Protocol;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using UnityExtend;
 
 public class TTAdManager : MonoBehaviour
 {
@@ -42,7 +41,7 @@ public class TTAdManager : MonoBehaviour
         else
         {
             Debug.LogFormat("请求失败:" + adResult);
-            ToastManager.Instance.ShowToast(adResult);
+            视图_冒泡消息.ShowMessage("{0}", adResult);
 
             return;
         }

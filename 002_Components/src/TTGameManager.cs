@@ -245,7 +245,7 @@ public class TTGameManager : BaseViewModel<TTGameManager>
             else
             {
                 Debug.LogFormat("获取分数出错:" + result);
-                ToastManager.Instance.ShowToast(result);
+                视图_冒泡消息.ShowMessage("{0}", result);
             }
         }
         catch (LCException exception)
@@ -286,11 +286,11 @@ public class TTGameManager : BaseViewModel<TTGameManager>
             Instance.LoadingAd = false;
             if (code == 40042)
             {
-                ToastManager.Instance.ShowToast("请求太频繁,请稍后再试");
+                视图_冒泡消息.ShowMessage("请求太频繁,请稍后再试");
             }
             else
             {
-                ToastManager.Instance.ShowToast("未找到广告,请稍后再试");
+                视图_冒泡消息.ShowMessage("未找到广告,请稍后再试");
             }
         }
         

@@ -1,4 +1,3 @@
-using Components.Common.RegisterLogin.Scripts;
 using Components.CommonUi.Scripts;
 using UnityEngine;
 using UnityEngine.UI;

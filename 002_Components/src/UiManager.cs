@@ -1,8 +1,3 @@
-using Data;
-using Assets.Scripts.Attributes;
-using Battle;
-using Common.TEngine;
-using Components.Data;
 using Doozy.Engine.UI;
 using Hope.Common.Code;
 using Hope.Common.Meta;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using JetBrains.Annotations;
-using JX;
 using Peppermint.DataBinding;
 using ExitGames.Client.Photon;
 using Hope.Common.Meta.Model;

@@ -47,16 +47,16 @@ public class 视图_帮派申请列表 : BaseViewModel<视图_帮派申请列表
         // InvalidCastException in the foreach cast.
         foreach(Dictionary<byte,object> vv in memberList){
             ObjectId playerId;
-            // Key 0 is the applicant id, read directly rather than through Model.Faction.Apply.
+            // Key 0 is the applicant id, read directly rather than through FactionCandidateCode.
             GameUtils.TryReadDic(vv, 0, out playerId);
             string memberName;
-            GameUtils.TryReadDic(vv,  (byte)Model.Faction.Apply.Name, out memberName);          
+            GameUtils.TryReadDic(vv,  (byte)Hope.Common.Model.FactionCandidateCode.PlayerName, out memberName);          
             RaceTypeCode race;
-            GameUtils.TryReadDic(vv,  (byte)Model.Faction.Apply.Race, out race);          
+            GameUtils.TryReadDic(vv,  (byte)Hope.Common.Model.FactionCandidateCode.PlayerRace, out race);          
             byte level;
-            GameUtils.TryReadDic(vv,  (byte)Model.Faction.Apply.Level, out level);
+            GameUtils.TryReadDic(vv,  (byte)Hope.Common.Model.FactionCandidateCode.PlayerLevel, out level);
             DateTime lastActiveTime;
-            GameUtils.TryReadDic(vv,  (byte)Model.Faction.Apply.LastActiveTime, out lastActiveTime);
+            GameUtils.TryReadDic(vv,  (byte)Hope.Common.Model.FactionCandidateCode.CreatedAt, out lastActiveTime);
             var vm = new ItemViewModel(playerId)
             {
                 MemberName = memberName,

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Peppermint.DataBinding;
-using Storage;
 using UnityEngine;
 using TapTap.Login;
 using TapTap.Bootstrap;

@@ -2,7 +2,6 @@ using Hope.Common.Code;
 using UnityEngine;
 using Hope.Common.Meta.Model;
 using Animancer;
-using Common.GameCamera.Effect;
 using Hope.Common.Meta;
 using DG.Tweening;
 

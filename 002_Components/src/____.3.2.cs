@@ -155,7 +155,7 @@ public class 视图_玩家详情 : BaseViewModel<视图_玩家详情>
     /// </summary>
     void OnClickMenu(ItemViewModel vm)
     {
-        NetworkFactory.SendOperationEvent(vm.MenuCode, Id);
+        NetworkFactory.SendOperationEvent((Hope.Common.Code.OperationEventCode)vm.MenuCode, Id);
         View.Hide(true);
         _ViewDetail.Hide(true);
     }

@@ -489,11 +489,11 @@ public class 视图_角色 : BaseViewModel<视图_角色>
         // The list is cleared first, so starting again does not add the five slots a second time.
         // 角色_装备_列表 depends on each part appearing here exactly once.
         this.EquipmentList.Clear();
-        this.武器 = new EquipmentItemViewModel(EquipmentPartTypeCode.Weapon);
-        this.项链 = new EquipmentItemViewModel(EquipmentPartTypeCode.Necklace);
-        this.衣服 = new EquipmentItemViewModel(EquipmentPartTypeCode.Cloth);
-        this.护腿 = new EquipmentItemViewModel(EquipmentPartTypeCode.LegCover);
-        this.靴子 = new EquipmentItemViewModel(EquipmentPartTypeCode.Note);
+        this.武器 = new EquipmentItemViewModel(EquipmentPartTypeCode.武器);
+        this.项链 = new EquipmentItemViewModel(EquipmentPartTypeCode.项链);
+        this.衣服 = new EquipmentItemViewModel(EquipmentPartTypeCode.衣服);
+        this.护腿 = new EquipmentItemViewModel(EquipmentPartTypeCode.护腿);
+        this.靴子 = new EquipmentItemViewModel(EquipmentPartTypeCode.靴子);
         // Each command reads the property when clicked rather than capturing the instance at
         // creation, so the click goes to whatever view model the property holds at that time.
         this.武器.ClickCommand = new DelegateCommand(() => OnClickEquipment(武器), null);

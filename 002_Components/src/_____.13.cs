@@ -10,7 +10,6 @@ using ExitGames.Client.Photon;
 using Hope.Common.Model;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
-using Hope.Common.Net;
 
 /// <summary>
 /// Mailbox screen. The server sends the list, the content and the results of receive and delete as

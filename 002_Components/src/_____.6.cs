@@ -745,7 +745,7 @@ public class 视图_武将 : BaseViewModel<视图_武将>
         if (_selectedViewModel != null)
         {
             int animalType = _selectedViewModel.Meta.Id;
-            视图_排行榜.ShowHeroRank(animalType);
+            视图_排行榜.ShowHeroRank((short)animalType);
         }
     }
 

@@ -985,7 +985,7 @@ public class 视图_背包 : BaseViewModel<视图_背包>
     {
         Assets.Scripts.UiState.SelectedPlayerEquipment = meta;
         DDebug.Log(Assets.Scripts.UiState.SelectedPlayerEquipment.Name);
-        视图_装备库.Show($"角色<color=orange>{HeroManager.HeroName}</color>的<color=orange>{meta.Part}</color>",meta);
+        视图_装备库.Show($"角色<color=orange>{HeroManager.HeroName}</color>的<color=orange>{meta.Part}</color>",meta,ObjectId.Empty);
     }
 
     /// <summary>

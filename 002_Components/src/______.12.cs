@@ -1,7 +1,5 @@
 using System.Linq;
-using CanteenUIFramework;
 using Components.Responses;
-using Components.UI;
 using Doozy.Engine.UI;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Components.Battle.Scripts;
-using Components.Character.Scripts;
 using ExitGames.Client.Photon;
 using Hope.Common;
 using Hope.Common.Code;

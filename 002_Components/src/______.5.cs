@@ -1,6 +1,5 @@
 using Assets.Other.Components.Map.Scripts;
 
-using DDebug;
 
 using Doozy.Engine;
 using Doozy.Engine.UI;

@@ -116,7 +116,7 @@ public class 视图_更新进度 : BaseViewModel<视图_更新进度>
         Addressables.LogException(handle, exception);
     }
 
-    void PushMessage(String message, params Object[] arg)
+    void PushMessage(String message, params object[] arg)
     {
         // The formatted text is built but never shown or logged, so messages passed here have no
         // visible effect.
@@ -353,7 +353,7 @@ public class 视图_更新进度 : BaseViewModel<视图_更新进度>
             MemoryStream mem;
             if (excelDic.TryGetValue(item, out mem))
             {
-                Meta.LoadStream(item,mem);
+                Meta.LoadStream(item,mem,null);
             }
         }
        

@@ -258,7 +258,7 @@ public class 视图_武将背包 : BaseViewModel<视图_武将背包> // 道具�
         Instance.View.Show(true);
     }
 
-    public static void Show(string title1, string title2, EquipmentTypeCode equipmentType, EquipmentPartTypeCode part, ObjectId animalId)
+    public static void Show(string title1, string title2, EquipmentTypeCode equipmentType, EquipmentPartTypeCode part, ObjectId animalId = default)
     {
         Instance.AnimalId = animalId;
         Instance.Title1 = title1;

@@ -15,10 +15,6 @@ using Hope.Common.Model;
 
 
 using MongoDB.Bson;
-using MMI;
-using Storage;
-using Storage.Dip;
-using Common.Config;
 using Assets.Scripts;
 
 

@@ -6,7 +6,6 @@ using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using Hope.Common.Protocol;
-using Hope.UILibrary;
 using MongoDB.Bson;
 using Peppermint.DataBinding;
 using Photon.Pun;

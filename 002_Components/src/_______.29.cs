@@ -105,7 +105,7 @@ public class 视图_队员详情 : BaseViewModel<视图_队员详情>
     private void OnClickMenu(ItemViewModel vm)
     {
         // Sends the chosen menu code with the id from the last popup event.
-        NetworkFactory.SendOperationEvent(vm.MenuCode, Id);
+        NetworkFactory.SendOperationEvent((OperationEventCode)vm.MenuCode, Id);
         View.Hide();
     }
 

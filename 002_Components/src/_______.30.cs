@@ -7,16 +7,13 @@ using UltimateJoystickSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
-using Storage;
 using Bright;
 using Doozy.Engine.Soundy;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.VO;
 using UnityEngine.SceneManagement;
 using UnityEngine.Serialization;
 using Debug = UnityEngine.Debug;
-using Hope.Common.CustomType;
 
 /// <summary>
 /// Battle view. While auto battle is on, a new room is requested as soon as a battle ends.

@@ -1,4 +1,3 @@
-using Components.Managers;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Model;

@@ -126,7 +126,7 @@ public class 视图_好友详情 : BaseViewModel<视图_好友详情>
     {
         // The menu code doubles as the operation code that is sent, with the friend's id as the
         // only parameter.
-        NetworkFactory.SendOperationEvent(vm.MenuCode, new object[] { Id });
+        NetworkFactory.SendOperationEvent((OperationEventCode)vm.MenuCode, new object[] { Id });
         View.Hide();
     }
 

@@ -1,9 +1,7 @@
 using ExitGames.Client.Photon;
 using Hope.Common;
-using Hope.Common.Beans;
 using Hope.Common.Code;
 using Peppermint.DataBinding;
-using Storage;
 using UnityEngine;
 
 public class 视图_官职系统: BaseViewModel<视图_官职系统>

@@ -1,10 +1,8 @@
-using CitadelBattle.Service.Network;
 using Doozy.Engine.UI.Serialization;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
-using Hope.Common.Models;
 using Hope.Common.Protocol;
 using MongoDB.Bson;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using System.Collections;
-using Hope.Common.Setting;
 using Peppermint.DataBinding;
 using MongoDB.Bson;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections;
 using Hope.Common;
-using Hope.Common.Beans;
 using Hope.Common.Code;
 using UnityEngine;
 using UnityEngine.Networking;

@@ -7,7 +7,6 @@ using MongoDB.Bson;
 using Peppermint.DataBinding;
 using Hope.Common;
 using Hope.Common.Code;
-using Hope.Common.Collections;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;

@@ -357,7 +357,7 @@ public class 视图_角色装备炼化 : BaseViewModel<视图_角色装备炼化
 
 	private void ClickCurrent()
 	{
-		视图_装备库.Show("<color=orange>" + HeroManager.HeroName + "</color>的<color=orange>" + _meta.Part.ToString() + "</color>", _meta, MongoDB.Bson.ObjectId.Empty, false);
+		视图_装备库.Show("<color=orange>" + HeroManager.HeroName + "</color>的<color=orange>" + _meta.Part.ToString() + "</color>", _meta, MongoDB.Bson.ObjectId.Empty);
 	}
 
 	public void SetMeta(EquipmentObject meta)

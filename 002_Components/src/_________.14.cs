@@ -7,7 +7,6 @@ using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
-using Hope.Common.Model.Request;
 using MongoDB.Bson;
 using Peppermint.DataBinding;
 using UnityEngine;
@@ -83,7 +82,7 @@ public class 视图_道具实例详情 : BaseViewModel<视图_道具实例详情
 		{
 			// The lambda captures vm, which is assigned in the same statement. This works because
 			// the command only runs on click, after the assignment has finished.
-			PropMenuItem vm = new PropMenuItem(menu) {ClickCommand = new DelegateCommand(() => Instance.OnClickMenu(vm))};
+			PropMenuItem vm = null; vm = new PropMenuItem(menu) {ClickCommand = new DelegateCommand(() => Instance.OnClickMenu(vm))};
 			Instance.MenuItems.Add(vm);
 		}
 			
@@ -389,7 +388,7 @@ public class 视图_道具实例详情 : BaseViewModel<视图_道具实例详情
 	/// the base bonuses and the send reads _id. The panel is reset to static data, and dynamic data
 	/// then comes back through the response handlers.
 	/// </summary>
-	public static void Show(ObjectId id, PropObject meta, ObjectId animalId, bool showMenu = true)
+	public static void Show(ObjectId id, PropObject meta, ObjectId animalId = default, bool showMenu = true)
 	{
 		Instance._id = id;
 		Instance._animalId = animalId;

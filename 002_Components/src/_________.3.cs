@@ -1,4 +1,3 @@
-using Hope.Common.Framework;
 using Peppermint.DataBinding;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Hope.Common.Code;
-using Hope.Common.Dto;
 using Hope.Common;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 // Stand-ins for small Unity plugins: TMPro texts, PoolManager pools that spawn by instantiating, MoreMountains,
-// ProCamera2D and Cinemachine as plain members that keep what is set, and one type for each namespace used only in using lines.
+// ProCamera2D and Cinemachine as plain members that keep what is set, the ARPG camera controllers, and one type for each namespace used only in using lines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -247,3 +247,12 @@ namespace Photon.Pun { public class MonoBehaviourPun : MonoBehaviour { } }
 namespace Bright { public static class BrightNamespace { } }
 
 namespace ByteDance.Union { public static class UnionNamespace { } }
+
+/// <summary>Third-party orbit camera controllers the hero's camera carries; fetched with GetComponent only.</summary>
+public class ARPGCameraController : MonoBehaviour { }
+
+public class MobileARPGCameraController : MonoBehaviour
+{
+    public float startingDistance;
+    public Transform target;
+}

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Hope.Common.Protocol;
-using Hope.Common.Unity;
 using Newtonsoft.Json;
 using Photon.MmoDemo.Server.Tools;
 using UnityEngine;

@@ -11,5 +11,11 @@ namespace Hope.Common.Code
         出战中 = 0,
         已出战 = 1,
         可出战 = 2,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        Doing = 出战中,
+        Done = 已出战,
     }
 }

@@ -23,6 +23,14 @@ namespace Hope.Common.Code
         流血,
         破防,
         嘲讽,
-        冲锋
+        冲锋,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        攻击正增益 = 加攻,
+        防御正增益 = 加防,
+        速度增加 = 加速,
+        速度下降 = 减速
     }
 }

@@ -62,6 +62,12 @@ namespace Hope.Common.Code
         防御降低 = 50,
         法暴 = 51,
 
-        冲锋陷阵 = 52
+        冲锋陷阵 = 52,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        普通攻击 = 普攻,
+        空闲 = Nil
     }
 }

@@ -10,6 +10,12 @@ namespace Hope.Common.Code
         /// </summary>
         Nil,
         神将底座,
-        仙将底座
+        仙将底座,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        神将 = 神将底座,
+        仙将 = 仙将底座
     }
 }

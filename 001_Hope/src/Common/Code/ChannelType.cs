@@ -18,7 +18,14 @@ namespace Hope.Common.Code
         光环助手 = 7,
         OPPO = 8,
         VIVO = 9,
-        苹果版 = 10
+        苹果版 = 10,
+
+        /// <summary>
+        /// Other names the client uses; each shares the member's value. 微信 is a channel of its own.
+        /// </summary>
+        Official = 官方版,
+        官网 = 官方版,
+        微信 = 11
     }
 
 }

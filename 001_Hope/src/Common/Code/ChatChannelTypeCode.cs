@@ -16,6 +16,14 @@ namespace Hope.Common.Code
         帮派 = 4,
         综合 = 5,
         跨服 = 6,
-        好友 = 7
+        好友 = 7,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        世界频道 = 世界,
+        当前频道 = 当前,
+        系统频道 = 系统,
+        综合频道 = 综合,
     }
 }

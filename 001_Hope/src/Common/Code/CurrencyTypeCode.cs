@@ -17,7 +17,18 @@ namespace Hope.Common.Code
         荣誉勋章 = 15,//这个不当做货币，只是在聊天时才有
         虚拟元宝 = 16,
         水晶 = 17,
-        广告积分 = 18
+        广告积分 = 18,
+
+        /// <summary>
+        /// Other names the client uses; each shares the member's value. The balance reply keys each
+        /// currency by this value (1, 3, 16, 17, 18).
+        /// </summary>
+        金币 = 银币,
+        现金点券 = 元宝,
+        战勋 = 荣誉勋章,
+        战圣币 = 虚拟元宝,
+        红宝石 = 水晶,
+        威望 = 广告积分
     }
 
 }

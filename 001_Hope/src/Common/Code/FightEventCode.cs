@@ -18,6 +18,16 @@ namespace Hope.Common.Code
         RoundStage=10,//回合状态变化
         InputStage=11,//输入状态
         BattleUnits=12,//战斗单位列表
-        BattleVideo=13//战斗录像
+        BattleVideo=13,//战斗录像
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        战斗开始=BattleStart,
+        战斗结束=BattleEnd,
+        下阶段提示回合开始=RoundStage,
+        下阶段提示输入=InputStage,
+        全量战斗属性=BattleUnits,
+        战斗录像=BattleVideo
     }
 }

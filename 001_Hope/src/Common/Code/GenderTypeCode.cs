@@ -11,5 +11,11 @@ namespace Hope.Common.Code
         男 = 1,
         女 = 2,
         中性 = 3,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        Boy = 男,
+        Girl = 女,
     }
 }

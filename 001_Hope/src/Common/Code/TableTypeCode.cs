@@ -12,5 +12,13 @@ namespace Hope.Common.Code
         Friend = 4,
         TaskBar = 5,
         Activity = 6,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        Player = Character,
+        PlayerEntity = Character,
+        任务栏 = TaskBar,
+        活动 = Activity,
     }
 }

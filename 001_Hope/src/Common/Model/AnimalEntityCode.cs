@@ -68,5 +68,18 @@ namespace Hope.Common.Model
         TeamTypeList = 31,
 
         HeroRank = 32,
+
+        /// <summary>
+        /// Names the client's training (修炼) buttons send; each shares the XL_ code's value.
+        /// </summary>
+        Hp = XL_HP,
+
+        Sp = XL_SP,
+
+        Ap = XL_AP,
+
+        AntiPhysical = XL_IDF,
+
+        AntiMagic = XL_IMF,
     }
 }

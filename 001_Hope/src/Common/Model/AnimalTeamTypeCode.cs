@@ -8,5 +8,11 @@ namespace Hope.Common.Model
         Nil = 0,
         阵容一 = 1,
         阵容二 = 2,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        一号阵容 = 阵容一,
+        二号阵容 = 阵容二,
     }
 }

@@ -22,5 +22,22 @@ namespace Hope.Common.Model
         保护 = 7,
 
         捕捉 = 8,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        物理攻击 = 普攻,
+
+        PhysicalAttack = 普攻,
+
+        武将普通攻击 = 普攻,
+
+        使用技能 = 技能,
+
+        使用道具 = 道具,
+
+        Call = 召唤,
+
+        CallBack = 召还,
     }
 }

@@ -14,5 +14,10 @@ namespace Hope.Common.Model
         Order4 = 4,
 
         Order5 = 5,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        三 = Order3,
     }
 }

@@ -12,6 +12,12 @@ namespace Hope.Common.Model
         已签到 = 2,
 
         可补签 = 3,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        可领取 = 可签到,
+        已漏签 = 可补签,
     }
 
 }

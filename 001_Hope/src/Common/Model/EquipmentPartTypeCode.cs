@@ -16,6 +16,20 @@ namespace Hope.Common.Model
         靴子 = 5,
 
         Nil = 6,
+
+        /// <summary>
+        /// Names the client's equipment views skip when they list every part; they stand for Nil, so
+        /// each view lists the five slots.
+        /// </summary>
+        None = Nil,
+
+        __MAX_NUM = Nil,
+
+        五行神纹 = Nil,
+
+        坐骑 = Nil,
+
+        宠物 = Nil,
     }
 
 }

@@ -9,5 +9,11 @@ namespace Hope.Common.Model
         发送方 = 0,
 
         接收方 = 1,
+
+        /// <summary>
+        /// The client's name for the own side of a chat; it shares 发送方's value.
+        /// </summary>
+
+        Self = 发送方,
     }
 }

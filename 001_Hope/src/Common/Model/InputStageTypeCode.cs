@@ -11,5 +11,13 @@ namespace Hope.Common.Model
         Character = 1,
 
         Animal = 2,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        人物 = Character,
+        武将 = Animal,
+        SingleMode = Character,
+        TeamMode = Animal,
     }
 }

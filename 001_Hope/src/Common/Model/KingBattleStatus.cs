@@ -23,5 +23,10 @@ namespace Hope.Common.Model
         集结中 = 7,
 
         集结抵达 = 8,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        准备中 = 集结途中,
     }
 }

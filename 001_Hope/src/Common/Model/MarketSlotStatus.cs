@@ -18,5 +18,10 @@ namespace Hope.Common.Model
         已售罄 = 4,
 
         排队中 = 5,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        Open = 空闲中,
     }
 }

@@ -584,5 +584,12 @@ namespace Hope.Common.Model
         /// </summary>
         仙将丹碎片 = 183,
         #endregion
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        补天 = 补天神石,
+        金元宝 = 元宝,
+        金币 = 银币,
     }
 }

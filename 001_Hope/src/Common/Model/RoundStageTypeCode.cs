@@ -17,5 +17,10 @@ namespace Hope.Common.Model
         片尾 = 4,
 
         结束 = 5,
+
+        /// <summary>
+        /// The client's name for the stage that waits for orders; it shares 指令's value.
+        /// </summary>
+        ActionStage = 指令,
     }
 }

@@ -13,5 +13,10 @@ namespace Hope.Common.Model
          
         // 军队已经到达，正在战斗中
         战斗中 = 2,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        Safe = 空闲中,
     }   
 }

@@ -17,5 +17,12 @@ namespace Hope.Common.Model
         加速 = 9,
         观战 = 10,
         元宝加速 = 11,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        采矿 = 采集,
+        伐木 = 采集,
+        驻防 = 协防,
     }
 }

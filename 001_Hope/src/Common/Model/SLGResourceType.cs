@@ -18,5 +18,12 @@ namespace Hope.Common.Model
         粮食 = 4,
 
         矿石 = 5,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        Empty = 空地,
+        Castle = 城堡,
+        Food = 粮食,
     }
 }

@@ -11,6 +11,14 @@ namespace Hope.Common.Model
 
         生产中 = 2,
 
-        待领取 = 3
+        待领取 = 3,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        空闲 = 空闲中,
+        被升级中 = 升级中,
+        Upgrading = 升级中,
+        Producting = 生产中
     }
 }

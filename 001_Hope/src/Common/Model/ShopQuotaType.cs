@@ -14,5 +14,10 @@ namespace Hope.Common.Model
         月限购 = 3,
 
         终身限购 = 4,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        无限制 = 无限购,
     }
 }

@@ -18,5 +18,11 @@ namespace Hope.Common.Protocol
         已关闭 = 5,
 
         强制关闭 = 6,
+
+        /// <summary>
+        /// The client's empty market stall, before anything is listed on it.
+        /// </summary>
+
+        未开启 = 7,
     }
 }

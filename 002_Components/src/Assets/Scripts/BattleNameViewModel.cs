@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Widget;
 using DG.Tweening;
 using Peppermint.DataBinding;
 using UnityEngine;

@@ -1,12 +1,9 @@
 using ExitGames.Client.Photon;
 
 using Hope.Common;
-using Hope.Utility;
-using Hope.Components.Managers;
 using Hope.Components.Responses;
 using UnityEngine;
 using Components.CommonUi.Scripts;
-using Components.Controllers;
 using Hope.Common.Protocol;
 using System.Collections.Generic;
 using MongoDB.Bson;

@@ -1,5 +1,4 @@
 using Hope.Client.Commands.Abstract;
-using Hope.Client.Commands.Struct;
 using MongoDB.Bson;
 
 namespace Hope.Client

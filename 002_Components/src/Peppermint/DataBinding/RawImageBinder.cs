@@ -143,7 +143,7 @@ namespace Peppermint.DataBinding
 
 
 
-            _modelBox.gameObject.SetLayerRecursively("Raw Image");
+            MmoManager.SetLayerRecursively(_modelBox.gameObject, "Raw Image");
             // The name is recorded only after a successful load, so a failed or stopped load still
             // differs from _newModelName and OnEnable retries it.
             _loadedModelName = meta.Name;

@@ -9,5 +9,11 @@ namespace Hope.Common.Meta.Model
         上 = 0,
         中 = 1,
         下 = 2,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        上方 = 上,
+        中间 = 中,
     }
 }

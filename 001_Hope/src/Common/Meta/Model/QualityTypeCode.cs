@@ -10,5 +10,10 @@ namespace Hope.Common.Meta.Model
         红色 = 2,
         金色 = 3,
         其他 = 4,
+
+        /// <summary>
+        /// The client's empty item slot: no quality at all.
+        /// </summary>
+        None = 5,
     }
 }

@@ -7,6 +7,11 @@ namespace Hope.Common.Meta.Model
     {
         Nil = 0,
         师徒系统 = 101,
+
+        /// <summary>
+        /// Other names the client uses for these members; each shares the member's value.
+        /// </summary>
+        无 = Nil,
     }
 
 }

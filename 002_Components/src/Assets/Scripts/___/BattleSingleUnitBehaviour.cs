@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.数据;
 using Assets.Scripts.视图;
 using Components.Battle.Scripts;
 using Hope.Common.Code;

@@ -493,7 +493,7 @@ public static bool Readonly;
                 _Graph.GoToNodeByName("战斗状态");
             }
             Debug.LogFormat("... 播放录像 {0}", videos.Count);
-            BattleGround.Play(BattleItemViewModelList,videos);
+            BattleGround.Play(BattleItemViewModelList,videos,false);
 
         }
 

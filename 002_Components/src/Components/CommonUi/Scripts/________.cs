@@ -1,5 +1,4 @@
 using Hope.Common.Code;
-using Hope.Common.Meta.Scenes;
 using MoreMountains.TopDownEngine;
 using Peppermint.DataBinding;
 using System.Threading.Tasks;

@@ -10,15 +10,9 @@ using Peppermint.DataBinding;
 using UnityEngine.SceneManagement;
 using Hope.Common;
 using Hope.Common.Code;
-using Hope.Common.Constant;
 using Hope.Common.Meta.Model;
-using Hope.Net.GameObserver.EventObserver;
-using Components.Controllers;
-using Components.CommonUi.Scripts.ResourceManager;
 using UnityEngine.AddressableAssets;
 using Hope.Common.Meta;
-using Hope.Utility;
-using SceneManager = Hope.Utility.SceneManager;
 using Object = UnityEngine.Object;
 
 namespace Components.CommonUi.Scripts

@@ -6,13 +6,8 @@ using Hope.Common;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
-using Hope.Net.GameObserver.EventObserver;
-using Hope.Utility;
 
 using Peppermint.DataBinding;
-using Components.Controllers;
-using Components.CommonUi.Scripts.ResourceManager;
-using SceneManager = Hope.Utility.SceneManager;
 using Object = UnityEngine.Object;
 
 namespace Components.CommonUi.Scripts

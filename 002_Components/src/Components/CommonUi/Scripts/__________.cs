@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 
-using Hope.Utility;
 using MongoDB.Bson;
 using Peppermint.DataBinding;
 using UnityEngine;
@@ -178,7 +177,7 @@ namespace Components.CommonUi.Scripts
             if (animalId != ObjectId.Empty)
             {
                 data.Add(3, animalId);
-                GameLog.Debug($"_animalId is {animalId.ToString()}");
+                GameLog.Info($"_animalId is {animalId.ToString()}");
             }
             int num = 1;
             try
@@ -192,7 +191,7 @@ namespace Components.CommonUi.Scripts
 
             }
             data.Add(4, num);
-            GameLog.Debug($"最终使用数量是 is {num.ToString()}");
+            GameLog.Info($"最终使用数量是 is {num.ToString()}");
             NetworkFactory.SendOperationEventByDic(Hope.Common.Code.OperationEventCode.使用道具, data);
             View.Hide();
         }

@@ -1,5 +1,3 @@
-using Assets.Mobility.Helpers;
-using Assets.Scripts.Game.Component;
 using Assets.Scripts.视图;
 using Hope.Common.Code;
 using Hope.Common.Model;
