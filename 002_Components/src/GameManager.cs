@@ -28,7 +28,7 @@ public class GameManager : MonoBehaviour
 {
     public static GameManager Instance = null!;
 
-    public static string LevelSceneName = "Level";
+    public static string LevelSceneName = "Level3";
 
     public static string HomeSceneName = "HomeScene";
 

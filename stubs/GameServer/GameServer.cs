@@ -2,18 +2,17 @@
 //
 // Run: dotnet run --project stubs/GameServer -- <port> [reply file]   (listens on 127.0.0.1; the file defaults to replies.json)
 //
-// Reply file (JSON). Codes are numbers; "note" properties are ignored.
+// Reply file (JSON). A code is a number or the name of its member in the client's enums (OperationCode,
+// OperationEventCode, EventCode, SubEventCode); "note" properties are ignored. An Event operation is
+// OperationCode.Event with its sub-code under ParameterCode.SubOperationCode; a sub-event is EventCode.SubEvent
+// with its code under SubParam.SubEventCode.
 // {
-//   "eventOperation": 1,     operation code of OperationCode.Event (its sub-code decides the reply)
-//   "subOperationKey": 0,    parameter key of ParameterCode.SubOperationCode in an Event operation
-//   "subEvent": 0,           event code of EventCode.SubEvent
-//   "subEventKey": 0,        parameter key of SubParam.SubEventCode in a sub-event (sent as short)
-//   "operations": { "<operation code>": Reply },
-//   "events":     { "<Event operation sub-code>": Reply }
+//   "operations": { "<OperationCode>": Reply },
+//   "events":     { "<OperationEventCode>": Reply }
 // }
 // Reply:  { "returnCode": 0, "debugMessage": "text", "parameters": Parameters,
-//           "events":    [ { "code": <event code>, "parameters": Parameters } ],         pushed after the answer
-//           "subEvents": [ { "code": <sub-event code>, "parameters": Parameters } ] }   pushed after the events
+//           "events":    [ { "code": <EventCode>, "parameters": Parameters } ],         pushed after the answer
+//           "subEvents": [ { "code": <SubEventCode>, "parameters": Parameters } ] }   pushed after the events
 // Parameters: { "<key 0-255>": Value }
 // Value: one property naming the CLR type the client reads back:
 //   {"byte": 1} {"bool": true} {"short": 1} {"int": 1} {"long": 1} {"float": 1.5} {"double": 1.5} {"string": "x"}
@@ -30,6 +29,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using ExitGames.Client.Photon;
+using Hope.Common.Code;
 using Newtonsoft.Json.Linq;
 
 namespace Hope.Stubs.GameServer
@@ -43,10 +43,10 @@ namespace Hope.Stubs.GameServer
     }
 
     public class ReplyTable {
-        public byte EventOperation = 1;
-        public byte SubOperationKey;
-        public byte SubEventCode;
-        public byte SubEventKey;
+        public byte EventOperation = (byte)OperationCode.Event;
+        public byte SubOperationKey = (byte)ParameterCode.SubOperationCode;
+        public byte SubEventCode = (byte)EventCode.SubEvent;
+        public byte SubEventKey = (byte)SubParam.SubEventCode;
         public Dictionary<byte, Reply> Operations = new Dictionary<byte, Reply>();
         public Dictionary<short, Reply> Events = new Dictionary<short, Reply>();
 
@@ -70,16 +70,15 @@ namespace Hope.Stubs.GameServer
 
         public static ReplyTable Load(string path) {
             var root = JObject.Parse(File.ReadAllText(path));
-            var table = new ReplyTable {
-                EventOperation = (byte?)root["eventOperation"] ?? 1,
-                SubOperationKey = (byte?)root["subOperationKey"] ?? 0,
-                SubEventCode = (byte?)root["subEvent"] ?? 0,
-                SubEventKey = (byte?)root["subEventKey"] ?? 0,
-            };
-            foreach (var p in Entries(root["operations"])) table.Operations[byte.Parse(p.Name)] = table.ReadReply((JObject)p.Value);
-            foreach (var p in Entries(root["events"])) table.Events[short.Parse(p.Name)] = table.ReadReply((JObject)p.Value);
+            var table = new ReplyTable();
+            foreach (var p in Entries(root["operations"])) table.Operations[Code<OperationCode, byte>(p.Name)] = table.ReadReply((JObject)p.Value);
+            foreach (var p in Entries(root["events"])) table.Events[Code<OperationEventCode, short>(p.Name)] = table.ReadReply((JObject)p.Value);
             return table;
         }
+
+        /// <summary>A code given as a number or as the name of an enum member.</summary>
+        static TValue Code<TEnum, TValue>(string text) where TEnum : struct, Enum =>
+            (TValue)Convert.ChangeType(Enum.TryParse<TEnum>(text, out var member) ? (object)member : text, typeof(TValue));
 
         static IEnumerable<JProperty> Entries(JToken section) =>
             (section as JObject)?.Properties().Where(p => p.Name != "note") ?? Enumerable.Empty<JProperty>();
@@ -91,10 +90,10 @@ namespace Hope.Stubs.GameServer
                 Parameters = ReadParameters(o["parameters"]),
             };
             foreach (var e in o["events"] ?? new JArray()) {
-                reply.Events.Add(new EventData { Code = (byte)e["code"], Parameters = ReadParameters(e["parameters"]) });
+                reply.Events.Add(new EventData { Code = Code<EventCode, byte>((string)e["code"]), Parameters = ReadParameters(e["parameters"]) });
             }
             foreach (var e in o["subEvents"] ?? new JArray()) {
-                reply.Events.Add(SubEvent((short)e["code"], ReadParameters(e["parameters"])));
+                reply.Events.Add(SubEvent(Code<SubEventCode, short>((string)e["code"]), ReadParameters(e["parameters"])));
             }
             return reply;
         }

@@ -51,10 +51,12 @@ namespace UnityEngine
             return true;
         }
 
-        // Forgets every object, scene, prefab, coroutine and pending piece of work, and sets the clocks back to zero.
+        // Destroys every object (OnDisable and OnDestroy run), forgets every scene, prefab, coroutine and pending
+        // piece of work, and sets the clocks back to zero.
         public static void Reset()
         {
-            foreach (GameObject go in Engine.s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
+            foreach (GameObject go in Engine.s_objects.Where(g => g.transform.parent == null).ToArray())
+                Engine.Run(() => Engine.DestroyNow(go));
             Engine.s_objects.Clear();
             Engine.s_coroutines.Clear();
             Engine.s_invokes.Clear();

@@ -1,0 +1,160 @@
+// The host's part of the start: what Unity does around the client's scripts. Scenes and Doozy graphs are
+// engine assets and are not written: each scene below only names the real classes it holds, and each graph
+// node the views it shows.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Components.IPL.Scripts;
+using Components.Player.Scripts;
+using Doozy.Engine.Nody;
+using Doozy.Engine.Nody.Models;
+using Doozy.Engine.UI;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace Hope.Example
+{
+    public static class Host
+    {
+        public static LocalGameSettings LocalSettings;
+        public static GameSettings Settings;
+
+        static string AssetFile(string name) => Path.Combine(EngineHost.AssetFolder, name);
+
+        static T Asset<T>(string name) where T : ScriptableObject
+        {
+            var asset = ScriptableObject.CreateInstance<T>();
+            JsonConvert.PopulateObject(File.ReadAllText(AssetFile(name)), asset);
+            return asset;
+        }
+
+        /// <summary>
+        /// Forgets the previous run (objects, scenes, prefs) and registers the scenes; persistentDataPath
+        /// is where PlayerPrefs live.
+        /// </summary>
+        public static void Setup(string persistentDataPath = null)
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            EngineHost.Reset();
+            if (persistentDataPath != null) EngineHost.PersistentDataPath = persistentDataPath;
+            LocalSettings = Asset<LocalGameSettings>("LocalGameSettings.json");
+            Settings = Asset<GameSettings>("GameSettings.json");
+            EngineHost.RegisterScene("Level0", 0, Level0);
+            EngineHost.RegisterScene(Settings.HomeSceneName, 1, HomeScene);
+            EngineHost.RegisterScene(Settings.CreateCharacterSceneName, 2, CreateCharacterScene);
+            EngineHost.RegisterScene(Settings.LevelSceneName, 3, LevelScene);
+        }
+
+        /// <summary>Scene 0: the persistent managers and the patch view its graph opens first.</summary>
+        static void Level0()
+        {
+            Managers();
+            Object<Level0_IPL>();
+            Graph("Level0", ("default", new[] { View<视图_更新进度>("Level0") }));
+        }
+
+        /// <summary>The managers scene 0 holds, which live on through every later scene.</summary>
+        public static void Managers()
+        {
+            Object<GameManager>();
+            Object<NetworkFactory>();
+            View<LoadingViewModel>("GamePanel", "loading");
+            Object<TaptapManager>();
+        }
+
+        /// <summary>HomeScene: server list, log-in, characters, announcement.</summary>
+        static void HomeScene()
+        {
+            Object<Level1_IPL>();
+            Object<LoginController>();
+            Messages();
+            var home = View<视图_主页默认界面>("Level1");
+            var servers = View<视图_服务器列表>("Level1");
+            var login = View<视图_用户登录>("Level1");
+            var register = View<视图_用户注册>("Level1");
+            var password = View<视图_设定密码>("Level1");
+            var players = View<视图_选择角色>("Level1");
+            var notice = View<视图_公告>("Level1");
+            View<视图_客户端更新>("其他");
+            var graph = Graph("Level1", ("default", new UIView[0]), ("主页默认界面", new[] { home }),
+                ("用户登录", new[] { home, login }), ("用户注册", new[] { home, register }), ("设定密码", new[] { home, password }),
+                ("服务器列表", new[] { home, servers }), ("选择角色", new[] { home, players }), ("公告", new[] { home, notice }));
+            graph.Graph.Nodes[0].Transitions["Level1 IPL 1"] = "主页默认界面";
+        }
+
+        static void CreateCharacterScene()
+        {
+            Messages();
+            Object<CreateCharacterViewModel>();
+        }
+
+        /// <summary>The level scene: its IPL and the views reached through X.Instance before the map loads.</summary>
+        static void LevelScene()
+        {
+            Messages();
+            Object<Level3_IPL>();
+            View<视图_网络异常>("其他");
+        }
+
+        static void Messages()
+        {
+            View<TopMessageViewModel>("GamePanel", "top message");
+            View<视图_冒泡消息>("GamePanel");
+        }
+
+        /// <summary>A root object holding T, its inspector references filled as the scene would.</summary>
+        public static T Object<T>() where T : Component
+        {
+            var component = new GameObject(typeof(T).Name).AddComponent<T>();
+            Wire(component, null);
+            return component;
+        }
+
+        /// <summary>A view: a UIView named category/name (the class name by default) and its view model.</summary>
+        public static UIView View<T>(string category, string name = null) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            var view = go.AddComponent<UIView>();
+            view.ViewCategory = category;
+            view.ViewName = name ?? typeof(T).Name;
+            Wire(go.AddComponent<T>(), view);
+            return view;
+        }
+
+        /// <summary>A graph controller whose nodes show the given views; the first node is entered at Start.</summary>
+        public static GraphController Graph(string controllerName, params (string Node, UIView[] Views)[] nodes)
+        {
+            var controller = new GameObject(controllerName + " graph").AddComponent<GraphController>();
+            controller.ControllerName = controllerName;
+            controller.Graph = ScriptableObject.CreateInstance<Graph>();
+            foreach (var node in nodes)
+                controller.Graph.AddNode(node.Node, node.Views.Select(v => (v.ViewCategory, v.ViewName)).ToArray());
+            return controller;
+        }
+
+        /// <summary>
+        /// What a scene's serialized references give: the view, the settings assets, and for every other
+        /// engine-side component field left empty a child object holding that component.
+        /// </summary>
+        static void Wire(Component component, UIView view)
+        {
+            for (var type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(component) != null) continue;
+                    if (field.FieldType == typeof(UIView)) field.SetValue(component, view);
+                    else if (field.FieldType == typeof(LocalGameSettings)) field.SetValue(component, LocalSettings);
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly)
+                    {
+                        var child = new GameObject(field.Name);
+                        child.transform.SetParent(component.transform);
+                        field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType));
+                    }
+                }
+            }
+        }
+    }
+}
