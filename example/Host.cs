@@ -37,7 +37,10 @@ namespace Hope.Example
         public static void Setup(string persistentDataPath = null)
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            // As a new process would: the old link closed, then every object gone.
+            if (NetworkFactory.Instance != null) NetworkFactory.Instance.Disconnect();
             EngineHost.Reset();
+            NetworkFactory.StatusCode = ExitGames.Client.Photon.StatusCode.Disconnect;
             if (persistentDataPath != null) EngineHost.PersistentDataPath = persistentDataPath;
             LocalSettings = Asset<LocalGameSettings>("LocalGameSettings.json");
             Settings = Asset<GameSettings>("GameSettings.json");

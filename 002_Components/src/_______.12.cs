@@ -353,7 +353,7 @@ public class 视图_更新进度 : BaseViewModel<视图_更新进度>
             MemoryStream mem;
             if (excelDic.TryGetValue(item, out mem))
             {
-                Meta.LoadStream(item,mem,null);
+                Meta.LoadStream(item,mem,Debug.Log);
             }
         }
        

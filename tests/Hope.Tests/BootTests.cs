@@ -1,0 +1,87 @@
+using System.Linq;
+using Components.IPL.Scripts;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
+using Hope.Common.Protocol;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Hope.Tests
+{
+    [Collection("client")]
+    public class BootTests
+    {
+        readonly ClientFixture client;
+
+        public BootTests(ClientFixture client) => this.client = client;
+
+        [Fact]
+        public void Patch_LoadsTheSettingsAndMetaTablesThenTheHomeScene()
+        {
+            client.Boot();
+            Assert.True(视图_更新进度.PatchReady);
+            Assert.StartsWith("http://127.0.0.1:", GameManager.Settings.ApiServer);
+            Assert.Equal(4, MetaTable<CharacterObject>.ItemList.Count);
+            Assert.All(MetaTable<CharacterObject>.ItemList, c => Assert.NotNull(c.Skill1));
+            Assert.Equal(GameManager.Settings.HomeSceneName, SceneManager.GetActiveScene().name);
+            Assert.True(视图_用户登录.Instance.View.IsVisible);
+        }
+
+        [Fact]
+        public void HomeScene_LoadsTheServerListAndMyCharacters()
+        {
+            var (account, token) = client.Account();
+            client.Api.Store.AddPlayer(new GamePlayerObject { user_id = account.Id, name = "老王", character_id = 1, server_id = 1, level = 3 });
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+
+            Assert.Equal("127.0.0.1:" + client.Api.GameServerPort, 视图_服务器列表.SelectedServer.url);
+            ClientFixture.Until(() => 视图_服务器列表.Instance.ViewModelList.Any(s => s.HasPlayer));
+            Assert.True(视图_公告.Instance.View.IsVisible);
+        }
+
+        [Fact]
+        public void Login_WithAccountAndPassword_AndAWrongPasswordIsAnsweredWithItsMessage()
+        {
+            var (account, _) = client.Account("right1");
+            client.Boot();
+            var login = 视图_用户登录.Instance;
+            login.Username = account.Username;
+            login.Password = "wrong";
+            login.点击账号登录按钮();
+            ClientFixture.Until(() => TopMessageViewModel.Instance.Message == "用户名或密码错误");
+            Assert.False(GameManager.IsLogin);
+
+            login.Password = "right1";
+            login.点击账号登录按钮();
+            ClientFixture.Until(() => GameManager.IsLogin);
+            Assert.Equal(account.Id, GameManager.UserId);
+            Assert.False(login.View.IsVisible);
+        }
+
+        [Fact]
+        public void QuickPlay_LogsInWithADeviceAccount()
+        {
+            client.Boot();
+            视图_用户登录.Instance.快速游戏();
+            ClientFixture.Until(() => GameManager.IsLogin);
+            Assert.True(视图_用户登录.EnableFastGame);
+            Assert.Equal(SystemInfo.deviceUniqueIdentifier, client.Api.Store.Find(a => a.Id == GameManager.UserId).DeviceId);
+        }
+
+        [Fact]
+        public void Register_WithPhoneAndCode()
+        {
+            client.Boot();
+            var register = 视图_用户注册.Instance;
+            register.Phone = "13800138000";
+            register.点击获取验证码();
+            ClientFixture.Until(() => client.ApiLog.Any(l => l.StartsWith("SMS code for 13800138000")));
+            Assert.Equal("验证码发送成功，请查收", TopMessageViewModel.Instance.Message);
+            register.PhoneCode = client.SmsCode("13800138000");
+            register.点击注册按钮();
+            ClientFixture.Until(() => GameManager.IsLogin);
+            Assert.Equal("13800138000", client.Api.Store.Find(a => a.Id == GameManager.UserId).Mobile);
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using Hope.Example;
+using Hope.Stubs.ApiServer;
+using Hope.Stubs.GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>
+    /// Both stand-in servers on 127.0.0.1 and a copy of the shipped assets whose settings point at them;
+    /// each test boots the client through the example's host.
+    /// </summary>
+    public class ClientFixture : IDisposable
+    {
+        public readonly ReplyTable Replies;
+        public readonly GameServer Game;
+        public readonly ApiServer Api;
+        public readonly ConcurrentQueue<string> ApiLog = new ConcurrentQueue<string>();
+        readonly string assets = Path.Combine(Path.GetTempPath(), "hope-tests-assets-" + Guid.NewGuid().ToString("N"));
+
+        public ClientFixture()
+        {
+            Replies = ReplyTable.Load(Path.Combine(AppContext.BaseDirectory, "replies.json"));
+            Game = new GameServer(Replies) { Log = _ => { } };
+            Api = new ApiServer(Game.Start(0)) { Log = ApiLog.Enqueue };
+            int apiPort = Api.Start(0);
+            Directory.CreateDirectory(assets);
+            foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Assets")))
+                File.Copy(file, Path.Combine(assets, Path.GetFileName(file)));
+            var settings = JObject.Parse(File.ReadAllText(Path.Combine(assets, "GameSettings.json")));
+            settings["ApiServer"] = "http://127.0.0.1:" + apiPort;
+            File.WriteAllText(Path.Combine(assets, "GameSettings.json"), settings.ToString());
+        }
+
+        /// <summary>A fresh client with its own PlayerPrefs, at scene 0; prefs is run before the first frame.</summary>
+        public void Start(Action prefs = null)
+        {
+            EngineHost.AssetFolder = assets;
+            Host.Setup(Path.Combine(assets, "prefs-" + Guid.NewGuid().ToString("N")));
+            视图_服务器列表.SelectedServer = null;
+            prefs?.Invoke();
+            EngineHost.LoadFirstScene();
+        }
+
+        /// <summary>Boots to the home screen, as a new user sees it after the patch.</summary>
+        public void Boot(Action prefs = null)
+        {
+            Start(prefs);
+            Until(() => 视图_主页默认界面.Instance != null && 视图_主页默认界面.Instance.View.IsVisible && Level1Done);
+        }
+
+        static bool Level1Done => 视图_服务器列表.SelectedServer != null;
+
+        public static void Until(Func<bool> condition, float seconds = 20) => Assert.True(EngineHost.RunUntil(condition, seconds));
+
+        /// <summary>An account with a password, and its token.</summary>
+        public (Account Account, string Token) Account(string password = "secret1")
+        {
+            var account = Api.Store.CreateAccount(null, "测试");
+            Api.Store.SetPassword(account, password);
+            return (account, Api.Store.IssueToken(account).AccessToken);
+        }
+
+        public string SmsCode(string mobile) =>
+            ApiLog.Reverse().First(l => l.StartsWith("SMS code for " + mobile)).Split(' ').Last();
+
+        public void Dispose()
+        {
+            Game.Stop();
+            Api.Stop();
+        }
+    }
+
+    [CollectionDefinition("client")]
+    public class ClientCollection : ICollectionFixture<ClientFixture>
+    {
+    }
+}
