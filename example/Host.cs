@@ -6,7 +6,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using Assets.Other.Components.Map.Scripts;
+using Components.Battle.Scripts;
 using Components.IPL.Scripts;
+using Components.Mmo.Scripts;
 using Components.Player.Scripts;
 using Doozy.Engine.Nody;
 using Doozy.Engine.Nody.Models;
@@ -48,7 +51,15 @@ namespace Hope.Example
             EngineHost.RegisterScene(Settings.HomeSceneName, 1, HomeScene);
             EngineHost.RegisterScene(Settings.CreateCharacterSceneName, 2, CreateCharacterScene);
             EngineHost.RegisterScene(Settings.LevelSceneName, 3, LevelScene);
+            // The level's views are prefabs that Level3_IPL instantiates by label.
+            Prefab<视图_Dock>("Dock");
+            Prefab<视图_HUD>("Dock");
+            Prefab<视图_小地图HUD>("Dock");
+            Prefab<视图_网络异常>("其他");
         }
+
+        static void Prefab<T>(string category) where T : Component
+            => EngineHost.RegisterPrefab(typeof(T).Name, go => View<T>(category, null, go), Settings.Level3_UI_Label);
 
         /// <summary>Scene 0: the persistent managers and the patch view its graph opens first.</summary>
         static void Level0()
@@ -98,8 +109,25 @@ namespace Hope.Example
         {
             Messages();
             Object<Level3_IPL>();
-            View<视图_网络异常>("其他");
+            Object<HeroManager>();
+            Object<MmoManager>();
+            Object<MapManager>();
+            Object<BattleManager>();
+            Object<BattleGround>();
+            Object<AstarPath>();
+            View<LevelLoadingScreen>("GamePanel", "level loading");
+            Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
+                ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
         }
+
+        /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>
+        static UIView[] Views(string category, params string[] names) => names.Select(n =>
+        {
+            var view = new GameObject(n).AddComponent<UIView>();
+            view.ViewCategory = category;
+            view.ViewName = n;
+            return view;
+        }).ToArray();
 
         static void Messages()
         {
@@ -116,9 +144,9 @@ namespace Hope.Example
         }
 
         /// <summary>A view: a UIView named category/name (the class name by default) and its view model.</summary>
-        public static UIView View<T>(string category, string name = null) where T : Component
+        public static UIView View<T>(string category, string name = null, GameObject go = null) where T : Component
         {
-            var go = new GameObject(typeof(T).Name);
+            go ??= new GameObject(typeof(T).Name);
             var view = go.AddComponent<UIView>();
             view.ViewCategory = category;
             view.ViewName = name ?? typeof(T).Name;
@@ -137,6 +165,13 @@ namespace Hope.Example
             return controller;
         }
 
+        static Transform Child(Component parent, string name)
+        {
+            var child = new GameObject(name).transform;
+            child.SetParent(parent.transform);
+            return child;
+        }
+
         /// <summary>
         /// What a scene's serialized references give: the view, the settings assets, and for every other
         /// engine-side component field left empty a child object holding that component.
@@ -150,11 +185,13 @@ namespace Hope.Example
                     if (field.GetValue(component) != null) continue;
                     if (field.FieldType == typeof(UIView)) field.SetValue(component, view);
                     else if (field.FieldType == typeof(LocalGameSettings)) field.SetValue(component, LocalSettings);
+                    else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Child(component, field.Name).gameObject);
+                    else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                        field.SetValue(component, Activator.CreateInstance(field.FieldType));
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly)
                     {
-                        var child = new GameObject(field.Name);
-                        child.transform.SetParent(component.transform);
-                        field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType));
+                        var child = Child(component, field.Name);
+                        field.SetValue(component, field.FieldType == typeof(Transform) ? child : child.gameObject.AddComponent(field.FieldType));
                     }
                 }
             }
