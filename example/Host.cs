@@ -94,7 +94,7 @@ namespace Hope.Example
             View<视图_客户端更新>("其他");
             var graph = Graph("Level1", ("default", new UIView[0]), ("主页默认界面", new[] { home }),
                 ("用户登录", new[] { home, login }), ("用户注册", new[] { home, register }), ("设定密码", new[] { home, password }),
-                ("服务器列表", new[] { home, servers }), ("选择角色", new[] { home, players }), ("公告", new[] { home, notice }));
+                ("服务器列表", new[] { home, servers }), ("选择角色", new[] { players }), ("公告", new[] { home, notice }));
             graph.Graph.Nodes[0].Transitions["Level1 IPL 1"] = "主页默认界面";
         }
 

@@ -83,5 +83,26 @@ namespace Hope.Tests
             ClientFixture.Until(() => GameManager.IsLogin);
             Assert.Equal("13800138000", client.Api.Store.Find(a => a.Id == GameManager.UserId).Mobile);
         }
+    
+        [Fact]
+        public void Announcement_IsReadFromTheApiServer()
+        {
+            client.Api.Store.AddAnnouncement("停服维护", "今晚十点维护");
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            ClientFixture.Until(() => 视图_公告.Instance.Content == "今晚十点维护");
+            Assert.Equal("停服维护", 视图_公告.Instance.Title);
+        }
+
+        [Fact]
+        public void Logout_ForgetsTheAccountAndOpensTheLogin()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            视图_主页默认界面.Instance.退出登录();
+            Assert.False(GameManager.IsLogin);
+            Assert.Equal("成功退出", TopMessageViewModel.Instance.Message);
+            ClientFixture.Until(() => 视图_用户登录.Instance.View.IsVisible);
+        }
     }
 }

@@ -1,6 +1,9 @@
-using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using Hope.Stubs.GameServer;
 using Assets.Other.Components.Map.Scripts;
 using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -32,6 +35,58 @@ namespace Hope.Tests
             Assert.Equal(GameManager.Settings.LevelSceneName, SceneManager.GetActiveScene().name);
             Assert.Equal("Hero", HeroManager.HeroName);
             Assert.Equal("新手村", 视图_小地图HUD.Instance.MapName);
+        }
+
+        /// <summary>Runs the test with the game server answering op as given, then restores its reply.</summary>
+        void WithReply(OperationCode op, Reply reply, System.Action test)
+        {
+            var saved = client.Replies.Operations[(byte)op];
+            client.Replies.Operations[(byte)op] = reply;
+            try { test(); }
+            finally { client.Replies.Operations[(byte)op] = saved; }
+        }
+
+        [Fact]
+        public void EnterGame_ABannedAccountAndATooOldClientAreAnsweredAsTheCodeSays()
+        {
+            WithReply(OperationCode.Auth, new Reply { ReturnCode = 105, DebugMessage = "ban_user" }, () =>
+            {
+                BootLoggedIn();
+                视图_主页默认界面.Instance.EnterGame();
+                ClientFixture.Until(() => TopMessageViewModel.Instance.Message == "账号被禁用");
+                Assert.True(视图_主页默认界面.Instance.EnterGameButton.interactable);
+                Assert.Equal(GameManager.Settings.HomeSceneName, SceneManager.GetActiveScene().name);
+            });
+            WithReply(OperationCode.Auth, new Reply { ReturnCode = 108 }, () =>
+            {
+                BootLoggedIn();
+                视图_主页默认界面.Instance.EnterGame();
+                ClientFixture.Until(() => 视图_客户端更新.Instance.View.IsVisible);
+                Assert.False(GameManager.VersionValid);
+            });
+        }
+
+        [Fact]
+        public void EnterGame_WithSeveralCharactersThePickedOneEnters()
+        {
+            Dictionary<byte, object> Player(int id, string name) =>
+                new Dictionary<byte, object> { { 1, id }, { 2, 5 }, { 3, (byte)1 }, { 4, name } };
+            var auth = new Reply { Parameters = { { 1, new[] { Player(1, "甲"), Player(2, "乙") } } } };
+            WithReply(OperationCode.Auth, auth, () =>
+            {
+                BootLoggedIn();
+                视图_主页默认界面.Instance.EnterGame();
+                ClientFixture.Until(() => 视图_选择角色.Instance.View.IsVisible);
+                Assert.Equal(2, 视图_选择角色.Instance.PlayerList.Count);
+
+                视图_选择角色.Instance.PlayerList[1].SelectCommand.Execute();
+                // Back home the old link is closed before the player presses enter again.
+                ClientFixture.Until(() => 视图_主页默认界面.Instance.View.IsVisible && NetworkFactory.StatusCode != StatusCode.Connect);
+                视图_主页默认界面.Instance.EnterGame();
+                ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+                var enter = client.Game.Received.Last(r => r.OperationCode == (byte)OperationCode.EnterGame);
+                Assert.Equal(2, enter.Parameters[1]);
+            });
         }
     }
 }
