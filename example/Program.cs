@@ -1,10 +1,14 @@
 // The start: the two stand-in servers on this machine, then the client's scene 0, then the frame loop at the
 // client's target frame rate until the process is stopped.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Hope.Stubs.GameServer;
+using Doozy.Engine.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Hope.Example
 {
@@ -22,6 +26,9 @@ namespace Hope.Example
             Console.WriteLine($"game server stand-in on 127.0.0.1:{GameServerPort}, web API stand-in on 127.0.0.1:{ApiServerPort}");
 
             Host.Setup(Path.Combine(AppContext.BaseDirectory, "PersistentData"));
+            // What Unity's editor would show: each scene loaded and each view shown.
+            SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[host] scene {scene.name} loaded");
+            var shown = new HashSet<UIView>();
             EngineHost.LoadFirstScene();
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
@@ -29,6 +36,9 @@ namespace Hope.Example
             {
                 float frame = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
                 EngineHost.RunFrame(frame);
+                foreach (var view in UIView.Database.Where(v => v.IsVisible && shown.Add(v)).ToList())
+                    Console.WriteLine($"[host] view {view.ViewCategory}/{view.ViewName} shown");
+                shown.RemoveWhere(v => !v.IsVisible);
                 stop.Wait(TimeSpan.FromSeconds(frame));
             }
             gameServer.Stop();
