@@ -14,6 +14,8 @@ using Components.Player.Scripts;
 using Doozy.Engine.Nody;
 using Doozy.Engine.Nody.Models;
 using Doozy.Engine.UI;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -51,15 +53,23 @@ namespace Hope.Example
             EngineHost.RegisterScene(Settings.HomeSceneName, 1, HomeScene);
             EngineHost.RegisterScene(Settings.CreateCharacterSceneName, 2, CreateCharacterScene);
             EngineHost.RegisterScene(Settings.LevelSceneName, 3, LevelScene);
-            // The level's views are prefabs that Level3_IPL instantiates by label.
-            Prefab<视图_Dock>("Dock");
-            Prefab<视图_HUD>("Dock");
-            Prefab<视图_小地图HUD>("Dock");
-            Prefab<视图_网络异常>("其他");
+            // The level's views are prefabs that Level3_IPL instantiates by label: every view of the client
+            // that no earlier scene holds.
+            var earlier = new[] { typeof(LoadingViewModel), typeof(视图_更新进度), typeof(视图_主页默认界面), typeof(视图_服务器列表),
+                typeof(视图_用户登录), typeof(视图_用户注册), typeof(视图_设定密码), typeof(视图_选择角色), typeof(视图_公告),
+                typeof(TopMessageViewModel), typeof(视图_冒泡消息), typeof(LevelLoadingScreen) };
+            foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => IsView(t) && !earlier.Contains(t)))
+                EngineHost.RegisterPrefab(type.Name, go => View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go), Settings.Level3_UI_Label);
         }
 
-        static void Prefab<T>(string category) where T : Component
-            => EngineHost.RegisterPrefab(typeof(T).Name, go => View<T>(category, null, go), Settings.Level3_UI_Label);
+        static bool IsView(Type t)
+        {
+            if (t.IsAbstract || t.IsGenericType || !typeof(MonoBehaviour).IsAssignableFrom(t)) return false;
+            if (t.Name.StartsWith("视图_")) return true;
+            for (var b = t.BaseType; b != null; b = b.BaseType)
+                if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(BaseViewModel<>)) return true;
+            return false;
+        }
 
         /// <summary>Scene 0: the persistent managers and the patch view its graph opens first.</summary>
         static void Level0()
@@ -101,7 +111,15 @@ namespace Hope.Example
         static void CreateCharacterScene()
         {
             Messages();
+            Models();
             Object<CreateCharacterViewModel>();
+        }
+
+        /// <summary>Each model prefab of the 模型 table: blank art holding the CharacterModel the scripts reach.</summary>
+        static void Models()
+        {
+            foreach (var model in MetaTable<ModelObject>.ItemList)
+                EngineHost.RegisterPrefab(model.ModelPrefab, go => go.AddComponent<CharacterModel>());
         }
 
         /// <summary>The level scene: its IPL and the views reached through X.Instance before the map loads.</summary>
@@ -144,13 +162,15 @@ namespace Hope.Example
         }
 
         /// <summary>A view: a UIView named category/name (the class name by default) and its view model.</summary>
-        public static UIView View<T>(string category, string name = null, GameObject go = null) where T : Component
+        public static UIView View<T>(string category, string name = null) where T : Component => View(typeof(T), category, name);
+
+        static UIView View(Type type, string category, string name, GameObject go = null)
         {
-            go ??= new GameObject(typeof(T).Name);
+            go ??= new GameObject(type.Name);
             var view = go.AddComponent<UIView>();
             view.ViewCategory = category;
-            view.ViewName = name ?? typeof(T).Name;
-            Wire(go.AddComponent<T>(), view);
+            view.ViewName = name ?? type.Name;
+            Wire(go.AddComponent(type), view);
             return view;
         }
 
