@@ -386,10 +386,10 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
             Debug.LogFormat("********************B");
             GameManager.Instance.GoHome();
         }
-        // A disconnect for 进入跨服 is followed at once by a connect to a fixed address. Connect
-        // stores that address, so later ReConnect calls target it too.
+        // A disconnect for 进入跨服 is followed at once by a connect to the cross server named in the
+        // settings (Server1). Connect stores that address, so later ReConnect calls target it too.
         if(statusCode == StatusCode.Disconnect && GameManager.DisconnectReason == GameManager.ClientDisconnectReason.进入跨服) {
-            Instance.Connect("203.0.113.10:5069");
+            Instance.Connect(GameManager.Settings.Server1);
         }
     }
 

@@ -171,12 +171,12 @@ public class 视图_网络异常 : BaseViewModel<视图_网络异常>
                 if (NetworkFactory.StatusCode != ExitGames.Client.Photon.StatusCode.Connect)
                 {
                     var url = 视图_服务器列表.SelectedServer.url;
-                    // Cross-server entry or a global-server session reconnects to the fixed global
-                    // address instead of the selected server.
+                    // Cross-server entry or a global-server session reconnects to the global server
+                    // named in the settings (Server1) instead of the selected server.
                     if (GameManager.DisconnectReason == GameManager.ClientDisconnectReason.进入跨服 ||
                         GameManager.GlobalServer)
                     {
-                        url = "203.0.113.10:5069";
+                        url = GameManager.Settings.Server1;
                     }
                     else
                     {
