@@ -1,0 +1,252 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Animancer;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Example;
+using Peppermint.DataBinding;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>M3: the developer tools that ship in the client, each on its host object as a dev scene holds it.</summary>
+    [Collection("client")]
+    public class DevToolTests
+    {
+        readonly ClientFixture client;
+
+        public DevToolTests(ClientFixture client) => this.client = client;
+
+        /// <summary>A fresh engine with no scene loaded: the dev scene's objects are made by the test.</summary>
+        static void DevScene() => Host.Setup(Path.Combine(Path.GetTempPath(), "hope-dev-prefs-" + Guid.NewGuid().ToString("N")));
+
+        static void Frames(int n = 1)
+        {
+            for (int i = 0; i < n; i++) EngineHost.RunFrame();
+        }
+
+        /// <summary>What the scene serializes: every animation transition of a model filled, its clip set; length tells them apart.</summary>
+        static T Model<T>() where T : MonoBehaviour
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.AddComponent<AnimancerComponent>();
+            var model = go.AddComponent<T>();
+            float length = 1;
+            foreach (var field in typeof(T).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(ClipState.Transition)))
+                field.SetValue(model, new ClipState.Transition { Clip = new GameObject("clip"), Length = length++ });
+            return model;
+        }
+
+        static float Playing(Component model) => model.GetComponent<AnimancerComponent>().CurrentState.Length;
+
+        static float LengthOf(Component model, string transition) =>
+            ((ClipState.Transition)model.GetType().GetField(transition, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(model)).Length;
+
+        static string Logged(Action action)
+        {
+            var saved = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { action(); }
+            finally { Console.SetOut(saved); }
+            return log.ToString();
+        }
+
+        [Fact]
+        public void GameManager3_AndNetworkFactory3_AuthThenLevelIsReady_AndSimulatedBattleAtDoubleSpeed()
+        {
+            DevScene();
+            var manager = Host.Object<GameManager3>();
+            var network = Host.Object<NetworkFactory3>();
+            network.ServerUrl = "127.0.0.1:" + client.Api.GameServerPort;
+            int before = client.Game.Received.Count;
+            ClientFixture.Until(() => client.Game.Received.Skip(before).Any(IsLevelIsReady));
+            var auth = client.Game.Received.Skip(before).First(r => r.OperationCode == (byte)OperationCode.Auth);
+            Assert.Equal(Host.LocalSettings.AppVersion, auth.Parameters[1]);
+            Assert.Equal((byte)OsType.Android, auth.Parameters[6]);
+            Assert.True(GameManager3.SceneReady);
+            Assert.NotEmpty(Hope.Common.Meta.MetaTable<Hope.Common.Meta.Model.CharacterObject>.ItemList);
+
+            manager.模拟战斗();
+            ClientFixture.Until(() => client.Game.Received.Skip(before).Any(r => Sub(r) == (short)OperationEventCode.CreateRoom));
+            Assert.Equal((short)100, client.Game.Received.Last(r => Sub(r) == (short)OperationEventCode.CreateRoom).Parameters[1]);
+            BattleStartMessage.Trigger();
+            Assert.Equal(2f, Time.timeScale);
+            BattleEndMessage.Trigger();
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        static short? Sub(OperationRequest r) => r.OperationCode == (byte)OperationCode.Event ? Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) : null;
+
+        static bool IsLevelIsReady(OperationRequest r) => Sub(r) == (short)OperationEventCode.LevelIsReady;
+
+        [Fact]
+        public void SpellDebugger_ListsTheSpellsAndAClickPlaysOneOnTheCharacter()
+        {
+            DevScene();
+            EngineHost.RegisterPrefab("技能特效/火球.prefab", go => go.AddComponent<BattleSpell>());
+            var debugger = Host.Object<SpellDebuggerViewModel>();
+            debugger.SpellList.AddRange(new[] { "火球", "冰箭" });
+            debugger.Character = new GameObject("character").AddComponent<CharacterModelBox>();
+            debugger.Effects = new[] { new GameObject("a"), new GameObject("b") };
+            Frames();
+            Assert.Same(debugger, BindingManager.Instance.GetSource("SpellDebuggerViewModel"));
+            Assert.Equal(new[] { "火球", "冰箭" }, debugger.ViewModelList.Select(v => v.EffectName));
+
+            debugger.ViewModelList[0].ClickCommand.Execute();
+            ClientFixture.Until(() => debugger.Character.transform.childCount == 1);
+            var spell = debugger.Character.transform.GetChild(0);
+            Assert.NotNull(spell.GetComponent<BattleSpell>());
+            Assert.Equal(new Vector3(0, 0, -2), spell.localPosition);
+            string log = Logged(() => ClientFixture.Until(() => debugger.Character.transform.childCount == 0));
+            Assert.Contains("执行完毕", log);
+
+            debugger.NextEffect();
+            debugger.NextEffect();
+            Assert.Equal(0, debugger.EffectIndex);
+            debugger.LastEffect();
+            Assert.Equal(0, debugger.EffectIndex);
+        }
+
+        [Fact]
+        public void IconLoader_LoadsTheArrowSpriteAndTheAvatarSet()
+        {
+            DevScene();
+            var loader = Host.Object<IconLoaderTest>();
+            loader.StartLoadArrow();
+            loader.StartLoadFireball();
+            ClientFixture.Until(() => loader.Arrow.sprite != null && IconConverter.SpriteSet != null);
+            Assert.Equal("t2", loader.Arrow.sprite.name);
+            loader.ReleaseT1();
+            loader.ReleaseT2();
+            loader.UnloadUnusedAssets();
+        }
+
+        [Fact]
+        public void DebugAnimation_ButtonsPlayTheModelsClips()
+        {
+            DevScene();
+            var tool = Host.Object<DebugAnimation>();
+            tool.Model = Model<CharacterModel>();
+            Frames();
+            Assert.Equal(LengthOf(tool.Model, "_Idle"), Playing(tool.Model));
+            tool.攻击();
+            Assert.Equal(LengthOf(tool.Model, "_Attack"), Playing(tool.Model));
+            ClientFixture.Until(() => Playing(tool.Model) == LengthOf(tool.Model, "_Idle"));
+            tool.被攻击();
+            Assert.Equal(LengthOf(tool.Model, "_Damage"), Playing(tool.Model));
+            tool.跑步();
+            Assert.True(tool.Model.IsWalking);
+            tool.站立();
+            Assert.False(tool.Model.IsWalking);
+            tool.死亡();
+            Assert.Equal(LengthOf(tool.Model, "_Die"), Playing(tool.Model));
+
+            var ui = Host.Object<TestUiBind>();
+            ui.Model = tool.Model;
+            ui.TestAttack();
+            Assert.Equal(LengthOf(tool.Model, "_Attack"), Playing(tool.Model));
+        }
+
+        [Fact]
+        public void ModelTest_CampAAttacksCampBThenCampBAttacksBack()
+        {
+            DevScene();
+            var test = Host.Object<ModelTest>();
+            test.CampA = Model<BattleAnimancerUnit>();
+            test.CampB = Model<BattleAnimancerUnit>();
+            test.CampA.Awake();
+            test.CampB.Awake();
+            test.PlaySequence();
+            Assert.Equal(LengthOf(test.CampA, "_Attack"), Playing(test.CampA));
+            ClientFixture.Until(() => Playing(test.CampB) == LengthOf(test.CampB, "_Attacked"));
+            ClientFixture.Until(() => Playing(test.CampB) == LengthOf(test.CampB, "_Attack"));
+            ClientFixture.Until(() => Playing(test.CampA) == LengthOf(test.CampA, "_Attacked"));
+            ClientFixture.Until(() => Playing(test.CampA) == LengthOf(test.CampA, "_Idle") && Playing(test.CampB) == LengthOf(test.CampB, "_Idle"));
+        }
+
+        [Fact]
+        public void TestBind_RegistersItselfWithItsNames()
+        {
+            DevScene();
+            var bind = Host.Object<TestBind>();
+            Frames();
+            Assert.Same(bind, BindingManager.Instance.GetSource("TestBind"));
+            Assert.Equal("aaa", bind.PlayerName);
+            Assert.Equal("东方剑客", bind.ModelName);
+        }
+
+        [Fact]
+        public void TestUiBind_PlacesTheTextOverTheTarget()
+        {
+            DevScene();
+            var ui = Host.Object<TestUiBind>();
+            ui.uiCamera = null; // a Screen Space Overlay canvas
+            ui.trans.position = new Vector3(0, 0, 10);
+            ui.TestBind();
+            Assert.Equal(new Vector2(Screen.width / 2f, Screen.height / 2f), ui.textRect.anchoredPosition);
+        }
+
+        [Fact]
+        public void SmallTools_FightTestMoveToPositionAndDebuger()
+        {
+            DevScene();
+            new GameObject("left box");
+            new GameObject("right box");
+            new GameObject("fight").AddComponent<fighttest>();
+            var follower = Host.Object<movetoposition>();
+            follower.target = new GameObject("target");
+            follower.target.transform.position = new Vector3(1, 2, 3);
+            Host.Object<myoperation>();
+            Host.Object<RectGuidanceController>();
+            var debug = Host.Object<debuger>();
+            Assert.DoesNotContain("Exception", Logged(() => Frames(2)));
+            Assert.Equal(new Vector3(1, 2, 3), follower.transform.position);
+            debug.OnClickButton1();
+            debug.OnClickButton2();
+        }
+
+        [Fact]
+        public void RestartBattleView_AutoBattleAsksForANewRoomWhenABattleEnds()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+            var view = 重开_战斗界面.Instance;
+            Assert.True(view.AutoBattle);
+            BattleRoundStageEvent.Trigger(new System.Collections.Generic.Dictionary<byte, object> { { 1, (short)3 }, { 2, Hope.Common.Model.RoundStageTypeCode.开始 }, { 3, (byte)5 } });
+            Assert.Equal(3, view.Round);
+
+            int Rooms() => client.Game.Received.Count(r => Sub(r) == (short)OperationEventCode.CreateRoom);
+            int before = Rooms();
+            BattleEndMessage.Trigger();
+            Assert.Equal(1, view.Round);
+            ClientFixture.Until(() => Rooms() == before + 1);
+            Assert.Equal((short)100, client.Game.Received.Last(r => Sub(r) == (short)OperationEventCode.CreateRoom).Parameters[1]);
+
+            view.ToggleAutoBattle();
+            BattleEndMessage.Trigger();
+            EngineHost.RunFrame();
+            Assert.Equal(before + 1, Rooms());
+        }
+
+        [Fact]
+        public void LoginTestButton_FiveTapsOnEachOfFourInOrderTurnsOnTestMode()
+        {
+            client.Boot();
+            var login = 视图_用户登录.Instance;
+            foreach (var (button, line) in new[] { ("2", (string)null), ("1", "春眠不觉晓"), ("3", "春眠不觉晓"), ("2", "处处闻啼鸟"), ("3", "夜来风雨声"), ("4", "花落知多少") })
+            {
+                for (int i = 0; i < 5; i++) login.点击测试按钮(button);
+                if (line != null) Assert.Equal(line, TopMessageViewModel.Instance.Message);
+            }
+            Assert.True(login.TestMode);
+        }
+    }
+}
