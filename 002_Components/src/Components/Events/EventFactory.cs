@@ -64,14 +64,16 @@ namespace Components.Events {
                 }
             }
 
-            // This constructor is called with the event code and the parameter dictionary, so it
-            // must accept exactly those two arguments.
-            ConstructorInfo ctorInfo = readType.GetConstructors().FirstOrDefault();
+            // The class is made with its parameterless constructor and handed the event code and
+            // the parameter dictionary.
+            MemberInitExpression newEvent = Expression.MemberInit(Expression.New(readType),
+                Expression.Bind(typeof(EventComponent).GetField("EventCode", BindingFlags.NonPublic | BindingFlags.Instance), Expression.Convert(peCode, typeof(EventCode))),
+                Expression.Bind(typeof(EventComponent).GetField("Parameters"), peData));
             LabelTarget target = Expression.Label(readType);
             BlockExpression block = Expression.Block(exps);
             // The block creates the instance, runs the field steps in property order and returns
             // it. The class must derive from EventComponent, or TypeAs yields null.
-            var lambda = Expression.Lambda<Func<byte,Dictionary<byte, object>, EventComponent>>(Expression.TypeAs(Expression.Block(new[] {pex},Expression.Assign(pex, Expression.New(ctorInfo,peCode,peData)),block,Expression.Return(target, pex),Expression.Label(target, pex)), typeof(EventComponent)),peCode,peData);
+            var lambda = Expression.Lambda<Func<byte,Dictionary<byte, object>, EventComponent>>(Expression.TypeAs(Expression.Block(new[] {pex},Expression.Assign(pex, newEvent),block,Expression.Return(target, pex),Expression.Label(target, pex)), typeof(EventComponent)),peCode,peData);
             _Dic.Add(eventCode, lambda.Compile());
             eventBase = _Dic[eventCode](eventCode,parms);
 

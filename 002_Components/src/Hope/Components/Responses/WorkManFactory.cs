@@ -41,15 +41,15 @@ namespace Hope.Components.Responses
                 if (k.CanWrite == false) continue;
                 var x = k.GetCustomAttribute<NetworkDataMemberAttribute>();
                 if (x == null) continue;
-                string Ecode = x.Code.ToString();
                 if (k.PropertyType.GetInterfaces().FirstOrDefault(p => p == typeof(IList)) == null)
                 {
-                    var mi = typeof(HopeProtocol).GetMethods().FirstOrDefault(p => p.Name == "ConvertSingleString");
-                    list.Add(Expression.Call(mi, dataExpr, Expression.Constant(Ecode), Expression.Property(xExpr, k.Name)));
+                    var mi = typeof(HopeProtocol).GetMethods().FirstOrDefault(p => p.Name == "ConvertSingle").MakeGenericMethod(k.PropertyType);
+                    list.Add(Expression.Call(mi, dataExpr, Expression.Constant(x.Code, typeof(byte)), Expression.Property(xExpr, k.Name)));
                 }
             }
 
-            var ctor = type.GetConstructors().FirstOrDefault();
+            // Made with its parameterless constructor and handed the parameter dictionary.
+            var newResponse = Expression.MemberInit(Expression.New(type), Expression.Bind(typeof(ResponseComponent).GetField("Parameters"), dataExpr));
             var returnTarget = Expression.Label(type);
 
             BlockExpression block = Expression.Block(list);
@@ -61,7 +61,7 @@ namespace Hope.Components.Responses
                     {
                         xExpr,
                     }, 
-                    Expression.Assign(xExpr, Expression.New(ctor, codeExpr,dataExpr)),
+                    Expression.Assign(xExpr, newResponse),
                     block,
                     Expression.Return(returnTarget,xExpr),
                     Expression.Label(returnTarget,xExpr)
