@@ -79,5 +79,16 @@ namespace Hope.Tests
             Assert.Equal(weapon, Assert.IsType<global::Components.Responses.PropList>(r).Weapon);
             Assert.Same(reply, r.Parameters);
         }
+
+        [Fact]
+        public void CommonTools_WeekBoundsStripTagsAndCutBetweenMarkers()
+        {
+            Assert.Equal(DayOfWeek.Monday, Hope.Common.Protocol.CommonTools.WeekStartTime.DayOfWeek);
+            Assert.True(Hope.Common.Protocol.CommonTools.WeekStartTime <= DateTime.Now && DateTime.Now < Hope.Common.Protocol.CommonTools.WeekEndTime);
+            Assert.Equal("标题 正文", Hope.Common.Protocol.CommonTools.RemoveHTMLTags("<script>x()</script><b>标题</b>&nbsp;正文"));
+            Assert.Throws<Exception>(() => Hope.Common.Protocol.CommonTools.RemoveHTMLTags(null));
+            Hope.Common.Protocol.CommonTools.MidStrEx_New("<p>码：[123]</p>", "\\[", "\\]", out _, out var link);
+            Assert.Equal("123", link);
+        }
     }
 }
