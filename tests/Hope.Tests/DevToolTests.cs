@@ -64,7 +64,7 @@ namespace Hope.Tests
             var network = Host.Object<NetworkFactory3>();
             network.ServerUrl = "127.0.0.1:" + client.Api.GameServerPort;
             int before = client.Game.Received.Count;
-            ClientFixture.Until(() => client.Game.Received.Skip(before).Any(IsLevelIsReady));
+            Assert.DoesNotContain("Exception", Logged(() => ClientFixture.Until(() => client.Game.Received.Skip(before).Any(IsLevelIsReady))));
             var auth = client.Game.Received.Skip(before).First(r => r.OperationCode == (byte)OperationCode.Auth);
             Assert.Equal(Host.LocalSettings.AppVersion, auth.Parameters[1]);
             Assert.Equal((byte)OsType.Android, auth.Parameters[6]);
@@ -174,7 +174,7 @@ namespace Hope.Tests
         {
             DevScene();
             var bind = Host.Object<TestBind>();
-            Frames();
+            Assert.DoesNotContain("Exception", Logged(() => Frames()));
             Assert.Same(bind, BindingManager.Instance.GetSource("TestBind"));
             Assert.Equal("aaa", bind.PlayerName);
             Assert.Equal("东方剑客", bind.ModelName);
