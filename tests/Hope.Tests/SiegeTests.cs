@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
+using Hope.Common.Model;
+using Hope.Common.Protocol;
+using Hope.Stubs.GameServer;
+using MongoDB.Bson;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    [Collection("client")]
+    public class SiegeTests
+    {
+        readonly ClientFixture client;
+
+        public SiegeTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Logged in behind the anti-addiction check, then into the level.</summary>
+        void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs the test with the game server answering the event operations as given, then restores them.</summary>
+        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test)
+        {
+            var saved = replies.Keys.ToDictionary(k => k, k => client.Replies.Events.GetValueOrDefault((short)k));
+            foreach (var r in replies) client.Replies.Events[(short)r.Key] = r.Value;
+            try { test(); }
+            finally
+            {
+                foreach (var s in saved)
+                    if (s.Value == null) client.Replies.Events.Remove((short)s.Key);
+                    else client.Replies.Events[(short)s.Key] = s.Value;
+            }
+        }
+
+        Reply Push(SubEventCode code, Dictionary<byte, object> parameters) =>
+            new Reply { Events = { client.Replies.SubEvent((short)code, parameters) } };
+
+        OperationRequest LastSent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
+            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        static readonly ObjectId Me = new ObjectId("650000000000000000000001");
+
+        static T Meta<T>(T row, Func<T, bool> same) where T : IExcelRow, new()
+        {
+            if (!MetaTable<T>.ItemList.Any(same)) MetaTable<T>.ItemList.Add(row);
+            return row;
+        }
+
+        static Dictionary<byte, object> Post(byte positionId, ObjectId player, string name) =>
+            NetworkDataContract<PlayerOfficialPositionItemEntity>.Serialize(new PlayerOfficialPositionItemEntity
+            {
+                PositionId = positionId, PlayerId = player, PlayerName = name, ModelId = MetaTable<ModelObject>.ItemList[0].Id,
+            });
+
+        [Fact]
+        public void SiegeHome_ShowsKingAndOfficials_TheKingAssignsAPost()
+        {
+            EnterLevel();
+            Meta(new OfficialPositionObject { Id = 201, Name = "皇帝", Type = OfficialPositionType.王城 }, p => p.Id == 201);
+            Meta(new OfficialPositionObject { Id = 202, Name = "丞相", Type = OfficialPositionType.正向职位 }, p => p.Id == 202);
+            Meta(new OfficialPositionObject { Id = 203, Name = "奸臣", Type = OfficialPositionType.逆向职位 }, p => p.Id == 203);
+            var king = Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
+            {
+                [1] = new[] { Post(201, Me, "Hero"), Post(202, ObjectId.Empty, null), Post(203, ObjectId.Empty, null) },
+            });
+            var member = NetworkDataContract<PlayerBaseInfo>.Serialize(new PlayerBaseInfo
+            {
+                PlayerId = new ObjectId("650000000000000000000002"), PlayerName = "乙", FactionName = "蜀", ModelId = MetaTable<ModelObject>.ItemList[0].Id,
+            });
+            var members = Push(SubEventCode.攻城战_分配官职_人员列表, new Dictionary<byte, object> { [1] = new[] { member } });
+            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.攻城战_王城信息] = king, [OperationEventCode.攻城战_分配官职_人员列表] = members }, () =>
+            {
+                var home = 视图_攻城战_首页.Instance;
+                home.View.Show();
+                ClientFixture.Until(() => home.KingVm.PlayerName == "Hero");
+                Assert.Equal("皇帝", home.KingVm.PositionName);
+                Assert.Equal("丞相", home.PositiveOfficialPositionList.Single().PositionName);
+                Assert.Equal("奸臣", home.NegativeOfficialPositionList.Single().PositionName);
+                Assert.False(home.PositiveOfficialPositionList[0].IsAssigned);
+
+                home.PositiveOfficialPositionList[0].AssignCommand.Execute();
+                ClientFixture.Until(() => home.PlayerList.Count == 1);
+                Assert.Equal(视图_攻城战_首页.CityPageTab.分配官职_帮派成员列表, home.PageTab);
+                home.PlayerList[0].ClickCommand.Execute();
+                Assert.True(home.HasTargetPlayer);
+                home.确认分配官职();
+                ClientFixture.Until(() => LastSent(OperationEventCode.攻城战_分配官职) != null);
+                var sent = LastSent(OperationEventCode.攻城战_分配官职);
+                Assert.Equal(new ObjectId("650000000000000000000002"), sent.Parameters[1]);
+                Assert.Equal((byte)202, sent.Parameters[2]);
+            });
+        }
+    }
+}
