@@ -66,13 +66,18 @@ namespace Hope.Tests
                 PositionId = positionId, PlayerId = player, PlayerName = name, ModelId = MetaTable<ModelObject>.ItemList[0].Id,
             });
 
+        static void Posts()
+        {
+            Meta(new OfficialPositionObject { Id = 201, Name = "皇帝", Type = OfficialPositionType.王城 }, p => p.Id == 201);
+            Meta(new OfficialPositionObject { Id = 202, Name = "丞相", Type = OfficialPositionType.正向职位 }, p => p.Id == 202);
+            Meta(new OfficialPositionObject { Id = 203, Name = "奸臣", Type = OfficialPositionType.逆向职位 }, p => p.Id == 203);
+        }
+
         [Fact]
         public void SiegeHome_ShowsKingAndOfficials_TheKingAssignsAPost()
         {
             EnterLevel();
-            Meta(new OfficialPositionObject { Id = 201, Name = "皇帝", Type = OfficialPositionType.王城 }, p => p.Id == 201);
-            Meta(new OfficialPositionObject { Id = 202, Name = "丞相", Type = OfficialPositionType.正向职位 }, p => p.Id == 202);
-            Meta(new OfficialPositionObject { Id = 203, Name = "奸臣", Type = OfficialPositionType.逆向职位 }, p => p.Id == 203);
+            Posts();
             var king = Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
             {
                 [1] = new[] { Post(201, Me, "Hero"), Post(202, ObjectId.Empty, null), Post(203, ObjectId.Empty, null) },
@@ -102,6 +107,55 @@ namespace Hope.Tests
                 var sent = LastSent(OperationEventCode.攻城战_分配官职);
                 Assert.Equal(new ObjectId("650000000000000000000002"), sent.Parameters[1]);
                 Assert.Equal((byte)202, sent.Parameters[2]);
+            });
+        }
+
+        static CityObject City() => Meta(new CityObject { Id = 301, Name = "长安", AwardContent = "金币" }, c => c.Id == 301);
+
+        static string LastBubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
+
+        Reply Cities() => Push(SubEventCode.攻城战_城池列表, new Dictionary<byte, object>
+        {
+            [1] = new[] { new Dictionary<byte, object> { [1] = City().Id, [2] = (byte)CityStatus.战斗中, [4] = "银两", [9] = "蜀", [10] = Me, [11] = "Hero" } },
+        });
+
+        /// <summary>The siege home on the 凉州 tab, the server listing one city held by the player.</summary>
+        static 视图_攻城战_首页 HomeWithCity()
+        {
+            var home = 视图_攻城战_首页.Instance;
+            home.View.Show();
+            home.ClickPageTab("凉州");
+            ClientFixture.Until(() => home.CityList.Count == 1);
+            return home;
+        }
+
+        [Fact]
+        public void SiegeHome_ARegionTabListsItsCities_ClaimsRewardAndSalary_OnlyTheKingAssigns()
+        {
+            EnterLevel();
+            Posts();
+            var otherKing = Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
+            {
+                [1] = new[] { Post(201, new ObjectId("650000000000000000000002"), "乙"), Post(202, ObjectId.Empty, null) },
+            });
+            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.攻城战_城池列表] = Cities(), [OperationEventCode.攻城战_王城信息] = otherKing }, () =>
+            {
+                var home = HomeWithCity();
+                Assert.Equal((byte)4, LastSent(OperationEventCode.攻城战_城池列表).Parameters[1]);
+                var city = home.CityList[0];
+                Assert.Equal(("长安", "蜀", true, CityStatus.战斗中), (city.Name, city.FactionName, city.IsMaster, city.CityStatus));
+
+                city.GetAwardCommand.Execute();
+                home.领取工资();
+                ClientFixture.Until(() => LastSent(OperationEventCode.攻城战_领取工资) != null);
+                Assert.Equal((short)301, LastSent(OperationEventCode.攻城战_领取奖励).Parameters[1]);
+
+                // Another player is king: a post can't be assigned.
+                home.ClickPageTab("王城");
+                ClientFixture.Until(() => home.PositiveOfficialPositionList.Count == 1 && home.KingVm.Entity != null);
+                home.PositiveOfficialPositionList[0].AssignCommand.Execute();
+                Assert.Equal("只有国王才能分配官职", LastBubble);
+                Assert.Equal(视图_攻城战_首页.CityPageTab.王城, home.PageTab);
             });
         }
     }
