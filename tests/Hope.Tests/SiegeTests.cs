@@ -158,5 +158,85 @@ namespace Hope.Tests
                 Assert.Equal(视图_攻城战_首页.CityPageTab.王城, home.PageTab);
             });
         }
+
+        [Fact]
+        public void CityDetail_OpenedFromACityRow_SendsWithdrawsAndSpeedsUpAHero_ListsAttackersAndReports()
+        {
+            EnterLevel();
+            var model = MetaTable<ModelObject>.ItemList[0];
+            var hero = new ObjectId("650000000000000000000009");
+            var battle = new ObjectId("650000000000000000000010");
+            var detail = Push(SubEventCode.攻城战_城池详情, new Dictionary<byte, object> { [1] = (short)301, [2] = (byte)CityStatus.开战中, [3] = (short)60, [5] = "魏", [6] = (short)3, [7] = "蜀", [8] = (short)5 });
+            var attackers = Push(SubEventCode.攻城战_进攻列表, new Dictionary<byte, object>
+            {
+                [1] = new[] { new Dictionary<byte, object> { [1] = hero, [2] = model.Id, [3] = (byte)CityAnimalStatus.进攻中, [4] = (short)30, [5] = "关羽", [6] = "蜀", [7] = "乙" } },
+            });
+            var mine = Push(SubEventCode.攻城战_我的武将, new Dictionary<byte, object>
+            {
+                [1] = new[] { new Dictionary<byte, object> { [1] = hero, [2] = model.Id, [3] = "关羽", [4] = (byte)CityAnimalStatus.空闲中 } },
+            });
+            var reports = Push(SubEventCode.攻城战_城池战报, new Dictionary<byte, object> { [1] = new[] { new Dictionary<byte, object> { [1] = battle, [2] = "蜀军攻下长安" } } });
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.攻城战_城池列表] = Cities(), [OperationEventCode.攻城战_城池详情] = detail, [OperationEventCode.攻城战_进攻列表] = attackers,
+                [OperationEventCode.攻城战_我的武将] = mine, [OperationEventCode.攻城战_战报列表] = reports,
+            }, () =>
+            {
+                HomeWithCity().CityList[0].ClickCommand.Execute();
+                var city = 视图_攻城战_城池详情.Instance;
+                ClientFixture.Until(() => city.View.IsVisible && city.AttackList.Count == 1 && city.CityStatusString == "战斗中");
+                Assert.Equal("长安", city.CityName);
+                Assert.Equal("蜀(攻击方5人)", city.RedFactionString);
+                Assert.Equal(("关羽", "乙"), (city.AttackList[0].AnimalName, city.AttackList[0].OwnerName));
+
+                city.ClickPageTab("我的武将");
+                ClientFixture.Until(() => city.MyList.Count == 1);
+                city.MyList[0].AttackCommand.Execute();
+                city.MyList[0].CancelCommand.Execute();
+                city.MyList[0].SpeedUpCommand.Execute();
+                ClientFixture.Until(() => LastSent(OperationEventCode.攻城战_使用加速道具) != null);
+                Assert.Equal(new object[] { (short)301, hero }, new[] { LastSent(OperationEventCode.攻城战_出战).Parameters[1], LastSent(OperationEventCode.攻城战_出战).Parameters[2] });
+                Assert.Equal(hero, LastSent(OperationEventCode.攻城战_撤回).Parameters[1]);
+                Assert.Equal(hero, LastSent(OperationEventCode.攻城战_使用加速道具).Parameters[1]);
+
+                city.ClickPageTab("战报");
+                ClientFixture.Until(() => city.LogList.Count == 1);
+                Assert.Equal("蜀军攻下长安", city.LogList[0].Content);
+                city.LogList[0].ClickCommand.Execute();
+                ClientFixture.Until(() => LastSent(OperationEventCode.攻城战_战报详情) != null);
+                Assert.Equal(battle, LastSent(OperationEventCode.攻城战_战报详情).Parameters[1]);
+            });
+        }
+
+        [Fact]
+        public void UnderAttackAlert_ShowsTheCityAndOpensItsDetail()
+        {
+            EnterLevel();
+            City();
+            var alert = 视图_攻城战_被攻击提醒.Instance;
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.攻城战_进攻列表] = Push(SubEventCode.OnAttackedAlram, new Dictionary<byte, object> { [1] = (short)301 }),
+            }, () =>
+            {
+                // The alert comes as a push; here it rides on the answer to a request the test makes the client send.
+                NetworkFactory.SendOperationEvent(OperationEventCode.攻城战_进攻列表, (short)301);
+                ClientFixture.Until(() => alert.View.IsVisible);
+                Assert.Equal("长安", alert.CityName);
+                alert.ClickCommand.Execute();
+                ClientFixture.Until(() => !alert.View.IsVisible && 视图_攻城战_城池详情.Instance.View.IsVisible);
+                Assert.Equal("长安", 视图_攻城战_城池详情.Instance.CityName);
+            });
+        }
+
+        [Fact]
+        public void AttackPoint_ShowsTheAnnouncementSetBeforeIt()
+        {
+            EnterLevel();
+            视图_攻城战_进攻据点.Announcement = new AnnouncementObject { title = "据点", content = "明日开战" };
+            视图_攻城战_进攻据点.Instance.View.Show();
+            ClientFixture.Until(() => 视图_攻城战_进攻据点.Instance.Title == "据点");
+            Assert.Equal("明日开战", 视图_攻城战_进攻据点.Instance.Content);
+        }
     }
 }
