@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
+using Hope.Common.Model;
+using Hope.Common.Protocol;
+using Hope.Stubs.GameServer;
+using MongoDB.Bson;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    [Collection("client")]
+    public class SlgTests
+    {
+        readonly ClientFixture client;
+
+        public SlgTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Logged in behind the anti-addiction check, then into the level.</summary>
+        void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs the test with the game server answering the event operations as given, then restores them.</summary>
+        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test)
+        {
+            var saved = replies.Keys.ToDictionary(k => k, k => client.Replies.Events.GetValueOrDefault((short)k));
+            foreach (var r in replies) client.Replies.Events[(short)r.Key] = r.Value;
+            try { test(); }
+            finally
+            {
+                foreach (var s in saved)
+                    if (s.Value == null) client.Replies.Events.Remove((short)s.Key);
+                    else client.Replies.Events[(short)s.Key] = s.Value;
+            }
+        }
+
+        Reply Push(params (SubEventCode Code, Dictionary<byte, object> Parameters)[] events)
+        {
+            var reply = new Reply();
+            foreach (var e in events) reply.Events.Add(client.Replies.SubEvent((short)e.Code, e.Parameters));
+            return reply;
+        }
+
+        OperationRequest LastSent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
+            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        static readonly ObjectId Me = new ObjectId("650000000000000000000001");
+        static readonly LandVector Castle = new LandVector(12, 7);
+
+        static Dictionary<byte, object> Land(LandVector lv, ObjectId master, SLGResourceType type, string name = null) =>
+            NetworkDataContract<LandInfo>.Serialize(new LandInfo { Lv = lv, MasterId = master, MasterName = name, ResourceType = type, Level = 2, TotalRemain = 500 });
+
+        /// <summary>The SLG view opened by its graph node; the town holds a level-1 barracks and the player has 300 wood.</summary>
+        视图_攻城战_SLG OpenSlg()
+        {
+            if (!MetaTable<SLGBuildingObject>.ItemList.Any(b => b.BuildingId == 1 && b.Level == 1))
+                MetaTable<SLGBuildingObject>.ItemList.Add(new SLGBuildingObject { Id = 1, BuildingId = 1, Level = 1, Name = "兵营" });
+            var building = NetworkDataContract<BuildingInfo>.Serialize(new BuildingInfo { BuildingId = 1, Level = 1 });
+            var currency = NetworkDataContract<CurrencyEntity>.Serialize(new CurrencyEntity { Wood = 300 });
+            client.Replies.Events[(short)OperationEventCode.SLG_城内信息] = Push(
+                (SubEventCode.SLG_城内信息, new Dictionary<byte, object> { [1] = Castle, [2] = new[] { building } }),
+                (SubEventCode.更新货币, currency));
+            GraphNodeLoader.LoadNode("攻城战", "SLG");
+            var slg = 视图_攻城战_SLG.Instance;
+            ClientFixture.Until(() => slg.View.IsVisible && slg.BuildingList.Count == 1 && slg.Wood == "300");
+            return slg;
+        }
+
+        [Fact]
+        public void SlgMap_TownShowsBuildings_OutsideShowsTheCastleRegion_ALandOpensItsDetailAndMenu()
+        {
+            EnterLevel();
+            var outside = Push((SubEventCode.SLG_城外信息, new Dictionary<byte, object> { [1] = Castle.Region, [2] = new[] { Land(Castle, Me, SLGResourceType.城堡) } }));
+            var other = new LandVector(13, 7);
+            var detail = Push((SubEventCode.SLG_地块详情, new Dictionary<byte, object>
+            {
+                [1] = Land(other, new ObjectId("650000000000000000000002"), SLGResourceType.木材, "乙"), [2] = new List<object> { (byte)SLGMenuType.攻击 }, [3] = 90,
+            }));
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_城外信息] = outside, [OperationEventCode.SLG_城外点击土地] = detail,
+            }, () =>
+            {
+                var slg = OpenSlg();
+                Assert.Equal("兵营", slg.BuildingList[0].Name);
+
+                slg.ClickPageTab("城外");
+                var castle = slg.CityList.First(t => t.Lv == Castle);
+                ClientFixture.Until(() => castle.MasterName == "我的城堡");
+                Assert.True(castle.IsMaster);
+                Assert.Equal(Castle.Region, (LandRegion)LastSent(OperationEventCode.SLG_城外信息).Parameters[1]);
+                Assert.Equal("空地", slg.CityList.First(t => t.Lv == other).MasterName);
+
+                slg.CityList.First(t => t.Lv == other).ClickCommand.Execute();
+                var land = 视图_SLG_地块详情.Instance;
+                ClientFixture.Until(() => land.View.IsVisible && land.MasterName == "乙");
+                Assert.Equal(other, (LandVector)LastSent(OperationEventCode.SLG_城外点击土地).Parameters[1]);
+                Assert.Equal(SLGMenuType.攻击, land.MenuList.Single().MenuType);
+                land.MenuList[0].ClickCommand.Execute();
+                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_出征配置) != null && !land.View.IsVisible);
+                Assert.Equal((byte)SLGMenuType.攻击, LastSent(OperationEventCode.SLG_出征配置).Parameters[2]);
+            });
+        }
+    }
+}
