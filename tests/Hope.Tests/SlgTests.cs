@@ -113,5 +113,98 @@ namespace Hope.Tests
                 Assert.Equal((byte)SLGMenuType.攻击, LastSent(OperationEventCode.SLG_出征配置).Parameters[2]);
             });
         }
+
+        static AnimalObject Animal()
+        {
+            var animal = MetaTable<AnimalObject>.ItemList.FirstOrDefault(a => a.Id == 401);
+            if (animal == null) MetaTable<AnimalObject>.ItemList.Add(animal = new AnimalObject { Id = 401, AnimalName = "关羽", PrefabModel = MetaTable<ModelObject>.ItemList[0] });
+            return animal;
+        }
+
+        static Dictionary<byte, object> Commander(string id, bool busy) =>
+            new Dictionary<byte, object> { [1] = new ObjectId(id), [2] = Animal().Id, [3] = 900, [4] = "关羽", [5] = busy, [6] = 30 };
+
+        [Fact]
+        public void MarchSetup_OpensFromALandMenu_SendsTheChosenCommandersAndSoldiers_NoneChosenIsRefused()
+        {
+            EnterLevel();
+            var target = new LandVector(13, 7);
+            var setup = Push((SubEventCode.SLG_确认出征设置, new Dictionary<byte, object>
+            {
+                [1] = target, [2] = 75, [3] = (byte)FormationAction.攻击, [5] = 50, [7] = "魏", [8] = "魏",
+                [4] = new[] { Commander("650000000000000000000021", false), Commander("650000000000000000000022", true) },
+            }));
+            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.SLG_出征配置] = setup }, () =>
+            {
+                NetworkFactory.SendOperationEvent(OperationEventCode.SLG_出征配置, target, (byte)SLGMenuType.攻击);
+                var march = 视图_SLG_出征设置.Instance;
+                ClientFixture.Until(() => march.View.IsVisible);
+                Assert.Equal((2, 50f, "魏"), (march.AnimalList.Count, march.SoldierBar, march.TargetLandVm.FactionShortName));
+                Assert.Null(march.AnimalList[1].ClickCommand);
+
+                march.出征();
+                Assert.Equal("请至少选择一个武将", 视图_冒泡消息.Instance.ItemViewModel.Last().Content);
+                Assert.True(march.View.IsVisible);
+
+                march.AnimalList[0].ClickCommand.Execute();
+                march.OnSoldierBarChanged(37.8f);
+                Assert.Equal("37/50", march.SoldierSelected);
+                march.出征();
+                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_确认出征设置) != null && !march.View.IsVisible);
+                var sent = LastSent(OperationEventCode.SLG_确认出征设置).Parameters;
+                Assert.Equal(target, (LandVector)sent[1]);
+                Assert.Equal(new[] { new ObjectId("650000000000000000000021") }, (ObjectId[])sent[3]);
+                Assert.Equal(37, sent[4]);
+            });
+        }
+
+        [Fact]
+        public void MarchQueue_ARowOpensItsDetail_RecallAndSpeedUpWithGold()
+        {
+            EnterLevel();
+            var fid = new ObjectId("650000000000000000000031");
+            var header = new FormationHeaderInfo { FormationId = fid, FormationAction = FormationAction.攻击, TotalSecond = 100, PastSecond = 40 };
+            var queues = (SubEventCode.SLG_出征队列_全量刷新发送, new Dictionary<byte, object>
+            {
+                [1] = new[] { NetworkDataContract<FormationHeaderInfo>.Serialize(header) }, [2] = new Dictionary<byte, object>[0], [3] = new Dictionary<byte, object>[0],
+            });
+            var full = NetworkDataContract<FormationFullInfo>.Serialize(new FormationFullInfo
+            {
+                FormationId = fid, FormationAction = FormationAction.攻击, TotalSecond = 100, PastSecond = 40, OwnerName = "Hero", TargetName = "乙",
+                TargetVector = new LandVector(13, 7), OwnerVector = Castle, TotalSoldierAmount = 1000,
+            });
+            var detail = Push((SubEventCode.SLG_行军队列详情, new Dictionary<byte, object>
+            {
+                [1] = full, [2] = new[] { new Dictionary<byte, object> { [1] = Animal().Id, [2] = "Hero", [3] = 900 } },
+            }));
+            var speed = Push((SubEventCode.SLG_队列加速, new Dictionary<byte, object> { [1] = fid, [2] = 61 }));
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_出征队列_位置] = detail, [OperationEventCode.SLG_队列加速] = speed,
+            }, () =>
+            {
+                var slg = OpenSlg();
+                client.Replies.Events[(short)OperationEventCode.SLG_城内信息] = Push(queues);
+                slg.ClickPageTab("城内");
+                ClientFixture.Until(() => slg.FormationList.Count == 1);
+
+                slg.FormationList[0].ClickCommand.Execute();
+                var queue = 视图_SLG_队列详情.Instance;
+                ClientFixture.Until(() => queue.View.IsVisible);
+                Assert.Equal(("Hero", "乙", 1000), (queue.OwnerName, queue.TargetName, queue.AnimalList.Single().SoldierAmount));
+                queue.召回();
+                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_行军队列指令) != null);
+                Assert.Equal((byte)FormationAction.Relocate, LastSent(OperationEventCode.SLG_行军队列指令).Parameters[2]);
+
+                queue.View.Show();
+                queue.加速();
+                var speedUp = 视图_SLG_队列加速.Instance;
+                ClientFixture.Until(() => speedUp.View.IsVisible);
+                Assert.Equal(GameUtils.SecondFormat(60), speedUp.RemainTimeSpan);
+                speedUp.元宝加速();
+                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_行军队列_元宝加速) != null);
+                Assert.Equal(fid, LastSent(OperationEventCode.SLG_行军队列_元宝加速).Parameters[1]);
+            });
+        }
     }
 }
