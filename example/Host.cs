@@ -49,6 +49,8 @@ namespace Hope.Example
             if (persistentDataPath != null) EngineHost.PersistentDataPath = persistentDataPath;
             LocalSettings = Asset<LocalGameSettings>("LocalGameSettings.json");
             Settings = Asset<GameSettings>("GameSettings.json");
+            AdFunctionScriptOld.RewardAdWatched -= AdWatched;
+            AdFunctionScriptOld.RewardAdWatched += AdWatched;
             EngineHost.RegisterScene("Level0", 0, Level0);
             EngineHost.RegisterScene(Settings.HomeSceneName, 1, HomeScene);
             EngineHost.RegisterScene(Settings.CreateCharacterSceneName, 2, CreateCharacterScene);
@@ -60,6 +62,14 @@ namespace Hope.Example
                 typeof(TopMessageViewModel), typeof(视图_冒泡消息), typeof(LevelLoadingScreen) };
             foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => IsView(t) && !earlier.Contains(t)))
                 EngineHost.RegisterPrefab(type.Name, go => View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go), Settings.Level3_UI_Label);
+        }
+
+        /// <summary>The ad SDK's callbacks, as the scene hands them to the views: a rewarded ad watched to its end, then closed.</summary>
+        static void AdWatched(string rid)
+        {
+            视图_浏览广告.OnVideoComplete();
+            视图_浏览广告.OnAdClosed();
+            if (视图_广告特权.Instance != null) 视图_广告特权.Instance.OnVideoComplete(rid);
         }
 
         static bool IsView(Type t)
@@ -133,6 +143,7 @@ namespace Hope.Example
             Object<BattleManager>();
             Object<BattleGround>();
             Object<AstarPath>();
+            Object<PangleManager>();
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));

@@ -19,6 +19,16 @@ public class 视图_浏览广告 : BaseViewModel<视图_浏览广告>
 
 	private int _maxAmount;
 
+	private void OnEnable()
+	{
+		NetworkFactory.AddSubEventListener(SubEventCode.福利_观看广告进度, On福利_观看广告进度);
+	}
+
+	private void OnDisable()
+	{
+		NetworkFactory.RemoveSubEventListener(SubEventCode.福利_观看广告进度, On福利_观看广告进度);
+	}
+
 	private void On福利_弹出优量汇广告(EventData response)
 	{
 	}

@@ -12,10 +12,12 @@ public class 视图_官方广告 : BaseViewModel<视图_官方广告>
 {
     private void OnEnable()
     {
+        NetworkFactory.AddSubEventListener(SubEventCode.福利_弹出官方广告, 弹出官方广告);
     }
 
     private void OnDisable()
     {
+        NetworkFactory.RemoveSubEventListener(SubEventCode.福利_弹出官方广告, 弹出官方广告);
     }
 
     private bool _showSecond;
@@ -40,7 +42,7 @@ public class 视图_官方广告 : BaseViewModel<视图_官方广告>
     }
 
     /// <summary>
-    /// No listener is registered in this file, so this is only called if other code wires it up.
+    /// The server's 福利_弹出官方广告 opens the ad with its countdown.
     /// </summary>
     private void 弹出官方广告(EventData response)
     {

@@ -10,10 +10,10 @@ using System.Threading;
 
 namespace ExitGames.Client.Photon
 {
-    /// <summary>Disconnect comes first, so a status never set reads as disconnected.</summary>
+    /// <summary>Connect and Disconnect have Photon's numbers, which the client compares with (1024 is connected).</summary>
     public enum StatusCode {
-        Disconnect, Connect, Connected = Connect,
-        DisconnectByServer, DisconnectByServerUserLimit, DisconnectByServerLogic, TimeoutDisconnect,
+        Disconnect = 1025, Connect = 1024, Connected = Connect,
+        DisconnectByServer = 1041, DisconnectByServerUserLimit, DisconnectByServerLogic, TimeoutDisconnect,
         Exception, ExceptionOnConnect, SecurityExceptionOnConnect, InternalReceiveException, SendError,
         QueueOutgoingReliableWarning, QueueOutgoingUnreliableWarning, QueueOutgoingAcksWarning,
         QueueIncomingReliableWarning, QueueIncomingUnreliableWarning, QueueSentWarning,

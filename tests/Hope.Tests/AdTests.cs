@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Meta.Model;
+using Hope.Stubs.GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    [Collection("client")]
+    public class AdTests
+    {
+        readonly ClientFixture client;
+
+        public AdTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Logged in behind the anti-addiction check, then into the level.</summary>
+        void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs the test with the game server answering the event operations as given, then restores them.</summary>
+        void WithEvents(Dictionary<short, Reply> replies, Action test)
+        {
+            var saved = replies.Keys.ToDictionary(k => k, k => client.Replies.Events.GetValueOrDefault(k));
+            foreach (var r in replies) client.Replies.Events[r.Key] = r.Value;
+            try { test(); }
+            finally
+            {
+                foreach (var s in saved)
+                    if (s.Value == null) client.Replies.Events.Remove(s.Key);
+                    else client.Replies.Events[s.Key] = s.Value;
+            }
+        }
+
+        Reply Push(params (SubEventCode Code, Dictionary<byte, object> Parameters)[] events)
+        {
+            var reply = new Reply();
+            foreach (var e in events) reply.Events.Add(client.Replies.SubEvent((short)e.Code, e.Parameters));
+            return reply;
+        }
+
+        int Sent(short code) => client.Game.Received.Count(r =>
+            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == code);
+
+        static string LastBubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
+
+        [Fact]
+        public void RewardedAd_WatchedToItsEnd_ClaimsTheRewardAndShowsProgress_AnotherWhilePendingIsRefused()
+        {
+            EnterLevel();
+            int watched = AdFunctionScriptOld.Instance.WatchedCount, claims = Sent(3118);
+            var progress = new Dictionary<byte, object> { [1] = 5, [2] = 1, [3] = 10 };
+            var ad = Push((SubEventCode.福利_加载聚合广告, new Dictionary<byte, object> { [1] = "unit-1" }), (SubEventCode.福利_展示聚合广告, new Dictionary<byte, object>()));
+            WithEvents(new Dictionary<short, Reply> { [3119] = Push((SubEventCode.福利_观看广告进度, progress)), [3122] = ad }, () =>
+            {
+                var view = 视图_浏览广告.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.MaxAmount == 10);
+                Assert.Equal((5, 1), (view.Price, view.FinishAmount));
+
+                progress[2] = 2;
+                client.Replies.Events[3119] = Push((SubEventCode.福利_观看广告进度, progress));
+                view.浏览广告();
+                ClientFixture.Until(() => 视图_浏览广告.HasPendingAward);
+                Assert.Equal("unit-1", PangleManager.UnitId);
+                Assert.Equal(watched + 1, AdFunctionScriptOld.Instance.WatchedCount);
+                view.浏览广告();
+                Assert.Equal("结果验证中，大约需要1-3秒,请稍后,奖励马上发放。", LastBubble);
+
+                ClientFixture.Until(() => view.FinishAmount == 2);
+                Assert.Equal("奖励已发放(谢谢您的支持~)", LastBubble);
+                Assert.False(视图_浏览广告.HasPendingAward);
+                Assert.Equal(claims + 1, Sent(3118));
+            });
+        }
+
+        [Fact]
+        public void AdPrivilege_ListsRewardsAndClaimsOne_TheCrystalLightsTheDock()
+        {
+            EnterLevel();
+            var item = new Dictionary<byte, object> { [(byte)ItemParameter.Id] = 7, [(byte)ItemParameter.Name] = "累充10元", [(byte)ItemParameter.Icon] = "icon", [(byte)ItemParameter.Status] = (byte)TotalPayItemStatus.可领取 };
+            var info = Push((SubEventCode.Addiction_Privilege_Info, new Dictionary<byte, object>
+            {
+                [(byte)ParameterCode.List] = new[] { item }, [(byte)ParameterCode.Param] = 2, [(byte)ParameterCode.Param2] = 5,
+            }), (SubEventCode.Event_TotalPayDiscover, new Dictionary<byte, object> { [1] = (byte)3 }));
+            WithEvents(new Dictionary<short, Reply> { [(short)OperationEventCode.Addiction_Privilege] = info }, () =>
+            {
+                var view = 视图_广告特权.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.ItemList.Count == 1 && view.ShowParticle);
+                Assert.Equal(("累充10元", TotalPayItemStatus.可领取, 2, 5), (view.ItemList[0].Name, view.ItemList[0].Status, view.TodayAmount, view.TotalAmount));
+                Assert.Equal((byte)3, view.奖励倍数);
+                Assert.True(视图_Dock.Instance.显示每日特权粒子);
+
+                view.ItemList[0].ClickCommand.Execute();
+                ClientFixture.Until(() => Sent((short)OperationEventCode.IAP_TotalPay_Take) > 0);
+                Assert.Equal(7, client.Game.Received.Last(r => r.Parameters.TryGetValue((byte)ParameterCode.SubOperationCode, out var c) && Convert.ToInt16(c) == (short)OperationEventCode.IAP_TotalPay_Take).Parameters[1]);
+            });
+        }
+
+        [Fact]
+        public void OfficialAd_CountsDownTenSecondsThenOffersTheReward()
+        {
+            EnterLevel();
+            int claims = Sent((short)OperationEventCode.福利_领取奖励);
+            WithEvents(new Dictionary<short, Reply> { [(short)OperationEventCode.货币_更新] = Push((SubEventCode.福利_弹出官方广告, new Dictionary<byte, object>())) }, () =>
+            {
+                // The server pushes the ad; here it rides on the answer to a request the client sends.
+                NetworkFactory.SendOperationEvent(OperationEventCode.货币_更新);
+                var view = 视图_官方广告.Instance;
+                ClientFixture.Until(() => view.View.IsVisible);
+                Assert.True(view.ShowSecond);
+                Assert.False(view.ShowReceive);
+                ClientFixture.Until(() => view.ShowReceive, 30);
+                Assert.Equal(0, view.Second);
+                Assert.True(Time.time >= 10);
+
+                view.领取奖励();
+                ClientFixture.Until(() => Sent((short)OperationEventCode.福利_领取奖励) == claims + 1);
+                Assert.False(view.View.IsVisible);
+            });
+        }
+    }
+}
