@@ -144,9 +144,12 @@ namespace Hope.Example
             Object<BattleGround>();
             Object<AstarPath>();
             Object<PangleManager>();
+            Object<PayController>();
+            Object<WechatListener>();
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
+            Graph("其他", ("default", new UIView[0]), ("充值", Views("Dock", "视图_充值")));
             Graph("攻城战", ("default", new UIView[0]), ("城池详情", Views("Dock", "视图_攻城战_城池详情")), ("SLG", Views("Dock", "视图_攻城战_SLG")));
         }
 

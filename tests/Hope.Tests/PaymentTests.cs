@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Meta.Model;
+using Hope.Stubs.GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    [Collection("client")]
+    public class PaymentTests
+    {
+        readonly ClientFixture client;
+
+        public PaymentTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Logged in behind the anti-addiction check, then into the level.</summary>
+        void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs the test with the game server answering the event operations as given, then restores them.</summary>
+        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test)
+        {
+            var saved = replies.Keys.ToDictionary(k => k, k => client.Replies.Events.GetValueOrDefault((short)k));
+            foreach (var r in replies) client.Replies.Events[(short)r.Key] = r.Value;
+            try { test(); }
+            finally
+            {
+                foreach (var s in saved)
+                    if (s.Value == null) client.Replies.Events.Remove((short)s.Key);
+                    else client.Replies.Events[(short)s.Key] = s.Value;
+            }
+        }
+
+        Reply Push(SubEventCode code, Dictionary<byte, object> parameters) =>
+            new Reply { Events = { client.Replies.SubEvent((short)code, parameters) } };
+
+        OperationRequest LastSent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
+            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        int Sent(OperationEventCode code) => client.Game.Received.Count(r =>
+            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        [Fact]
+        public void Recharge_OpenedByTheServer_ShowsOffersAndCumulativePay_AnOrderWithNoWalletIsToldSo()
+        {
+            EnterLevel();
+            var basics = Push(SubEventCode.充值_基础数据, new Dictionary<byte, object> { [1] = true, [2] = 0, [3] = 6, [9] = 1 });
+            var award = new Dictionary<byte, object> { [1] = (byte)3, [2] = "累充100元", [3] = new object[0], [4] = (byte)TotalPayItemStatus.可领取 };
+            var cumulative = Push(SubEventCode.充值_发送累充列表, new Dictionary<byte, object> { [1] = new[] { award }, [2] = 12345 });
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.货币_更新] = Push(SubEventCode.打开充值, new Dictionary<byte, object>()),
+                [OperationEventCode.充值_发送商品信息] = basics, [OperationEventCode.充值_累积信息] = cumulative,
+                [OperationEventCode.订单_商品下单] = Push(SubEventCode.订单_商品下单, new Dictionary<byte, object> { [1] = "prepay-1" }),
+            }, () =>
+            {
+                // The server's 打开充值 comes as a push; here it rides on the answer to a request the client sends.
+                NetworkFactory.SendOperationEvent(OperationEventCode.货币_更新);
+                var pay = 视图_充值.Instance;
+                ClientFixture.Until(() => pay.View.IsVisible && pay.HasPendingItem);
+                Assert.Equal((true, false, 2), (pay.ShowB1, pay.ShowB2, pay.PayC2Amount));
+                ClientFixture.Until(() => LastSent(OperationEventCode.限时礼包_购买列表) != null);
+
+                pay.ClickPageTab("累积充值");
+                ClientFixture.Until(() => pay.TotalPayItemList.Count == 1);
+                Assert.Equal((123, "累充100元"), (pay.TotalPay, pay.TotalPayItemList[0].AwardName));
+                pay.TotalPayItemList[0].ClickCommand.Execute();
+                ClientFixture.Until(() => LastSent(OperationEventCode.充值_累充领取) != null);
+                Assert.Equal((byte)3, LastSent(OperationEventCode.充值_累充领取).Parameters[1]);
+
+                // Billing is not rebuilt: the wallet app answers that it did not pay.
+                pay.官方充值("sn-6");
+                ClientFixture.Until(() => TopMessageViewModel.Instance.Message == "未安装支付宝");
+                var order = LastSent(OperationEventCode.订单_商品下单).Parameters;
+                Assert.Equal(("sn-6", 1), (order[1], order[2]));
+            });
+        }
+
+        [Fact]
+        public void WechatPay_OnlyAPaidAnswerAsksForThePurchaseStatus()
+        {
+            EnterLevel();
+            var listener = GameObject.Find("WechatListener").GetComponent<WechatListener>();
+            int asked = Sent(OperationEventCode.GetPurchaseStatus);
+            PayController.Instance.唤起安卓微信支付("prepay-1", "Sign=WXPay", "nonce", "1700000000", "sign");
+
+            // The pay app's answers come from native code; a cancel asks nothing.
+            int marks = Sent(OperationEventCode.货币_更新);
+            listener.OnWxPayResponse("-2");
+            NetworkFactory.SendOperationEvent(OperationEventCode.货币_更新);
+            ClientFixture.Until(() => Sent(OperationEventCode.货币_更新) > marks);
+            Assert.Equal(asked, Sent(OperationEventCode.GetPurchaseStatus));
+
+            listener.OnWxPayResponse("0");
+            ClientFixture.Until(() => Sent(OperationEventCode.GetPurchaseStatus) == asked + 1);
+        }
+    }
+}
