@@ -206,5 +206,39 @@ namespace Hope.Tests
                 Assert.Equal(fid, LastSent(OperationEventCode.SLG_行军队列_元宝加速).Parameters[1]);
             });
         }
+
+        [Fact]
+        public void Search_ACoordinateJumpsTheMapToItsRegion_AResourceSearchSendsItsType_AnUnknownTabSearchesFood()
+        {
+            EnterLevel();
+            var found = new LandVector(23, 9);
+            var outside = Push((SubEventCode.SLG_城外信息, new Dictionary<byte, object>
+            {
+                [1] = found.Region, [2] = new[] { Land(found, new ObjectId("650000000000000000000002"), SLGResourceType.木材, "乙") }, [3] = true,
+            }));
+            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_城外_搜索坐标] = outside }, () =>
+            {
+                var slg = OpenSlg();
+                var search = 视图_SLG_搜索坐标.Instance;
+                search.View.Show();
+                Assert.False(视图_攻城战_SLG.EnableDrag);
+                search.TargetX = 23;
+                search.TargetY = 9;
+                search.搜索坐标();
+                ClientFixture.Until(() => !search.View.IsVisible && slg.CityList.Any(t => t.Lv == found && t.MasterName == "乙"));
+                Assert.Equal(found, (LandVector)LastSent(OperationEventCode.SLG_城外_搜索坐标).Parameters[1]);
+                Assert.Equal(found.Region, slg.CurrentLandRegion);
+                Assert.True(视图_攻城战_SLG.EnableDrag);
+
+                var resource = 视图_SLG_搜索资源.Instance;
+                resource.View.Show();
+                resource.ClickPageTab("木材");
+                resource.搜索资源();
+                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_城外_搜索资源) != null);
+                Assert.Equal((byte)SLGResourceType.木材, LastSent(OperationEventCode.SLG_城外_搜索资源).Parameters[1]);
+                resource.ClickPageTab("no such tab");
+                Assert.Equal(SLGResourceType.Food, resource.ResourceType);
+            });
+        }
     }
 }
