@@ -240,5 +240,67 @@ namespace Hope.Tests
                 Assert.Equal(SLGResourceType.Food, resource.ResourceType);
             });
         }
+
+        static Dictionary<byte, object> Building(SLGWorkingStatus status) =>
+            NetworkDataContract<BuildingInfo>.Serialize(new BuildingInfo { BuildingId = 1, Level = 1, WorkingStatus = status });
+
+        [Fact]
+        public void Building_ARowOpensItsDetail_UpgradeShowsWhatItNeeds_ABusyBuildingCantUpgrade()
+        {
+            EnterLevel();
+            if (!MetaTable<SLGBuildingObject>.ItemList.Any(b => b.BuildingId == 1 && b.Level == 2))
+                MetaTable<SLGBuildingObject>.ItemList.Add(new SLGBuildingObject { Id = 2, BuildingId = 1, Level = 2, Name = "兵营", RequireWood = 200, RequireGrain = 500, RequireBuildingLevel = 1, Duration = 60 });
+            var needs = Push((SubEventCode.SLG_建筑物升级需求, Building(SLGWorkingStatus.空闲)));
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_建筑物_位置] = Push((SubEventCode.SLG_BuildingDetail, Building(SLGWorkingStatus.空闲))),
+                [OperationEventCode.SLG_BuildingUpgrade] = needs,
+            }, () =>
+            {
+                OpenSlg().BuildingList[0].ClickCommand.Execute();
+                var detail = 视图_SLG_建筑物详情.Instance;
+                ClientFixture.Until(() => detail.View.IsVisible);
+                Assert.Equal(("兵营", 2), (detail.BuildingName, (int)detail.NextLevel));
+
+                detail.升级建筑物();
+                var upgrade = 视图_SLG_建筑物升级.Instance;
+                ClientFixture.Until(() => upgrade.View.IsVisible && !detail.View.IsVisible);
+                // The town's 300 wood meets the 200 asked; no grain was counted against the 500.
+                Assert.Equal(new[] { ("Lv.1/Lv.1", true), ("300/200", true), ("0/500", false) }, upgrade.ResourceList.Select(r => (r.Content, r.IsMeet)));
+                upgrade.正常升级();
+                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_建筑物升级) != null && !upgrade.View.IsVisible);
+                Assert.Equal((byte)1, LastSent(OperationEventCode.SLG_建筑物升级).Parameters[1]);
+
+                client.Replies.Events[(short)OperationEventCode.SLG_BuildingUpgrade] = Push((SubEventCode.SLG_建筑物升级需求, Building(SLGWorkingStatus.升级中)));
+                detail.View.Show();
+                detail.升级建筑物();
+                ClientFixture.Until(() => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content == "该建筑物不可升级");
+            });
+        }
+
+        [Fact]
+        public void Reports_TheBattleListOpensAReportsDetail()
+        {
+            EnterLevel();
+            var id = new ObjectId("650000000000000000000041");
+            var brief = NetworkDataContract<SLGFormationLogInfo>.Serialize(new SLGFormationLogInfo { Id = id, Title = "攻打(13,7)", Win = true, LandVector = new LandVector(13, 7), CreatedAt = DateTime.Now });
+            var side = NetworkDataContract<SLGBattleLogItemInfo>.Serialize(new SLGBattleLogItemInfo { OwnerName = "Hero", SoldierEliminateAmount = 120 });
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.SLG_FormationReport] = Push((SubEventCode.SLG_FormationReportList, new Dictionary<byte, object> { [1] = (byte)FormationAction.Battle, [2] = new[] { brief } })),
+                [OperationEventCode.SLG_FormationReportById] = Push((SubEventCode.SLG_FormationReportDetail, new Dictionary<byte, object> { [1] = brief, [2] = side, [3] = side, [6] = id })),
+            }, () =>
+            {
+                var list = 视图_SLG_战报列表.Instance;
+                list.View.Show();
+                ClientFixture.Until(() => list.战斗报告.Count == 1);
+                Assert.Equal((byte)FormationAction.Battle, LastSent(OperationEventCode.SLG_FormationReport).Parameters[1]);
+                list.战斗报告[0].ClickCommand.Execute();
+                var detail = 视图_SLG_战报详情.Instance;
+                ClientFixture.Until(() => detail.View.IsVisible);
+                Assert.Equal(("攻打(13,7)", true, "Hero", 120), (detail.BriefVm.Title, detail.HasBattle, detail.AttackerVm.OwnerName, detail.AttackerVm.SoldierEliminateAmount));
+                Assert.Equal(id, LastSent(OperationEventCode.SLG_FormationReportById).Parameters[1]);
+            });
+        }
     }
 }
