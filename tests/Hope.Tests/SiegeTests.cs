@@ -238,5 +238,73 @@ namespace Hope.Tests
             ClientFixture.Until(() => 视图_攻城战_进攻据点.Instance.Title == "据点");
             Assert.Equal("明日开战", 视图_攻城战_进攻据点.Instance.Content);
         }
+
+        [Fact]
+        public void ImperialCity_AttackWithChosenHeroes_Rally_MyTroopsAndReports_NoHeroChosenIsRefused()
+        {
+            EnterLevel();
+            if (!MetaTable<AnimalObject>.ItemList.Any(a => a.Id == 401))
+                MetaTable<AnimalObject>.ItemList.Add(new AnimalObject { Id = 401, AnimalName = "关羽", PrefabModel = MetaTable<ModelObject>.ItemList[0] });
+            var hero = new ObjectId("650000000000000000000051");
+            var heroes = Push(SubEventCode.皇城争夺战_可用武将列表, new Dictionary<byte, object>
+            {
+                [1] = new[] { NetworkDataContract<KingBattleAnimalContract>.Serialize(new KingBattleAnimalContract { Id = hero, AnimalType = 401, Name = "关羽", Star = 3, Power = 900 }) },
+            });
+            var troops = Push(SubEventCode.皇城争夺战_我的部队_全量刷新, new Dictionary<byte, object>
+            {
+                [1] = new[] { NetworkDataContract<KingBattleMarchContract>.Serialize(new KingBattleMarchContract { Id = hero, OwnerName = "Hero", FactionName = "蜀", AnimalAmount = 1, Second = 30 }) },
+            });
+            var reports = Push(SubEventCode.皇城争夺战_战报列表, new Dictionary<byte, object>
+            {
+                [1] = new[] { NetworkDataContract<KingBattleLogContract>.Serialize(new KingBattleLogContract { BattleId = hero, BlueFactionName = "魏", RedFactionName = "蜀" }) },
+            });
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.皇城武将_余留武将列表] = heroes, [OperationEventCode.皇城信息_我的部队] = troops, [OperationEventCode.皇城信息_战报列表] = reports,
+            }, () =>
+            {
+                var city = 视图_皇城争夺战.Instance;
+                city.View.Show();
+                city.点击发起进攻按钮();
+                ClientFixture.Until(() => city.AnimalList.Count == 1 && city.显示我的武将);
+                city.确认发起进攻();
+                Assert.Equal("请选择至少一个武将", LastBubble);
+                Assert.False(city.显示我的武将);
+
+                city.点击发起进攻按钮();
+                ClientFixture.Until(() => city.AnimalList.Count == 1 && city.显示我的武将);
+                city.AnimalList[0].SelectCommand.Execute();
+                city.确认发起进攻();
+                city.点击发起集结按钮();
+                city.点击取消集结按钮();
+                ClientFixture.Until(() => LastSent(OperationEventCode.帮派集结_撤销集结) != null && LastSent(OperationEventCode.帮派集结_发起集结) != null);
+                Assert.Equal(new[] { hero }, (ObjectId[])LastSent(OperationEventCode.皇城信息_发起进攻).Parameters[1]);
+
+                city.ClickPageTab("我的");
+                ClientFixture.Until(() => city.我的部队.Count == 1);
+                Assert.Equal(("Hero", "蜀"), (city.我的部队[0].LeaderName, city.我的部队[0].FactionName));
+                city.ClickPageTab("战报");
+                ClientFixture.Until(() => city.战报列表.Count == 1);
+                Assert.Equal(("魏", "蜀"), (city.战报列表[0].BlueFactionName, city.战报列表[0].RedFactionName));
+            });
+        }
+
+        [Fact]
+        public void PalaceChallengeInput_SendsThePlayerAndGold_ANegativeAmountStaysOpen()
+        {
+            EnterLevel();
+            var input = 视图_皇宫挑战输入框.Instance;
+            视图_皇宫挑战输入框.Show();
+            ClientFixture.Until(() => input.View.IsVisible && input.SubmitCommand != null);
+            input.PlayerId = 12;
+            input.GoldAmount = -1;
+            input.SubmitCommand.Execute();
+            Assert.True(input.View.IsVisible);
+            input.GoldAmount = 500;
+            input.SubmitCommand.Execute();
+            ClientFixture.Until(() => LastSent(OperationEventCode.GM_皇宫挑战) != null && !input.View.IsVisible);
+            var sent = LastSent(OperationEventCode.GM_皇宫挑战).Parameters;
+            Assert.Equal((12, 500), (sent[1], sent[2]));
+        }
     }
 }
