@@ -49,6 +49,8 @@ namespace Hope.Example
             if (persistentDataPath != null) EngineHost.PersistentDataPath = persistentDataPath;
             LocalSettings = Asset<LocalGameSettings>("LocalGameSettings.json");
             Settings = Asset<GameSettings>("GameSettings.json");
+            AdFunctionScriptOld.RewardAdWatched -= AdWatched;
+            AdFunctionScriptOld.RewardAdWatched += AdWatched;
             EngineHost.RegisterScene("Level0", 0, Level0);
             EngineHost.RegisterScene(Settings.HomeSceneName, 1, HomeScene);
             EngineHost.RegisterScene(Settings.CreateCharacterSceneName, 2, CreateCharacterScene);
@@ -60,6 +62,14 @@ namespace Hope.Example
                 typeof(TopMessageViewModel), typeof(视图_冒泡消息), typeof(LevelLoadingScreen) };
             foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => IsView(t) && !earlier.Contains(t)))
                 EngineHost.RegisterPrefab(type.Name, go => View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go), Settings.Level3_UI_Label);
+        }
+
+        /// <summary>The ad SDK's callbacks, as the scene hands them to the views: a rewarded ad watched to its end, then closed.</summary>
+        static void AdWatched(string rid)
+        {
+            视图_浏览广告.OnVideoComplete();
+            视图_浏览广告.OnAdClosed();
+            if (视图_广告特权.Instance != null) 视图_广告特权.Instance.OnVideoComplete(rid);
         }
 
         static bool IsView(Type t)
@@ -133,9 +143,14 @@ namespace Hope.Example
             Object<BattleManager>();
             Object<BattleGround>();
             Object<AstarPath>();
+            Object<PangleManager>();
+            Object<PayController>();
+            Object<WechatListener>();
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
+            Graph("其他", ("default", new UIView[0]), ("充值", Views("Dock", "视图_充值")));
+            Graph("攻城战", ("default", new UIView[0]), ("城池详情", Views("Dock", "视图_攻城战_城池详情")), ("SLG", Views("Dock", "视图_攻城战_SLG")));
         }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>
@@ -208,7 +223,9 @@ namespace Hope.Example
                     else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Child(component, field.Name).gameObject);
                     else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
                         field.SetValue(component, Activator.CreateInstance(field.FieldType));
-                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly)
+                    // A graph is a scene's own asset, named by the host: a field for one is left to the code that looks it up.
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly
+                             && field.FieldType != typeof(GraphController))
                     {
                         var child = Child(component, field.Name);
                         field.SetValue(component, field.FieldType == typeof(Transform) ? child : child.gameObject.AddComponent(field.FieldType));
