@@ -41,6 +41,7 @@ namespace Hope.Tests
         public void Start(Action prefs = null)
         {
             EngineHost.AssetFolder = assets;
+            Game.Received.Clear();
             Host.Setup(Path.Combine(assets, "prefs-" + Guid.NewGuid().ToString("N")));
             视图_服务器列表.SelectedServer = null;
             prefs?.Invoke();
