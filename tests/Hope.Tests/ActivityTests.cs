@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
+using Hope.Common.Model;
+using Hope.Stubs.GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>Setup shared by the activity and ranking tests: a client in the level, and event replies.</summary>
+    static class InLevel
+    {
+        /// <summary>Logged in with one character, past the anti-addiction check, in the level scene.</summary>
+        public static void Enter(ClientFixture client)
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs the test with the game server answering the event operation as given, then restores its reply.</summary>
+        public static void With(ClientFixture client, Dictionary<short, Reply> replies, Action test)
+        {
+            var saved = replies.Keys.ToDictionary(k => k, k => client.Replies.Events.GetValueOrDefault(k));
+            foreach (var r in replies) client.Replies.Events[r.Key] = r.Value;
+            try { test(); }
+            finally
+            {
+                foreach (var s in saved)
+                    if (s.Value == null) client.Replies.Events.Remove(s.Key); else client.Replies.Events[s.Key] = s.Value;
+            }
+        }
+
+        /// <summary>A reply pushing one sub-event.</summary>
+        public static Reply Push(ClientFixture client, short code, Dictionary<byte, object> parameters) =>
+            new Reply { Events = { client.Replies.SubEvent(code, parameters) } };
+
+        /// <summary>A reply pushing the server's message pop-up (EventCode.Event34).</summary>
+        public static Reply Pop(string text) =>
+            new Reply { Events = { new EventData { Code = (byte)EventCode.Event34, Parameters = new Dictionary<byte, object> { { 1, text } } } } };
+
+        /// <summary>The last event operation with this sub-code the client sent, waiting for it.</summary>
+        public static OperationRequest Sent(ClientFixture client, short code)
+        {
+            Func<OperationRequest> last = () => client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
+                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == code);
+            ClientFixture.Until(() => last() != null);
+            return last();
+        }
+
+        /// <summary>Number of event operations with this sub-code sent so far.</summary>
+        public static int Count(ClientFixture client, short code) =>
+            client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == code);
+
+        /// <summary>A prop row as the 道具 table would load it.</summary>
+        public static void Prop(short id, string name)
+        {
+            if (MetaTable<PropObject>.ItemList.All(p => p.Id != id))
+                MetaTable<PropObject>.Insert(new PropObject { Id = id, Name = name, Icon = name + ".png" });
+        }
+
+        public static string LastBubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
+    }
+
+    [Collection("client")]
+    public class ActivityTests
+    {
+        readonly ClientFixture client;
+
+        public ActivityTests(ClientFixture client) => this.client = client;
+
+        static Dictionary<byte, object> Activity(byte type, string name) => new Dictionary<byte, object>
+        {
+            { 1, type }, { 2, "每日" }, { 3, "双倍" }, { 4, true }, { 6, name }, { 7, name + ".png" }, { 8, "打怪得经验" },
+        };
+
+        [Fact]
+        public void DailyActivities_ShowListsThemGoesToOneAndClaimsAReachedLivenessTier()
+        {
+            var list = new Dictionary<byte, object>
+            {
+                { 1, new[] { Activity(3, "讨伐"), Activity(250, "新活动") } }, { 2, (byte)75 }, { 81, true }, { 86, (short)4 },
+            };
+            InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
+            {
+                InLevel.Enter(client);
+                视图_活动.Instance.View.Show();
+                ClientFixture.Until(() => 视图_活动.Instance.ItemList.Count == 2);
+                var vm = 视图_活动.Instance;
+                Assert.Equal(new[] { "讨伐", "新活动" }, vm.ItemList.Select(i => i.Name));
+                Assert.Equal("每日", vm.ItemList[0].Tag1);
+                Assert.Equal(0.5f, vm.ActivityProgress);
+                Assert.Equal((short)4, vm.ActiveDayAmount);
+                // 75 reaches tiers 1 and 2; tier 1 was already claimed.
+                Assert.Equal(视图_活动.AwardCode.已领取, vm.Reward1Status);
+                Assert.Equal(视图_活动.AwardCode.可领取, vm.Reward2Status);
+                Assert.Equal(视图_活动.AwardCode.未满足, vm.Reward3Status);
+
+                vm.ItemList[0].ClickCommand.Execute();
+                Assert.Equal((byte)3, InLevel.Sent(client, 2703).Parameters[1]);
+                vm.Reward2Click.Execute();
+                Assert.Equal((byte)2, InLevel.Sent(client, 2702).Parameters[1]);
+
+                // An activity the client's table lacks has no detail to show.
+                vm.ItemList[1].ShowDetailCommand.Execute();
+                Assert.Equal("客户端版本过低,无法查看", InLevel.LastBubble);
+            });
+        }
+
+        [Fact]
+        public void DailyCheckIn_ShowListsTheDaysAndClaimsTodayOrMakesUpAMissedDay()
+        {
+            InLevel.Prop(9001, "铜钱");
+            Dictionary<byte, object> Day(byte day, DailyCheckinStatus status) =>
+                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)9001 }, { 4, 100 * day } };
+            var days = new Dictionary<byte, object>
+            {
+                { 1, new[] { Day(1, DailyCheckinStatus.已签到), Day(2, DailyCheckinStatus.已漏签), Day(3, DailyCheckinStatus.可领取), Day(4, DailyCheckinStatus.不可用) } },
+                { 2, (byte)1 },
+            };
+            var code = (short)OperationEventCode.福利_签到_奖励列表;
+            InLevel.With(client, new Dictionary<short, Reply> { [code] = InLevel.Push(client, code, days) }, () =>
+            {
+                InLevel.Enter(client);
+                视图_每日签到.Instance.View.Show();
+                ClientFixture.Until(() => 视图_每日签到.Instance.ViewModelList.Count == 4);
+                var vm = 视图_每日签到.Instance;
+                Assert.Equal((byte)1, vm.CheckinAmount);
+                Assert.Equal(300, vm.ViewModelList[2].Amount);
+                Assert.Equal("铜钱.png", vm.ViewModelList[2].Sprite);
+
+                vm.ViewModelList[2].ClickCommand.Execute();
+                Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.福利_签到_领取).Parameters[1]);
+                vm.ViewModelList[1].ClickCommand.Execute();
+                Assert.Equal((byte)2, InLevel.Sent(client, (short)OperationEventCode.福利_签到_金条补签).Parameters[1]);
+                // A signed or unavailable day sends nothing.
+                int sent = client.Game.Received.Count;
+                vm.ViewModelList[0].ClickCommand.Execute();
+                vm.ViewModelList[3].ClickCommand.Execute();
+                Assert.Equal(sent, client.Game.Received.Count);
+            });
+        }
+
+        [Fact]
+        public void GiftCode_SubmitSendsTheTypedCodeAndShowsTheServersAnswer()
+        {
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.礼包码兑换] = InLevel.Pop("兑换成功") }, () =>
+            {
+                InLevel.Enter(client);
+                视图_礼包码.Instance.View.Show();
+                视图_礼包码.Instance.RefCode = "HOPE2026";
+                视图_礼包码.Instance.SubmitCommand.Execute();
+                Assert.Equal("HOPE2026", InLevel.Sent(client, (short)OperationEventCode.礼包码兑换).Parameters[1]);
+                ClientFixture.Until(() => InLevel.LastBubble == "兑换成功");
+            });
+        }
+    }
+}
