@@ -19,6 +19,7 @@ namespace Hope.Tests
         /// <summary>Logged in with one character, past the anti-addiction check, in the level scene.</summary>
         public static void Enter(ClientFixture client)
         {
+            client.Game.Received.Clear(); // a request read later is this test's own
             var (account, token) = client.Account();
             client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
             TaptapManager.IsChinaVerify = true;
@@ -161,6 +162,100 @@ namespace Hope.Tests
                 视图_礼包码.Instance.SubmitCommand.Execute();
                 Assert.Equal("HOPE2026", InLevel.Sent(client, (short)OperationEventCode.礼包码兑换).Parameters[1]);
                 ClientFixture.Until(() => InLevel.LastBubble == "兑换成功");
+            });
+        }
+
+        static Reply Lottery(ClientFixture client, short code, int lotteryId) => InLevel.Push(client, code, new Dictionary<byte, object>
+        {
+            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 9002, V = 5 } } }, { 3, new object[0] },
+        });
+
+        /// <summary>The lottery view shown with a ten-slot wheel (ids 101..110) and a log of two wins.</summary>
+        void ShowWheel()
+        {
+            InLevel.Prop(9002, "元宝");
+            InLevel.Enter(client);
+            视图_福利抽奖.Instance.View.Show();
+            ClientFixture.Until(() => 视图_福利抽奖.Instance.LotteryItemList.Count == 10 && 视图_福利抽奖.Instance.LogList.Count == 2);
+        }
+
+        Dictionary<short, Reply> WheelReplies(int wonId) => new Dictionary<short, Reply>
+        {
+            [(short)OperationEventCode.福利_抽奖_奖品列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_奖品列表, new Dictionary<byte, object>
+            {
+                { 1, 20 }, { 2, 3 }, { 5, true },
+                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)9002 } }).ToArray() },
+            }),
+            [(short)OperationEventCode.福利_抽奖_中奖记录] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录,
+                new Dictionary<byte, object> { { 1, new[] { "甲抽中元宝", "乙抽中元宝" } } }),
+            [(short)OperationEventCode.福利_抽奖] = Lottery(client, (short)SubEventCode.福利_抽奖, wonId),
+            [(short)OperationEventCode.福利_抽奖_十连抽] = Lottery(client, (short)SubEventCode.福利_抽奖_十连抽, wonId),
+        };
+
+        [Fact]
+        public void Lottery_ADrawTurnsTheWheelToThePrizeWonAndShowsIt()
+        {
+            InLevel.With(client, WheelReplies(104), () =>
+            {
+                ShowWheel();
+                var vm = 视图_福利抽奖.Instance;
+                Assert.Equal(20, vm.Price);
+                Assert.True(vm.Free);
+                Assert.Equal("元宝", vm.LotteryItemList[0].Name);
+                Assert.Equal("乙抽中元宝", vm.LogList[0].Log);
+
+                vm.BuySingleCommand.Execute();
+                Assert.Equal(false, InLevel.Sent(client, (short)OperationEventCode.福利_抽奖).Parameters[1]);
+                ClientFixture.Until(() => vm.LotteryItemList[3].Selected && 视图_获得道具提示.Instance.View.IsVisible);
+                Assert.Equal(5, 视图_获得道具提示.Instance.ViewModelList.Single().Amount);
+                Assert.Single(vm.LotteryItemList, i => i.Selected);
+            });
+        }
+
+        [Fact]
+        public void Lottery_TenDrawsWithAutoBuyAndNoSecondDrawWhileTheWheelTurns()
+        {
+            InLevel.With(client, WheelReplies(104), () =>
+            {
+                ShowWheel();
+                var vm = 视图_福利抽奖.Instance;
+                int singles = InLevel.Count(client, (short)OperationEventCode.福利_抽奖);
+                int tens = InLevel.Count(client, (short)OperationEventCode.福利_抽奖_十连抽);
+                vm.AutoBuyCommand.Execute();
+                vm.BuyTenCommand.Execute();
+                Assert.Equal(true, InLevel.Sent(client, (short)OperationEventCode.福利_抽奖_十连抽).Parameters[1]);
+                ClientFixture.Until(() => vm.LotteryItemList.Any(i => i.Selected));
+                vm.BuySingleCommand.Execute();
+                vm.BuyTenCommand.Execute();
+                ClientFixture.Until(() => vm.LotteryItemList[3].Selected);
+                Assert.Equal(singles, InLevel.Count(client, (short)OperationEventCode.福利_抽奖));
+                Assert.Equal(tens + 1, InLevel.Count(client, (short)OperationEventCode.福利_抽奖_十连抽));
+            });
+        }
+
+        [Fact]
+        public void Lottery_AWinPushedLaterGoesOnTopOfTheLogAndACumulativeRewardIsClaimed()
+        {
+            var replies = WheelReplies(104);
+            replies[(short)OperationEventCode.福利_抽奖_累充列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_累充列表, new Dictionary<byte, object>
+            {
+                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 9002, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
+                { 2, 120 },
+            });
+            replies[(short)OperationEventCode.福利_抽奖_累充领取] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录_添加,
+                new Dictionary<byte, object> { { 1, "丙抽中元宝" } });
+            InLevel.With(client, replies, () =>
+            {
+                ShowWheel();
+                var vm = 视图_福利抽奖.Instance;
+                vm.查看累充();
+                ClientFixture.Until(() => vm.TotalPayItemList.Count == 1);
+                Assert.Equal(120, vm.TotalPay);
+                Assert.Equal(50, vm.TotalPayItemList[0].PropList.Single().Amount);
+                vm.TotalPayItemList[0].ClickCommand.Execute();
+                Assert.Equal((byte)2, InLevel.Sent(client, (short)OperationEventCode.福利_抽奖_累充领取).Parameters[1]);
+                ClientFixture.Until(() => vm.LogList.Count == 3);
+                Assert.Equal(new[] { "丙抽中元宝", "乙抽中元宝", "甲抽中元宝" }, vm.LogList.Select(l => l.Log));
             });
         }
     }
