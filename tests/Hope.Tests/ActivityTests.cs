@@ -258,5 +258,43 @@ namespace Hope.Tests
                 Assert.Equal(new[] { "丙抽中元宝", "乙抽中元宝", "甲抽中元宝" }, vm.LogList.Select(l => l.Log));
             });
         }
+
+        [Fact]
+        public void LevelGiftPacks_ShowListsThePacksWithTheRemindedOneRingedAndClaimsOne()
+        {
+            InLevel.Prop(9001, "铜钱");
+            Dictionary<byte, object> Pack(short id, string name, bool received) => new Dictionary<byte, object>
+            {
+                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 9001, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
+            };
+            var list = new Reply { Events =
+            {
+                client.Replies.SubEvent((short)SubEventCode.D_等级礼包_礼包提醒_3435, new Dictionary<byte, object> { { 1, (short)20 } }),
+                client.Replies.SubEvent((short)SubEventCode.C_等级礼包_礼包列表_3428, new Dictionary<byte, object>
+                    { { 1, new[] { Pack(10, "10级礼包", true), Pack(20, "20级礼包", false) } } }),
+            } };
+            var replies = new Dictionary<short, Reply>
+            {
+                [(short)OperationEventCode.C_等级礼包_礼包列表_3428] = list,
+                [(short)OperationEventCode.C_等级礼包_领取礼包_3429] = InLevel.Push(client, (short)SubEventCode.C_等级礼包_领取礼包_3429,
+                    new Dictionary<byte, object> { { 1, (short)20 } }),
+            };
+            InLevel.With(client, replies, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_等级礼包.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.ViewModelList.Count == 2);
+                Assert.Equal(new[] { true, false }, vm.ViewModelList.Select(p => p.Received));
+                Assert.Equal(new[] { false, true }, vm.ViewModelList.Select(p => p.ShowRedRing));
+                // Only props the client's table knows are shown.
+                Assert.Equal(1000, vm.ViewModelList[1].PropList.Single().Amount);
+
+                vm.ViewModelList[1].ClickCommand.Execute();
+                Assert.False(vm.ViewModelList[1].ShowRedRing);
+                Assert.Equal((short)20, InLevel.Sent(client, (short)OperationEventCode.C_等级礼包_领取礼包_3429).Parameters[1]);
+                ClientFixture.Until(() => vm.ViewModelList[1].Received);
+            });
+        }
     }
 }
