@@ -296,5 +296,115 @@ namespace Hope.Tests
                 ClientFixture.Until(() => vm.ViewModelList[1].Received);
             });
         }
+
+        [Fact]
+        public void Funds_TheWelfareAndGrowthFundsListTheirRowsAndSendClaimsAndPurchasesToTheGameServer()
+        {
+            Dictionary<byte, object> Level(int level, int crystal, TotalPayItemStatus status) =>
+                new Dictionary<byte, object> { { 1, level }, { 2, crystal }, { 3, (byte)status } };
+            Dictionary<byte, object> Fund(byte id, string name) => new Dictionary<byte, object>
+                { { 1, id }, { 2, 1000 }, { 3, 10 }, { 4, 40 }, { 5, 1200 }, { 6, 20 }, { 7, 80 }, { 8, 200 }, { 9, name } };
+            var replies = new Dictionary<short, Reply>
+            {
+                [(short)OperationEventCode.LevelUpAward] = InLevel.Push(client, (short)SubEventCode.LevelUpAward, new Dictionary<byte, object>
+                    { { 1, true }, { 2, 3 }, { 3, new[] { Level(30, 100, TotalPayItemStatus.可领取), Level(40, 200, TotalPayItemStatus.未达到) } } }),
+                [(short)OperationEventCode.福利_成长基金_全部信息] = InLevel.Push(client, (short)SubEventCode.福利_成长基金_全部信息,
+                    new Dictionary<byte, object> { { 1, new[] { Fund(1, "月基金"), Fund(2, "季基金") } } }),
+            };
+            InLevel.With(client, replies, () =>
+            {
+                InLevel.Enter(client);
+                var welfare = 视图_福利基金.Instance;
+                welfare.View.Show();
+                ClientFixture.Until(() => welfare.ItemList.Count == 2);
+                Assert.True(welfare.IsFundActive);
+                Assert.Equal(3, welfare.RemainAmount);
+                Assert.Equal((100, TotalPayItemStatus.可领取), (welfare.ItemList[0].Crystal, welfare.ItemList[0].Status));
+                welfare.ItemList[0].ClickCommand.Execute();
+                Assert.Equal(30, InLevel.Sent(client, (short)OperationEventCode.领取福利基金).Parameters[1]);
+                welfare.购买基金();
+                InLevel.Sent(client, (short)OperationEventCode.购买基金);
+
+                var growth = 视图_成长基金.Instance;
+                growth.View.Show();
+                ClientFixture.Until(() => growth.ItemList.Count == 2);
+                Assert.Equal("季基金", growth.ItemList[1].FundName);
+                Assert.Equal(200, growth.ItemList[0].MonthReturn); // the month's return less the price
+                growth.ItemList[1].BuyCommand.Execute();
+                Assert.Equal((byte)2, InLevel.Sent(client, (short)OperationEventCode.福利_成长基金_购买).Parameters[1]);
+                growth.一键领取收益();
+                InLevel.Sent(client, (short)OperationEventCode.福利_成长基金_一键领取);
+            });
+        }
+
+        [Fact]
+        public void MonthCard_ShowsItsStatusWithTheCurrentStageMarkedAndSendsClaimAndPurchase()
+        {
+            Dictionary<byte, object> Stage(byte id, string name) =>
+                new Dictionary<byte, object> { { 1, id }, { 2, name }, { 3, name + "奖励" }, { 4, 100 * id } };
+            var status = new Dictionary<byte, object>
+            {
+                { 1, (byte)2 }, { 2, 150 }, { 3, new DateTime(2027, 1, 31) }, { 4, true }, { 5, false },
+                { 6, new[] { Stage(1, "青铜"), Stage(2, "白银") } },
+            };
+            var replies = new Dictionary<short, Reply>
+            {
+                [(short)OperationEventCode.福利_月卡状态] = InLevel.Push(client, (short)SubEventCode.福利_月卡状态, status),
+            };
+            InLevel.With(client, replies, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_超级月卡.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.MonthItemList.Count == 2);
+                Assert.Equal(HeroManager.PlayerId, vm.PlayerId);
+                Assert.Equal("2027-01-31", vm.ExpireAt);
+                Assert.True(vm.IsActive);
+                Assert.False(vm.IsReceived);
+                Assert.Equal(new[] { Color.white, Color.green }, vm.MonthItemList.Select(m => m.Color));
+                vm.ReceiveCommand.Execute();
+                InLevel.Sent(client, (short)OperationEventCode.月卡领取);
+                vm.购买月卡("month");
+                InLevel.Sent(client, (short)OperationEventCode.月卡购买);
+            });
+        }
+
+        [Fact]
+        public void Achievements_ShowListsTheRecentOnesAndAClaimUpdatesTheRowAndPoints()
+        {
+            Dictionary<byte, object> Ach(int id, byte type, int mine, int target) => new Dictionary<byte, object>
+                { { 1, id }, { 2, type }, { 3, "击败" + target + "个敌人" }, { 4, mine }, { 5, target }, { 6, false } };
+            var claimed = new Reply { Events =
+            {
+                client.Replies.SubEvent((short)SubEventCode.成就_添加, new Dictionary<byte, object>
+                    { { 1, 12 }, { 2, "击败200个敌人" }, { 3, 100 }, { 4, 200 }, { 5, false }, { 6, (byte)1 } }),
+                client.Replies.SubEvent((short)SubEventCode.成就_删除, new Dictionary<byte, object> { { 1, 21 } }),
+                client.Replies.SubEvent((short)SubEventCode.成就_更新积分, new Dictionary<byte, object> { { 1, 60 } }),
+            } };
+            var replies = new Dictionary<short, Reply>
+            {
+                [(short)OperationEventCode.成就_最近成就] = InLevel.Push(client, (short)SubEventCode.成就_最近成就,
+                    new Dictionary<byte, object> { { 1, new[] { Ach(11, 1, 100, 100), Ach(21, 2, 3, 10) } }, { 2, 50 } }),
+                [(short)OperationEventCode.成就_领取] = claimed,
+            };
+            InLevel.With(client, replies, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_成就面板.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.ItemList.Count == 2);
+                Assert.Equal(50, vm.Score);
+                Assert.Equal(new[] { true, false }, vm.ItemList.Select(a => a.Achieved));
+                Assert.Equal(Color.green, vm.ItemList[0].Color);
+
+                vm.ItemList[1].CheckCommand.Execute();
+                Assert.Equal(21, InLevel.Sent(client, (short)OperationEventCode.成就_查询详情).Parameters[1]);
+                vm.ItemList[0].ReceiveCommand.Execute();
+                Assert.Equal(11, InLevel.Sent(client, (short)OperationEventCode.成就_领取).Parameters[1]);
+                // The next achievement of the same type takes the claimed one's row; the other is dropped.
+                ClientFixture.Until(() => vm.Score == 60);
+                Assert.Equal((12, "击败200个敌人", false), (vm.ItemList.Single().Id, vm.ItemList[0].Desc, vm.ItemList[0].Achieved));
+            });
+        }
     }
 }
