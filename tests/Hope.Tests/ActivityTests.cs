@@ -9,6 +9,7 @@ using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using Hope.Stubs.GameServer;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Hope.Tests
@@ -404,6 +405,60 @@ namespace Hope.Tests
                 // The next achievement of the same type takes the claimed one's row; the other is dropped.
                 ClientFixture.Until(() => vm.Score == 60);
                 Assert.Equal((12, "击败200个敌人", false), (vm.ItemList.Single().Id, vm.ItemList[0].Desc, vm.ItemList[0].Achieved));
+            });
+        }
+
+        /// <summary>A button of a prefab holding the component T, set up by set before it wakes.</summary>
+        static Button Button<T>(Action<T> set) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            var button = go.AddComponent<Button>();
+            set(go.AddComponent<T>());
+            go.SetActive(true);
+            return button;
+        }
+
+        [Fact]
+        public void RedDotsHelpAndInfo_ADotHidesOnceClickedTodayTheDockLightsWhatTheServerFlagsAndHelpOpensOnItsTopic()
+        {
+            foreach (var (id, category, title) in new[] { (9101, "新手", "移动"), (9102, "战斗", "布阵"), (9103, "战斗", "技能") })
+                if (MetaTable<HelpItemObject>.ItemList.All(h => h.Id != id))
+                    MetaTable<HelpItemObject>.Insert(new HelpItemObject { Id = id, Category = category, Title = title, Content = title + "说明" });
+            var clicked = new Reply { Events =
+            {
+                client.Replies.SubEvent((short)SubEventCode.红点_今日已点击列表, new Dictionary<byte, object> { { 1, new[] { (byte)RedAlertType.打开超级月卡 } } }),
+                client.Replies.SubEvent((short)SubEventCode.Sub_红点_福利按钮, new Dictionary<byte, object>()),
+            } };
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.玩家点击了红点] = clicked }, () =>
+            {
+                InLevel.Enter(client);
+                var dot = new GameObject("红点");
+                var redDot = Button<红点控制器>(c =>
+                {
+                    c.Target = dot;
+                    c.AlertType = RedAlertType.打开超级月卡;
+                    c.AlertTypeList = new List<RedAlertType> { RedAlertType.打开超级月卡 };
+                });
+                Assert.True(dot.activeSelf);
+                redDot.onClick.Invoke();
+                Assert.False(dot.activeSelf);
+                Assert.Equal((byte)RedAlertType.打开超级月卡, InLevel.Sent(client, (short)OperationEventCode.玩家点击了红点).Parameters[1]);
+                ClientFixture.Until(() => 视图_Dock.Instance.福利按钮红点);
+                // Once the server lists it as clicked today, a click sends nothing more.
+                int sent = InLevel.Count(client, (short)OperationEventCode.玩家点击了红点);
+                redDot.onClick.Invoke();
+                Assert.Equal(sent, InLevel.Count(client, (short)OperationEventCode.玩家点击了红点));
+
+                Button<帮助中心>(h => h.Id = 9103).onClick.Invoke();
+                var help = 视图_帮助中心.Instance;
+                Assert.True(help.View.IsVisible);
+                Assert.Equal("技能说明", help.Content);
+                Assert.Equal(new[] { "布阵", "技能" }, help.TitleList.Select(t => t.Title));
+                Assert.True(help.CategoryList.Single(c => c.Category == "战斗").Selected);
+
+                Button<ReadSystemConfigButton>(r => r.Id = 7).onClick.Invoke();
+                Assert.Equal(7, InLevel.Sent(client, (short)OperationEventCode.ViewSystemConfig).Parameters[1]);
             });
         }
     }
