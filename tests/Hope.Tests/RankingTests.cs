@@ -57,5 +57,48 @@ namespace Hope.Tests
                 }
             });
         }
+
+        static Dictionary<byte, object> Ladder(int rank, string name, byte section, int score) => new Dictionary<byte, object>
+            { { 0, rank }, { 2, name }, { 4, section }, { 5, "一区" }, { 7, score } };
+
+        [Fact]
+        public void Ladder_ShowGivesMyRankTheBoardAndLogAndTheButtonsSendTheirRequests()
+        {
+            var battleId = MongoDB.Bson.ObjectId.GenerateNewId();
+            var show = new Reply { Events =
+            {
+                client.Replies.SubEvent((short)SubEventCode.天梯赛_我的排名, Ladder(12, "Hero", 2, 1500)),
+                client.Replies.SubEvent((short)SubEventCode.天梯赛_天梯排行, new Dictionary<byte, object>
+                    { { 1, new[] { Ladder(1, "甲", 4, 3000), Ladder(5, "乙", 4, 2500) } }, { 2, (byte)1 }, { 3, (byte)2 } }),
+                client.Replies.SubEvent((short)SubEventCode.天梯赛_刷新次数, new Dictionary<byte, object> { { 1, 3 }, { 2, 2 }, { 3, 5 } }),
+                client.Replies.SubEvent((short)SubEventCode.天梯赛_战报列表, new Dictionary<byte, object> { { 1, new[] { new Dictionary<byte, object>
+                    { { 1, battleId }, { 3, "二区" }, { 4, "丙" }, { 5, (byte)3 }, { 6, true }, { 7, 50 }, { 8, 2 } } } } }),
+            } };
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.天梯赛_我的排名] = show }, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_天梯赛.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.BattleLogList.Count == 1);
+                Assert.Equal((12, 1500, "白银"), (vm.MyRank.Rank, vm.MyRank.Score, vm.MyRank.StepName));
+                // The top three of the highest section get their own title.
+                Assert.Equal(new[] { "无敌爸爸", Enum.GetName((Hope.Common.Model.SectionEnum)4) }, vm.RankList.Select(r => r.StepName));
+                Assert.Equal((0, 1, false), (vm.SelectedRegionId, vm.MyRegionId, vm.IsSameRegion));
+                Assert.Equal((3, 2, 5), (vm.RemainAmount, vm.RemainBuyAmount, vm.RemainBuyLimitAmount));
+                Assert.Equal(("丙", "黄金", true), (vm.BattleLogList[0].PlayerName, vm.BattleLogList[0].StepName, vm.BattleLogList[0].IsWin));
+
+                vm.BattleLogList[0].ClickCommand.Execute();
+                Assert.Equal(battleId, InLevel.Sent(client, (short)OperationEventCode.天梯赛_获取战报具体内容).Parameters[1]);
+                vm.OnRegionChanged(1);
+                Assert.True(vm.IsSameRegion);
+                Assert.Equal((byte)2, InLevel.Sent(client, (short)OperationEventCode.天梯赛_获取天梯排行).Parameters[1]);
+                vm.购买次数();
+                InLevel.Sent(client, (short)OperationEventCode.天梯赛_购买挑战机会);
+                vm.开始匹配();
+                Assert.True(vm.Matching);
+                InLevel.Sent(client, (short)OperationEventCode.天梯赛_发起挑战);
+                Assert.False(vm.Matching);
+            });
+        }
     }
 }
