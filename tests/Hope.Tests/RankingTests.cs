@@ -100,5 +100,32 @@ namespace Hope.Tests
                 Assert.False(vm.Matching);
             });
         }
+
+        [Fact]
+        public void RankedLeague_ShowListsTheOpponentsAChallengeNamesOneAndClosingLeaves()
+        {
+            var memberId = MongoDB.Bson.ObjectId.GenerateNewId();
+            Dictionary<byte, object> Member(MongoDB.Bson.ObjectId id, string name, short rank) => new Dictionary<byte, object>
+                { { 0, id }, { 2, name }, { 3, "蜀" }, { 4, 60 }, { 5, (short)3 }, { 6, rank }, { 7, (short)(1000 - rank) } };
+            var list = new Dictionary<byte, object>
+            {
+                { (byte)ParameterCode.LeagueRemainCnt, (short)4 }, { (byte)SubParameterCode.Rank, (short)9 }, { (byte)SubParameterCode.Score, (short)880 },
+                { (byte)ParameterCode.List, new[] { Member(memberId, "甲", 8), Member(MongoDB.Bson.ObjectId.GenerateNewId(), "乙", 10) } },
+            };
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.GetSCL] = InLevel.Push(client, (short)SubEventCode.SCLList, list) }, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_排位赛.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.LeagueEntityList.Count == 2);
+                Assert.Equal((4, 9, (short)880), (vm.RemainCount, vm.MyRank, vm.MyScore));
+                Assert.Equal(("甲", (short)8, (short)992, 60), (vm.LeagueEntityList[0].ActorName, vm.LeagueEntityList[0].Rank, vm.LeagueEntityList[0].Score, vm.LeagueEntityList[0].Level));
+
+                vm.LeagueEntityList[0].ChallengeCommand.Execute();
+                Assert.Equal(memberId, InLevel.Sent(client, (short)OperationEventCode.ChallengeMem).Parameters[1]);
+                vm.View.Hide();
+                InLevel.Sent(client, (short)OperationEventCode.LeaveSCL);
+            });
+        }
     }
 }
