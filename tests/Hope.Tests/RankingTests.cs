@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
 using Hope.Stubs.GameServer;
 using Xunit;
 
@@ -125,6 +127,40 @@ namespace Hope.Tests
                 Assert.Equal(memberId, InLevel.Sent(client, (short)OperationEventCode.ChallengeMem).Parameters[1]);
                 vm.View.Hide();
                 InLevel.Sent(client, (short)OperationEventCode.LeaveSCL);
+            });
+        }
+
+        [Fact]
+        public void PersonalLeague_ShowAsksForThePageCountsDownAndMatchOrCancelFollowsTheServersState()
+        {
+            // The view finds its activity id in the 活动 table by name when the level starts.
+            if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "个人联赛"))
+                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 12, Name = "个人联赛" });
+            Dictionary<byte, object> Page(bool matching) => new Dictionary<byte, object>
+            {
+                { 1, (byte)2 }, { 2, (short)3661 }, { 3, new DateTime(2027, 1, 31, 20, 0, 0) }, { 4, matching }, { 5, (byte)7 }, { 6, (short)340 },
+                { 7, new[] { new Dictionary<byte, object> { { 1, (byte)1 }, { 2, "甲" }, { 3, (short)500 } } } },
+            };
+            var page = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.个人联赛_页面数据, Page(false)) } };
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.活动_页面交互] = page }, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_个人联赛.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.RankItemList.Count == 1);
+                var asked = InLevel.Sent(client, (short)OperationEventCode.活动_页面交互);
+                Assert.Equal(((byte)12, (byte)HopeActivityMenuAction.基础数据), (asked.Parameters[1], asked.Parameters[2]));
+                Assert.Equal(((byte)7, 340, "2027年01月31日20:00:00"), (vm.Rank, vm.Score, vm.EndDate));
+                Assert.Equal(("甲", 500), (vm.RankItemList[0].PlayerName, vm.RankItemList[0].Score));
+                ClientFixture.Until(() => vm.RemainString == "01:01:00");
+
+                // The server answers a match with the page in the matching state; a second press cancels.
+                page.Events[0] = client.Replies.SubEvent((short)SubEventCode.个人联赛_页面数据, Page(true));
+                vm.MatchCommand.Execute();
+                ClientFixture.Until(() => (byte)InLevel.Sent(client, (short)OperationEventCode.活动_页面交互).Parameters[2] == (byte)HopeActivityMenuAction.个人联赛_匹配);
+                ClientFixture.Until(() => vm.Matching);
+                vm.MatchCommand.Execute();
+                ClientFixture.Until(() => (byte)InLevel.Sent(client, (short)OperationEventCode.活动_页面交互).Parameters[2] == (byte)HopeActivityMenuAction.个人联赛_取消匹配);
             });
         }
     }
