@@ -163,5 +163,33 @@ namespace Hope.Tests
                 ClientFixture.Until(() => (byte)InLevel.Sent(client, (short)OperationEventCode.活动_页面交互).Parameters[2] == (byte)HopeActivityMenuAction.个人联赛_取消匹配);
             });
         }
+
+        [Fact]
+        public void WarlordsMelee_ShowGivesScoreRecordsAndRanksAndItsButtonsSendReplayAndConfig()
+        {
+            var battleId = MongoDB.Bson.ObjectId.GenerateNewId();
+            var panel = new Dictionary<byte, object>
+            {
+                { 1, 260 }, { 2, 4 },
+                { 3, new[] { new Dictionary<byte, object> { { 1, battleId }, { 2, "Hero" }, { 3, true }, { 4, "甲" }, { 5, false } } } },
+                { 4, new[] { new Dictionary<byte, object> { { 1, "乙" }, { 2, 900 }, { 3, 1 } } } },
+            };
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.诸侯混战] = InLevel.Push(client, (short)SubEventCode.诸侯混战_面板信息, panel) }, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_诸侯混战.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.RecordList.Count == 1);
+                Assert.Equal(HeroManager.CharacterMeta.ModelMeta.Name, vm.ModelName);
+                Assert.Equal((260, 4), (vm.Score, vm.Rank));
+                Assert.Equal(("Hero", true, "甲", false), (vm.RecordList[0].BluePlayerName, vm.RecordList[0].BlueWin, vm.RecordList[0].RedPlayerName, vm.RecordList[0].RedWin));
+                Assert.Equal(("乙", 900, 1), (vm.RankList[0].PlayerName, vm.RankList[0].Score, vm.RankList[0].Rank));
+
+                vm.RecordList[0].ClickCommand.Execute();
+                Assert.Equal(battleId, InLevel.Sent(client, (short)OperationEventCode.战斗录像).Parameters[1]);
+                vm.保存配置3();
+                Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.诸侯混战_打开关卡).Parameters[1]);
+            });
+        }
     }
 }
