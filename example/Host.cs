@@ -59,7 +59,12 @@ namespace Hope.Example
                 typeof(视图_用户登录), typeof(视图_用户注册), typeof(视图_设定密码), typeof(视图_选择角色), typeof(视图_公告),
                 typeof(TopMessageViewModel), typeof(视图_冒泡消息), typeof(LevelLoadingScreen) };
             foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => IsView(t) && !earlier.Contains(t)))
-                EngineHost.RegisterPrefab(type.Name, go => View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go), Settings.Level3_UI_Label);
+                EngineHost.RegisterPrefab(type.Name, go =>
+                {
+                    View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go);
+                    // The tower's prefab holds the award texts of the top three; blank here.
+                    go.GetComponent<视图_通天塔>()?.前三名奖励内容.AddRange(new[] { "", "", "" });
+                }, Settings.Level3_UI_Label);
         }
 
         static bool IsView(Type t)

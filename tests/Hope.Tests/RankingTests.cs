@@ -191,5 +191,37 @@ namespace Hope.Tests
                 Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.诸侯混战_打开关卡).Parameters[1]);
             });
         }
+
+        [Fact]
+        public void TowerClimb_ShowPagesTheFloorsAroundMineFillsTheTopThreeAndChallengeEntersTheTower()
+        {
+            if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "通天塔"))
+                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 20, Name = "通天塔" });
+            InLevel.Prop(9001, "铜钱");
+            var page = new Dictionary<byte, object>
+            {
+                { 1, (byte)8 }, { 2, new[] { new Dictionary<byte, object> { { 1, (byte)1 }, { 2, "甲" }, { 3, (byte)30 }, { 4, (byte)5 } } } },
+                { 3, new short[] { 9001 } }, { 4, (short)0 }, { 5, (byte)3 },
+            };
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.通天塔请求] = InLevel.Push(client, (short)SubEventCode.通天塔_页面数据, page) }, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_通天塔.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.PropItemList.Count == 1);
+                // Floor 9 is on the second page of seven: floors 8 to 17.
+                Assert.Equal(9, vm.Floor);
+                Assert.Equal(Enumerable.Range(8, 10), vm.FloorItemList.Select(f => f.Floor));
+                Assert.Equal(new[] { 视图_通天塔.FloorStatusType.已完成, 视图_通天塔.FloorStatusType.进行中, 视图_通天塔.FloorStatusType.未达到 },
+                    vm.FloorItemList.Take(3).Select(f => f.Status));
+                Assert.Equal(new[] { true, false, false }, vm.RankItemList.Select(r => r.Active));
+                Assert.Equal(("甲", (byte)30), (vm.RankItemList[0].PlayerName, vm.RankItemList[0].MaxFloor));
+                Assert.Equal(("未入榜", (byte)3), (vm.Rank, vm.RemainDays));
+
+                vm.开始挑战();
+                var enter = InLevel.Sent(client, (short)OperationEventCode.通天塔进入);
+                Assert.Equal(((byte)20, (byte)ActivityCode.通天塔), (enter.Parameters[1], enter.Parameters[2]));
+            });
+        }
     }
 }
