@@ -9,6 +9,7 @@ using Hope.Common.Model;
 using Hope.Common.Meta.Model;
 using System.Linq;
 using System;
+using Hope.Common.Protocol;
 
 /// <summary>
 /// Guild siege screen: shows a countdown to the end of the siege, the player's score, and faction
@@ -220,9 +221,19 @@ public class 视图_帮派帮战 : BaseViewModel<视图_帮派帮战>
         MyScore = score;
         GameLog.Info("帮派_推送帮战排名:" + _leftSeconds);
 
-        // Both ranking lists are emptied on every push.
+        // Both ranking lists are rebuilt from every push; members come ranked, first to last.
         FactionViewModelList.Clear();
         MemberViewModelList.Clear();
+        foreach (Dictionary<byte, object> item in factionRank)
+        {
+            var c = NetworkDataContract<FactionBattleRankContract>.Deserialize(item, new FactionBattleRankContract());
+            FactionViewModelList.Add(new FactionItemViewModel { Rank = c.Rank, FactionName = c.FactionName, MemberAmount = c.MemberAmount, Score = c.TotalScore });
+        }
+        foreach (Dictionary<byte, object> item in playerRank)
+        {
+            var m = NetworkDataContract<FactionMemberRankEntity>.Deserialize(item, new FactionMemberRankEntity());
+            MemberViewModelList.Add(new MemberItemViewModel { Rank = MemberViewModelList.Count + 1, PlayerName = m.PlayerName, Role = m.Role, Score = m.TotalScore });
+        }
     }
 
     public void 挑战()

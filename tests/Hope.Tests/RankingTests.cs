@@ -223,5 +223,37 @@ namespace Hope.Tests
                 Assert.Equal(((byte)20, (byte)ActivityCode.通天塔), (enter.Parameters[1], enter.Parameters[2]));
             });
         }
+
+        [Fact]
+        public void FactionWar_ShowListsTheFactionAndMemberRanksCountsDownAndChallengeLaunchesTheSiege()
+        {
+            Dictionary<byte, object> Faction(byte rank, string name, long score) =>
+                new Dictionary<byte, object> { { 1, rank }, { 2, name }, { 3, (byte)20 }, { 4, score } };
+            Dictionary<byte, object> Member(string name, Hope.Common.Model.FactionRoleType role, long score) =>
+                new Dictionary<byte, object> { { 7, "蜀" }, { 10, name }, { 11, (byte)role }, { 5, score } };
+            var ranks = new Dictionary<byte, object>
+            {
+                { 1, new[] { Faction(1, "蜀", 9000), Faction(2, "魏", 7000) } },
+                { 2, new[] { Member("甲", Hope.Common.Model.FactionRoleType.帮主, 500), Member("Hero", Hope.Common.Model.FactionRoleType.副帮主, 300) } },
+                { 3, 300L }, { 4, 3601 },
+            };
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.帮派_帮战信息] = InLevel.Push(client, (short)SubEventCode.帮派_排名, ranks) }, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_帮派帮战.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.MemberViewModelList.Count == 2);
+                Assert.Equal(300L, vm.MyScore);
+                Assert.Equal(("魏", 2, 20, 7000L), (vm.FactionViewModelList[1].FactionName, vm.FactionViewModelList[1].Rank, vm.FactionViewModelList[1].MemberAmount, vm.FactionViewModelList[1].Score));
+                Assert.Equal(("Hero", 2, Hope.Common.Model.FactionRoleType.副帮主, 300L),
+                    (vm.MemberViewModelList[1].PlayerName, vm.MemberViewModelList[1].Rank, vm.MemberViewModelList[1].Role, vm.MemberViewModelList[1].Score));
+                ClientFixture.Until(() => vm.TimeLeft == "帮派攻城战结束:00.01:00:00");
+
+                vm.挑战();
+                InLevel.Sent(client, (short)OperationEventCode.帮派_发起攻城战);
+                vm.View.Hide();
+                InLevel.Sent(client, (short)OperationEventCode.帮派_推送帮战排名);
+            });
+        }
     }
 }
