@@ -461,5 +461,32 @@ namespace Hope.Tests
                 Assert.Equal(7, InLevel.Sent(client, (short)OperationEventCode.ViewSystemConfig).Parameters[1]);
             });
         }
+
+        [Fact]
+        public void ActivityButtons_DetailShowsTheTableRowAndMenuButtonsSendTheActivityIdByNameOrFixedId()
+        {
+            if (MetaTable<ActivityObject>.ItemList.All(a => a.Id != 3))
+                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 3, Name = "讨伐", Desc = "讨伐山贼", Icon = "讨伐.png", RewardString = "铜钱x100" });
+            var list = new Dictionary<byte, object> { { 1, new[] { Activity(3, "讨伐") } }, { 2, (byte)0 } };
+            InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
+            {
+                InLevel.Enter(client);
+                视图_活动.Instance.View.Show();
+                ClientFixture.Until(() => 视图_活动.Instance.ItemList.Count == 1);
+                Assert.Equal(视图_活动.AwardCode.未满足, 视图_活动.Instance.Reward1Status);
+                视图_活动.Instance.ItemList[0].ShowDetailCommand.Execute();
+                var detail = 视图_活动详情.Instance;
+                Assert.True(detail.View.IsVisible);
+                Assert.Equal(("讨伐", "讨伐山贼", "铜钱x100"), (detail.ItemName, detail.ItemDesc, detail.PropList));
+
+                Button<ActivityInvoker>(a => a.ActivityName = "讨伐").onClick.Invoke();
+                Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.ShowActivityDetail).Parameters[1]);
+                Button<ActivityOperationSender>(a => { a.ActivityName = "讨伐"; a.Code = 2; }).onClick.Invoke();
+                var byName = InLevel.Sent(client, (short)OperationEventCode.InvokeActivityMenu);
+                Assert.Equal(((byte)3, (byte)2), (byName.Parameters[1], byName.Parameters[2]));
+                Button<ActivityOperationSender>(a => { a.ActivityId = VirtualActivityType.师徒系统; a.ActivityName = "讨伐"; a.Code = 1; }).onClick.Invoke();
+                ClientFixture.Until(() => (byte)InLevel.Sent(client, (short)OperationEventCode.InvokeActivityMenu).Parameters[1] == (byte)VirtualActivityType.师徒系统);
+            });
+        }
     }
 }
