@@ -1,0 +1,492 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
+using Hope.Common.Model;
+using Hope.Stubs.GameServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>Setup shared by the activity and ranking tests: a client in the level, and event replies.</summary>
+    static class InLevel
+    {
+        /// <summary>Logged in with one character, past the anti-addiction check, in the level scene.</summary>
+        public static void Enter(ClientFixture client)
+        {
+            client.Game.Received.Clear(); // a request read later is this test's own
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs the test with the game server answering the event operation as given, then restores its reply.</summary>
+        public static void With(ClientFixture client, Dictionary<short, Reply> replies, Action test)
+        {
+            var saved = replies.Keys.ToDictionary(k => k, k => client.Replies.Events.GetValueOrDefault(k));
+            foreach (var r in replies) client.Replies.Events[r.Key] = r.Value;
+            try { test(); }
+            finally
+            {
+                foreach (var s in saved)
+                    if (s.Value == null) client.Replies.Events.Remove(s.Key); else client.Replies.Events[s.Key] = s.Value;
+            }
+        }
+
+        /// <summary>A reply pushing one sub-event.</summary>
+        public static Reply Push(ClientFixture client, short code, Dictionary<byte, object> parameters) =>
+            new Reply { Events = { client.Replies.SubEvent(code, parameters) } };
+
+        /// <summary>A reply pushing the server's message pop-up (EventCode.Event34).</summary>
+        public static Reply Pop(string text) =>
+            new Reply { Events = { new EventData { Code = (byte)EventCode.Event34, Parameters = new Dictionary<byte, object> { { 1, text } } } } };
+
+        /// <summary>The last event operation with this sub-code the client sent, waiting for it.</summary>
+        public static OperationRequest Sent(ClientFixture client, short code)
+        {
+            Func<OperationRequest> last = () => client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
+                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == code);
+            ClientFixture.Until(() => last() != null);
+            return last();
+        }
+
+        /// <summary>Number of event operations with this sub-code sent so far.</summary>
+        public static int Count(ClientFixture client, short code) =>
+            client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == code);
+
+        /// <summary>A prop row as the 道具 table would load it.</summary>
+        public static void Prop(short id, string name)
+        {
+            if (MetaTable<PropObject>.ItemList.All(p => p.Id != id))
+                MetaTable<PropObject>.Insert(new PropObject { Id = id, Name = name, Icon = name + ".png" });
+        }
+
+        public static string LastBubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
+    }
+
+    [Collection("client")]
+    public class ActivityTests
+    {
+        readonly ClientFixture client;
+
+        public ActivityTests(ClientFixture client) => this.client = client;
+
+        static Dictionary<byte, object> Activity(byte type, string name) => new Dictionary<byte, object>
+        {
+            { 1, type }, { 2, "每日" }, { 3, "双倍" }, { 4, true }, { 6, name }, { 7, name + ".png" }, { 8, "打怪得经验" },
+        };
+
+        [Fact]
+        public void DailyActivities_ShowListsThemGoesToOneAndClaimsAReachedLivenessTier()
+        {
+            var list = new Dictionary<byte, object>
+            {
+                { 1, new[] { Activity(3, "讨伐"), Activity(250, "新活动") } }, { 2, (byte)75 }, { 81, true }, { 86, (short)4 },
+            };
+            InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
+            {
+                InLevel.Enter(client);
+                视图_活动.Instance.View.Show();
+                ClientFixture.Until(() => 视图_活动.Instance.ItemList.Count == 2);
+                var vm = 视图_活动.Instance;
+                Assert.Equal(new[] { "讨伐", "新活动" }, vm.ItemList.Select(i => i.Name));
+                Assert.Equal("每日", vm.ItemList[0].Tag1);
+                Assert.Equal(0.5f, vm.ActivityProgress);
+                Assert.Equal((short)4, vm.ActiveDayAmount);
+                // 75 reaches tiers 1 and 2; tier 1 was already claimed.
+                Assert.Equal(视图_活动.AwardCode.已领取, vm.Reward1Status);
+                Assert.Equal(视图_活动.AwardCode.可领取, vm.Reward2Status);
+                Assert.Equal(视图_活动.AwardCode.未满足, vm.Reward3Status);
+
+                vm.ItemList[0].ClickCommand.Execute();
+                Assert.Equal((byte)3, InLevel.Sent(client, 2703).Parameters[1]);
+                vm.Reward2Click.Execute();
+                Assert.Equal((byte)2, InLevel.Sent(client, 2702).Parameters[1]);
+
+                // An activity the client's table lacks has no detail to show.
+                vm.ItemList[1].ShowDetailCommand.Execute();
+                Assert.Equal("客户端版本过低,无法查看", InLevel.LastBubble);
+            });
+        }
+
+        [Fact]
+        public void DailyCheckIn_ShowListsTheDaysAndClaimsTodayOrMakesUpAMissedDay()
+        {
+            InLevel.Prop(9001, "铜钱");
+            Dictionary<byte, object> Day(byte day, DailyCheckinStatus status) =>
+                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)9001 }, { 4, 100 * day } };
+            var days = new Dictionary<byte, object>
+            {
+                { 1, new[] { Day(1, DailyCheckinStatus.已签到), Day(2, DailyCheckinStatus.已漏签), Day(3, DailyCheckinStatus.可领取), Day(4, DailyCheckinStatus.不可用) } },
+                { 2, (byte)1 },
+            };
+            var code = (short)OperationEventCode.福利_签到_奖励列表;
+            InLevel.With(client, new Dictionary<short, Reply> { [code] = InLevel.Push(client, code, days) }, () =>
+            {
+                InLevel.Enter(client);
+                视图_每日签到.Instance.View.Show();
+                ClientFixture.Until(() => 视图_每日签到.Instance.ViewModelList.Count == 4);
+                var vm = 视图_每日签到.Instance;
+                Assert.Equal((byte)1, vm.CheckinAmount);
+                Assert.Equal(300, vm.ViewModelList[2].Amount);
+                Assert.Equal("铜钱.png", vm.ViewModelList[2].Sprite);
+
+                vm.ViewModelList[2].ClickCommand.Execute();
+                Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.福利_签到_领取).Parameters[1]);
+                vm.ViewModelList[1].ClickCommand.Execute();
+                Assert.Equal((byte)2, InLevel.Sent(client, (short)OperationEventCode.福利_签到_金条补签).Parameters[1]);
+                // A signed or unavailable day sends nothing.
+                int sent = client.Game.Received.Count;
+                vm.ViewModelList[0].ClickCommand.Execute();
+                vm.ViewModelList[3].ClickCommand.Execute();
+                Assert.Equal(sent, client.Game.Received.Count);
+            });
+        }
+
+        [Fact]
+        public void GiftCode_SubmitSendsTheTypedCodeAndShowsTheServersAnswer()
+        {
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.礼包码兑换] = InLevel.Pop("兑换成功") }, () =>
+            {
+                InLevel.Enter(client);
+                视图_礼包码.Instance.View.Show();
+                视图_礼包码.Instance.RefCode = "HOPE2026";
+                视图_礼包码.Instance.SubmitCommand.Execute();
+                Assert.Equal("HOPE2026", InLevel.Sent(client, (short)OperationEventCode.礼包码兑换).Parameters[1]);
+                ClientFixture.Until(() => InLevel.LastBubble == "兑换成功");
+            });
+        }
+
+        static Reply Lottery(ClientFixture client, short code, int lotteryId) => InLevel.Push(client, code, new Dictionary<byte, object>
+        {
+            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 9002, V = 5 } } }, { 3, new object[0] },
+        });
+
+        /// <summary>The lottery view shown with a ten-slot wheel (ids 101..110) and a log of two wins.</summary>
+        void ShowWheel()
+        {
+            InLevel.Prop(9002, "元宝");
+            InLevel.Enter(client);
+            视图_福利抽奖.Instance.View.Show();
+            ClientFixture.Until(() => 视图_福利抽奖.Instance.LotteryItemList.Count == 10 && 视图_福利抽奖.Instance.LogList.Count == 2);
+        }
+
+        Dictionary<short, Reply> WheelReplies(int wonId) => new Dictionary<short, Reply>
+        {
+            [(short)OperationEventCode.福利_抽奖_奖品列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_奖品列表, new Dictionary<byte, object>
+            {
+                { 1, 20 }, { 2, 3 }, { 5, true },
+                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)9002 } }).ToArray() },
+            }),
+            [(short)OperationEventCode.福利_抽奖_中奖记录] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录,
+                new Dictionary<byte, object> { { 1, new[] { "甲抽中元宝", "乙抽中元宝" } } }),
+            [(short)OperationEventCode.福利_抽奖] = Lottery(client, (short)SubEventCode.福利_抽奖, wonId),
+            [(short)OperationEventCode.福利_抽奖_十连抽] = Lottery(client, (short)SubEventCode.福利_抽奖_十连抽, wonId),
+        };
+
+        [Fact]
+        public void Lottery_ADrawTurnsTheWheelToThePrizeWonAndShowsIt()
+        {
+            InLevel.With(client, WheelReplies(104), () =>
+            {
+                ShowWheel();
+                var vm = 视图_福利抽奖.Instance;
+                Assert.Equal(20, vm.Price);
+                Assert.True(vm.Free);
+                Assert.Equal("元宝", vm.LotteryItemList[0].Name);
+                Assert.Equal("乙抽中元宝", vm.LogList[0].Log);
+
+                vm.BuySingleCommand.Execute();
+                Assert.Equal(false, InLevel.Sent(client, (short)OperationEventCode.福利_抽奖).Parameters[1]);
+                ClientFixture.Until(() => vm.LotteryItemList[3].Selected && 视图_获得道具提示.Instance.View.IsVisible);
+                Assert.Equal(5, 视图_获得道具提示.Instance.ViewModelList.Single().Amount);
+                Assert.Single(vm.LotteryItemList, i => i.Selected);
+            });
+        }
+
+        [Fact]
+        public void Lottery_TenDrawsWithAutoBuyAndNoSecondDrawWhileTheWheelTurns()
+        {
+            InLevel.With(client, WheelReplies(104), () =>
+            {
+                ShowWheel();
+                var vm = 视图_福利抽奖.Instance;
+                int singles = InLevel.Count(client, (short)OperationEventCode.福利_抽奖);
+                int tens = InLevel.Count(client, (short)OperationEventCode.福利_抽奖_十连抽);
+                vm.AutoBuyCommand.Execute();
+                vm.BuyTenCommand.Execute();
+                Assert.Equal(true, InLevel.Sent(client, (short)OperationEventCode.福利_抽奖_十连抽).Parameters[1]);
+                ClientFixture.Until(() => vm.LotteryItemList.Any(i => i.Selected));
+                vm.BuySingleCommand.Execute();
+                vm.BuyTenCommand.Execute();
+                ClientFixture.Until(() => vm.LotteryItemList[3].Selected);
+                Assert.Equal(singles, InLevel.Count(client, (short)OperationEventCode.福利_抽奖));
+                Assert.Equal(tens + 1, InLevel.Count(client, (short)OperationEventCode.福利_抽奖_十连抽));
+            });
+        }
+
+        [Fact]
+        public void Lottery_AWinPushedLaterGoesOnTopOfTheLogAndACumulativeRewardIsClaimed()
+        {
+            var replies = WheelReplies(104);
+            replies[(short)OperationEventCode.福利_抽奖_累充列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_累充列表, new Dictionary<byte, object>
+            {
+                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 9002, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
+                { 2, 120 },
+            });
+            replies[(short)OperationEventCode.福利_抽奖_累充领取] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录_添加,
+                new Dictionary<byte, object> { { 1, "丙抽中元宝" } });
+            InLevel.With(client, replies, () =>
+            {
+                ShowWheel();
+                var vm = 视图_福利抽奖.Instance;
+                vm.查看累充();
+                ClientFixture.Until(() => vm.TotalPayItemList.Count == 1);
+                Assert.Equal(120, vm.TotalPay);
+                Assert.Equal(50, vm.TotalPayItemList[0].PropList.Single().Amount);
+                vm.TotalPayItemList[0].ClickCommand.Execute();
+                Assert.Equal((byte)2, InLevel.Sent(client, (short)OperationEventCode.福利_抽奖_累充领取).Parameters[1]);
+                ClientFixture.Until(() => vm.LogList.Count == 3);
+                Assert.Equal(new[] { "丙抽中元宝", "乙抽中元宝", "甲抽中元宝" }, vm.LogList.Select(l => l.Log));
+            });
+        }
+
+        [Fact]
+        public void LevelGiftPacks_ShowListsThePacksWithTheRemindedOneRingedAndClaimsOne()
+        {
+            InLevel.Prop(9001, "铜钱");
+            Dictionary<byte, object> Pack(short id, string name, bool received) => new Dictionary<byte, object>
+            {
+                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 9001, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
+            };
+            var list = new Reply { Events =
+            {
+                client.Replies.SubEvent((short)SubEventCode.D_等级礼包_礼包提醒_3435, new Dictionary<byte, object> { { 1, (short)20 } }),
+                client.Replies.SubEvent((short)SubEventCode.C_等级礼包_礼包列表_3428, new Dictionary<byte, object>
+                    { { 1, new[] { Pack(10, "10级礼包", true), Pack(20, "20级礼包", false) } } }),
+            } };
+            var replies = new Dictionary<short, Reply>
+            {
+                [(short)OperationEventCode.C_等级礼包_礼包列表_3428] = list,
+                [(short)OperationEventCode.C_等级礼包_领取礼包_3429] = InLevel.Push(client, (short)SubEventCode.C_等级礼包_领取礼包_3429,
+                    new Dictionary<byte, object> { { 1, (short)20 } }),
+            };
+            InLevel.With(client, replies, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_等级礼包.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.ViewModelList.Count == 2);
+                Assert.Equal(new[] { true, false }, vm.ViewModelList.Select(p => p.Received));
+                Assert.Equal(new[] { false, true }, vm.ViewModelList.Select(p => p.ShowRedRing));
+                // Only props the client's table knows are shown.
+                Assert.Equal(1000, vm.ViewModelList[1].PropList.Single().Amount);
+
+                vm.ViewModelList[1].ClickCommand.Execute();
+                Assert.False(vm.ViewModelList[1].ShowRedRing);
+                Assert.Equal((short)20, InLevel.Sent(client, (short)OperationEventCode.C_等级礼包_领取礼包_3429).Parameters[1]);
+                ClientFixture.Until(() => vm.ViewModelList[1].Received);
+            });
+        }
+
+        [Fact]
+        public void Funds_TheWelfareAndGrowthFundsListTheirRowsAndSendClaimsAndPurchasesToTheGameServer()
+        {
+            Dictionary<byte, object> Level(int level, int crystal, TotalPayItemStatus status) =>
+                new Dictionary<byte, object> { { 1, level }, { 2, crystal }, { 3, (byte)status } };
+            Dictionary<byte, object> Fund(byte id, string name) => new Dictionary<byte, object>
+                { { 1, id }, { 2, 1000 }, { 3, 10 }, { 4, 40 }, { 5, 1200 }, { 6, 20 }, { 7, 80 }, { 8, 200 }, { 9, name } };
+            var replies = new Dictionary<short, Reply>
+            {
+                [(short)OperationEventCode.LevelUpAward] = InLevel.Push(client, (short)SubEventCode.LevelUpAward, new Dictionary<byte, object>
+                    { { 1, true }, { 2, 3 }, { 3, new[] { Level(30, 100, TotalPayItemStatus.可领取), Level(40, 200, TotalPayItemStatus.未达到) } } }),
+                [(short)OperationEventCode.福利_成长基金_全部信息] = InLevel.Push(client, (short)SubEventCode.福利_成长基金_全部信息,
+                    new Dictionary<byte, object> { { 1, new[] { Fund(1, "月基金"), Fund(2, "季基金") } } }),
+            };
+            InLevel.With(client, replies, () =>
+            {
+                InLevel.Enter(client);
+                var welfare = 视图_福利基金.Instance;
+                welfare.View.Show();
+                ClientFixture.Until(() => welfare.ItemList.Count == 2);
+                Assert.True(welfare.IsFundActive);
+                Assert.Equal(3, welfare.RemainAmount);
+                Assert.Equal((100, TotalPayItemStatus.可领取), (welfare.ItemList[0].Crystal, welfare.ItemList[0].Status));
+                welfare.ItemList[0].ClickCommand.Execute();
+                Assert.Equal(30, InLevel.Sent(client, (short)OperationEventCode.领取福利基金).Parameters[1]);
+                welfare.购买基金();
+                InLevel.Sent(client, (short)OperationEventCode.购买基金);
+
+                var growth = 视图_成长基金.Instance;
+                growth.View.Show();
+                ClientFixture.Until(() => growth.ItemList.Count == 2);
+                Assert.Equal("季基金", growth.ItemList[1].FundName);
+                Assert.Equal(200, growth.ItemList[0].MonthReturn); // the month's return less the price
+                growth.ItemList[1].BuyCommand.Execute();
+                Assert.Equal((byte)2, InLevel.Sent(client, (short)OperationEventCode.福利_成长基金_购买).Parameters[1]);
+                growth.一键领取收益();
+                InLevel.Sent(client, (short)OperationEventCode.福利_成长基金_一键领取);
+            });
+        }
+
+        [Fact]
+        public void MonthCard_ShowsItsStatusWithTheCurrentStageMarkedAndSendsClaimAndPurchase()
+        {
+            Dictionary<byte, object> Stage(byte id, string name) =>
+                new Dictionary<byte, object> { { 1, id }, { 2, name }, { 3, name + "奖励" }, { 4, 100 * id } };
+            var status = new Dictionary<byte, object>
+            {
+                { 1, (byte)2 }, { 2, 150 }, { 3, new DateTime(2027, 1, 31) }, { 4, true }, { 5, false },
+                { 6, new[] { Stage(1, "青铜"), Stage(2, "白银") } },
+            };
+            var replies = new Dictionary<short, Reply>
+            {
+                [(short)OperationEventCode.福利_月卡状态] = InLevel.Push(client, (short)SubEventCode.福利_月卡状态, status),
+            };
+            InLevel.With(client, replies, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_超级月卡.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.MonthItemList.Count == 2);
+                Assert.Equal(HeroManager.PlayerId, vm.PlayerId);
+                Assert.Equal("2027-01-31", vm.ExpireAt);
+                Assert.True(vm.IsActive);
+                Assert.False(vm.IsReceived);
+                Assert.Equal(new[] { Color.white, Color.green }, vm.MonthItemList.Select(m => m.Color));
+                vm.ReceiveCommand.Execute();
+                InLevel.Sent(client, (short)OperationEventCode.月卡领取);
+                vm.购买月卡("month");
+                InLevel.Sent(client, (short)OperationEventCode.月卡购买);
+            });
+        }
+
+        [Fact]
+        public void Achievements_ShowListsTheRecentOnesAndAClaimUpdatesTheRowAndPoints()
+        {
+            Dictionary<byte, object> Ach(int id, byte type, int mine, int target) => new Dictionary<byte, object>
+                { { 1, id }, { 2, type }, { 3, "击败" + target + "个敌人" }, { 4, mine }, { 5, target }, { 6, false } };
+            var claimed = new Reply { Events =
+            {
+                client.Replies.SubEvent((short)SubEventCode.成就_添加, new Dictionary<byte, object>
+                    { { 1, 12 }, { 2, "击败200个敌人" }, { 3, 100 }, { 4, 200 }, { 5, false }, { 6, (byte)1 } }),
+                client.Replies.SubEvent((short)SubEventCode.成就_删除, new Dictionary<byte, object> { { 1, 21 } }),
+                client.Replies.SubEvent((short)SubEventCode.成就_更新积分, new Dictionary<byte, object> { { 1, 60 } }),
+            } };
+            var replies = new Dictionary<short, Reply>
+            {
+                [(short)OperationEventCode.成就_最近成就] = InLevel.Push(client, (short)SubEventCode.成就_最近成就,
+                    new Dictionary<byte, object> { { 1, new[] { Ach(11, 1, 100, 100), Ach(21, 2, 3, 10) } }, { 2, 50 } }),
+                [(short)OperationEventCode.成就_领取] = claimed,
+            };
+            InLevel.With(client, replies, () =>
+            {
+                InLevel.Enter(client);
+                var vm = 视图_成就面板.Instance;
+                vm.View.Show();
+                ClientFixture.Until(() => vm.ItemList.Count == 2);
+                Assert.Equal(50, vm.Score);
+                Assert.Equal(new[] { true, false }, vm.ItemList.Select(a => a.Achieved));
+                Assert.Equal(Color.green, vm.ItemList[0].Color);
+
+                vm.ItemList[1].CheckCommand.Execute();
+                Assert.Equal(21, InLevel.Sent(client, (short)OperationEventCode.成就_查询详情).Parameters[1]);
+                vm.ItemList[0].ReceiveCommand.Execute();
+                Assert.Equal(11, InLevel.Sent(client, (short)OperationEventCode.成就_领取).Parameters[1]);
+                // The next achievement of the same type takes the claimed one's row; the other is dropped.
+                ClientFixture.Until(() => vm.Score == 60);
+                Assert.Equal((12, "击败200个敌人", false), (vm.ItemList.Single().Id, vm.ItemList[0].Desc, vm.ItemList[0].Achieved));
+            });
+        }
+
+        /// <summary>A button of a prefab holding the component T, set up by set before it wakes.</summary>
+        static Button Button<T>(Action<T> set) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            var button = go.AddComponent<Button>();
+            set(go.AddComponent<T>());
+            go.SetActive(true);
+            return button;
+        }
+
+        [Fact]
+        public void RedDotsHelpAndInfo_ADotHidesOnceClickedTodayTheDockLightsWhatTheServerFlagsAndHelpOpensOnItsTopic()
+        {
+            foreach (var (id, category, title) in new[] { (9101, "新手", "移动"), (9102, "战斗", "布阵"), (9103, "战斗", "技能") })
+                if (MetaTable<HelpItemObject>.ItemList.All(h => h.Id != id))
+                    MetaTable<HelpItemObject>.Insert(new HelpItemObject { Id = id, Category = category, Title = title, Content = title + "说明" });
+            var clicked = new Reply { Events =
+            {
+                client.Replies.SubEvent((short)SubEventCode.红点_今日已点击列表, new Dictionary<byte, object> { { 1, new[] { (byte)RedAlertType.打开超级月卡 } } }),
+                client.Replies.SubEvent((short)SubEventCode.Sub_红点_福利按钮, new Dictionary<byte, object>()),
+            } };
+            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.玩家点击了红点] = clicked }, () =>
+            {
+                InLevel.Enter(client);
+                var dot = new GameObject("红点");
+                var redDot = Button<红点控制器>(c =>
+                {
+                    c.Target = dot;
+                    c.AlertType = RedAlertType.打开超级月卡;
+                    c.AlertTypeList = new List<RedAlertType> { RedAlertType.打开超级月卡 };
+                });
+                Assert.True(dot.activeSelf);
+                redDot.onClick.Invoke();
+                Assert.False(dot.activeSelf);
+                Assert.Equal((byte)RedAlertType.打开超级月卡, InLevel.Sent(client, (short)OperationEventCode.玩家点击了红点).Parameters[1]);
+                ClientFixture.Until(() => 视图_Dock.Instance.福利按钮红点);
+                // Once the server lists it as clicked today, a click sends nothing more.
+                int sent = InLevel.Count(client, (short)OperationEventCode.玩家点击了红点);
+                redDot.onClick.Invoke();
+                Assert.Equal(sent, InLevel.Count(client, (short)OperationEventCode.玩家点击了红点));
+
+                Button<帮助中心>(h => h.Id = 9103).onClick.Invoke();
+                var help = 视图_帮助中心.Instance;
+                Assert.True(help.View.IsVisible);
+                Assert.Equal("技能说明", help.Content);
+                Assert.Equal(new[] { "布阵", "技能" }, help.TitleList.Select(t => t.Title));
+                Assert.True(help.CategoryList.Single(c => c.Category == "战斗").Selected);
+
+                Button<ReadSystemConfigButton>(r => r.Id = 7).onClick.Invoke();
+                Assert.Equal(7, InLevel.Sent(client, (short)OperationEventCode.ViewSystemConfig).Parameters[1]);
+            });
+        }
+
+        [Fact]
+        public void ActivityButtons_DetailShowsTheTableRowAndMenuButtonsSendTheActivityIdByNameOrFixedId()
+        {
+            if (MetaTable<ActivityObject>.ItemList.All(a => a.Id != 3))
+                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 3, Name = "讨伐", Desc = "讨伐山贼", Icon = "讨伐.png", RewardString = "铜钱x100" });
+            var list = new Dictionary<byte, object> { { 1, new[] { Activity(3, "讨伐") } }, { 2, (byte)0 } };
+            InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
+            {
+                InLevel.Enter(client);
+                视图_活动.Instance.View.Show();
+                ClientFixture.Until(() => 视图_活动.Instance.ItemList.Count == 1);
+                Assert.Equal(视图_活动.AwardCode.未满足, 视图_活动.Instance.Reward1Status);
+                视图_活动.Instance.ItemList[0].ShowDetailCommand.Execute();
+                var detail = 视图_活动详情.Instance;
+                Assert.True(detail.View.IsVisible);
+                Assert.Equal(("讨伐", "讨伐山贼", "铜钱x100"), (detail.ItemName, detail.ItemDesc, detail.PropList));
+
+                Button<ActivityInvoker>(a => a.ActivityName = "讨伐").onClick.Invoke();
+                Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.ShowActivityDetail).Parameters[1]);
+                Button<ActivityOperationSender>(a => { a.ActivityName = "讨伐"; a.Code = 2; }).onClick.Invoke();
+                var byName = InLevel.Sent(client, (short)OperationEventCode.InvokeActivityMenu);
+                Assert.Equal(((byte)3, (byte)2), (byName.Parameters[1], byName.Parameters[2]));
+                Button<ActivityOperationSender>(a => { a.ActivityId = VirtualActivityType.师徒系统; a.ActivityName = "讨伐"; a.Code = 1; }).onClick.Invoke();
+                ClientFixture.Until(() => (byte)InLevel.Sent(client, (short)OperationEventCode.InvokeActivityMenu).Parameters[1] == (byte)VirtualActivityType.师徒系统);
+            });
+        }
+    }
+}
