@@ -33,22 +33,18 @@ public class 视图_货币 : BaseViewModel<视图_货币>
     }
 
     /// <summary>
-    /// Reads four amounts by parameter key: 1 goes to Silver, 3 to Crystal, 16 to BindCrystal and
-    /// 17 to RealCrystal.
+    /// Reads four amounts of the currency entity: Silver, Crystal, BindCrystal and RealCrystal.
     /// </summary>
     private void 货币_更新(EventData response)
     {
         Debug.LogFormat("货币_更新 货币_更新 货币_更新");
-        long amount1;
-        GameUtils.TryReadDic(response.Parameters, (byte)1, out amount1);
-        long amount2;
-        // The key numbers are not consecutive, so the mapping must come from this code and not
-        // from the order of the properties.
-        GameUtils.TryReadDic(response.Parameters, (byte)3, out amount2);
-        long amount3;
-        GameUtils.TryReadDic(response.Parameters, (byte)16, out amount3);
-        long amount4;
-        GameUtils.TryReadDic(response.Parameters, (byte)17, out amount4);
+        // The update carries a CurrencyEntity, keyed by PlayerCurrencySegment.
+        var currency = new Hope.Common.Model.CurrencyEntity();
+        Hope.Common.Protocol.NetworkDataContract<Hope.Common.Model.CurrencyEntity>.Deserialize(response.Parameters, currency);
+        long amount1 = currency.Silver;
+        long amount2 = currency.Crystal;
+        long amount3 = currency.BindCrystal;
+        long amount4 = currency.RealCrystal;
 
 
         string s1;
