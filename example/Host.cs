@@ -136,6 +136,8 @@ namespace Hope.Example
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
+            Graph("其他", ("default", new UIView[0]), ("货币商店", Views("Dock", "视图_货币商店")),
+                ("静态货币商店", Views("Dock", "视图_静态货币商店")));
         }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>
@@ -202,7 +204,8 @@ namespace Hope.Example
             {
                 foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 {
-                    if (field.GetValue(component) != null) continue;
+                    // A graph is an engine asset the host names only where a scene holds it (Graph above).
+                    if (field.GetValue(component) != null || field.FieldType == typeof(GraphController)) continue;
                     if (field.FieldType == typeof(UIView)) field.SetValue(component, view);
                     else if (field.FieldType == typeof(LocalGameSettings)) field.SetValue(component, LocalSettings);
                     else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Child(component, field.Name).gameObject);

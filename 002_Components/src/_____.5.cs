@@ -491,6 +491,13 @@ public class 视图_商城 : BaseViewModel<视图_商城>
 
     private void On官方商城_物品更新(EventData response)
     {
+        GameUtils.TryReadDic(response.Parameters, 1, out short shopId);
+        GameUtils.TryReadDic(response.Parameters, 2, out int amount);
+        var itemViewModel = ViewModelList.FirstOrDefault(p => p.Id == shopId);
+        if (itemViewModel != null)
+        {
+            itemViewModel.BuyAmount = amount;
+        }
     }
 
     /// <summary>

@@ -16,16 +16,17 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Inventory, item details, popups and currencies (jobs F1–F4), each from inside the level.</summary>
-    [Collection("client")]
-    public class InventoryTests : IDisposable
+    /// <summary>
+    /// Base of the level tests: the game server's event replies a test sets (restored after it), the
+    /// requests sent since it began, and the way into the level.
+    /// </summary>
+    public abstract class LevelTests : IDisposable
     {
-        readonly ClientFixture client;
+        protected readonly ClientFixture client;
         readonly Dictionary<short, Reply> saved = new Dictionary<short, Reply>();
-
         readonly int start;
 
-        public InventoryTests(ClientFixture client)
+        protected LevelTests(ClientFixture client)
         {
             this.client = client;
             start = client.Game.Received.Count;
@@ -48,7 +49,7 @@ namespace Hope.Tests
         }
 
         /// <summary>Logged in, behind the anti-addiction check, then into the level with its map.</summary>
-        internal static void EnterLevel(ClientFixture client)
+        protected void EnterLevel()
         {
             Props();
             var (account, token) = client.Account();
@@ -58,8 +59,8 @@ namespace Hope.Tests
             ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready && MapManager.Meta != null);
         }
 
-        /// <summary>The game server answers the event operation with these pushes (restored after the test).</summary>
-        void On(OperationEventCode code, params EventData[] pushes)
+        /// <summary>The game server answers the event operation with these pushes.</summary>
+        protected void On(OperationEventCode code, params EventData[] pushes)
         {
             if (!saved.ContainsKey((short)code)) saved[(short)code] = client.Replies.Events.GetValueOrDefault((short)code);
             var reply = new Reply();
@@ -67,14 +68,23 @@ namespace Hope.Tests
             client.Replies.Events[(short)code] = reply;
         }
 
-        EventData Sub(SubEventCode code, params (byte Key, object Value)[] parameters) =>
+        protected EventData Sub(SubEventCode code, params (byte Key, object Value)[] parameters) =>
             client.Replies.SubEvent((short)code, parameters.ToDictionary(p => p.Key, p => p.Value));
 
-        static Dictionary<byte, object> Item(ObjectId id, short propTypeId, int amount) =>
+        protected static Dictionary<byte, object> Item(ObjectId id, short propTypeId, int amount) =>
             new Dictionary<byte, object> { { 0, id }, { 2, propTypeId }, { 3, amount }, { 4, false } };
 
-        OperationRequest Sent(OperationEventCode code) => client.Game.Received.Skip(start).LastOrDefault(r =>
+        protected OperationRequest Sent(OperationEventCode code) => client.Game.Received.Skip(start).LastOrDefault(r =>
             r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        protected OperationRequest Sent(OperationCode code) => client.Game.Received.Skip(start).LastOrDefault(r => r.OperationCode == (byte)code);
+    }
+
+    /// <summary>Inventory, item details, popups and currencies (jobs F1–F4), each from inside the level.</summary>
+    [Collection("client")]
+    public class InventoryTests : LevelTests
+    {
+        public InventoryTests(ClientFixture client) : base(client) { }
 
         readonly ObjectId pill = ObjectId.GenerateNewId(), sword = ObjectId.GenerateNewId();
 
@@ -82,7 +92,7 @@ namespace Hope.Tests
         视图_背包 OpenBag()
         {
             On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 9001, 5), Item(sword, 9002, 1) })));
-            EnterLevel(client);
+            EnterLevel();
             var bag = 视图_背包.Instance;
             bag.View.Show();
             ClientFixture.Until(() => bag.UsedSlotAmount == 2);
@@ -129,7 +139,7 @@ namespace Hope.Tests
         public void F1_Bag_AnUnknownItemIsLeftOutAndAnAmountOfZeroEmptiesItsSlot()
         {
             On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 9001, 5), Item(sword, 8999, 1) })));
-            EnterLevel(client);
+            EnterLevel();
             var bag = 视图_背包.Instance;
             bag.View.Show();
             ClientFixture.Until(() => bag.UsedSlotAmount == 1);
@@ -203,7 +213,7 @@ namespace Hope.Tests
         [Fact]
         public void F2_UseOnCharacter_ListsTheItemsOfThatTypeAndUsesOne()
         {
-            EnterLevel(client);
+            EnterLevel();
             On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 9001, 5) })));
             视图_角色使用道具.Show(9001);
             var view = 视图_角色使用道具.Instance;
@@ -220,7 +230,7 @@ namespace Hope.Tests
         [Fact]
         public void F3_Popups_GainedItemsGiftAndConfirmBox()
         {
-            EnterLevel(client);
+            EnterLevel();
             On(OperationEventCode.道具_使用,
                 Sub(SubEventCode.提示_获得道具, (1, new object[] { new IntIntItem { Id = 9001, V = 3 }, new IntIntItem { Id = 8999, V = 1 } }), (2, true)),
                 Sub(SubEventCode.礼物提示框, (1, "新手礼包"), (2, "铜钱x100")),
@@ -255,7 +265,7 @@ namespace Hope.Tests
         [Fact]
         public void F3_Popups_GainedActivityAlertAndStatRise()
         {
-            EnterLevel(client);
+            EnterLevel();
             new ActivityObject { Id = 7, Name = "签到", Icon = "签到" }.Insert();
             CreatureAttribute Stats(int ap) => new CreatureAttribute { Ap = ap, Sp = 5, HpMax = 100, Hp = 100 };
             On(OperationEventCode.角色_详情,
@@ -280,7 +290,7 @@ namespace Hope.Tests
             On(OperationEventCode.货币_更新请求, Sub(SubEventCode.货币_更新, (1, ObjectId.GenerateNewId()),
                 ((byte)PlayerCurrencySegment.Silver, 1234567L), ((byte)PlayerCurrencySegment.Crystal, 130),
                 ((byte)PlayerCurrencySegment.BindCrystal, 8), ((byte)PlayerCurrencySegment.RealCrystal, 0)));
-            EnterLevel(client);
+            EnterLevel();
             On(OperationEventCode.货币_元宝变更记录, Sub(SubEventCode.货币_元宝变更记录, (1, new[]
             {
                 new Dictionary<byte, object> { { 1, (byte)TransactionTypeCode.系统赠送 }, { 2, 50 }, { 3, 150 }, { 4, new DateTime(2026, 1, 2) } },
