@@ -138,6 +138,8 @@ namespace Hope.Example
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
             Graph("其他", ("default", new UIView[0]), ("货币商店", Views("Dock", "视图_货币商店")),
                 ("静态货币商店", Views("Dock", "视图_静态货币商店")));
+            Graph("交易市场", ("default", new UIView[0]), ("上架物品", Views("Dock", "视图_交易_上架物品")),
+                ("重新上架", Views("Dock", "视图_交易_重新上架")));
         }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>

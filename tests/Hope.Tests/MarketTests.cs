@@ -1,0 +1,126 @@
+using System.Collections.Generic;
+using System.Linq;
+using Hope.Common.Code;
+using Hope.Common.Model;
+using MongoDB.Bson;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>The player market (jobs G5–G7): browse and buy, list an item, re-list or withdraw.</summary>
+    [Collection("client")]
+    public class MarketTests : LevelTests
+    {
+        public MarketTests(ClientFixture client) : base(client) { }
+
+        readonly ObjectId listing = ObjectId.GenerateNewId();
+
+        /// <summary>The market shown, its first category opened: one page of one listing, ten pills at 12.</summary>
+        视图_商品列表 OpenMarket()
+        {
+            EnterLevel();
+            On(OperationEventCode.交易_请求主分类, Sub(SubEventCode.交易_请求主分类, (1, new[] { new Dictionary<byte, object> { { 1, (short)1 }, { 2, "药品" }, { 3, "" } } })));
+            On(OperationEventCode.交易_请求二级分类, Sub(SubEventCode.交易_请求二级分类, (1, "药品"), (2, new Dictionary<byte, object>[0])));
+            On(OperationEventCode.交易_商品列表, Sub(SubEventCode.交易_商品列表, (1, new[]
+            {
+                new Dictionary<byte, object> { { 1, listing }, { 2, (short)9001 }, { 3, 10 }, { 4, 12 }, { 5, ObjectId.Empty }, { 6, false }, { 7, (byte)0 }, { 8, 60 } },
+            }), (2, 1), (3, 3)));
+            var market = 视图_商品列表.Instance;
+            market.View.Show();
+            ClientFixture.Until(() => market.CategoryList.Count == 3);
+            Assert.Equal(new[] { "药品", "公示", "收藏" }, market.CategoryList.Select(c => c.Category));
+            market.CategoryList[0].ClickCommand.Execute();
+            ClientFixture.Until(() => market.ViewModelList.Count == 1);
+            return market;
+        }
+
+        [Fact]
+        public void G5_Market_BrowseACategoryBuyAndFavourite()
+        {
+            var market = OpenMarket();
+            Assert.Equal((1, 3), (market.CurrentPage, market.TotalPage));
+            Assert.Equal((short)1, Sent(OperationEventCode.交易_商品列表).Parameters[1]);
+
+            market.ViewModelList[0].ClickCommand.Execute();
+            market.AddCommand.Execute();
+            Assert.Equal(("2", 24), (market.TotalAmount, market.TotalPrice));
+            On(OperationEventCode.交易_商品列表_刷新单个商品, Sub(SubEventCode.交易_商品列表_刷新单个商品, (1, listing), (2, 8), (3, 12), (4, false)));
+            market.BuyCommand.Execute();
+            ClientFixture.Until(() => market.ViewModelList[0].Amount == 8);
+            var buy = Sent(OperationEventCode.交易_商品列表_刷新单个商品);
+            Assert.Equal((listing, 2, 12), (buy.Parameters[1], buy.Parameters[2], buy.Parameters[3]));
+
+            On(OperationEventCode.交易_收藏, Sub(SubEventCode.交易_商品列表_刷新单个商品, (1, listing), (2, 8), (3, 12), (4, true)));
+            market.收藏商品();
+            ClientFixture.Until(() => market.Fav);
+            Assert.Equal(listing, Sent(OperationEventCode.交易_收藏).Parameters[1]);
+        }
+
+        [Fact]
+        public void G5_Market_AListingSoldOutLeavesThePage()
+        {
+            var market = OpenMarket();
+            market.ViewModelList[0].ClickCommand.Execute();
+            On(OperationEventCode.交易_商品列表_刷新单个商品, Sub(SubEventCode.交易_商品列表_刷新单个商品, (1, listing), (2, 0), (3, 12), (4, false)));
+            market.BuyCommand.Execute();
+            ClientFixture.Until(() => market.ViewModelList.Count == 0);
+            Assert.False(market.ShowItemDetail);
+        }
+
+        [Fact]
+        public void G6_ListForSale_TheStallEventOpensIt_PriceKeptInTheServersRange()
+        {
+            EnterLevel();
+            var pill = ObjectId.GenerateNewId();
+            On(OperationEventCode.交易_列出未上架物品, Sub(SubEventCode.交易_列出未上架物品, (1, new[]
+            {
+                new Dictionary<byte, object> { { 1, ObjectId.GenerateNewId() }, { 2, (short)9002 }, { 3, 1 } },
+                new Dictionary<byte, object> { { 1, pill }, { 2, (short)9001 }, { 3, 5 } },
+            })));
+            On(OperationEventCode.交易_获取价格区间, Sub(SubEventCode.交易_获取价格区间, (1, 10), (2, 20), (3, 15)));
+            // The server opens the stall on an item, in answer to the item menu's 上架.
+            On(OperationEventCode.道具_实例_详情, Sub(SubEventCode.道具_实例_详情_Response, (1, ""), (2, new[] { "上架" })));
+            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.界面_打开摆摊, (1, pill)));
+            视图_道具实例详情.Show(pill, Hope.Common.Meta.MetaTable<Hope.Common.Meta.Model.PropObject>.ItemList.First(p => p.Id == 9001));
+            ClientFixture.Until(() => 视图_道具实例详情.Instance.ShowMenu);
+            视图_道具实例详情.Instance.MenuItems[0].ClickCommand.Execute();
+            var sell = 视图_交易_上架物品.Instance;
+            ClientFixture.Until(() => sell.View.IsVisible && sell.SinglePrice == "15");
+            Assert.Equal("回春丹", sell.SelectedName);
+            Assert.Equal((short)9001, Sent(OperationEventCode.交易_获取价格区间).Parameters[1]);
+
+            sell.AddAmountCommand.Execute();
+            for (int i = 0; i < 8; i++) sell.AddPriceCommand.Execute();
+            Assert.Equal(("2", "20", 40), (sell.TotalAmount, sell.SinglePrice, sell.TotalPrice));
+            sell.SellCommand.Execute();
+            ClientFixture.Until(() => Sent(OperationEventCode.交易_上架物品) != null);
+            var put = Sent(OperationEventCode.交易_上架物品);
+            Assert.Equal((pill, 2, 20), (put.Parameters[1], put.Parameters[2], put.Parameters[3]));
+        }
+
+        [Fact]
+        public void G7_Relist_ListsWhatIsOnSale_RelistsAtTheNewTotalOrTakesItBack()
+        {
+            EnterLevel();
+            var sale = ObjectId.GenerateNewId();
+            On(OperationEventCode.交易_查询已上架, Sub(SubEventCode.交易_查询已上架, (1, new[]
+            {
+                new Dictionary<byte, object> { { 1, sale }, { 2, (short)9001 }, { 3, 3 }, { 4, ObjectId.Empty } },
+            })));
+            On(OperationEventCode.交易_物品下架价格范围, Sub(SubEventCode.交易_获取价格区间, (1, 10), (2, 20), (3, 12)));
+            GraphNodeLoader.LoadNode("交易市场", "重新上架");
+            var relist = 视图_交易_重新上架.Instance;
+            ClientFixture.Until(() => relist.View.IsVisible && relist.SinglePrice == "12");
+            Assert.Equal("回春丹", relist.SelectedName);
+
+            relist.AddAmountCommand.Execute();
+            relist.SellCommand.Execute();
+            ClientFixture.Until(() => Sent(OperationEventCode.交易_重新上架) != null);
+            Assert.Equal((sale, 24), (Sent(OperationEventCode.交易_重新上架).Parameters[1], Sent(OperationEventCode.交易_重新上架).Parameters[2]));
+
+            relist.ReceiveCommand.Execute();
+            ClientFixture.Until(() => Sent(OperationEventCode.交易_重新上架_道具取回) != null);
+            Assert.Equal(sale, Sent(OperationEventCode.交易_重新上架_道具取回).Parameters[1]);
+        }
+    }
+}
