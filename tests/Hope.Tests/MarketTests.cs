@@ -3,6 +3,8 @@ using System.Linq;
 using Hope.Common.Code;
 using Hope.Common.Model;
 using MongoDB.Bson;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Hope.Tests
@@ -121,6 +123,38 @@ namespace Hope.Tests
             relist.ReceiveCommand.Execute();
             ClientFixture.Until(() => Sent(OperationEventCode.交易_重新上架_道具取回) != null);
             Assert.Equal(sale, Sent(OperationEventCode.交易_重新上架_道具取回).Parameters[1]);
+        }
+
+        [Fact]
+        public void G7_HistoryAndStall_TheLogButtonOpensTheSalesLog_TheStallListsItsSlots()
+        {
+            EnterLevel();
+            var sold = ObjectId.GenerateNewId();
+            On(OperationEventCode.交易_查询, Sub(SubEventCode.交易_出售记录, (1, new[]
+            {
+                new Dictionary<byte, object> { { 1, sold }, { 2, (short)9001 }, { 3, 2 }, { 4, 15 }, { 5, 30 }, { 6, 3 }, { 7, 27 }, { 8, new System.DateTime(2026, 3, 4, 5, 6, 7) } },
+            })));
+            var go = new GameObject("交易记录");
+            go.AddComponent<Button>();
+            go.AddComponent<SubOperationSender>().Code = "交易_查询";
+            go.GetComponent<Button>().onClick.Invoke();
+            var log = 视图_交易记录.Instance;
+            ClientFixture.Until(() => log.View.IsVisible);
+            Assert.True(log.ShowSellLog);
+            var row = log.SellerViewModelList.Single();
+            Assert.Equal(("回春丹", 27, "2026年03月04日05:06:07"), (row.PropName, row.TotalReceived, row.CreatedAt));
+
+            On(OperationEventCode.Op2900, Sub(SubEventCode.SubEvent2900, (1, new[]
+            {
+                new Dictionary<byte, object> { { 1, sold }, { 2, (short)9001 }, { 3, 2 }, { 4, 15 }, { 5, 90 }, { 6, true }, { 7, (byte)0 } },
+            })));
+            var stall = 视图_列出摊位.Instance;
+            stall.View.Show();
+            ClientFixture.Until(() => stall.ViewModelList.Count == 1 && stall.ViewModelList[0].Name == "回春丹");
+            Assert.Equal("2小时", stall.ViewModelList[0].TimeStr);
+            stall.ViewModelList[0].ClickCommand.Execute();
+            ClientFixture.Until(() => Sent(OperationEventCode.Op2908) != null);
+            Assert.Equal(sold, Sent(OperationEventCode.Op2908).Parameters[1]);
         }
     }
 }
