@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using Hope.Common.Code;
+using Hope.Common.Meta.Model;
+using MongoDB.Bson;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>The bazaar 集市 (job G8): browse by the categories of the prop table, buy, pay, list an item.</summary>
+    [Collection("client")]
+    public class BazaarTests : LevelTests
+    {
+        public BazaarTests(ClientFixture client) : base(client) { }
+
+        [Fact]
+        public void G8_Bazaar_BrowseBuy_AndOnlyAPaidOrderAsksForItsStatus()
+        {
+            new PropObject { Id = 9003, Name = "灵芝", Icon = "灵芝", Desc = "药材", FunctionTypeName = "材料", MarketSupport = true, Category1 = "药材" }.Insert();
+            EnterLevel();
+            var bazaar = 视图_集市_商品列表.Instance;
+            var herbs = bazaar.CategoryList.Single(c => c.Category == "药材");
+            On(OperationEventCode.集市_商品列表, Sub(SubEventCode.集市_商品列表, (1, new[]
+            {
+                new Dictionary<byte, object> { { 1, "SN1" }, { 2, (short)9003 }, { 3, 5 }, { 4, 2.5f }, { 5, (byte)1 }, { 6, (byte)0 } },
+            })));
+            bazaar.View.Show();
+            herbs.ClickCommand.Execute();
+            ClientFixture.Until(() => bazaar.ViewModelList.Count == 1);
+            Assert.Equal("药材", Sent(OperationEventCode.集市_商品列表).Parameters[1]);
+
+            bazaar.ViewModelList[0].ClickCommand.Execute();
+            bazaar.AddCommand.Execute();
+            Assert.Equal(("灵芝", "2", 5f), (bazaar.SelectedName, bazaar.TotalAmount, bazaar.TotalPrice));
+            bazaar.BuyCommand.Execute();
+            ClientFixture.Until(() => Sent(OperationEventCode.集市_购买物品) != null);
+            Assert.Equal(("SN1", 2), (Sent(OperationEventCode.集市_购买物品).Parameters[1], Sent(OperationEventCode.集市_购买物品).Parameters[2]));
+            // The order is paid through WeChat, which answers unpaid: nothing asks for the purchase status.
+            EngineHost.RunUntil(() => false, 0.5f);
+            Assert.Null(Sent(OperationEventCode.GetPurchaseStatus));
+
+            // A payment reported paid (here by the test's own call) asks for the status and reloads the category.
+            int lists = client.Game.Received.Count(r => r.Parameters.TryGetValue(255, out var c) && (short)c == (short)OperationEventCode.集市_商品列表);
+            new GameObject("WechatListener").AddComponent<WechatListener>().OnWxPayResponse("0");
+            ClientFixture.Until(() => Sent(OperationEventCode.GetPurchaseStatus) != null);
+            ClientFixture.Until(() => client.Game.Received.Count(r => r.Parameters.TryGetValue(255, out var c) && (short)c == (short)OperationEventCode.集市_商品列表) > lists);
+        }
+
+        [Fact]
+        public void G8_Bazaar_ListAnItem_AndAPriceThatIsNoNumberIsRefused()
+        {
+            EnterLevel();
+            var pill = ObjectId.GenerateNewId();
+            On(OperationEventCode.集市_获取未上架物品, Sub(SubEventCode.集市_获取未上架物品, (1, new[]
+            {
+                new Dictionary<byte, object> { { 1, pill }, { 2, (short)9001 }, { 3, 5 } },
+            })));
+            视图_集市_上架物品.Show("");
+            var sell = 视图_集市_上架物品.Instance;
+            ClientFixture.Until(() => sell.SelectedName == "回春丹");
+
+            sell.SinglePrice = "几块";
+            sell.SellCommand.Execute();
+            Assert.Equal("输入有误", 视图_冒泡消息.Instance.ItemViewModel.Last().Content);
+
+            sell.SinglePrice = "3.5";
+            sell.AddAmountCommand.Execute();
+            sell.SellCommand.Execute();
+            ClientFixture.Until(() => Sent(OperationEventCode.集市_上架物品) != null);
+            var put = Sent(OperationEventCode.集市_上架物品);
+            Assert.Equal((pill, 2, 3.5f), (put.Parameters[1], put.Parameters[2], put.Parameters[3]));
+        }
+    }
+}
