@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Hope.Common.Code;
 using Hope.Common.Meta.Model;
+using Hope.Common.Protocol;
 using MongoDB.Bson;
 using UnityEngine;
 using Xunit;
@@ -70,6 +71,31 @@ namespace Hope.Tests
             ClientFixture.Until(() => Sent(OperationEventCode.集市_上架物品) != null);
             var put = Sent(OperationEventCode.集市_上架物品);
             Assert.Equal((pill, 2, 3.5f), (put.Parameters[1], put.Parameters[2], put.Parameters[3]));
+        }
+
+        [Fact]
+        public void G8_Bazaar_TheStallListsItsSlots_AFilledSlotOpensRelisting()
+        {
+            EnterLevel();
+            On(OperationEventCode.集市_列出摊位, Sub(SubEventCode.集市_列出摊位, (1, new[]
+            {
+                new Dictionary<byte, object> { { 1, "SN7" }, { 2, (short)9001 }, { 3, 4 }, { 4, 2.5f }, { 5, (byte)3 }, { 6, (byte)BazaarStatusTypeCode.已上架 } },
+            })));
+            var stall = 视图_集市_列出摊位.Instance;
+            stall.View.Show();
+            ClientFixture.Until(() => stall.ViewModelList[0].HasItem);
+            Assert.Equal(10, stall.ViewModelList.Count);
+            Assert.Equal("SN7", stall.ViewModelList[0].GoodSn);
+            Assert.False(stall.ViewModelList[1].HasItem);
+
+            stall.ViewModelList[0].ClickCommand.Execute();
+            var relist = 视图_集市_重新上架.Instance;
+            ClientFixture.Until(() => relist.View.IsVisible && relist.SelectedName == "回春丹");
+            relist.SellCommand.Execute();
+            relist.ReceiveCommand.Execute();
+            ClientFixture.Until(() => Sent(OperationEventCode.BAZAAR_OFF_SELL_OPERATION_CODE) != null);
+            Assert.Equal("SN7", Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[1]);
+            Assert.Equal("SN7", Sent(OperationEventCode.BAZAAR_OFF_SELL_OPERATION_CODE).Parameters[1]);
         }
     }
 }
