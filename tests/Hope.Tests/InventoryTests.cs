@@ -48,12 +48,12 @@ namespace Hope.Tests
             new PropObject { Id = 9002, Name = "青锋剑", Icon = "青锋剑", FunctionTypeName = "神兵", Stack = 1 }.Insert();
         }
 
-        /// <summary>Logged in, behind the anti-addiction check, then into the level with its map.</summary>
-        protected void EnterLevel()
+        /// <summary>Logged in, behind the anti-addiction check, then into the level with its map; scene runs after the host's setup.</summary>
+        protected void EnterLevel(Action scene = null)
         {
             Props();
             var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); scene?.Invoke(); });
             TaptapManager.IsChinaVerify = true;
             视图_主页默认界面.Instance.EnterGame();
             ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready && MapManager.Meta != null);

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hope.Common.Code;
@@ -24,6 +25,56 @@ namespace Hope.Tests
                 { 1, shopItemId }, { 2, propId }, { 3, (byte)ShopQuotaType.无限制 }, { 4, remain }, { 5, 0 },
                 { 6, order }, { 7, price }, { 8, (byte)CurrencyTypeCode.金币 },
             };
+
+        /// <summary>The NPC shop's prefab as the scene holds it: its seller named in the inspector, the seller in the NPC table.</summary>
+        static void NpcShop<T>(string seller, Action<T> name) where T : BaseViewModel<T>
+        {
+            new NpcObject { Id = 801, Name = seller, Map = new MapObject { Id = 1 }, Position = new Vector(25, 25) }.Insert();
+            EngineHost.RegisterPrefab(typeof(T).Name, go =>
+            {
+                var view = go.AddComponent<Doozy.Engine.UI.UIView>();
+                view.ViewCategory = "Dock";
+                view.ViewName = typeof(T).Name;
+                var shop = go.AddComponent<T>();
+                shop.View = view;
+                name(shop);
+            }, Hope.Example.Host.Settings.Level3_UI_Label);
+        }
+
+        [Fact]
+        public void G1_NpcShops_TheSellersGoodsAreListed_AndBought()
+        {
+            Props();
+            var pill = MetaTable<PropObject>.ItemList.First(p => p.Id == 9001);
+            new ShopItemObject { Id = 501, PropMeta = pill, SellerName = "药店掌柜", Price = 20, CurrencyType = CurrencyTypeCode.金币 }.Insert();
+            new ShopItemObject { Id = 601, PropMeta = pill, SellerName = "杂货商", Price = 5, CurrencyType = CurrencyTypeCode.金币 }.Insert();
+            EnterLevel(() =>
+            {
+                NpcShop<视图_药店>("药店掌柜", s => s.SellerName = "药店掌柜");
+                NpcShop<视图_杂货店>("杂货商", s => s.SellerName = "杂货商");
+            });
+
+            var drugs = 视图_药店.Instance;
+            drugs.View.Show();
+            var row = drugs.ViewModelList.Single();
+            Assert.Equal(("回春丹", 20), (row.Name, row.Price));
+            row.ClickCommand.Execute();
+            drugs.OnAmountValueChanged("4");
+            Assert.Equal(80, drugs.TotalPrice);
+            drugs.BuyCommand.Execute();
+            ClientFixture.Until(() => Sent(OperationCode.购买店铺道具) != null);
+            Assert.Equal((501, 4), (Sent(OperationCode.购买店铺道具).Parameters[1], Sent(OperationCode.购买店铺道具).Parameters[2]));
+
+            var goods = 视图_杂货店.Instance;
+            goods.View.Show();
+            goods.ViewModelList.Single().ClickCommand.Execute();
+            goods.ReduceAmountCommand.Execute();
+            Assert.Equal("1", goods.TotalAmount);
+            goods.BuyCommand.Execute();
+            // 购买 and 购买店铺道具 are one operation code.
+            ClientFixture.Until(() => (int)Sent(OperationCode.购买).Parameters[1] == 601);
+            Assert.Equal(1, Sent(OperationCode.购买).Parameters[2]);
+        }
 
         [Fact]
         public void G1_CurrencyShop_OpenedFromTheCurrencyBar_BuysTheChosenAmount()
