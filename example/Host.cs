@@ -154,8 +154,11 @@ namespace Hope.Example
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
-            Graph("其他", ("default", new UIView[0]), ("充值", Views("Dock", "视图_充值")));
+            Graph("其他", ("default", new UIView[0]), ("充值", Views("Dock", "视图_充值")), ("货币商店", Views("Dock", "视图_货币商店")),
+                ("静态货币商店", Views("Dock", "视图_静态货币商店")));
             Graph("攻城战", ("default", new UIView[0]), ("城池详情", Views("Dock", "视图_攻城战_城池详情")), ("SLG", Views("Dock", "视图_攻城战_SLG")));
+            Graph("交易市场", ("default", new UIView[0]), ("上架物品", Views("Dock", "视图_交易_上架物品")),
+                ("重新上架", Views("Dock", "视图_交易_重新上架")));
         }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>
@@ -222,7 +225,8 @@ namespace Hope.Example
             {
                 foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 {
-                    if (field.GetValue(component) != null) continue;
+                    // A graph is an engine asset the host names only where a scene holds it (Graph above).
+                    if (field.GetValue(component) != null || field.FieldType == typeof(GraphController)) continue;
                     if (field.FieldType == typeof(UIView)) field.SetValue(component, view);
                     else if (field.FieldType == typeof(LocalGameSettings)) field.SetValue(component, LocalSettings);
                     else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Child(component, field.Name).gameObject);
