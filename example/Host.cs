@@ -115,20 +115,21 @@ namespace Hope.Example
             Object<CreateCharacterViewModel>();
         }
 
-        /// <summary>Each model prefab of the 模型 table: blank art holding the CharacterModel the scripts reach.</summary>
+        /// <summary>Each model prefab of the 模型 table and the default model: blank art holding the CharacterModel the scripts reach.</summary>
         static void Models()
         {
-            foreach (var model in MetaTable<ModelObject>.ItemList)
-                EngineHost.RegisterPrefab(model.ModelPrefab, go => go.AddComponent<CharacterModel>());
+            foreach (var prefab in MetaTable<ModelObject>.ItemList.Select(m => m.ModelPrefab).Append(GameManager.DefaultModelName))
+                EngineHost.RegisterPrefab(prefab, go => go.AddComponent<CharacterModel>());
         }
 
         /// <summary>The level scene: its IPL and the views reached through X.Instance before the map loads.</summary>
         static void LevelScene()
         {
             Messages();
+            Models();
             Object<Level3_IPL>();
             Object<HeroManager>();
-            Object<MmoManager>();
+            MapUnits(Object<MmoManager>());
             Object<MapManager>();
             Object<BattleManager>();
             Object<BattleGround>();
@@ -137,6 +138,28 @@ namespace Hope.Example
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
         }
+
+        /// <summary>
+        /// The map's unit list: each MmoItemViewModel of MmoManager gets an MmoItemBinder object, its
+        /// serialized references filled as its prefab holds them; a unit removed from the list is destroyed.
+        /// </summary>
+        static void MapUnits(MmoManager mmo) => mmo.MmoViewModelList.CollectionChanged += (_, e) =>
+        {
+            foreach (Assets.Scripts.视图.MmoItemViewModel vm in e.NewItems ?? new object[0])
+            {
+                var go = new GameObject("mmo " + vm.Id);
+                go.AddComponent<Peppermint.DataBinding.DataContext>().Source = vm;
+                var box = go.AddComponent<CharacterModelBox>();
+                box.FooterTrigger = Child(box, "Footer").gameObject.AddComponent<FooterTrigger>();
+                var binder = go.AddComponent<Peppermint.DataBinding.MmoItemBinder>();
+                Wire(binder, null);
+                binder.ModelBox = box;
+                binder.MmoPath = go.AddComponent<MmoPath>();
+                binder.ViewModel = vm;
+            }
+            foreach (Assets.Scripts.视图.MmoItemViewModel vm in e.OldItems ?? new object[0])
+                if (vm.MyBinder != null) UnityEngine.Object.Destroy(vm.MyBinder.gameObject);
+        };
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>
         static UIView[] Views(string category, params string[] names) => names.Select(n =>
