@@ -59,7 +59,16 @@ namespace Hope.Example
                 typeof(视图_用户登录), typeof(视图_用户注册), typeof(视图_设定密码), typeof(视图_选择角色), typeof(视图_公告),
                 typeof(TopMessageViewModel), typeof(视图_冒泡消息), typeof(LevelLoadingScreen) };
             foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => IsView(t) && !earlier.Contains(t)))
-                EngineHost.RegisterPrefab(type.Name, go => View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go), Settings.Level3_UI_Label);
+                EngineHost.RegisterPrefab(type.Name, go => { View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go); MiniMap(go.GetComponent<视图_小地图>()); }, Settings.Level3_UI_Label);
+        }
+
+        /// <summary>The minimap prefab: its map rect takes the clicks, its templates are an NPC marker and a teleporter label.</summary>
+        static void MiniMap(视图_小地图 map)
+        {
+            if (map == null) return;
+            map.MiniMapRect.gameObject.AddComponent<MiniMapDriver>();
+            Wire(map.npcItemTemplate.AddComponent<MiniMapNpcItem>(), null);
+            map.teleportTemplate.AddComponent<UnityEngine.UI.Text>();
         }
 
         static bool IsView(Type t)
@@ -134,6 +143,7 @@ namespace Hope.Example
             Object<BattleManager>();
             Object<BattleGround>();
             Object<AstarPath>();
+            Object<PlayerInputController>();
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));

@@ -3,6 +3,8 @@ using Assets.Other.Components.Map.Scripts;
 using Components.IPL.Scripts;
 using Components.Mmo.Scripts;
 using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using UnityEngine;
 using Xunit;
@@ -43,6 +45,55 @@ namespace Hope.Tests
             Assert.Equal("Hero", hero.MmoName);
             Assert.Equal(new Vector3(25, 0, 25), hero.MyBinder.transform.position);
             Assert.True(HeroManager.HasMoveControl);
+        }
+
+        [Fact]
+        public void Walk_TappingTheMinimapSendsTheMoveRequestAndThePositionIsReported()
+        {
+            EnterLevel();
+            ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.周期性通告位移));
+            var report = (Vector)client.Game.Received.Last(r => r.OperationCode == (byte)OperationCode.周期性通告位移).Parameters[1];
+            Assert.Equal((25f, 25f), (report.X, report.Y));
+
+            视图_小地图.Instance.View.Show();
+            ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
+            视图_小地图.Instance.MiniMapRect.GetComponent<MiniMapDriver>().OnPointerClick(null);
+            // The click lands in the rect's middle: the middle of the 51.2 x 51.2 map.
+            ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.移动请求));
+            var move = (Vector)client.Game.Received.Last(r => r.OperationCode == (byte)OperationCode.移动请求).Parameters[1];
+            Assert.Equal((25.6f, 25.6f), (move.X, move.Y));
+            Assert.Equal((25, 25), (视图_小地图.Instance.TargetX, 视图_小地图.Instance.TargetY));
+            ClientFixture.Until(() => HeroManager.Instance.ViewModel.MyBinder.MmoPath.isStopped);
+            Assert.True(Vector3.Distance(new Vector3(25.6f, 0, 25.6f), HeroManager.Instance.ViewModel.MyBinder.transform.position) < 0.2f);
+        }
+
+        [Fact]
+        public void Minimap_ShowsTheMapsNpcsAndTeleportersAndAsksForItsMonsters()
+        {
+            EnterLevel();
+            Assert.True(Sent(OperationEventCode.申请地图上静态怪物) > 0);
+            var map = MetaTable<MapObject>.ItemList.First(p => p.Name == "新手村");
+            // The shipped tables hold no NPC or teleporter of this map: the test adds one of each, and a hidden NPC.
+            var npc = new NpcObject { Name = "村长", Map = map, Position = new Vector(10, 10), ShowInMiniMap = true };
+            var hidden = new NpcObject { Name = "路人", Map = map, Position = new Vector(5, 5) };
+            var teleporter = new TeleporterObject { From = "新手村", Target = "主城", TeleportPosition = new Vector(40, 40) };
+            MetaTable<NpcObject>.ItemList.AddRange(new[] { npc, hidden });
+            MetaTable<TeleporterObject>.ItemList.Add(teleporter);
+            try
+            {
+                视图_小地图.Instance.View.Show();
+                ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
+                var rect = 视图_小地图.Instance.MiniMapRect;
+                Assert.Equal(new[] { "村长" }, rect.GetComponentsInChildren<MiniMapNpcItem>().Where(i => i.gameObject.activeSelf).Select(i => i._text.text));
+                Assert.Equal(new[] { "至主城" }, rect.GetComponentsInChildren<UnityEngine.UI.Text>()
+                    .Where(t => t.gameObject.activeSelf && t.transform.parent == rect.transform).Select(t => t.text));
+            }
+            finally
+            {
+                MetaTable<NpcObject>.ItemList.Remove(npc);
+                MetaTable<NpcObject>.ItemList.Remove(hidden);
+                MetaTable<TeleporterObject>.ItemList.Remove(teleporter);
+            }
         }
     }
 }
