@@ -1,4 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
+using ExitGames.Client.Photon;
+using Hope.Stubs.GameServer;
+using MongoDB.Bson;
 using Assets.Other.Components.Map.Scripts;
 using Components.IPL.Scripts;
 using Components.Mmo.Scripts;
@@ -94,6 +98,62 @@ namespace Hope.Tests
                 MetaTable<NpcObject>.ItemList.Remove(hidden);
                 MetaTable<TeleporterObject>.ItemList.Remove(teleporter);
             }
+        }
+
+        /// <summary>Runs the test with the game server answering the event operation as given, then restores its reply.</summary>
+        void WithEvent(OperationEventCode code, Reply reply, System.Action test)
+        {
+            client.Replies.Events.TryGetValue((short)code, out var saved);
+            client.Replies.Events[(short)code] = reply;
+            try { test(); }
+            finally { if (saved == null) client.Replies.Events.Remove((short)code); else client.Replies.Events[(short)code] = saved; }
+        }
+
+        EventData Sub(SubEventCode code, params object[] parameters) =>
+            client.Replies.SubEvent((short)code, parameters.Select((p, i) => (Key: (byte)(i + 1), p)).ToDictionary(p => p.Key, p => p.p));
+
+        static MmoClientItem Unit(string id, MmoTypeCode type, string name) =>
+            new MmoClientItem { Id = new ObjectId(id), MmoType = type, ModelTypeId = 1, Name = name, Title = "" };
+
+        [Fact]
+        public void MapUnits_OthersAppearMoveAndLeave()
+        {
+            var player = Unit("660000000000000000000001", MmoTypeCode.玩家, "甲");
+            var npc = Unit("660000000000000000000002", MmoTypeCode.Npc, "村长");
+            // Once the client reports its progress, two units come into view; the move request brings one's move and the other's leave.
+            var arrive = new Reply { Events = {
+                Sub(SubEventCode.MmoInstanceAdd, player, new List<object>(), (byte)1, new Vector(20, 20)),
+                Sub(SubEventCode.MmoInstanceAdd, npc, new List<object>(), (byte)1, new Vector(30, 30)) } };
+            var move = new Reply { Events = {
+                Sub(SubEventCode.MmoMove, player.Id, new Vector(22, 20)),
+                Sub(SubEventCode.MmoInstanceRemove, npc.Id) } };
+            WithEvent(OperationEventCode.进度通知, arrive, () =>
+            {
+                var savedMove = client.Replies.Operations.GetValueOrDefault((byte)OperationCode.移动请求);
+                client.Replies.Operations[(byte)OperationCode.移动请求] = move;
+                try
+                {
+                    EnterLevel();
+                    var units = MmoManager.Instance.MmoViewModelList;
+                    ClientFixture.Until(() => units.Count == 3 && units.All(u => u.MyBinder != null));
+                    var other = units.First(u => u.Id == player.Id);
+                    Assert.Equal("甲", other.MmoName);
+                    ClientFixture.Until(() => other.MyBinder.transform.position == new Vector3(20, 0, 20));
+                    var npcBinder = units.First(u => u.Id == npc.Id).MyBinder;
+
+                    视图_小地图.Instance.View.Show();
+                    ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
+                    视图_小地图.Instance.MiniMapRect.GetComponent<MiniMapDriver>().OnPointerClick(null);
+                    ClientFixture.Until(() => units.Count == 2 && npcBinder == null);
+                    Assert.Equal(new Vector3(22, 0, 20), other.Destination);
+                    ClientFixture.Until(() => Vector3.Distance(other.MyBinder.transform.position, new Vector3(22, 0, 20)) < 0.2f);
+                }
+                finally
+                {
+                    if (savedMove == null) client.Replies.Operations.Remove((byte)OperationCode.移动请求);
+                    else client.Replies.Operations[(byte)OperationCode.移动请求] = savedMove;
+                }
+            });
         }
     }
 }
