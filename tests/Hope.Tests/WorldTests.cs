@@ -10,6 +10,7 @@ using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
+using Hope.Common.Protocol;
 using UnityEngine;
 using Xunit;
 
@@ -154,6 +155,45 @@ namespace Hope.Tests
                     else client.Replies.Operations[(byte)OperationCode.移动请求] = savedMove;
                 }
             });
+        }
+
+        [Fact]
+        public void Npc_TappedAmongOthersIsPickedWalkedToAndItsMenuItemSent()
+        {
+            var player = Unit("660000000000000000000001", MmoTypeCode.玩家, "甲");
+            var npc = Unit("660000000000000000000002", MmoTypeCode.Npc, "村长");
+            var arrive = new Reply { Events = {
+                Sub(SubEventCode.MmoInstanceAdd, player, new List<object>(), (byte)1, new Vector(26, 26)),
+                Sub(SubEventCode.MmoInstanceAdd, npc, new List<object>(), (byte)1, new Vector(26, 26)) } };
+            var menu = new Reply { Events = { new EventData { Code = (byte)EventCode.打开NPC菜单, Parameters = new Dictionary<byte, object> {
+                { DataKey.模型编号, (short)1 }, { DataKey.名字, "村长" }, { DataKey.内容, "欢迎" },
+                { DataKey.扩展, new[] { NetworkDataContract<NpcMenuItem>.Serialize(new NpcMenuItem { ActivityTypeId = 7, Title = "领取礼包", Code = 2 }) } } } } } };
+            WithEvent(OperationEventCode.进度通知, arrive, () => WithEvent(OperationEventCode.当英雄到达目标地点, menu, () =>
+            {
+                EnterLevel();
+                var units = MmoManager.Instance.MmoViewModelList;
+                ClientFixture.Until(() => units.Count == 3 && units.All(u => u.MyBinder != null));
+                // The ground tap (the engine's raycast) hits both units: the player picks one of them.
+                HeroManager.Instance.OnPointerClickGround(new Vector3(26, 0, 26), units.Where(u => u.Id != HeroManager.Id).Select(u => u.MyBinder.gameObject).ToList());
+                var picker = 视图_选择点击目标.Instance;
+                Assert.True(picker.View.IsVisible);
+                Assert.Equal(new[] { "村长", "甲" }, picker.ItemList.Select(i => i.PlayerName));
+                picker.ItemList[0].ClickCommand.Execute();
+
+                ClientFixture.Until(() => 视图_NPC交互面板.Instance.View.IsVisible);
+                var reached = client.Game.Received.Last(r => r.OperationCode == (byte)OperationCode.Event
+                    && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.当英雄到达目标地点);
+                Assert.Contains(npc.Id, reached.Parameters.Values);
+                var panel = 视图_NPC交互面板.Instance;
+                Assert.Equal(("村长", "欢迎"), (panel.NpcName, panel.Content));
+                Assert.Equal("领取礼包", panel.ItemList.Single().Title);
+                panel.ItemList[0].ClickCommand.Execute();
+                ClientFixture.Until(() => Sent(OperationEventCode.点击NPC菜单项) > 0);
+                var click = client.Game.Received.Last(r => r.OperationCode == (byte)OperationCode.Event
+                    && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.点击NPC菜单项);
+                Assert.Equal(new object[] { (byte)7, (byte)2 }, click.Parameters.Where(p => p.Key != (byte)ParameterCode.SubOperationCode).OrderBy(p => p.Key).Select(p => p.Value));
+                Assert.False(panel.View.IsVisible);
+            }));
         }
     }
 }
