@@ -127,6 +127,8 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
         eventData.Parameters.TryReadDic<TableTypeCode>(0, out var tableTypeCode);
         eventData.Parameters.TryReadDic<TableOperationCode>(1, out var operationCode);
         Debug.LogFormat("on db event : {0},{1}", tableTypeCode, operationCode);
+        eventData.Parameters.TryGetValue(2, out var userData);
+        DBManager.TableOperation(tableTypeCode, operationCode, userData);
     }
     void Update() {
         // Sends queued commands and dispatches received ones. OnEvent, OnOperationResponse and

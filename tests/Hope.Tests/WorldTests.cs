@@ -195,5 +195,42 @@ namespace Hope.Tests
                 Assert.False(panel.View.IsVisible);
             }));
         }
+
+        [Fact]
+        public void Hud_ShowsTheHeroAndCompanionFromTheHudSubEvents()
+        {
+            var hud = new Reply { Events = {
+                Sub(SubEventCode.角色_HUD, (short)1, (short)12, (byte)80, (byte)50),
+                Sub(SubEventCode.角色_经验值, 30L, 120L),
+                Sub(SubEventCode.武将_HUD, (short)1, (short)5, (byte)100, (byte)40) } };
+            WithEvent(OperationEventCode.进度通知, hud, () =>
+            {
+                EnterLevel();
+                var view = 视图_HUD.Instance;
+                ClientFixture.Until(() => view.HasActiveAnimal);
+                Assert.Equal((12, 0.8f, 0.5f, 0.25f), (view.PlayerLevel, view.PlayerHpBar, view.PlayerMpBar, view.PlayerExpBar));
+                Assert.Equal((5, 1f, 0.4f), (view.AnimalLevel, view.AnimalHpBar, view.AnimalMpBar));
+            });
+        }
+
+        [Fact]
+        public void LocalTables_TheServersTableOperationsFillTheLocalTable()
+        {
+            // An animal as the server writes it: 0 id, 2 nickname, 3 level, 4 active.
+            Dictionary<byte, object> Animal(string id, string name) =>
+                new Dictionary<byte, object> { { 0, new ObjectId(id) }, { 2, name }, { 3, 3 }, { 4, true } };
+            EventData Db(TableOperationCode op, object data) => new EventData { Code = (byte)EventCode.DbEvent,
+                Parameters = new Dictionary<byte, object> { { 0, (byte)TableTypeCode.Animal }, { 1, (byte)op }, { 2, data } } };
+            var tables = new Reply { Events = {
+                Db(TableOperationCode.List, new[] { Animal("670000000000000000000001", "小白"), Animal("670000000000000000000002", "小黑") }),
+                Db(TableOperationCode.Add, Animal("670000000000000000000003", "小花")),
+                Db(TableOperationCode.Delete, new ObjectId("670000000000000000000001")) } };
+            WithEvent(OperationEventCode.进度通知, tables, () =>
+            {
+                EnterLevel();
+                ClientFixture.Until(() => DBManager._AnimalTable.ItemList.Any(a => a.NickName == "小花"));
+                Assert.Equal(new[] { "小黑", "小花" }, DBManager._AnimalTable.ItemList.Select(a => a.NickName));
+            });
+        }
     }
 }
