@@ -16,6 +16,7 @@ using Doozy.Engine.Nody.Models;
 using Doozy.Engine.UI;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
+using Hope.Common.Model;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -60,6 +61,8 @@ namespace Hope.Example
                 typeof(TopMessageViewModel), typeof(视图_冒泡消息), typeof(LevelLoadingScreen) };
             foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => IsView(t) && !earlier.Contains(t)))
                 EngineHost.RegisterPrefab(type.Name, go => { View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go); MiniMap(go.GetComponent<视图_小地图>()); }, Settings.Level3_UI_Label);
+            // The battle panel's model is one of the level's UI prefabs too.
+            EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
         }
 
         /// <summary>The minimap prefab: its map rect takes the clicks, its templates are an NPC marker and a teleporter label.</summary>
@@ -142,6 +145,7 @@ namespace Hope.Example
             Object<MapManager>();
             Object<BattleManager>();
             Object<BattleGround>();
+            Seats(Object<BattlePosition>());
             Object<AstarPath>();
             Object<PlayerInputController>();
             View<LevelLoadingScreen>("GamePanel", "level loading");
@@ -170,6 +174,19 @@ namespace Hope.Example
             foreach (Assets.Scripts.视图.MmoItemViewModel vm in e.OldItems ?? new object[0])
                 if (vm.MyBinder != null) UnityEngine.Object.Destroy(vm.MyBinder.gameObject);
         };
+
+        /// <summary>The battle ground's seats: on each side of the screen a front and a rear row of five, each marked by a template object.</summary>
+        static void Seats(BattlePosition position)
+        {
+            foreach (var camp in new[] { BattleScreenCamp.友方, BattleScreenCamp.对方 })
+                foreach (var row in new[] { BattleRow.Front, BattleRow.Rear })
+                    for (var order = 1; order <= 5; order++)
+                    {
+                        var seat = new CombatSeat(camp, row, (BattleUnitOrder)order, Vector3.zero) { Template = Child(position, camp + "_" + row + "_" + order).gameObject };
+                        seat.Template.transform.position = new Vector3((camp == BattleScreenCamp.友方 ? -1 : 1) * (1 + (int)row), 0, order);
+                        position.Seats.Add(seat);
+                    }
+        }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>
         static UIView[] Views(string category, params string[] names) => names.Select(n =>

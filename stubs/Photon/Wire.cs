@@ -30,7 +30,7 @@ namespace ExitGames.Client.Photon
     /// </summary>
     public static class Wire {
         public const byte Init = 0, Request = 1, Response = 2, Event = 3;
-        const byte TNull = 0, TCustom = 11, TArray = 12, TList = 13, TObject = 14;
+        const byte TNull = 0, TCustom = 11, TArray = 12, TList = 13, TObject = 14, TDictionary = 15;
         // Index in this table is the tag of the type.
         static readonly Type[] Tagged = { null, typeof(byte), typeof(bool), typeof(short), typeof(int), typeof(long),
             typeof(float), typeof(double), typeof(string), typeof(byte[]), typeof(Dictionary<byte, object>) };
@@ -176,6 +176,17 @@ namespace ExitGames.Client.Photon
                     WriteValue(w, item);
                 }
             }
+            else if (value is IDictionary dictionary && type.IsGenericType) {
+                // A typed dictionary: key and value types, a count, then tagged keys and values.
+                w.Write(TDictionary);
+                WriteElementType(w, type.GetGenericArguments()[0]);
+                WriteElementType(w, type.GetGenericArguments()[1]);
+                w.Write(dictionary.Count);
+                foreach (DictionaryEntry entry in dictionary) {
+                    WriteValue(w, entry.Key);
+                    WriteValue(w, entry.Value);
+                }
+            }
             else if (value is CustomData custom) {
                 WriteCustom(w, custom.Code, custom.Data);
             }
@@ -239,6 +250,17 @@ namespace ExitGames.Client.Photon
                         else list.Add(item);
                     }
                     return list;
+                }
+                case TDictionary: {
+                    var keyType = ReadElementType(r);
+                    var valueType = ReadElementType(r);
+                    var dictionary = (IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(keyType, valueType));
+                    int count = r.ReadInt32();
+                    for (int i = 0; i < count; i++) {
+                        var key = ReadValue(r);
+                        dictionary[key] = ReadValue(r);
+                    }
+                    return dictionary;
                 }
                 default:
                     throw new InvalidDataException("unknown value tag " + tag);

@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using System.Linq;
+using Components.Battle.Scripts;
+using Components.IPL.Scripts;
+using Assets.Other.Components.Map.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Model;
+using Hope.Common.Protocol;
+using Hope.Stubs.GameServer;
+using MongoDB.Bson;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    [Collection("client")]
+    public class BattleTests
+    {
+        readonly ClientFixture client;
+
+        public BattleTests(ClientFixture client) => this.client = client;
+
+        static readonly BattleUnitId Hero = new BattleUnitId { Camp = BattleCamp.LeftCamp, Row = BattleRow.Front, Order = BattleUnitOrder.Order1 };
+        static readonly BattleUnitId Enemy = new BattleUnitId { Camp = BattleCamp.RightCamp, Row = BattleRow.Front, Order = BattleUnitOrder.Order2 };
+
+        static EventData Fight(FightEventCode code, Dictionary<byte, object> parameters = null)
+        {
+            var data = new EventData { Code = (byte)EventCode.战斗, Parameters = parameters ?? new Dictionary<byte, object>() };
+            data.Parameters[(byte)ParameterCode.事件码] = (byte)code;
+            return data;
+        }
+
+        static Dictionary<byte, object> Unit(BattleUnitId id, string name) => new Dictionary<byte, object> {
+            { 1, id }, { 2, name }, { 3, 1 }, { 4, 100 }, { 5, 100 }, { 6, 50 }, { 7, 50 }, { 15, new Dictionary<byte, byte>() } };
+
+        /// <summary>In the level; once the client reports its progress the server starts a battle of the hero against one enemy.</summary>
+        void EnterBattle()
+        {
+            var start = new Reply { Events = { Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
+                { (byte)ParameterCode.战斗阵营, (byte)BattleCamp.LeftCamp },
+                { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } }) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
+            client.Replies.Events[(short)OperationEventCode.进度通知] = start;
+            try
+            {
+                var (account, token) = client.Account();
+                client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+                TaptapManager.IsChinaVerify = true;
+                视图_主页默认界面.Instance.EnterGame();
+                ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready && BattleManager.IsBattleActive
+                    && BattleManager.Instance.BattleItemViewModelList.Count == 2);
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.进度通知);
+                else client.Replies.Events[(short)OperationEventCode.进度通知] = saved;
+            }
+        }
+
+        OperationRequest LastEvent(OperationEventCode code) => client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
+            && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        [Fact]
+        public void Battle_StartsWithUnitsOnTheirSeatsTakesAnAttackAndEnds()
+        {
+            var end = new Reply { Events = { Fight(FightEventCode.战斗结束) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.战斗指令);
+            client.Replies.Events[(short)OperationEventCode.战斗指令] = end;
+            try
+            {
+                EnterBattle();
+                var units = BattleManager.Instance.BattleItemViewModelList;
+                Assert.Equal(new[] { "Hero", "山贼" }, units.Select(u => u.MmoName));
+                Assert.Equal(BattleScreenCamp.友方, units[0].Seat.ScreenCamp);
+                Assert.Equal((BattleScreenCamp.对方, BattleUnitOrder.Order2), (units[1].Seat.ScreenCamp, units[1].Seat.Order));
+                ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.开始播放战斗录像));
+                Assert.True(战斗界面.Instance.BattleStarted);
+
+                // The player picks the enemy with a physical attack, as an instruction's target click does.
+                战斗界面.Instance.SendAction("物理攻击", units[1].Seat, BattleInstructionType.PhysicalAttack, 0, 0, ObjectId.Empty);
+                ClientFixture.Until(() => LastEvent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
+                var order = LastEvent(OperationEventCode.战斗指令).Parameters;
+                Assert.Equal((byte)BattleInstructionType.PhysicalAttack, System.Convert.ToByte(order[1]));
+                Assert.Equal(Enemy, order[2]);
+                Assert.Empty(units);
+                Assert.False(战斗界面.Instance.BattleStarted);
+                ClientFixture.Until(() => LastEvent(OperationEventCode.CialloRecover) != null);
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.战斗指令);
+                else client.Replies.Events[(short)OperationEventCode.战斗指令] = saved;
+            }
+        }
+
+        [Fact]
+        public void Battle_LeavingAsksTheServerToEndIt()
+        {
+            EnterBattle();
+            战斗界面.Instance.EndBattle();
+            ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.EndBattle));
+        }
+    }
+}
