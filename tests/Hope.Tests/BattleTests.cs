@@ -67,6 +67,8 @@ namespace Hope.Tests
             var end = new Reply { Events = { Fight(FightEventCode.战斗结束) } };
             var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.战斗指令);
             client.Replies.Events[(short)OperationEventCode.战斗指令] = end;
+            int Count(OperationCode op) => client.Game.Received.Count(r => r.OperationCode == (byte)op);
+            int plays = Count(OperationCode.开始播放战斗录像);
             try
             {
                 EnterBattle();
@@ -74,9 +76,11 @@ namespace Hope.Tests
                 Assert.Equal(new[] { "Hero", "山贼" }, units.Select(u => u.MmoName));
                 Assert.Equal(BattleScreenCamp.友方, units[0].Seat.ScreenCamp);
                 Assert.Equal((BattleScreenCamp.对方, BattleUnitOrder.Order2), (units[1].Seat.ScreenCamp, units[1].Seat.Order));
-                ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.开始播放战斗录像));
+                ClientFixture.Until(() => Count(OperationCode.开始播放战斗录像) > plays);
                 Assert.True(战斗界面.Instance.BattleStarted);
 
+                int recovers = client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                    && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover);
                 // The player picks the enemy with a physical attack, as an instruction's target click does.
                 战斗界面.Instance.SendAction("物理攻击", units[1].Seat, BattleInstructionType.PhysicalAttack, 0, 0, ObjectId.Empty);
                 ClientFixture.Until(() => LastEvent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
@@ -85,7 +89,8 @@ namespace Hope.Tests
                 Assert.Equal(Enemy, order[2]);
                 Assert.Empty(units);
                 Assert.False(战斗界面.Instance.BattleStarted);
-                ClientFixture.Until(() => LastEvent(OperationEventCode.CialloRecover) != null);
+                ClientFixture.Until(() => client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                    && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover) > recovers);
             }
             finally
             {
@@ -100,6 +105,29 @@ namespace Hope.Tests
             EnterBattle();
             战斗界面.Instance.EndBattle();
             ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.EndBattle));
+        }
+
+        [Fact]
+        public void Battle_SpeedUpAsksTheServerAndTakesTheSpeedItPushes()
+        {
+            var speed = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.战斗加速, new Dictionary<byte, object> { { 1, (byte)2 } }) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.战斗加速);
+            client.Replies.Events[(short)OperationEventCode.战斗加速] = speed;
+            try
+            {
+                EnterBattle();
+                Assert.Equal(1, 战斗界面.Instance.Speed);
+                战斗界面.Instance.战斗加速();
+                ClientFixture.Until(() => 战斗界面.Instance.Speed == 2);
+                Assert.Equal(2f, Time.timeScale);
+                Assert.Equal((byte)1, System.Convert.ToByte(LastEvent(OperationEventCode.战斗加速).Parameters[1]));
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.战斗加速);
+                else client.Replies.Events[(short)OperationEventCode.战斗加速] = saved;
+                BattleManager.Instance.BTEndBattle();
+            }
         }
     }
 }

@@ -55,8 +55,10 @@ namespace Hope.Tests
         [Fact]
         public void Walk_TappingTheMinimapSendsTheMoveRequestAndThePositionIsReported()
         {
+            int Count(OperationCode op) => client.Game.Received.Count(r => r.OperationCode == (byte)op);
+            int reports = Count(OperationCode.周期性通告位移), moves = Count(OperationCode.移动请求);
             EnterLevel();
-            ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.周期性通告位移));
+            ClientFixture.Until(() => Count(OperationCode.周期性通告位移) > reports);
             var report = (Vector)client.Game.Received.Last(r => r.OperationCode == (byte)OperationCode.周期性通告位移).Parameters[1];
             Assert.Equal((25f, 25f), (report.X, report.Y));
 
@@ -64,7 +66,7 @@ namespace Hope.Tests
             ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
             视图_小地图.Instance.MiniMapRect.GetComponent<MiniMapDriver>().OnPointerClick(null);
             // The click lands in the rect's middle: the middle of the 51.2 x 51.2 map.
-            ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.移动请求));
+            ClientFixture.Until(() => Count(OperationCode.移动请求) > moves);
             var move = (Vector)client.Game.Received.Last(r => r.OperationCode == (byte)OperationCode.移动请求).Parameters[1];
             Assert.Equal((25.6f, 25.6f), (move.X, move.Y));
             Assert.Equal((25, 25), (视图_小地图.Instance.TargetX, 视图_小地图.Instance.TargetY));
@@ -75,8 +77,9 @@ namespace Hope.Tests
         [Fact]
         public void Minimap_ShowsTheMapsNpcsAndTeleportersAndAsksForItsMonsters()
         {
+            int asked = Sent(OperationEventCode.申请地图上静态怪物);
             EnterLevel();
-            Assert.True(Sent(OperationEventCode.申请地图上静态怪物) > 0);
+            Assert.True(Sent(OperationEventCode.申请地图上静态怪物) > asked);
             var map = MetaTable<MapObject>.ItemList.First(p => p.Name == "新手村");
             // The shipped tables hold no NPC or teleporter of this map: the test adds one of each, and a hidden NPC.
             var npc = new NpcObject { Name = "村长", Map = map, Position = new Vector(10, 10), ShowInMiniMap = true };
