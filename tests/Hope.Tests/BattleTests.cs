@@ -129,5 +129,37 @@ namespace Hope.Tests
                 BattleManager.Instance.BTEndBattle();
             }
         }
+
+        [Fact]
+        public void Battle_AutoSendsTheSavedCharacterActionWhenInputIsAsked()
+        {
+            // The server asks for the character's input after the speed request.
+            var input = new Reply { Events = { Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)InputStageTypeCode.人物 } }) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.战斗加速);
+            client.Replies.Events[(short)OperationEventCode.战斗加速] = input;
+            int orders = client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.战斗指令);
+            try
+            {
+                EnterBattle();
+                视图_战斗_自动指令.Instance.EnableAuto();
+                战斗界面.Instance.战斗加速();
+                ClientFixture.Until(() => client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                    && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.战斗指令) > orders);
+                var order = LastEvent(OperationEventCode.战斗指令).Parameters;
+                var action = 视图_战斗_自动指令.Instance.CharacterAction;
+                Assert.Equal((byte)action.InstructionType, System.Convert.ToByte(order[1]));
+                Assert.Equal(action.SkillId, System.Convert.ToByte(order[3]));
+                // With no saved seat the target is the other camp's 八十步 row, order 三 (compared as the byte on the wire).
+                Assert.Equal(new BattleUnitId { Camp = BattleCamp.RightCamp, Row = BattleRow.八十步, Order = BattleUnitOrder.三 }.ToByte(), ((BattleUnitId)order[2]).ToByte());
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.战斗加速);
+                else client.Replies.Events[(short)OperationEventCode.战斗加速] = saved;
+                视图_战斗_自动指令.Instance.DisableAuto();
+                BattleManager.Instance.BTEndBattle();
+            }
+        }
     }
 }
