@@ -235,5 +235,32 @@ namespace Hope.Tests
                 Assert.Equal(new[] { "小黑", "小花" }, DBManager._AnimalTable.ItemList.Select(a => a.NickName));
             });
         }
+
+        [Fact]
+        public void Quests_PushedRowsAreListedFollowedAndDropped()
+        {
+            // Two quests are pushed once the client reports its progress; dropping one is answered by its removal.
+            var quests = new Reply { Events = {
+                Sub(SubEventCode.刷新任务栏, (byte)3, (byte)0, "拜见村长", "去找村长", true, "主线"),
+                Sub(SubEventCode.刷新任务栏, (byte)4, (byte)0, "清理山贼", "击败3个山贼", true, "支线") } };
+            var dropped = new Reply { Events = { Sub(SubEventCode.撤销任务, 4) } };
+            WithEvent(OperationEventCode.进度通知, quests, () => WithEvent(OperationEventCode.撤销任务, dropped, () =>
+            {
+                EnterLevel();
+                var bar = 视图_任务栏.Instance;
+                ClientFixture.Until(() => bar.ItemList.Count == 2);
+                // The latest pushed row is selected and listed first.
+                Assert.Equal(new[] { "清理山贼", "拜见村长" }, bar.ItemList.Select(i => i.Title));
+
+                int follows = Sent(OperationEventCode.自动完成任务);
+                bar.ItemList[1].ClickCommand.Execute();
+                ClientFixture.Until(() => Sent(OperationEventCode.自动完成任务) > follows);
+                Assert.Equal("拜见村长", bar.ItemList[0].Title);
+
+                bar.ItemList.Single(i => i.Id == 4).DropCommand.Execute();
+                ClientFixture.Until(() => bar.ItemList.Count == 1);
+                Assert.Equal("拜见村长", bar.ItemList[0].Title);
+            }));
+        }
     }
 }
