@@ -143,7 +143,7 @@ namespace Hope.Example
             Object<HeroManager>();
             MapUnits(Object<MmoManager>());
             Object<MapManager>();
-            Object<BattleManager>();
+            BattleUnits(Object<BattleManager>());
             Object<BattleGround>();
             Seats(Object<BattlePosition>());
             Object<AstarPath>();
@@ -173,6 +173,20 @@ namespace Hope.Example
             }
             foreach (Assets.Scripts.视图.MmoItemViewModel vm in e.OldItems ?? new object[0])
                 if (vm.MyBinder != null) UnityEngine.Object.Destroy(vm.MyBinder.gameObject);
+        };
+
+        /// <summary>The battle's unit list: each BattleItemViewModel gets a BattleItemBinder object; a unit removed is destroyed.</summary>
+        static void BattleUnits(BattleManager battle) => battle.BattleItemViewModelList.CollectionChanged += (_, e) =>
+        {
+            foreach (Assets.Scripts.视图.BattleItemViewModel vm in e.NewItems ?? new object[0])
+            {
+                var go = new GameObject("battle " + vm.BattleUnitId);
+                go.AddComponent<Peppermint.DataBinding.DataContext>().Source = vm;
+                go.AddComponent<CharacterModelBox>();
+                go.AddComponent<Peppermint.DataBinding.BattleItemBinder>();
+            }
+            foreach (Assets.Scripts.视图.BattleItemViewModel vm in e.OldItems ?? new object[0])
+                if (vm.Binder != null) UnityEngine.Object.Destroy(vm.Binder.gameObject);
         };
 
         /// <summary>The battle ground's seats: on each side of the screen a front and a rear row of five, each marked by a template object.</summary>

@@ -161,5 +161,46 @@ namespace Hope.Tests
                 BattleManager.Instance.BTEndBattle();
             }
         }
+
+        [Fact]
+        public void Replay_PlaysEachRoundsEventsOnItsUnitsThenEnds()
+        {
+            var enemy = (byte)BattleParameterCode.战斗编号;
+            Dictionary<byte, object> Hit(int hp) => new Dictionary<byte, object> {
+                { (byte)BattleParameterCode.行为类型, (byte)BattleClientBehaviorTypeCode.静态动作 }, { enemy, Enemy }, { (byte)BattleParameterCode.HP, hp },
+                { (byte)BattleParameterCode.延迟, (byte)5 } };
+            var round1 = new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") };
+            var round2 = new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") };
+            round2[1][4] = 60;
+            var replay = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.战斗_战斗录像, new Dictionary<byte, object> {
+                { 1, new object[] { round1, round2 } },
+                { 2, new object[] { new[] { Hit(60) }, new[] { Hit(30) } } } }) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
+            client.Replies.Events[(short)OperationEventCode.进度通知] = replay;
+            var seen = new List<(short Round, int Hp)>();
+            try
+            {
+                var (account, token) = client.Account();
+                client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+                TaptapManager.IsChinaVerify = true;
+                视图_主页默认界面.Instance.EnterGame();
+                ClientFixture.Until(() => BattleManager.IsBattleActive);
+                ClientFixture.Until(() =>
+                {
+                    var unit = BattleManager.Instance.BattleItemViewModelList.FirstOrDefault(u => u.MmoName == "山贼");
+                    if (unit != null && !seen.Contains((战斗界面.Instance.Round, unit.Hp))) seen.Add((战斗界面.Instance.Round, unit.Hp));
+                    return !BattleManager.IsBattleActive;
+                });
+                // Round 1 starts the enemy at 100 and its event takes it to 60; round 2 starts it at 60 and takes it to 30.
+                Assert.Equal(new[] { ((short)1, 60), ((short)2, 30) }, seen.Where(s => s.Hp != 100 && (s.Round, s.Hp) != (2, 60)));
+                Assert.Equal(2, 战斗界面.Instance.Round);
+                Assert.Empty(BattleManager.Instance.BattleItemViewModelList);
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.进度通知);
+                else client.Replies.Events[(short)OperationEventCode.进度通知] = saved;
+            }
+        }
     }
 }
