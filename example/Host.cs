@@ -16,6 +16,7 @@ using Doozy.Engine.Nody.Models;
 using Doozy.Engine.UI;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
+using Hope.Common.Model;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -66,7 +67,10 @@ namespace Hope.Example
                     View(type, type.Name == "视图_网络异常" ? "其他" : "Dock", null, go);
                     // The tower's prefab holds the award texts of the top three; blank here.
                     go.GetComponent<视图_通天塔>()?.前三名奖励内容.AddRange(new[] { "", "", "" });
+                    MiniMap(go.GetComponent<视图_小地图>());
                 }, Settings.Level3_UI_Label);
+            // The battle panel's model is one of the level's UI prefabs too.
+            EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
         }
 
         /// <summary>The ad SDK's callbacks, as the scene hands them to the views: a rewarded ad watched to its end, then closed.</summary>
@@ -75,6 +79,15 @@ namespace Hope.Example
             视图_浏览广告.OnVideoComplete();
             视图_浏览广告.OnAdClosed();
             if (视图_广告特权.Instance != null) 视图_广告特权.Instance.OnVideoComplete(rid);
+        }
+
+        /// <summary>The minimap prefab: its map rect takes the clicks, its templates are an NPC marker and a teleporter label.</summary>
+        static void MiniMap(视图_小地图 map)
+        {
+            if (map == null) return;
+            map.MiniMapRect.gameObject.AddComponent<MiniMapDriver>();
+            Wire(map.npcItemTemplate.AddComponent<MiniMapNpcItem>(), null);
+            map.teleportTemplate.AddComponent<UnityEngine.UI.Text>();
         }
 
         static bool IsView(Type t)
@@ -130,27 +143,30 @@ namespace Hope.Example
             Object<CreateCharacterViewModel>();
         }
 
-        /// <summary>Each model prefab of the 模型 table: blank art holding the CharacterModel the scripts reach.</summary>
+        /// <summary>Each model prefab of the 模型 table and the default model: blank art holding the CharacterModel the scripts reach.</summary>
         static void Models()
         {
-            foreach (var model in MetaTable<ModelObject>.ItemList)
-                EngineHost.RegisterPrefab(model.ModelPrefab, go => go.AddComponent<CharacterModel>());
+            foreach (var prefab in MetaTable<ModelObject>.ItemList.Select(m => m.ModelPrefab).Append(GameManager.DefaultModelName))
+                EngineHost.RegisterPrefab(prefab, go => go.AddComponent<CharacterModel>());
         }
 
         /// <summary>The level scene: its IPL and the views reached through X.Instance before the map loads.</summary>
         static void LevelScene()
         {
             Messages();
+            Models();
             Object<Level3_IPL>();
             Object<HeroManager>();
-            Object<MmoManager>();
+            MapUnits(Object<MmoManager>());
             Object<MapManager>();
-            Object<BattleManager>();
+            BattleUnits(Object<BattleManager>());
             Object<BattleGround>();
+            Seats(Object<BattlePosition>());
             Object<AstarPath>();
             Object<PangleManager>();
             Object<PayController>();
             Object<WechatListener>();
+            Object<PlayerInputController>();
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
@@ -159,6 +175,55 @@ namespace Hope.Example
             Graph("攻城战", ("default", new UIView[0]), ("城池详情", Views("Dock", "视图_攻城战_城池详情")), ("SLG", Views("Dock", "视图_攻城战_SLG")));
             Graph("交易市场", ("default", new UIView[0]), ("上架物品", Views("Dock", "视图_交易_上架物品")),
                 ("重新上架", Views("Dock", "视图_交易_重新上架")));
+        }
+
+        /// <summary>
+        /// The map's unit list: each MmoItemViewModel of MmoManager gets an MmoItemBinder object, its
+        /// serialized references filled as its prefab holds them; a unit removed from the list is destroyed.
+        /// </summary>
+        static void MapUnits(MmoManager mmo) => mmo.MmoViewModelList.CollectionChanged += (_, e) =>
+        {
+            foreach (Assets.Scripts.视图.MmoItemViewModel vm in e.NewItems ?? new object[0])
+            {
+                var go = new GameObject("mmo " + vm.Id);
+                go.AddComponent<Peppermint.DataBinding.DataContext>().Source = vm;
+                var box = go.AddComponent<CharacterModelBox>();
+                box.FooterTrigger = Child(box, "Footer").gameObject.AddComponent<FooterTrigger>();
+                var binder = go.AddComponent<Peppermint.DataBinding.MmoItemBinder>();
+                Wire(binder, null);
+                binder.ModelBox = box;
+                binder.MmoPath = go.AddComponent<MmoPath>();
+                binder.ViewModel = vm;
+            }
+            foreach (Assets.Scripts.视图.MmoItemViewModel vm in e.OldItems ?? new object[0])
+                if (vm.MyBinder != null) UnityEngine.Object.Destroy(vm.MyBinder.gameObject);
+        };
+
+        /// <summary>The battle's unit list: each BattleItemViewModel gets a BattleItemBinder object; a unit removed is destroyed.</summary>
+        static void BattleUnits(BattleManager battle) => battle.BattleItemViewModelList.CollectionChanged += (_, e) =>
+        {
+            foreach (Assets.Scripts.视图.BattleItemViewModel vm in e.NewItems ?? new object[0])
+            {
+                var go = new GameObject("battle " + vm.BattleUnitId);
+                go.AddComponent<Peppermint.DataBinding.DataContext>().Source = vm;
+                go.AddComponent<CharacterModelBox>();
+                go.AddComponent<Peppermint.DataBinding.BattleItemBinder>();
+            }
+            foreach (Assets.Scripts.视图.BattleItemViewModel vm in e.OldItems ?? new object[0])
+                if (vm.Binder != null) UnityEngine.Object.Destroy(vm.Binder.gameObject);
+        };
+
+        /// <summary>The battle ground's seats: on each side of the screen a front and a rear row of five, each marked by a template object.</summary>
+        static void Seats(BattlePosition position)
+        {
+            foreach (var camp in new[] { BattleScreenCamp.友方, BattleScreenCamp.对方 })
+                foreach (var row in new[] { BattleRow.Front, BattleRow.Rear })
+                    for (var order = 1; order <= 5; order++)
+                    {
+                        var seat = new CombatSeat(camp, row, (BattleUnitOrder)order, Vector3.zero) { Template = Child(position, camp + "_" + row + "_" + order).gameObject };
+                        seat.Template.transform.position = new Vector3((camp == BattleScreenCamp.友方 ? -1 : 1) * (1 + (int)row), 0, order);
+                        position.Seats.Add(seat);
+                    }
         }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>

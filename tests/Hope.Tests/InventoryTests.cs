@@ -24,10 +24,12 @@ namespace Hope.Tests
     {
         protected readonly ClientFixture client;
         readonly Dictionary<short, Reply> saved = new Dictionary<short, Reply>();
+        readonly int start;
 
         protected LevelTests(ClientFixture client)
         {
             this.client = client;
+            start = client.Game.Received.Count;
         }
 
         public void Dispose()
@@ -72,10 +74,10 @@ namespace Hope.Tests
         protected static Dictionary<byte, object> Item(ObjectId id, short propTypeId, int amount) =>
             new Dictionary<byte, object> { { 0, id }, { 2, propTypeId }, { 3, amount }, { 4, false } };
 
-        protected OperationRequest Sent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
+        protected OperationRequest Sent(OperationEventCode code) => client.Game.Received.Skip(start).LastOrDefault(r =>
             r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
 
-        protected OperationRequest Sent(OperationCode code) => client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)code);
+        protected OperationRequest Sent(OperationCode code) => client.Game.Received.Skip(start).LastOrDefault(r => r.OperationCode == (byte)code);
     }
 
     /// <summary>Inventory, item details, popups and currencies (jobs F1–F4), each from inside the level.</summary>

@@ -1,0 +1,206 @@
+using System.Collections.Generic;
+using System.Linq;
+using Components.Battle.Scripts;
+using Components.IPL.Scripts;
+using Assets.Other.Components.Map.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Model;
+using Hope.Common.Protocol;
+using Hope.Stubs.GameServer;
+using MongoDB.Bson;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    [Collection("client")]
+    public class BattleTests
+    {
+        readonly ClientFixture client;
+
+        public BattleTests(ClientFixture client) => this.client = client;
+
+        static readonly BattleUnitId Hero = new BattleUnitId { Camp = BattleCamp.LeftCamp, Row = BattleRow.Front, Order = BattleUnitOrder.Order1 };
+        static readonly BattleUnitId Enemy = new BattleUnitId { Camp = BattleCamp.RightCamp, Row = BattleRow.Front, Order = BattleUnitOrder.Order2 };
+
+        static EventData Fight(FightEventCode code, Dictionary<byte, object> parameters = null)
+        {
+            var data = new EventData { Code = (byte)EventCode.战斗, Parameters = parameters ?? new Dictionary<byte, object>() };
+            data.Parameters[(byte)ParameterCode.事件码] = (byte)code;
+            return data;
+        }
+
+        static Dictionary<byte, object> Unit(BattleUnitId id, string name) => new Dictionary<byte, object> {
+            { 1, id }, { 2, name }, { 3, 1 }, { 4, 100 }, { 5, 100 }, { 6, 50 }, { 7, 50 }, { 15, new Dictionary<byte, byte>() } };
+
+        /// <summary>In the level; once the client reports its progress the server starts a battle of the hero against one enemy.</summary>
+        void EnterBattle()
+        {
+            var start = new Reply { Events = { Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
+                { (byte)ParameterCode.战斗阵营, (byte)BattleCamp.LeftCamp },
+                { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } }) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
+            client.Replies.Events[(short)OperationEventCode.进度通知] = start;
+            try
+            {
+                var (account, token) = client.Account();
+                client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+                TaptapManager.IsChinaVerify = true;
+                视图_主页默认界面.Instance.EnterGame();
+                ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready && BattleManager.IsBattleActive
+                    && BattleManager.Instance.BattleItemViewModelList.Count == 2);
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.进度通知);
+                else client.Replies.Events[(short)OperationEventCode.进度通知] = saved;
+            }
+        }
+
+        OperationRequest LastEvent(OperationEventCode code) => client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
+            && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        [Fact]
+        public void Battle_StartsWithUnitsOnTheirSeatsTakesAnAttackAndEnds()
+        {
+            var end = new Reply { Events = { Fight(FightEventCode.战斗结束) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.战斗指令);
+            client.Replies.Events[(short)OperationEventCode.战斗指令] = end;
+            int Count(OperationCode op) => client.Game.Received.Count(r => r.OperationCode == (byte)op);
+            int plays = Count(OperationCode.开始播放战斗录像);
+            try
+            {
+                EnterBattle();
+                var units = BattleManager.Instance.BattleItemViewModelList;
+                Assert.Equal(new[] { "Hero", "山贼" }, units.Select(u => u.MmoName));
+                Assert.Equal(BattleScreenCamp.友方, units[0].Seat.ScreenCamp);
+                Assert.Equal((BattleScreenCamp.对方, BattleUnitOrder.Order2), (units[1].Seat.ScreenCamp, units[1].Seat.Order));
+                ClientFixture.Until(() => Count(OperationCode.开始播放战斗录像) > plays);
+                Assert.True(战斗界面.Instance.BattleStarted);
+
+                int recovers = client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                    && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover);
+                // The player picks the enemy with a physical attack, as an instruction's target click does.
+                战斗界面.Instance.SendAction("物理攻击", units[1].Seat, BattleInstructionType.PhysicalAttack, 0, 0, ObjectId.Empty);
+                ClientFixture.Until(() => LastEvent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
+                var order = LastEvent(OperationEventCode.战斗指令).Parameters;
+                Assert.Equal((byte)BattleInstructionType.PhysicalAttack, System.Convert.ToByte(order[1]));
+                Assert.Equal(Enemy, order[2]);
+                Assert.Empty(units);
+                Assert.False(战斗界面.Instance.BattleStarted);
+                ClientFixture.Until(() => client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                    && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover) > recovers);
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.战斗指令);
+                else client.Replies.Events[(short)OperationEventCode.战斗指令] = saved;
+            }
+        }
+
+        [Fact]
+        public void Battle_LeavingAsksTheServerToEndIt()
+        {
+            EnterBattle();
+            战斗界面.Instance.EndBattle();
+            ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.EndBattle));
+        }
+
+        [Fact]
+        public void Battle_SpeedUpAsksTheServerAndTakesTheSpeedItPushes()
+        {
+            var speed = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.战斗加速, new Dictionary<byte, object> { { 1, (byte)2 } }) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.战斗加速);
+            client.Replies.Events[(short)OperationEventCode.战斗加速] = speed;
+            try
+            {
+                EnterBattle();
+                Assert.Equal(1, 战斗界面.Instance.Speed);
+                战斗界面.Instance.战斗加速();
+                ClientFixture.Until(() => 战斗界面.Instance.Speed == 2);
+                Assert.Equal(2f, Time.timeScale);
+                Assert.Equal((byte)1, System.Convert.ToByte(LastEvent(OperationEventCode.战斗加速).Parameters[1]));
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.战斗加速);
+                else client.Replies.Events[(short)OperationEventCode.战斗加速] = saved;
+                BattleManager.Instance.BTEndBattle();
+            }
+        }
+
+        [Fact]
+        public void Battle_AutoSendsTheSavedCharacterActionWhenInputIsAsked()
+        {
+            // The server asks for the character's input after the speed request.
+            var input = new Reply { Events = { Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)InputStageTypeCode.人物 } }) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.战斗加速);
+            client.Replies.Events[(short)OperationEventCode.战斗加速] = input;
+            int orders = client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.战斗指令);
+            try
+            {
+                EnterBattle();
+                视图_战斗_自动指令.Instance.EnableAuto();
+                战斗界面.Instance.战斗加速();
+                ClientFixture.Until(() => client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                    && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.战斗指令) > orders);
+                var order = LastEvent(OperationEventCode.战斗指令).Parameters;
+                var action = 视图_战斗_自动指令.Instance.CharacterAction;
+                Assert.Equal((byte)action.InstructionType, System.Convert.ToByte(order[1]));
+                Assert.Equal(action.SkillId, System.Convert.ToByte(order[3]));
+                // With no saved seat the target is the other camp's 八十步 row, order 三 (compared as the byte on the wire).
+                Assert.Equal(new BattleUnitId { Camp = BattleCamp.RightCamp, Row = BattleRow.八十步, Order = BattleUnitOrder.三 }.ToByte(), ((BattleUnitId)order[2]).ToByte());
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.战斗加速);
+                else client.Replies.Events[(short)OperationEventCode.战斗加速] = saved;
+                视图_战斗_自动指令.Instance.DisableAuto();
+                BattleManager.Instance.BTEndBattle();
+            }
+        }
+
+        [Fact]
+        public void Replay_PlaysEachRoundsEventsOnItsUnitsThenEnds()
+        {
+            var enemy = (byte)BattleParameterCode.战斗编号;
+            Dictionary<byte, object> Hit(int hp) => new Dictionary<byte, object> {
+                { (byte)BattleParameterCode.行为类型, (byte)BattleClientBehaviorTypeCode.静态动作 }, { enemy, Enemy }, { (byte)BattleParameterCode.HP, hp },
+                { (byte)BattleParameterCode.延迟, (byte)5 } };
+            var round1 = new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") };
+            var round2 = new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") };
+            round2[1][4] = 60;
+            var replay = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.战斗_战斗录像, new Dictionary<byte, object> {
+                { 1, new object[] { round1, round2 } },
+                { 2, new object[] { new[] { Hit(60) }, new[] { Hit(30) } } } }) } };
+            var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
+            client.Replies.Events[(short)OperationEventCode.进度通知] = replay;
+            var seen = new List<(short Round, int Hp)>();
+            try
+            {
+                var (account, token) = client.Account();
+                client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+                TaptapManager.IsChinaVerify = true;
+                视图_主页默认界面.Instance.EnterGame();
+                ClientFixture.Until(() => BattleManager.IsBattleActive);
+                ClientFixture.Until(() =>
+                {
+                    var unit = BattleManager.Instance.BattleItemViewModelList.FirstOrDefault(u => u.MmoName == "山贼");
+                    if (unit != null && !seen.Contains((战斗界面.Instance.Round, unit.Hp))) seen.Add((战斗界面.Instance.Round, unit.Hp));
+                    return !BattleManager.IsBattleActive;
+                });
+                // Round 1 starts the enemy at 100 and its event takes it to 60; round 2 starts it at 60 and takes it to 30.
+                Assert.Equal(new[] { ((short)1, 60), ((short)2, 30) }, seen.Where(s => s.Hp != 100 && (s.Round, s.Hp) != (2, 60)));
+                Assert.Equal(2, 战斗界面.Instance.Round);
+                Assert.Empty(BattleManager.Instance.BattleItemViewModelList);
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Events.Remove((short)OperationEventCode.进度通知);
+                else client.Replies.Events[(short)OperationEventCode.进度通知] = saved;
+            }
+        }
+    }
+}
