@@ -206,6 +206,7 @@ namespace Hope.Example
                     if (field.FieldType == typeof(UIView)) field.SetValue(component, view);
                     else if (field.FieldType == typeof(LocalGameSettings)) field.SetValue(component, LocalSettings);
                     else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Child(component, field.Name).gameObject);
+                    else if (field.FieldType == typeof(GraphController)) field.SetValue(component, Graph(field.Name, ("default", new UIView[0])));
                     else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
                         field.SetValue(component, Activator.CreateInstance(field.FieldType));
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly)

@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Model;
+using Hope.Stubs.GameServer;
+using MongoDB.Bson;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>Social jobs (jobs.md §2 H): chat, friends, mail, teams, factions, sharing.</summary>
+    [Collection("client")]
+    public class SocialTests
+    {
+        readonly ClientFixture client;
+
+        public SocialTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Logged in, past the anti-addiction check, in the level.</summary>
+        void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs the test with the game server answering the event operations as given, then restores them.</summary>
+        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test)
+        {
+            var events = client.Replies.Events;
+            var saved = replies.Keys.ToDictionary(k => k, k => events.TryGetValue((short)k, out var r) ? r : null);
+            foreach (var p in replies) events[(short)p.Key] = p.Value;
+            try { test(); }
+            finally
+            {
+                foreach (var p in saved)
+                    if (p.Value == null) events.Remove((short)p.Key); else events[(short)p.Key] = p.Value;
+            }
+        }
+
+        EventData Sub(SubEventCode code, Dictionary<byte, object> parameters) => client.Replies.SubEvent((short)code, parameters);
+
+        /// <summary>The last event operation of this code the client sent, or null.</summary>
+        OperationRequest Sent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
+            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        /// <summary>Runs frames until the client has sent an event operation of this code, and returns the last.</summary>
+        OperationRequest WaitSent(OperationEventCode code)
+        {
+            ClientFixture.Until(() => Sent(code) != null);
+            return Sent(code);
+        }
+
+        static bool Bubble(string text) => 视图_冒泡消息.Instance.ItemViewModel.Any(m => m.Content == text);
+
+        static readonly ObjectId Other = ObjectId.Parse("650000000000000000000002");
+
+        [Fact]
+        public void Chat_SendInTheWorldChannel_TheBroadcastShowsInWorldCombinedAndBar()
+        {
+            var broadcast = new Reply { Events = { Sub(SubEventCode.On频道_广播世界消息, new Dictionary<byte, object> { [1] = Other, [2] = "路人", [3] = (byte)1, [4] = "大家好" }) } };
+            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.OperationSendChannelMessage] = broadcast }, () =>
+            {
+                EnterLevel();
+                var chat = 视图_聊天频道.Instance;
+                chat.View.Show();
+                chat.世界频道.ClickCommand.Execute();
+                chat._InputField.text = "大家好";
+                chat.SendMessage();
+                ClientFixture.Until(() => chat.世界消息列表.Count == 1 && 视图_聊天面板.Instance.ViewModelList.Count == 1);
+                var sent = Sent(OperationEventCode.OperationSendChannelMessage);
+                Assert.Equal((byte)ChatChannelTypeCode.世界频道, sent.Parameters[1]);
+                Assert.Equal("大家好", sent.Parameters[2]);
+                Assert.Equal("", chat._InputField.text);
+                Assert.Equal("路人", chat.世界消息列表[0].PlayerName);
+                Assert.Equal("大家好", chat.综合消息列表.Last().Content);
+                Assert.EndsWith("[路人]</color> 大家好", 视图_聊天面板.Instance.ViewModelList[0].Content);
+
+                // An empty line is refused with a bubble and nothing is sent.
+                int count = client.Game.Received.Count;
+                chat.SendMessage();
+                Assert.True(Bubble("不能发送空消息"));
+                Assert.Equal(count, client.Game.Received.Count);
+            });
+        }
+        static Dictionary<byte, object> Friend(ObjectId id, string name) =>
+            new Dictionary<byte, object> { [2] = id, [3] = (byte)1, [4] = name, [5] = 12, [8] = (byte)PlayerOnlineStatus.Online };
+
+        static Dictionary<byte, object> Line(string text, FriendChatHistoryType type) =>
+            new Dictionary<byte, object> { [3] = text, [4] = (byte)type, [5] = new DateTime(2026, 1, 2, 3, 4, 5) };
+
+        [Fact]
+        public void Friends_ListThenChatThenClearHistory()
+        {
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.FriendList] = new Reply { Events = { Sub(SubEventCode.FriendListResponse, new Dictionary<byte, object> { [1] = new[] { Friend(Other, "老友") } }) } },
+                [OperationEventCode.FriendHistoryList] = new Reply { Events = { Sub(SubEventCode.FriendHistoryListResponse, new Dictionary<byte, object> { [1] = Other, [2] = new[] { Line("在吗", FriendChatHistoryType.接收方) } }) } },
+                [OperationEventCode.FriendSendMessage] = new Reply { Events = { Sub(SubEventCode.FriendSendMessageResponse, new Dictionary<byte, object> { [1] = Other, [2] = Line("在", FriendChatHistoryType.Self) }) } },
+                [OperationEventCode.FriendRemoveAllMessage] = new Reply { Events = { Sub(SubEventCode.FriendRemoveAllMessage, new Dictionary<byte, object> { [1] = Other }) } },
+            }, () =>
+            {
+                EnterLevel();
+                var friends = 视图_好友.Instance;
+                friends.View.Show();
+                ClientFixture.Until(() => friends.TotalFriends == 1);
+                Assert.Equal(1, friends.OnlineFriends);
+                var friend = friends.ViewModelList[0];
+                Assert.Equal("老友", friend.Name);
+                Assert.Equal(12, friend.Level);
+
+                // Sending before a friend is picked is refused.
+                friends.inputField.text = "在";
+                friends.发送消息();
+                Assert.True(Bubble("请选择聊天对象"));
+                Assert.Null(Sent(OperationEventCode.FriendSendMessage));
+
+                friend.ClickCommand.Execute();
+                ClientFixture.Until(() => friend.IsHistoryLoaded);
+                Assert.Equal(Other, Sent(OperationEventCode.FriendHistoryList).Parameters[1]);
+                Assert.Equal("老友", friend.ChatList.Single().Name);
+
+                friends.发送消息();
+                ClientFixture.Until(() => friend.ChatList.Count == 2);
+                Assert.Equal("在", Sent(OperationEventCode.FriendSendMessage).Parameters[2]);
+                Assert.Equal(HeroManager.HeroName, friend.ChatList[1].Name);
+                Assert.False(friend.HasUnread);
+
+                friends.ClearMessage();
+                ClientFixture.Until(() => Bubble("清除成功"));
+                Assert.Empty(friend.ChatList);
+            });
+        }
+        static readonly ObjectId MailId = ObjectId.Parse("650000000000000000000003");
+
+        [Fact]
+        public void Mail_ListReadTakeAttachmentWatchTheBattleDelete()
+        {
+            var battle = ObjectId.Parse("650000000000000000000004");
+            var content = new Reply();
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.MailList] = new Reply { Events = { Sub(SubEventCode.MailList, new Dictionary<byte, object> {
+                    [1] = new[] { new Dictionary<byte, object> { [0] = MailId, [2] = "奖励", [5] = false, [6] = false, [7] = new DateTime(2026, 1, 1) } }, [2] = 1, [3] = 1 }) } },
+                [OperationEventCode.MailContent] = content,
+                [OperationEventCode.MailReceive] = new Reply { Events = { Sub(SubEventCode.MailReceive, new Dictionary<byte, object> { [1] = MailId }) } },
+                [OperationEventCode.MailDelete] = new Reply { Events = { Sub(SubEventCode.MailDelete, new Dictionary<byte, object> { [1] = MailId }) } },
+            }, () =>
+            {
+                EnterLevel();
+                // The shipped tables hold no props: one the mail's attachment names.
+                Hope.Common.Meta.MetaTable<Hope.Common.Meta.Model.PropObject>.Insert(new Hope.Common.Meta.Model.PropObject { Id = 900, Name = "附件" });
+                content.Events.Add(Sub(SubEventCode.MailContent, new Dictionary<byte, object> {
+                    [1] = MailId, [2] = "请查收", [3] = new object[] { new IntIntItem { Id = 900, V = 5 } }, [4] = false, [5] = battle }));
+                var mail = 视图_邮件.Instance;
+                mail.View.Show();
+                ClientFixture.Until(() => mail.ViewModelList.Count == 1);
+                Assert.Equal(1, mail.UnreadAmount);
+                var item = mail.ViewModelList[0];
+                Assert.Equal("奖励", item.Title);
+
+                item.ClickCommand.Execute();
+                ClientFixture.Until(() => mail.Content == "请查收");
+                Assert.Equal(MailId, Sent(OperationEventCode.MailContent).Parameters[1]);
+                Assert.True(item.IsRead);
+                Assert.Equal(0, mail.UnreadAmount);
+                Assert.True(mail.HasProp);
+                Assert.Equal(5, mail.PropList.Single().Amount);
+                Assert.True(mail.HasBattle);
+
+                mail.ReceiveCommand.Execute();
+                ClientFixture.Until(() => item.IsReceived);
+
+                mail.观战战斗录像();
+                Assert.Equal(battle, WaitSent(OperationEventCode.WatchBattle).Parameters[1]);
+
+                mail.DeleteCommand.Execute();
+                ClientFixture.Until(() => mail.ViewModelList.Count == 0);
+                Assert.Equal(0, mail.TotalAmount);
+                Assert.False(mail.ShowDetail);
+            });
+        }
+    }
+}
