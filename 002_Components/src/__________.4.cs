@@ -169,6 +169,8 @@ public class 视图_好友_搜索玩家 : BaseViewModel<视图_好友_搜索玩�
     }
     public void ShowAddFriend()
     {
-
+        // The add-friend popup shows the picked player; its button sends the request.
+        var vm = ViewModelList.First(p => p.Id == selectedId);
+        BaseViewModel<视图_好友_添加好友>.Instance.Show(vm.Id, vm.Meta.Id, vm.Name, (byte)vm.Stage, (byte)vm.Level);
     }
 }

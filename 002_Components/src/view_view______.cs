@@ -170,6 +170,9 @@ public class 视图_好友_推荐 : BaseViewModel<视图_好友_推荐>
 
     public void ShowAddFriend()
     {
+        // The add-friend popup shows the picked player; its button sends the request.
+        var vm = ViewModelList.First(p => p.Id == selectedId);
+        BaseViewModel<视图_好友_添加好友>.Instance.Show(vm.Id, vm.Meta.Id, vm.Name, (byte)vm.Stage, (byte)vm.Level);
     }
 
     public class ItemViewModel : BindableObject

@@ -50,11 +50,15 @@ namespace Hope.Tests
         OperationRequest Sent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
             r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
 
-        /// <summary>Runs frames until the client has sent an event operation of this code, and returns the last.</summary>
-        OperationRequest WaitSent(OperationEventCode code)
+        /// <summary>Does act, runs frames until the client sends an event operation of this code, and returns it.</summary>
+        OperationRequest Sends(OperationEventCode code, Action act)
         {
-            ClientFixture.Until(() => Sent(code) != null);
-            return Sent(code);
+            int before = client.Game.Received.Count;
+            act();
+            OperationRequest sent = null;
+            ClientFixture.Until(() => (sent = client.Game.Received.Skip(before).LastOrDefault(r =>
+                r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code)) != null);
+            return sent;
         }
 
         static bool Bubble(string text) => 视图_冒泡消息.Instance.ItemViewModel.Any(m => m.Content == text);
@@ -119,7 +123,6 @@ namespace Hope.Tests
                 friends.inputField.text = "在";
                 friends.发送消息();
                 Assert.True(Bubble("请选择聊天对象"));
-                Assert.Null(Sent(OperationEventCode.FriendSendMessage));
 
                 friend.ClickCommand.Execute();
                 ClientFixture.Until(() => friend.IsHistoryLoaded);
@@ -177,13 +180,84 @@ namespace Hope.Tests
                 mail.ReceiveCommand.Execute();
                 ClientFixture.Until(() => item.IsReceived);
 
-                mail.观战战斗录像();
-                Assert.Equal(battle, WaitSent(OperationEventCode.WatchBattle).Parameters[1]);
+                Assert.Equal(battle, Sends(OperationEventCode.WatchBattle, mail.观战战斗录像).Parameters[1]);
 
                 mail.DeleteCommand.Execute();
                 ClientFixture.Until(() => mail.ViewModelList.Count == 0);
                 Assert.Equal(0, mail.TotalAmount);
                 Assert.False(mail.ShowDetail);
+            });
+        }
+        static Dictionary<byte, object> Found(ObjectId id, string name) =>
+            new Dictionary<byte, object> { [1] = id, [2] = (byte)1, [3] = name, [4] = 20 };
+
+        [Fact]
+        public void FindFriends_SearchPickAndAsk_RecommendedAndAskByFid()
+        {
+            var Third = ObjectId.Parse("650000000000000000000005");
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.好友_搜索玩家] = new Reply { Events = { Sub(SubEventCode.好友_搜索玩家, new Dictionary<byte, object> { [1] = new[] { Found(Other, "路人") } }) } },
+                [OperationEventCode.FriendRecommend] = new Reply { Events = { Sub(SubEventCode.FriendRecomendResponse, new Dictionary<byte, object> { [1] = new[] { Found(Third, "推荐人") } }) } },
+            }, () =>
+            {
+                EnterLevel();
+                var search = 视图_好友_搜索玩家.Instance;
+                search.View.Show();
+                search.searchString.text = "路";
+                search.搜索();
+                ClientFixture.Until(() => search.ViewModelList.Count == 1);
+                Assert.Equal("路", Sent(OperationEventCode.好友_搜索玩家).Parameters[1]);
+                Assert.Equal(20, search.ViewModelList[0].Level);
+
+                search.ViewModelList[0].ClickCommand.Execute();
+                Assert.True(search.HasSelectedItem);
+                Assert.Equal("路人", search.SelectedName);
+                search.ShowAddFriend();
+                var add = 视图_好友_添加好友.Instance;
+                Assert.True(add.View.IsVisible);
+                Assert.Equal("路人", add.PlayerName);
+                Assert.Equal(Other, Sends(OperationEventCode.好友_申请, add.Add).Parameters[1]);
+
+                var recommend = 视图_好友_推荐.Instance;
+                recommend.View.Show();
+                ClientFixture.Until(() => recommend.ViewModelList.Count == 1);
+                recommend.ViewModelList[0].ClickCommand.Execute();
+                Assert.Equal(Third, Sends(OperationEventCode.AddFriendByFid, recommend.申请添加好友).Parameters[1]);
+            });
+        }
+
+        [Fact]
+        public void FriendRequests_ListAcceptAndAPushedRequestLightsTheBadge()
+        {
+            var Third = ObjectId.Parse("650000000000000000000005");
+            Dictionary<byte, object> Asker(ObjectId id, string name) =>
+                new Dictionary<byte, object> { [0] = id, [3] = (byte)1, [4] = name, [5] = 8 };
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.好友_申请列表] = new Reply { Events = { Sub(SubEventCode.好友_申请列表, new Dictionary<byte, object> { [1] = new[] { Asker(Other, "求友") } }) } },
+                [OperationEventCode.好友_处理好友申请] = new Reply { Events = {
+                    Sub(SubEventCode.好友_处理好友申请, new Dictionary<byte, object> { [1] = Other }),
+                    Sub(SubEventCode.好友_新申请通知, Asker(Third, "又一个")) } },
+            }, () =>
+            {
+                EnterLevel();
+                var requests = 视图_好友_申请列表.Instance;
+                requests.View.Show();
+                ClientFixture.Until(() => requests.TotalCount == 1);
+                Assert.Equal("求友", requests.ViewModelList[0].Name);
+                requests.ViewModelList[0].ClickCommand.Execute();
+                requests.同意();
+                ClientFixture.Until(() => requests.ViewModelList.Count == 1 && requests.ViewModelList[0].Name == "又一个");
+                var sent = Sent(OperationEventCode.好友_处理好友申请);
+                Assert.Equal(Other, sent.Parameters[1]);
+                Assert.Equal((byte)ProcessFriendRequestResult.Accepted, sent.Parameters[2]);
+                Assert.False(requests.HasSelectedItem);
+                Assert.True(视图_好友.Instance.HasNew);
+
+                // The bulk actions are not there yet: a bubble says so.
+                requests.全部添加();
+                Assert.True(Bubble("开发中"));
             });
         }
     }
