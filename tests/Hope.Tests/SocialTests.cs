@@ -260,5 +260,72 @@ namespace Hope.Tests
                 Assert.True(Bubble("开发中"));
             });
         }
+        static Dictionary<byte, object> Menu(ObjectId id, string name, params OperationMenuCode[] items) => new Dictionary<byte, object>
+        {
+            [1] = id, [2] = 1002, [3] = (byte)1, [4] = name, [5] = "天下会", [6] = items.Select(i => (short)i).ToArray(),
+        };
+
+        static Dictionary<byte, object> Member(ObjectId id, string name) => new Dictionary<byte, object>
+        {
+            [1] = id, [2] = Hope.Common.Meta.MetaTable<Hope.Common.Meta.Model.ModelObject>.ItemList.First().Id,
+            [3] = (byte)9, [4] = name, [5] = "少侠", [6] = (byte)0, [7] = (byte)0,
+        };
+
+        static readonly ObjectId Hero = ObjectId.Parse("650000000000000000000001");
+
+        [Fact]
+        public void DetailMenus_PlayerFromChat_FriendFromTheList_TeammateFromTheDock_SendTheirMenuCodes()
+        {
+            var team = new Reply();
+            var teammateMenu = new Reply();
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.OperationSendChannelMessage] = new Reply { Events = { Sub(SubEventCode.On频道_广播世界消息, new Dictionary<byte, object> { [1] = Other, [2] = "路人", [3] = (byte)1, [4] = "组队吗" }) } },
+                [OperationEventCode.OperationGetActorInfo] = new Reply { Events = { Sub(SubEventCode.On玩家详情, Menu(Other, "路人", OperationMenuCode.申请入队)) } },
+                [OperationEventCode.FriendList] = new Reply { Events = { Sub(SubEventCode.FriendListResponse, new Dictionary<byte, object> { [1] = new[] { Friend(Other, "老友") } }) } },
+                [OperationEventCode.HeroSimpleData] = new Reply { Events = { Sub(SubEventCode.好友_菜单, Menu(Other, "老友", OperationMenuCode.好友_申请)) } },
+                [OperationEventCode.组队创建] = team,
+                [OperationEventCode.玩家信息] = teammateMenu,
+            }, () =>
+            {
+                EnterLevel();
+                var chat = 视图_聊天频道.Instance;
+                chat.View.Show();
+                chat._InputField.text = "组队吗";
+                chat.SendMessage();
+                ClientFixture.Until(() => chat.当前消息列表.Count + chat.综合消息列表.Count > 0);
+                var player = 视图_玩家详情.Instance;
+                chat.综合消息列表[0].ClickIconCommand.Execute();
+                ClientFixture.Until(() => player._ViewDetail.IsVisible);
+                Assert.Equal("路人", player.PlayerName);
+                Assert.Equal("1002", player.PlayerId);
+                Assert.Equal("天下会", player.FactionName);
+                Assert.Equal(Other, Sends(OperationEventCode.申请入队, player.ItemList.Single().ClickCommand.Execute).Parameters[1]);
+                Assert.False(player._ViewDetail.IsVisible);
+
+                var friends = 视图_好友.Instance;
+                friends.View.Show();
+                ClientFixture.Until(() => friends.TotalFriends == 1);
+                friends.ViewModelList[0].GetMenuCommand.Execute();
+                var friend = 视图_好友详情.Instance;
+                ClientFixture.Until(() => friend.View.IsVisible);
+                Assert.Equal("老友", friend.PlayerName);
+                Assert.Equal(Other, Sends(OperationEventCode.好友_申请, friend.ItemList.Single().ClickCommand.Execute).Parameters[1]);
+                Assert.False(friend.View.IsVisible);
+
+                team.Events.Add(Sub(SubEventCode.TeamResultEvent, new Dictionary<byte, object> { [1] = Hero, [2] = false, [3] = new[] { Member(Hero, "Hero"), Member(Other, "队友") } }));
+                teammateMenu.Events.Add(Sub(SubEventCode.PlayerMenu, new Dictionary<byte, object> {
+                    [1] = Other, [2] = 9, [3] = Member(Other, "")[2], [4] = "队友", [5] = "天下会", [6] = new[] { (short)OperationMenuCode.好友_申请 } }));
+                var dock = 视图_队员Dock.Instance;
+                dock.创建队伍();
+                ClientFixture.Until(() => dock.ItemList.Count == 2);
+                var mate = 视图_队员详情.Instance;
+                dock.ItemList.First(m => !m.IsLeader).ClickCommand.Execute();
+                ClientFixture.Until(() => mate.View.IsVisible);
+                Assert.Equal("队友", mate.PlayerName);
+                Assert.Equal("9", mate.PlayerId);
+                Assert.Equal(Other, Sends(OperationEventCode.好友_申请, mate.ItemList.Single().ClickCommand.Execute).Parameters[1]);
+            });
+        }
     }
 }
