@@ -327,5 +327,75 @@ namespace Hope.Tests
                 Assert.Equal(Other, Sends(OperationEventCode.好友_申请, mate.ItemList.Single().ClickCommand.Execute).Parameters[1]);
             });
         }
+        EventData Team(bool matching) => Sub(SubEventCode.全队信息, new Dictionary<byte, object> { [1] = Hero, [2] = matching, [3] = new[] { Member(Hero, "Hero"), Member(Other, "队友") } });
+
+        [Fact]
+        public void Team_CreateMatchStopAndLeave()
+        {
+            var create = new Reply();
+            var match = new Reply();
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.创建队伍] = create,
+                [OperationEventCode.开始匹配队伍] = match,
+                [OperationEventCode.停止匹配队伍] = new Reply { Events = { Sub(SubEventCode.停止匹配队伍, new Dictionary<byte, object>()) } },
+                [OperationEventCode.离开队伍] = new Reply { Events = { Sub(SubEventCode.离开队伍, new Dictionary<byte, object>()) } },
+            }, () =>
+            {
+                EnterLevel();
+                create.Events.Add(Team(false));
+                match.Events.Add(Team(true));
+                var list = 视图_组队_队员列表.Instance;
+                list.View.Show();
+                list.创建队伍();
+                ClientFixture.Until(() => list.HasTeam);
+                Assert.True(list.IsTeamLeader);
+                Assert.Equal(new[] { "Hero", "队友", null }, list.ItemList.Select(m => m.Ready ? m.Name : null));
+                Assert.Equal(9, list.队员2.Level);
+                Assert.Equal(2, 视图_队员Dock.Instance.ItemList.Count);
+
+                list.开始匹配(true);
+                ClientFixture.Until(() => list.TeamMatching && 视图_队员Dock.Instance.TeamMatching);
+                list.开始匹配(false);
+                ClientFixture.Until(() => !list.TeamMatching);
+
+                list.离开队伍();
+                ClientFixture.Until(() => !list.HasTeam);
+                Assert.False(list.IsTeamLeader);
+                Assert.All(list.ItemList, m => Assert.Equal("", m.Name));
+                Assert.False(视图_队员Dock.Instance.HasTeam);
+            });
+        }
+
+        [Fact]
+        public void TeamApplications_TheLeaderIsAlertedListsAcceptsAndClears()
+        {
+            var applicant = new Dictionary<byte, object> { [1] = Other, [2] = "申请人", [3] = 15, [4] = (byte)1 };
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.创建队伍] = new Reply { Events = { Sub(SubEventCode.提示是否接受入队, new Dictionary<byte, object>()) } },
+                [OperationEventCode.获取申请列表] = new Reply { Events = { Sub(SubEventCode.获取申请列表, new Dictionary<byte, object> { [1] = new[] { applicant } }) } },
+                [OperationEventCode.清空申请列表] = new Reply { Events = { Sub(SubEventCode.获取申请列表, new Dictionary<byte, object> { [1] = new Dictionary<byte, object>[0] }) } },
+            }, () =>
+            {
+                EnterLevel();
+                var list = 视图_组队_队员列表.Instance;
+                list.View.Show();
+                list.创建队伍();
+                ClientFixture.Until(() => list.NewTeamMemberAlert);
+                list.NewTeamMemberAlert_Onclick();
+                Assert.False(list.NewTeamMemberAlert);
+
+                var applications = 视图_组队_申请列表.Instance;
+                applications.View.Show();
+                ClientFixture.Until(() => applications.ItemList.Count == 1);
+                Assert.Equal("申请人", applications.ItemList[0].Name);
+                Assert.Equal(15, applications.ItemList[0].Level);
+                Assert.Equal(Other, Sends(OperationEventCode.接受申请入队, applications.ItemList[0].ClickAcceptCommand.Execute).Parameters[1]);
+
+                applications.清空列表();
+                ClientFixture.Until(() => applications.ItemList.Count == 0);
+            });
+        }
     }
 }
