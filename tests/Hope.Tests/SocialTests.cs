@@ -397,5 +397,50 @@ namespace Hope.Tests
                 ClientFixture.Until(() => applications.ItemList.Count == 0);
             });
         }
+        [Fact]
+        public void VoiceMessage_HoldTheMicThenTheRecognisedTextIsSentToTheChosenChannel()
+        {
+            EnterLevel();
+            var voice = 视图_语音消息.Instance;
+            视图_聊天面板.Instance.按下话筒();
+            Assert.True(voice.View.IsVisible);
+            Assert.True(voice.Recording);
+            视图_聊天面板.Instance.松开话筒();
+            Assert.False(voice.Recording);
+
+            // Nothing recognised yet: an empty message is refused.
+            voice.发送录音();
+            Assert.True(Bubble("不能发送空消息"));
+
+            // The speech service's callback hands in the recognised text.
+            视图_语音消息.录音完成("/tmp/voice.amr", "file-1", "晚上打副本");
+            voice.OnClickChannelType("当前");
+            var sent = Sends(OperationEventCode.发送消息_文字, voice.发送录音);
+            Assert.Equal((byte)ChatChannelTypeCode.当前, sent.Parameters[1]);
+            Assert.Equal("晚上打副本", sent.Parameters[2]);
+            Assert.True(Bubble("发送成功"));
+            Assert.False(voice.View.IsVisible);
+        }
+
+        [Fact]
+        public void WorldBell_SendTheTextAndTheBroadcastScrollsAndGoesToTheSystemChannel()
+        {
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.千里传音] = new Reply { Events = { Sub(SubEventCode.千里传音, new Dictionary<byte, object> { [1] = "Hero", [2] = "今晚攻城" }) } },
+            }, () =>
+            {
+                EnterLevel();
+                var send = global::Components.CommonUi.Scripts.视图_铃铛发送界面.Instance;
+                send.View.Show();
+                send.Content = "今晚攻城";
+                Assert.Equal("今晚攻城", Sends(OperationEventCode.千里传音, send.点击确定发送).Parameters[1]);
+                var banner = global::Components.CommonUi.Scripts.视图_铃铛滚动界面.Instance;
+                ClientFixture.Until(() => 视图_聊天频道.Instance.系统消息列表.Count > 0);
+                Assert.True(banner.View.IsVisible);
+                Assert.Equal("Hero:今晚攻城", banner.MyText.text);
+                Assert.Equal("Hero:今晚攻城", 视图_聊天频道.Instance.系统消息列表.Last().Content);
+            });
+        }
     }
 }
