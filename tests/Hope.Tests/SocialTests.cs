@@ -442,5 +442,50 @@ namespace Hope.Tests
                 Assert.Equal("Hero:今晚攻城", 视图_聊天频道.Instance.系统消息列表.Last().Content);
             });
         }
+        static readonly ObjectId FactionId = ObjectId.Parse("650000000000000000000006");
+
+        [Fact]
+        public void Factions_ListPickApplyOneClickApplyAndCreate()
+        {
+            var faction = new Dictionary<byte, object>
+            {
+                [(byte)ParameterCode.Id] = FactionId, [2] = "天下会", [3] = (byte)3, [5] = (byte)24, [6] = (byte)30,
+                [12] = "雄霸", [(byte)ParameterCode.Default] = 1, [(byte)ParameterCode.Message] = "欢迎加入",
+            };
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.帮派_列表] = new Reply { Events = { Sub(SubEventCode.帮派_列表, new Dictionary<byte, object> { [(byte)ParameterCode.Default] = new[] { faction } }) } },
+            }, () =>
+            {
+                EnterLevel();
+                var list = 视图_帮派列表.Instance;
+                list.View.Show();
+                ClientFixture.Until(() => list.ViewModelList.Count == 1);
+                var row = list.ViewModelList[0];
+                Assert.Equal("天下会", row.FactionName);
+                Assert.Equal("雄霸", row.LeaderName);
+                Assert.Equal(视图_帮派列表.FactionMemberAmountStatus.爆满, row.AmountStatus);
+
+                row.ClickCommand.Execute();
+                Assert.Equal("欢迎加入", list.Announcement);
+                Assert.Equal(FactionId, Sends(OperationEventCode.帮派_申请入帮, list.申请入帮).Parameters[1]);
+                // Clicking the picked row again lets it go.
+                row.ClickCommand.Execute();
+                Assert.Equal("无", list.Announcement);
+                Assert.False(row.Selected);
+                Sends(OperationEventCode.帮派_申请入帮_列表, list.一键申请);
+
+                list.FactionCreate();
+                var create = 视图_帮派_创建帮派.Instance;
+                Assert.True(create.View.IsVisible);
+                Assert.True(create.UseGold);
+                create.ClickCrystalCommand.Execute();
+                create.FactionName = "新帮";
+                var sent = Sends(OperationEventCode.进行_创建帮会, create.ClickConfirmCommand.Execute);
+                Assert.Equal("新帮", sent.Parameters[1]);
+                Assert.Equal(false, sent.Parameters[2]);
+                Assert.False(create.View.IsVisible);
+            });
+        }
     }
 }
