@@ -487,5 +487,104 @@ namespace Hope.Tests
                 Assert.False(create.View.IsVisible);
             });
         }
+        /// <summary>The faction details event: the player's member record under Default, the faction under 2.</summary>
+        EventData FactionDetails() => Sub(SubEventCode.帮派_帮派详情, new Dictionary<byte, object>
+        {
+            [(byte)ParameterCode.Default] = new Dictionary<byte, object>
+            {
+                [(byte)FactionMemberCode.FactionId] = FactionId, [(byte)FactionMemberCode.Role] = (byte)FactionRoleType.副帮主,
+                [(byte)FactionMemberCode.Contribution] = 50, [(byte)FactionMemberCode.CreatedAt] = new DateTime(2026, 1, 1),
+            },
+            [2] = new Dictionary<byte, object>
+            {
+                [(byte)FactionEntityCode.Name] = "天下会", [(byte)FactionEntityCode.Level] = (byte)3, [(byte)FactionEntityCode.Announcement] = "欢迎加入",
+                [(byte)FactionEntityCode.JoinedAmount] = (byte)24, [(byte)FactionEntityCode.MaxAmount] = (byte)30,
+            },
+        });
+
+        [Fact]
+        public void FactionMembers_ListMemberMenuAndApplications()
+        {
+            var member = new Dictionary<byte, object>
+            {
+                [(byte)ParameterCode.Id] = Other, [(byte)ParameterCode.Nickname] = "秦霜", [2] = (byte)FactionRoleType.精英,
+                [12] = (byte)30, [5] = 900, [(byte)ParameterCode.LimitDate] = (short)61,
+            };
+            var applicant = new Dictionary<byte, object> { [0] = Other, [(byte)FactionCandidateCode.PlayerName] = "聂风", [(byte)FactionCandidateCode.PlayerLevel] = (byte)20 };
+            var details = new Reply();
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.帮派_成员信息列表] = new Reply { Events = {
+                    Sub(SubEventCode.帮派_成员信息列表, new Dictionary<byte, object> { [(byte)ParameterCode.Default] = new[] { member } }),
+                    Sub(SubEventCode.Alert_帮派成员申请列表, new Dictionary<byte, object>()) } },
+                [OperationEventCode.帮派_帮派详情] = details,
+                [OperationEventCode.帮派_查看成员] = new Reply { Events = { Sub(SubEventCode.BelongFaction_MemberDetail, Menu(Other, "秦霜", OperationMenuCode.好友_申请)) } },
+                [OperationEventCode.BelongFaction_ApplyList] = new Reply { Events = { Sub(SubEventCode.BelongFaction_ApplyList, new Dictionary<byte, object> { [(byte)ParameterCode.List] = new[] { applicant } }) } },
+            }, () =>
+            {
+                EnterLevel();
+                details.Events.Add(FactionDetails());
+                var members = 视图_帮派成员列表.Instance;
+                members.View.Show();
+                ClientFixture.Until(() => members.TotalAmount == 1 && members.Announcement == "欢迎加入");
+                Assert.Equal(FactionRoleType.副帮主, members.MyRole);
+                Assert.True(members.NewMemberAlert);
+                var row = members.ViewModelList[0];
+                Assert.Equal("秦霜", row.MemberName);
+                Assert.Equal("2小时", row.LastActiveTime);
+
+                Assert.Equal(Other, Sends(OperationEventCode.帮派_查看成员, row.ClickCommand.Execute).Parameters[1]);
+                var detail = 视图_帮派成员详情.Instance;
+                ClientFixture.Until(() => detail.View.IsVisible);
+                Assert.Equal("秦霜", detail.PlayerName);
+                Assert.Equal(Other, Sends(OperationEventCode.好友_申请, detail.ItemList.Single().ClickCommand.Execute).Parameters[1]);
+
+                var applications = 视图_帮派申请列表.Instance;
+                applications.View.Show();
+                ClientFixture.Until(() => applications.ViewModelList.Count == 1);
+                Assert.Equal("聂风", applications.ViewModelList[0].MemberName);
+                var sent = Sends(OperationEventCode.Faction_GestBook, applications.ViewModelList[0].AcceptCommand.Execute);
+                Assert.Equal(Other, sent.Parameters[1]);
+                Assert.Equal(true, sent.Parameters[2]);
+            });
+        }
+
+        [Fact]
+        public void FactionAffairs_DetailsAndLog_SettingsSaved_Donation_Leaving()
+        {
+            var details = new Reply();
+            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.帮派_帮派详情] = details }, () =>
+            {
+                EnterLevel();
+                details.Events.Add(FactionDetails());
+                details.Events.Add(Sub(SubEventCode.帮派_事件记录, new Dictionary<byte, object> { [(byte)ParameterCode.Default] = new[] { "秦霜加入了帮派", "聂风捐献了资金" } }));
+                var affairs = 视图_帮派内政.Instance;
+                affairs.View.Show();
+                ClientFixture.Until(() => affairs.EventLog == "秦霜加入了帮派\n聂风捐献了资金\n");
+                Assert.Equal("天下会", affairs.FactionName);
+                Assert.Equal(24, affairs.JoinedAmount);
+                Assert.Equal(FactionRoleType.副帮主, affairs.MyRole);
+                Assert.Equal(FactionId, HeroManager.FactionId);
+
+                var settings = 视图_帮派_帮派设置.Instance;
+                视图_帮派_帮派设置.Show();
+                ClientFixture.Until(() => settings.FactionName == "天下会");
+                Assert.Equal("欢迎加入", settings.Announcement);
+                settings.Announcement = "今晚攻城";
+                var saved = Sends(OperationEventCode.帮派_修改帮派设定, settings.ClickConfirmCommand.Execute);
+                Assert.Equal(new object[] { "天下会", "今晚攻城" }, new[] { saved.Parameters[1], saved.Parameters[2] });
+
+                affairs.捐献资金();
+                var donate = 视图_帮派_捐献资金.Instance;
+                Assert.True(donate.View.IsVisible);
+                donate.Gold = 1200;
+                donate.Crystal = 3;
+                Assert.Equal(62, donate.Contribution);
+                var given = Sends(OperationEventCode.帮派_捐献资金, donate.ClickConfirmCommand.Execute);
+                Assert.Equal(new object[] { 1200, 3 }, new[] { given.Parameters[1], given.Parameters[2] });
+
+                Sends(OperationEventCode.帮派_脱离帮派, affairs.脱离帮派);
+            });
+        }
     }
 }

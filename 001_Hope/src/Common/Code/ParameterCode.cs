@@ -35,8 +35,9 @@ namespace Hope.Common.Code
         Pre5 = 35,
         Pre6 = 36,
 
-        成员信息 = 40,
-        帮派信息 = 41,
+        // The faction details event carries the member record under Default and the faction under 2.
+        成员信息 = Default,
+        帮派信息 = 2,
 
         事件码 = 50,//战斗事件的FightEventCode
         战斗阵营 = 51,
