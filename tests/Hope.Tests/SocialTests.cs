@@ -586,5 +586,58 @@ namespace Hope.Tests
                 Sends(OperationEventCode.帮派_脱离帮派, affairs.脱离帮派);
             });
         }
+        /// <summary>A button in the level carrying T, as a scene holds it.</summary>
+        static T Button<T>() where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.AddComponent<UnityEngine.UI.Button>();
+            return go.AddComponent<T>();
+        }
+
+        static void Click(Component button) => button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+        [Fact]
+        public void QQGroupAndShop_TheServerOpensThemAndAPhoneWithoutTheAppIsToldSo()
+        {
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.发送邮件] = new Reply { Events = {
+                    Sub(SubEventCode.打开QQ群, new Dictionary<byte, object> { [1] = "group-key" }) } },
+                [OperationEventCode.S_TapTapReview] = new Reply { Events = {
+                    Sub(SubEventCode.客户端打开浏览器淘宝, new Dictionary<byte, object> { [1] = "https://shop.example/item" }) } },
+            }, () =>
+            {
+                EnterLevel();
+                var join = Button<JoinQQGroup>();
+                ClientFixture.Until(() => true);
+                Sends(OperationEventCode.发送邮件, () => Click(join));
+                ClientFixture.Until(() => TopMessageViewModel.Instance.Message != null && TopMessageViewModel.Instance.Message.StartsWith("未安装手机QQ或者版本不支持"));
+
+                var review = Button<TapReviewButton>();
+                ClientFixture.Until(() => true);
+                Assert.Equal(TaptapManager.Unionid, Sends(OperationEventCode.S_TapTapReview, () => Click(review)).Parameters[1]);
+                ClientFixture.Until(() => TopMessageViewModel.Instance.Message == "未安装手机淘宝或者版本不支持");
+
+                // A TapTap page button with no page binds the TapTap account instead.
+                var tapPage = Button<TapSceneLoader>();
+                ClientFixture.Until(() => true);
+                Sends(OperationEventCode.S_TapTapBind, () => Click(tapPage));
+            });
+        }
+
+        [Fact]
+        public void Share_ShowsTheReferralCodeAndSavesAScreenshotForWeChat()
+        {
+            EnterLevel();
+            var share = 视图_分享界面.Instance;
+            share.View.Show();
+            Assert.Equal(GameManager.UserId.ToString(), share.RefCode);
+            var file = System.IO.Path.Combine(Application.persistentDataPath, "y110share.jpg");
+            System.IO.File.Delete(file);
+            share.ShareWxFriendCommand.Execute();
+            Assert.True(share.Capturing);
+            ClientFixture.Until(() => !share.Capturing);
+            Assert.True(System.IO.File.Exists(file));
+        }
     }
 }
