@@ -639,5 +639,25 @@ namespace Hope.Tests
             ClientFixture.Until(() => !share.Capturing);
             Assert.True(System.IO.File.Exists(file));
         }
+        [Fact]
+        public void TapTapActivity_ListsThePostsAndALikeSendsThePostId()
+        {
+            var post = new Dictionary<byte, object> { [1] = 7, [2] = "晒截图", [3] = "post-7", [4] = 12 };
+            WithEvents(new Dictionary<OperationEventCode, Reply>
+            {
+                [OperationEventCode.活动_Tap_List] = new Reply { Events = { Sub(SubEventCode.活动_Tap_List, new Dictionary<byte, object> { [1] = new[] { post } }) } },
+            }, () =>
+            {
+                EnterLevel();
+                var activity = 视图_TapTap活动.Instance;
+                activity.View.Show();
+                ClientFixture.Until(() => activity.ItemList.Count == 1);
+                Assert.Equal("晒截图", activity.ItemList[0].Title);
+                Assert.Equal(12, activity.ItemList[0].LikeAmount);
+                var like = Sends(OperationEventCode.活动_Tap_点赞, activity.ItemList[0].ClickCommand.Execute);
+                Assert.Equal(7, like.Parameters[1]);
+                Assert.Equal(TaptapManager.Unionid, like.Parameters[2]);
+            });
+        }
     }
 }
