@@ -136,6 +136,7 @@ namespace Hope.Example
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
+            Graph("其他", ("default", new UIView[0]), ("聊天频道", Views("Dock", "视图_聊天频道")), ("分享界面", Views("Dock", "视图_分享界面")));
         }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>

@@ -73,7 +73,8 @@ namespace Hope.Tests
             {
                 EnterLevel();
                 var chat = 视图_聊天频道.Instance;
-                chat.View.Show();
+                视图_聊天面板.Instance.OnClickChatPanel();
+                Assert.True(chat.View.IsVisible);
                 chat.世界频道.ClickCommand.Execute();
                 chat._InputField.text = "大家好";
                 chat.SendMessage();
@@ -626,11 +627,18 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void Share_ShowsTheReferralCodeAndSavesAScreenshotForWeChat()
+        public void Share_TheServerOpensTheShareView_ShowsTheReferralCodeAndSavesAScreenshotForWeChat()
         {
-            EnterLevel();
+            // Once the level is loaded the server reminds of low stamina, which opens the share view.
+            var saved = client.Replies.Events[(short)OperationEventCode.CliFinishLoad];
+            client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = new Reply { Events = { Sub(SubEventCode.SubEvent3436, new Dictionary<byte, object>()), saved.Events[0] } };
+            try
+            {
+                EnterLevel();
+                ClientFixture.Until(() => 视图_分享界面.Instance.View.IsVisible);
+            }
+            finally { client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = saved; }
             var share = 视图_分享界面.Instance;
-            share.View.Show();
             Assert.Equal(GameManager.UserId.ToString(), share.RefCode);
             var file = System.IO.Path.Combine(Application.persistentDataPath, "y110share.jpg");
             System.IO.File.Delete(file);
@@ -639,6 +647,7 @@ namespace Hope.Tests
             ClientFixture.Until(() => !share.Capturing);
             Assert.True(System.IO.File.Exists(file));
         }
+
         [Fact]
         public void TapTapActivity_ListsThePostsAndALikeSendsThePostId()
         {
