@@ -171,7 +171,8 @@ namespace Hope.Example
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
             Graph("其他", ("default", new UIView[0]), ("充值", Views("Dock", "视图_充值")), ("货币商店", Views("Dock", "视图_货币商店")),
-                ("静态货币商店", Views("Dock", "视图_静态货币商店")));
+                ("静态货币商店", Views("Dock", "视图_静态货币商店")),
+                ("聊天频道", Views("Dock", "视图_聊天频道")), ("分享界面", Views("Dock", "视图_分享界面")));
             Graph("攻城战", ("default", new UIView[0]), ("城池详情", Views("Dock", "视图_攻城战_城池详情")), ("SLG", Views("Dock", "视图_攻城战_SLG")));
             Graph("交易市场", ("default", new UIView[0]), ("上架物品", Views("Dock", "视图_交易_上架物品")),
                 ("重新上架", Views("Dock", "视图_交易_重新上架")));
@@ -297,9 +298,7 @@ namespace Hope.Example
                     else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Child(component, field.Name).gameObject);
                     else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
                         field.SetValue(component, Activator.CreateInstance(field.FieldType));
-                    // A graph is a scene's own asset, named by the host: a field for one is left to the code that looks it up.
-                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly
-                             && field.FieldType != typeof(GraphController))
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly)
                     {
                         var child = Child(component, field.Name);
                         field.SetValue(component, field.FieldType == typeof(Transform) ? child : child.gameObject.AddComponent(field.FieldType));
