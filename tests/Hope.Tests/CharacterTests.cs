@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
+using Hope.Common.Model;
+using Hope.Stubs.GameServer;
+using UnityEngine;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>Character growth jobs (jobs.md §2 D): the character panel, its equipment and name.</summary>
+    [Collection("client")]
+    public class CharacterTests
+    {
+        readonly ClientFixture client;
+
+        public CharacterTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Logged in past the anti-addiction check, entered, and the level scene ready.</summary>
+        void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs test with the server answering each event operation by pushing the given sub-event, then restores the table.</summary>
+        void WithEvents(Action test, params (OperationEventCode Op, SubEventCode Sub, Dictionary<byte, object> Parameters)[] replies)
+        {
+            var events = client.Replies.Events;
+            var saved = replies.Select(r => (short)r.Op).Distinct().ToDictionary(c => c, c => events.TryGetValue(c, out var v) ? v : null);
+            foreach (var group in replies.GroupBy(r => (short)r.Op))
+                events[group.Key] = new Reply { Events = group.Select(r => client.Replies.SubEvent((short)r.Sub, r.Parameters)).ToList() };
+            try { test(); }
+            finally
+            {
+                foreach (var pair in saved)
+                    if (pair.Value == null) events.Remove(pair.Key); else events[pair.Key] = pair.Value;
+            }
+        }
+
+        OperationRequest LastEvent(OperationEventCode code) =>
+            client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
+                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        static void Meta<T>(T row, Func<T, bool> same) where T : IExcelRow, new()
+        {
+            if (!MetaTable<T>.ItemList.Any(same)) MetaTable<T>.ItemList.Add(row);
+        }
+
+        /// <summary>Meta rows the character's gear needs (the shipped workbooks hold none): a level 30 and 31 weapon, a 神兵 and a gain.</summary>
+        static void GearMeta()
+        {
+            Meta(new EquipmentObject { Id = 9001, Name = "青锋剑", Level = 30, Part = EquipmentPartTypeCode.武器, Icon = "w30", Desc = "剑",
+                PlayerBaseGain = { new IntItem { Id = 201, V = 50 } } }, e => e.Id == 9001);
+            Meta(new EquipmentObject { Id = 9002, Name = "青锋剑", Level = 31, Part = EquipmentPartTypeCode.武器, Icon = "w31" }, e => e.Id == 9002);
+            Meta(new GainObject { Id = 201, Name = "攻击", DisplayName = "攻击", ShowType = "数值" }, g => g.Id == 201);
+            Meta(new PropObject { Id = 9101, Name = "轩辕剑", Icon = "sb", Desc = "神兵", FunctionTypeName = "神兵", Enable = true }, p => p.Id == 9101);
+            Meta(new SBObject { PropTypeId = 9101, Name = "轩辕剑", Level = 1, Part = EquipmentPartTypeCode.武器, Icon = "sb", Style = "剑" }, s => s.PropTypeId == 9101);
+        }
+
+        static Dictionary<byte, object> P(params (byte Key, object Value)[] pairs) => pairs.ToDictionary(p => p.Key, p => p.Value);
+
+        /// <summary>The equipment list: the weapon at level 30 holding the 神兵 9101.</summary>
+        static Dictionary<byte, object> GearList() =>
+            P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)30), (3, (short)9101), (4, (short)0)) }));
+
+        [Fact]
+        public void CharacterPanel_ShowsDetailAndGear_AndTakesOffA神兵()
+        {
+            GearMeta();
+            var detail = P((2, 7), (3, "甲"), (4, (byte)1), (5, 12), (6, 250L), (7, 1000L), (23, ""),
+                (13, new CreatureAttribute { Ap = 40, Sp = 9, Hp = 30, HpMax = 120, Mp = 5, MpMax = 10, Df = 3, Mf = 2 }),
+                (11, new object[] { new IntItem { Id = 201, V = 15 } }));
+            WithEvents(() =>
+            {
+                EnterLevel();
+                var view = 视图_角色.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.PlayerName == "甲" && view.武器.Level == 30);
+                Assert.Equal(12, view.Level);
+                Assert.Equal(0.25f, view.ExpProgress);
+                Assert.Equal(0.25f, view.HpProgress);
+                Assert.Equal("未装备称谓", view.PlayerTitle);
+                Assert.Equal(40, view.Ap);
+                Assert.Equal(new[] { "攻击" }, view.GainList.Select(g => g.Name));
+                Assert.Equal("青锋剑", view.武器.Name);
+                Assert.NotNull(LastEvent(OperationEventCode.查询属性));
+
+                // On the 神兵 tab the weapon slot holds 轩辕剑: its detail opens and the server is asked for its menu.
+                view.切换神兵按钮.Execute();
+                view.武器.ClickCommand.Execute();
+                ClientFixture.Until(() => 视图_道具实例详情.Instance.MenuItems.Count == 1);
+                var open = LastEvent(OperationEventCode.卸载装备);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, open.Parameters[1]);
+                Assert.Equal((byte)EquipmentTypeCode.神兵, open.Parameters[2]);
+                Assert.Equal("轩辕剑", 视图_道具实例详情.Instance.EquipmentName);
+
+                视图_道具实例详情.Instance.MenuItems[0].ClickCommand.Execute();
+                ClientFixture.Until(() => LastEvent(OperationEventCode.卸下装备) != null);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.卸下装备).Parameters[1]);
+            },
+            (OperationEventCode.角色_详情, SubEventCode.角色_详情, detail),
+            (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),
+            (OperationEventCode.卸载装备, SubEventCode.道具_实例_详情_Response, P((1, "神兵"), (2, new[] { "卸下" }))));
+        }
+    }
+}
