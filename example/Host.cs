@@ -194,7 +194,8 @@ namespace Hope.Example
 
         /// <summary>
         /// What a scene's serialized references give: the view, the settings assets, and for every other
-        /// engine-side component field left empty a child object holding that component.
+        /// engine-side component field left empty a child object holding that component (a graph controller
+        /// field stays empty: the scene points it at one of its graphs, which hold their nodes).
         /// </summary>
         static void Wire(Component component, UIView view)
         {
@@ -208,7 +209,7 @@ namespace Hope.Example
                     else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Child(component, field.Name).gameObject);
                     else if (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
                         field.SetValue(component, Activator.CreateInstance(field.FieldType));
-                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly)
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(GameManager).Assembly && field.FieldType != typeof(GraphController))
                     {
                         var child = Child(component, field.Name);
                         field.SetValue(component, field.FieldType == typeof(Transform) ? child : child.gameObject.AddComponent(field.FieldType));

@@ -9,6 +9,7 @@ using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using Hope.Stubs.GameServer;
 using UnityEngine;
+using Assets.Scripts;
 using Xunit;
 
 namespace Hope.Tests
@@ -66,19 +67,67 @@ namespace Hope.Tests
             Meta(new SBObject { PropTypeId = 9101, Name = "轩辕剑", Level = 1, Part = EquipmentPartTypeCode.武器, Icon = "sb", Style = "剑" }, s => s.PropTypeId == 9101);
         }
 
+        /// <summary>The character detail: 甲, type 1, level 12, a quarter of its exp and health, one gain.</summary>
+        static Dictionary<byte, object> Detail() =>
+            P((2, 7), (3, "甲"), (4, (byte)1), (5, 12), (6, 250L), (7, 1000L), (23, ""),
+                (13, new CreatureAttribute { Ap = 40, Sp = 9, Hp = 30, HpMax = 120, Mp = 5, MpMax = 10, Df = 3, Mf = 2 }),
+                (11, new object[] { new IntItem { Id = 201, V = 15 } }));
+
         static Dictionary<byte, object> P(params (byte Key, object Value)[] pairs) => pairs.ToDictionary(p => p.Key, p => p.Value);
 
         /// <summary>The equipment list: the weapon at level 30 holding the 神兵 9101.</summary>
         static Dictionary<byte, object> GearList() =>
             P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)30), (3, (short)9101), (4, (short)0)) }));
 
+        /// <summary>Opens the character panel and waits for its gear; a click on a normal slot then picks that equipment.</summary>
+        视图_角色 OpenPanel()
+        {
+            EnterLevel();
+            var panel = 视图_角色.Instance;
+            panel.View.Show();
+            ClientFixture.Until(() => panel.武器.Level == 30);
+            return panel;
+        }
+
+        [Fact]
+        public void UpgradeEquipment_ShowsTheNeedsAndSendsTheUpgradeOfTheChosenPart()
+        {
+            GearMeta();
+            Meta(new PropObject { Id = 9201, Name = "精铁", Icon = "iron", Enable = true }, p => p.Id == 9201);
+            var needs = P((1, 80), (2, 100), (3, new object[] { new PropRequirementItem { PropTypeId = 9201, RealAmount = 3, RequirementAmount = 2 } }));
+            var upgraded = P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)31)) }));
+            WithEvents(() =>
+            {
+                var panel = OpenPanel();
+                panel.武器.ClickCommand.Execute();
+                Assert.Equal(9001, UiState.SelectedPlayerEquipment.Id);
+
+                var view = 视图_角色装备升级.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.PropList.Count == 1);
+                Assert.Equal("青锋剑", view.Name);
+                Assert.Equal(31, view.NextLevel);
+                Assert.Equal(100, view.TargetGold);
+                Assert.Equal(Color.red, view.GoldColor);
+                Assert.Equal(Color.green, view.PropList[0].TextColor);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.角色_装备_升级需求).Parameters[1]);
+
+                view.升级装备();
+                ClientFixture.Until(() => view.Level == 31);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.角色_装备_升级).Parameters[1]);
+                Assert.False(view.HasNextLevel);
+            },
+            (OperationEventCode.角色_详情, SubEventCode.角色_详情, Detail()),
+            (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),
+            (OperationEventCode.角色_装备_升级需求, SubEventCode.角色_装备_升级需求, needs),
+            (OperationEventCode.角色_装备_升级, SubEventCode.角色_装备_列表, upgraded));
+        }
+
         [Fact]
         public void CharacterPanel_ShowsDetailAndGear_AndTakesOffA神兵()
         {
             GearMeta();
-            var detail = P((2, 7), (3, "甲"), (4, (byte)1), (5, 12), (6, 250L), (7, 1000L), (23, ""),
-                (13, new CreatureAttribute { Ap = 40, Sp = 9, Hp = 30, HpMax = 120, Mp = 5, MpMax = 10, Df = 3, Mf = 2 }),
-                (11, new object[] { new IntItem { Id = 201, V = 15 } }));
+            var detail = Detail();
             WithEvents(() =>
             {
                 EnterLevel();
