@@ -192,6 +192,7 @@ public class 视图_角色装备炼化 : BaseViewModel<视图_角色装备炼化
 
 	public void 保存属性()
 	{
+		NetworkFactory.SendOperationEvent(OperationEventCode.角色_装备_保存炼化属性, (byte)_selectedEquipment.Part);
 	}
 
 	protected void OnClickEquipment(EquipmentItemViewModel vm)
@@ -208,6 +209,7 @@ public class 视图_角色装备炼化 : BaseViewModel<视图_角色装备炼化
 
 	public void 炼化装备()
 	{
+		NetworkFactory.SendOperationEvent(OperationEventCode.角色_装备_炼化, (byte)_selectedEquipment.Part, EnhanceRefine, SuperRefine);
 	}
 
 	public void 设置高级炼化(bool result)

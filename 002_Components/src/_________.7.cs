@@ -328,6 +328,7 @@ public class 视图_武将装备炼化 : BaseViewModel<视图_武将装备炼化
 
     public void 保存属性()
     {
+        NetworkFactory.SendOperationEvent(OperationEventCode.武将_装备_保存炼化属性, (byte)_selectedEquipment.Part);
     }
 
     /// <summary>
@@ -352,6 +353,7 @@ public class 视图_武将装备炼化 : BaseViewModel<视图_武将装备炼化
 
     public void 炼化装备()
     {
+        NetworkFactory.SendOperationEvent(OperationEventCode.武将_装备_炼化, (byte)_selectedEquipment.Part, EnhanceRefine, SuperRefine);
     }
 
     /// <summary>

@@ -123,6 +123,47 @@ namespace Hope.Tests
             (OperationEventCode.角色_装备_升级, SubEventCode.角色_装备_列表, upgraded));
         }
 
+        /// <summary>A refine-needs push: can refine, 12 and 5 pearls held, the gains kept and, if any, those not yet saved.</summary>
+        static Dictionary<byte, object> RefineNeeds(int kept, int unsaved = 0) =>
+            unsaved == 0 ? P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = 201, V = kept } }))
+                : P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = 201, V = kept } }), (5, new object[] { new IntItem { Id = 201, V = unsaved } }));
+
+        [Fact]
+        public void RefineEquipment_RefinesTheChosenPartThenSavesTheNewGains()
+        {
+            GearMeta();
+            WithEvents(() =>
+            {
+                var panel = OpenPanel();
+                panel.武器.ClickCommand.Execute();
+                var view = 视图_角色装备炼化.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.RefineGain.Count == 1);
+                Assert.Equal("青锋剑", view.Name);
+                Assert.Equal(Color.green, view.TextColor1);
+                Assert.Equal(Color.red, view.TextColor2);
+                Assert.False(view.HasUnsaved);
+
+                view.设置高级炼化(true);
+                view.炼化装备();
+                ClientFixture.Until(() => view.HasUnsaved);
+                var refine = LastEvent(OperationEventCode.角色_装备_炼化);
+                Assert.Equal(new object[] { (byte)EquipmentPartTypeCode.武器, true, false }, new[] { refine.Parameters[1], refine.Parameters[2], refine.Parameters[3] });
+                Assert.Equal("30", view.UnsavedGain.Single().GainValue);
+
+                view.保存属性();
+                ClientFixture.Until(() => !view.HasUnsaved);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.角色_装备_保存炼化属性).Parameters[1]);
+                Assert.Equal("30", view.RefineGain.Single().GainValue);
+                Assert.Empty(view.UnsavedGain);
+            },
+            (OperationEventCode.角色_详情, SubEventCode.角色_详情, Detail()),
+            (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),
+            (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_炼化需求, RefineNeeds(15)),
+            (OperationEventCode.角色_装备_炼化, SubEventCode.角色_装备_炼化需求, RefineNeeds(15, 30)),
+            (OperationEventCode.角色_装备_保存炼化属性, SubEventCode.角色_装备_炼化需求, RefineNeeds(30)));
+        }
+
         [Fact]
         public void CharacterPanel_ShowsDetailAndGear_AndTakesOffA神兵()
         {
