@@ -82,6 +82,7 @@ namespace Hope.Tests
         /// <summary>Opens the character panel and waits for its gear; a click on a normal slot then picks that equipment.</summary>
         视图_角色 OpenPanel()
         {
+            GearMeta();
             EnterLevel();
             var panel = 视图_角色.Instance;
             panel.View.Show();
@@ -92,7 +93,6 @@ namespace Hope.Tests
         [Fact]
         public void UpgradeEquipment_ShowsTheNeedsAndSendsTheUpgradeOfTheChosenPart()
         {
-            GearMeta();
             Meta(new PropObject { Id = 9201, Name = "精铁", Icon = "iron", Enable = true }, p => p.Id == 9201);
             var needs = P((1, 80), (2, 100), (3, new object[] { new PropRequirementItem { PropTypeId = 9201, RealAmount = 3, RequirementAmount = 2 } }));
             var upgraded = P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)31)) }));
@@ -131,7 +131,6 @@ namespace Hope.Tests
         [Fact]
         public void RefineEquipment_RefinesTheChosenPartThenSavesTheNewGains()
         {
-            GearMeta();
             WithEvents(() =>
             {
                 var panel = OpenPanel();
@@ -162,6 +161,30 @@ namespace Hope.Tests
             (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_炼化需求, RefineNeeds(15)),
             (OperationEventCode.角色_装备_炼化, SubEventCode.角色_装备_炼化需求, RefineNeeds(15, 30)),
             (OperationEventCode.角色_装备_保存炼化属性, SubEventCode.角色_装备_炼化需求, RefineNeeds(30)));
+        }
+
+        [Fact]
+        public void Rename_StartsFromTheShownName_SendsTheTypedOneAndThePanelShowsIt()
+        {
+            var renamed = Detail();
+            renamed[3] = "乙";
+            WithEvents(() =>
+            {
+                var panel = OpenPanel();
+                panel.角色改名();
+                var view = 视图_角色_改名.Instance;
+                Assert.True(view.View.IsVisible);
+                Assert.Equal("甲", view.PlayerName);
+
+                view.PlayerName = "乙";
+                view.SubmitCommand.Execute();
+                Assert.False(view.View.IsVisible);
+                ClientFixture.Until(() => panel.PlayerName == "乙");
+                Assert.Equal("乙", LastEvent(OperationEventCode.玩家修改名字).Parameters[1]);
+            },
+            (OperationEventCode.角色_详情, SubEventCode.角色_详情, Detail()),
+            (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),
+            (OperationEventCode.玩家修改名字, SubEventCode.角色_详情, renamed));
         }
 
         [Fact]
