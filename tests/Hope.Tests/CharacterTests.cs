@@ -16,45 +16,9 @@ namespace Hope.Tests
 {
     /// <summary>Character growth jobs (jobs.md §2 D): the character panel, its equipment and name.</summary>
     [Collection("client")]
-    public class CharacterTests
+    public class CharacterTests : LevelJobTests
     {
-        readonly ClientFixture client;
-
-        public CharacterTests(ClientFixture client) => this.client = client;
-
-        /// <summary>Logged in past the anti-addiction check, entered, and the level scene ready.</summary>
-        void EnterLevel()
-        {
-            var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
-            TaptapManager.IsChinaVerify = true;
-            视图_主页默认界面.Instance.EnterGame();
-            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
-        }
-
-        /// <summary>Runs test with the server answering each event operation by pushing the given sub-event, then restores the table.</summary>
-        void WithEvents(Action test, params (OperationEventCode Op, SubEventCode Sub, Dictionary<byte, object> Parameters)[] replies)
-        {
-            var events = client.Replies.Events;
-            var saved = replies.Select(r => (short)r.Op).Distinct().ToDictionary(c => c, c => events.TryGetValue(c, out var v) ? v : null);
-            foreach (var group in replies.GroupBy(r => (short)r.Op))
-                events[group.Key] = new Reply { Events = group.Select(r => client.Replies.SubEvent((short)r.Sub, r.Parameters)).ToList() };
-            try { test(); }
-            finally
-            {
-                foreach (var pair in saved)
-                    if (pair.Value == null) events.Remove(pair.Key); else events[pair.Key] = pair.Value;
-            }
-        }
-
-        OperationRequest LastEvent(OperationEventCode code) =>
-            client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
-                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
-
-        static void Meta<T>(T row, Func<T, bool> same) where T : IExcelRow, new()
-        {
-            if (!MetaTable<T>.ItemList.Any(same)) MetaTable<T>.ItemList.Add(row);
-        }
+        public CharacterTests(ClientFixture client) : base(client) { }
 
         /// <summary>Meta rows the character's gear needs (the shipped workbooks hold none): a level 30 and 31 weapon, a 神兵 and a gain.</summary>
         static void GearMeta()
@@ -73,7 +37,6 @@ namespace Hope.Tests
                 (13, new CreatureAttribute { Ap = 40, Sp = 9, Hp = 30, HpMax = 120, Mp = 5, MpMax = 10, Df = 3, Mf = 2 }),
                 (11, new object[] { new IntItem { Id = 201, V = 15 } }));
 
-        static Dictionary<byte, object> P(params (byte Key, object Value)[] pairs) => pairs.ToDictionary(p => p.Key, p => p.Value);
 
         /// <summary>The equipment list: the weapon at level 30 holding the 神兵 9101.</summary>
         static Dictionary<byte, object> GearList() =>

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Components.IPL.Scripts;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
+using Hope.Stubs.GameServer;
+using UnityEngine;
+
+namespace Hope.Tests
+{
+    /// <summary>Steps shared by the character and hero job tests: into the level, the server's pushes for event operations, what was sent.</summary>
+    public abstract class LevelJobTests
+    {
+        protected readonly ClientFixture client;
+
+        protected LevelJobTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Logged in past the anti-addiction check, entered, and the level scene ready.</summary>
+        protected void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs test with the server answering each event operation by pushing the given sub-event, then restores the table.</summary>
+        protected void WithEvents(Action test, params (OperationEventCode Op, SubEventCode Sub, Dictionary<byte, object> Parameters)[] replies)
+        {
+            var events = client.Replies.Events;
+            var saved = replies.Select(r => (short)r.Op).Distinct().ToDictionary(c => c, c => events.TryGetValue(c, out var v) ? v : null);
+            foreach (var group in replies.GroupBy(r => (short)r.Op))
+                events[group.Key] = new Reply { Events = group.Select(r => client.Replies.SubEvent((short)r.Sub, r.Parameters)).ToList() };
+            try { test(); }
+            finally
+            {
+                foreach (var pair in saved)
+                    if (pair.Value == null) events.Remove(pair.Key); else events[pair.Key] = pair.Value;
+            }
+        }
+
+        protected OperationRequest LastEvent(OperationEventCode code) =>
+            client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
+                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
+        protected static void Meta<T>(T row, Func<T, bool> same) where T : IExcelRow, new()
+        {
+            if (!MetaTable<T>.ItemList.Any(same)) MetaTable<T>.ItemList.Add(row);
+        }
+
+        /// <summary>A parameter table from key and value pairs.</summary>
+        protected static Dictionary<byte, object> P(params (byte Key, object Value)[] pairs) => pairs.ToDictionary(p => p.Key, p => p.Value);
+    }
+}
