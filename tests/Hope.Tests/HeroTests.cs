@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Hope.Common.Code;
+using Hope.Common.Meta;
+using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using MongoDB.Bson;
 using Xunit;
@@ -68,6 +70,45 @@ namespace Hope.Tests
                 (OperationEventCode.武将_设置参战, SubEventCode.武将_设置参战, P((1, GuanYu), (2, true))),
                 (OperationEventCode.武将_设置跟随, SubEventCode.武将_设置跟随, P((1, GuanYu), (2, true))),
                 (OperationEventCode.武将_删除, SubEventCode.武将_删除, P((1, GuanYu)))));
+        }
+
+        [Fact]
+        public void Recruit_ShowsTheOffer_RecruitsOnceThenShowsTheHeroGained_AndRefusesARepeatUntilAnswered()
+        {
+            Meta(new AnimalObject { Id = 101, AnimalName = "关羽", Quality = AnimalQualityTypeCode.神将, Country = CountryTypeCode.蜀,
+                PrefabModel = MetaTable<ModelObject>.ItemList.First(), Star0 = new List<ByteItem>() }, a => a.Id == 101);
+            WithEvents(() =>
+            {
+                EnterLevel();
+                var view = 视图_武将招募.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.Price == 10);
+                Assert.Equal(2, view.PropAmount);
+                Assert.Equal(5, view.RemainCount);
+                Assert.True(view.Free);
+                Assert.False(view.HasCountry);
+
+                view.选择阵营("蜀");
+                Assert.Equal("蜀国阵营", view.RangeName);
+                int sent = client.Game.Received.Count();
+                view.TestAdd();
+                view.TestAdd();
+                ClientFixture.Until(() => 视图_获得武将提示.Instance.View.IsVisible);
+                Assert.Equal("关羽", 视图_获得武将提示.Instance.AnimalName);
+                Assert.False(视图_获得武将提示.Instance.HasNext);
+                // The second press was refused while the first was pending: one recruit went out.
+                var recruits = client.Game.Received.Skip(sent).Where(r => r.Parameters.TryGetValue((byte)ParameterCode.SubOperationCode, out var c)
+                    && System.Convert.ToInt16(c) == (short)OperationEventCode.武将_招募_一次).ToList();
+                Assert.Single(recruits);
+                Assert.Equal((byte)CountryTypeCode.蜀, recruits[0].Parameters[1]);
+                Assert.Equal(true, recruits[0].Parameters[2]);
+
+                视图_获得武将提示.Instance.ClickCommand.Execute();
+                Assert.False(视图_获得武将提示.Instance.View.IsVisible);
+            },
+            (OperationEventCode.武将_招募_基本信息, SubEventCode.武将_招募_基本信息, P((1, (byte)CountryTypeCode.中立), (3, 2), (5, 10), (7, 5), (8, true))),
+            (OperationEventCode.武将_招募_一次, SubEventCode.提示_获得武将, P((1, (short)101), (2, true))),
+            (OperationEventCode.武将_招募_一次, SubEventCode.武将_招募_一次, P()));
         }
 
         [Fact]
