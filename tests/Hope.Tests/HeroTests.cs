@@ -30,6 +30,61 @@ namespace Hope.Tests
                 (OperationEventCode.武将_装备_列表, SubEventCode.武将_装备_列表, P((1, new Dictionary<byte, object>[0]))),
             }.Concat(more).ToArray();
 
+        /// <summary>Meta rows the heroes need (the shipped workbooks hold none): hero type 101, a level 30 weapon and a gain.</summary>
+        static void HeroMeta()
+        {
+            Meta(new AnimalObject { Id = 101, AnimalName = "关羽", Quality = AnimalQualityTypeCode.神将, Country = CountryTypeCode.蜀,
+                PrefabModel = MetaTable<ModelObject>.ItemList.First(), Star0 = new List<ByteItem>() }, a => a.Id == 101);
+            Meta(new EquipmentObject { Id = 9001, Name = "青锋剑", Level = 30, Part = EquipmentPartTypeCode.武器, Icon = "w30" }, e => e.Id == 9001);
+            Meta(new GainObject { Id = 201, Name = "攻击", DisplayName = "攻击", ShowType = "数值" }, g => g.Id == 201);
+        }
+
+        /// <summary>A refine-needs push: can refine, 12 and 5 pearls held, the gains kept and, if any, those not yet saved.</summary>
+        static Dictionary<byte, object> RefineNeeds(int kept, int unsaved = 0)
+        {
+            var needs = P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = 201, V = kept } }));
+            if (unsaved != 0) needs[5] = new object[] { new IntItem { Id = 201, V = unsaved } };
+            return needs;
+        }
+
+        [Fact]
+        public void RefineHeroEquipment_RefinesTheChosenPartThenSavesTheNewGains()
+        {
+            HeroMeta();
+            var gear = P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)30), (3, (short)0), (4, (short)0)) }));
+            WithEvents(() =>
+            {
+                var heroes = OpenHeroes();
+                ClientFixture.Until(() => heroes.武器.Level == 30);
+                heroes.武器.ClickCommand.Execute();
+                var view = 视图_武将装备炼化.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.RefineGain.Count == 1 && view.Name == "青锋剑");
+                Assert.Equal("关羽", view.AnimalName);
+                Assert.Equal(UnityEngine.Color.green, view.TextColor1);
+                Assert.Equal(GuanYu, LastEvent(OperationEventCode.武将_装备_列表).Parameters[1]);
+
+                view.设置高级炼化(true);
+                view.炼化装备();
+                ClientFixture.Until(() => view.HasUnsaved);
+                var refine = LastEvent(OperationEventCode.武将_装备_炼化);
+                Assert.Equal(new object[] { (byte)EquipmentPartTypeCode.武器, true, false }, new[] { refine.Parameters[1], refine.Parameters[2], refine.Parameters[3] });
+                Assert.Equal("30", view.UnsavedGain.Single().GainValue);
+
+                view.保存属性();
+                ClientFixture.Until(() => !view.HasUnsaved);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.武将_装备_保存炼化属性).Parameters[1]);
+                Assert.Equal("30", view.RefineGain.Single().GainValue);
+            },
+            HeroReplies().Where(r => r.Item1 != OperationEventCode.武将_装备_列表).Concat(new[]
+            {
+                (OperationEventCode.武将_装备_列表, SubEventCode.武将_装备_列表, gear),
+                (OperationEventCode.武将_装备_列表, SubEventCode.武将_装备_炼化需求, RefineNeeds(15)),
+                (OperationEventCode.武将_装备_炼化, SubEventCode.武将_装备_炼化需求, RefineNeeds(15, 30)),
+                (OperationEventCode.武将_装备_保存炼化属性, SubEventCode.武将_装备_炼化需求, RefineNeeds(30)),
+            }).ToArray());
+        }
+
         视图_武将 OpenHeroes()
         {
             EnterLevel();
@@ -75,8 +130,7 @@ namespace Hope.Tests
         [Fact]
         public void Recruit_ShowsTheOffer_RecruitsOnceThenShowsTheHeroGained_AndRefusesARepeatUntilAnswered()
         {
-            Meta(new AnimalObject { Id = 101, AnimalName = "关羽", Quality = AnimalQualityTypeCode.神将, Country = CountryTypeCode.蜀,
-                PrefabModel = MetaTable<ModelObject>.ItemList.First(), Star0 = new List<ByteItem>() }, a => a.Id == 101);
+            HeroMeta();
             WithEvents(() =>
             {
                 EnterLevel();

@@ -28,12 +28,16 @@ namespace Hope.Common.Code
         TargetMmoId = 24,
         LeagueRemainCnt = 25,
 
-        Pre1 = 31,
-        Pre2 = 32,
-        Pre3 = 33,
-        Pre4 = 34,
-        Pre5 = 35,
-        Pre6 = 36,
+        /// <summary>
+        /// Positional keys 1..6: the hero equipment views read under these the same equipment-list and
+        /// refine pushes that the hero and character views read under keys 1..6.
+        /// </summary>
+        Pre1 = 1,
+        Pre2 = 2,
+        Pre3 = 3,
+        Pre4 = 4,
+        Pre5 = 5,
+        Pre6 = 6,
 
         成员信息 = 40,
         帮派信息 = 41,
