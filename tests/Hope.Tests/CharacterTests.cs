@@ -151,6 +151,40 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void Titles_ListDetailWearAndTakeOff_NothingIsSentBeforeOneIsPicked()
+        {
+            var sword = new MongoDB.Bson.ObjectId("650000000000000000000021");
+            var knight = new MongoDB.Bson.ObjectId("650000000000000000000022");
+            WithEvents(() =>
+            {
+                EnterLevel();
+                视图_角色.Instance.称谓();
+                var view = 视图_称谓.Instance;
+                ClientFixture.Until(() => view.ViewModelList.Count == 2);
+                Assert.True(view.ViewModelList[1].Active);
+
+                int worn = Count(OperationEventCode.C_角色_装备称谓_1113), off = Count(OperationEventCode.C_角色_卸下称谓_1114);
+                view.UpCommand.Execute();
+                view.DownCommand.Execute();
+                view.ViewModelList[0].ClickCommand.Execute();
+                ClientFixture.Until(() => view.Content == "攻击+10");
+                Assert.Equal((worn, off), (Count(OperationEventCode.C_角色_装备称谓_1113), Count(OperationEventCode.C_角色_卸下称谓_1114)));
+
+                view.UpCommand.Execute();
+                ClientFixture.Until(() => view.ViewModelList[0].Active && view.IsTitleActive);
+                Assert.False(view.ViewModelList[1].Active);
+                view.DownCommand.Execute();
+                ClientFixture.Until(() => !view.ViewModelList[0].Active && !view.IsTitleActive);
+                Assert.Equal(sword, LastEvent(OperationEventCode.C_角色_卸下称谓_1114).Parameters[1]);
+            },
+            (OperationEventCode.C_角色_称谓列表_1111, SubEventCode.C_角色_称谓列表_1111,
+                P((1, new[] { P((1, sword), (2, "剑圣"), (3, false)), P((1, knight), (2, "侠客"), (3, true)) }))),
+            (OperationEventCode.C_角色_称谓详情_1112, SubEventCode.C_角色_称谓详情_1112, P((1, sword), (2, "攻击+10"))),
+            (OperationEventCode.C_角色_装备称谓_1113, SubEventCode.C_角色_装备称谓_1113, P((1, sword))),
+            (OperationEventCode.C_角色_卸下称谓_1114, SubEventCode.C_角色_卸下称谓_1114, P((1, sword))));
+        }
+
+        [Fact]
         public void CharacterPanel_ShowsDetailAndGear_AndTakesOffA神兵()
         {
             GearMeta();

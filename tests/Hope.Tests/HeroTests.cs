@@ -50,7 +50,6 @@ namespace Hope.Tests
         [Fact]
         public void RefineHeroEquipment_RefinesTheChosenPartThenSavesTheNewGains()
         {
-            HeroMeta();
             var gear = P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)30), (3, (short)0), (4, (short)0)) }));
             WithEvents(() =>
             {
@@ -88,6 +87,7 @@ namespace Hope.Tests
         视图_武将 OpenHeroes()
         {
             EnterLevel();
+            HeroMeta();
             var view = 视图_武将.Instance;
             view.View.Show();
             ClientFixture.Until(() => view.ViewModelList.Count == 2 && view.AnimalName == "关羽");
@@ -130,10 +130,10 @@ namespace Hope.Tests
         [Fact]
         public void Recruit_ShowsTheOffer_RecruitsOnceThenShowsTheHeroGained_AndRefusesARepeatUntilAnswered()
         {
-            HeroMeta();
             WithEvents(() =>
             {
                 EnterLevel();
+                HeroMeta();
                 var view = 视图_武将招募.Instance;
                 view.View.Show();
                 ClientFixture.Until(() => view.Price == 10);
@@ -144,18 +144,16 @@ namespace Hope.Tests
 
                 view.选择阵营("蜀");
                 Assert.Equal("蜀国阵营", view.RangeName);
-                int sent = client.Game.Received.Count();
+                int sent = Count(OperationEventCode.武将_招募_一次);
                 view.TestAdd();
                 view.TestAdd();
                 ClientFixture.Until(() => 视图_获得武将提示.Instance.View.IsVisible);
                 Assert.Equal("关羽", 视图_获得武将提示.Instance.AnimalName);
                 Assert.False(视图_获得武将提示.Instance.HasNext);
                 // The second press was refused while the first was pending: one recruit went out.
-                var recruits = client.Game.Received.Skip(sent).Where(r => r.Parameters.TryGetValue((byte)ParameterCode.SubOperationCode, out var c)
-                    && System.Convert.ToInt16(c) == (short)OperationEventCode.武将_招募_一次).ToList();
-                Assert.Single(recruits);
-                Assert.Equal((byte)CountryTypeCode.蜀, recruits[0].Parameters[1]);
-                Assert.Equal(true, recruits[0].Parameters[2]);
+                Assert.Equal(sent + 1, Count(OperationEventCode.武将_招募_一次));
+                Assert.Equal((byte)CountryTypeCode.蜀, LastEvent(OperationEventCode.武将_招募_一次).Parameters[1]);
+                Assert.Equal(true, LastEvent(OperationEventCode.武将_招募_一次).Parameters[2]);
 
                 视图_获得武将提示.Instance.ClickCommand.Execute();
                 Assert.False(视图_获得武将提示.Instance.View.IsVisible);

@@ -43,6 +43,10 @@ namespace Hope.Tests
             }
         }
 
+        protected int Count(OperationEventCode code) =>
+            client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
+                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+
         protected OperationRequest LastEvent(OperationEventCode code) =>
             client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
                 && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
