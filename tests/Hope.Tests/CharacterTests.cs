@@ -185,6 +185,29 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void DivineSoul_ShowsItsLevel_AddsExpAndResets()
+        {
+            WithEvents(() =>
+            {
+                EnterLevel();
+                var view = 视图_仙魂.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.Level == 3);
+                Assert.Equal(0.5f, view.ExpBar);
+                Assert.Equal(("仙魂三重", 8), (view.Desc, view.HuangJinAmount));
+
+                view.增加经验值();
+                ClientFixture.Until(() => view.Level == 4);
+                view.重置仙将();
+                ClientFixture.Until(() => view.Level == 0);
+                Assert.Equal(0f, view.ExpBar);
+            },
+            (OperationEventCode.炼仙将_基础信息, SubEventCode.炼仙将_基础信息, P((1, 3), (2, 50L), (3, 100L), (4, "仙魂三重"), (5, 8))),
+            (OperationEventCode.仙魂_增加经验, SubEventCode.炼仙将_基础信息, P((1, 4), (2, 10L), (3, 200L), (4, "仙魂四重"), (5, 7))),
+            (OperationEventCode.仙魂_重置, SubEventCode.炼仙将_基础信息, P((1, 0), (2, 0L), (3, 100L), (4, ""), (5, 8))));
+        }
+
+        [Fact]
         public void CharacterPanel_ShowsDetailAndGear_AndTakesOffA神兵()
         {
             GearMeta();

@@ -164,6 +164,47 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void Teams_ShowSlotsAndBench_DeployToAPickedSlot_WithdrawAndSwitchTeam()
+        {
+            var team = P((1, (byte)1), (2, new[]
+            {
+                P((1, GuanYu), (2, "关羽"), (3, 10), (5, (short)101), (6, (byte)TeamPositionCode.空闲)),
+                P((1, ZhangFei), (2, "张飞"), (3, 12), (5, (short)101), (6, (byte)TeamPositionCode.前排1)),
+            }));
+            WithEvents(() =>
+            {
+                EnterLevel();
+                var view = 视图_武将队伍.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.ViewModelList.Count == 1);
+                var front1 = view.TeamItemList.Single(t => t.TeamPosition == TeamPositionCode.前排1);
+                var front2 = view.TeamItemList.Single(t => t.TeamPosition == TeamPositionCode.前排2);
+                Assert.Equal(("张飞", true), (front1.AnimalName, front1.IsReady));
+                Assert.Equal("主角", view.TeamItemList.Single(t => t.TeamPosition == TeamPositionCode.后排3).AnimalName);
+
+                // A bench hero goes nowhere before a slot is picked, and the character's slot stays.
+                int deploys = Count(OperationEventCode.武将队伍_武将上阵);
+                view.ViewModelList[0].ClickCommand.Execute();
+                Assert.Equal("请首先在右侧选择武将出战位置", Bubble);
+                view.TeamItemList.Single(t => t.TeamPosition == TeamPositionCode.后排3).ClickCommand.Execute();
+                Assert.Equal("主角位置不可替换", Bubble);
+
+                front2.ClickCommand.Execute();
+                view.ViewModelList[0].ClickCommand.Execute();
+                ClientFixture.Until(() => Count(OperationEventCode.武将队伍_武将上阵) == deploys + 1);
+                var deploy = LastEvent(OperationEventCode.武将队伍_武将上阵);
+                Assert.Equal((GuanYu, (byte)TeamPositionCode.前排2), ((ObjectId)deploy.Parameters[1], deploy.Parameters[2]));
+
+                front1.ClickCommand.Execute();
+                Assert.Equal(("未分配", false), (front1.AnimalName, front1.IsReady));
+                view.ClickPageTab("队伍2");
+                ClientFixture.Until(() => LastEvent(OperationEventCode.武将队伍_切换激活状态)?.Parameters[1] is byte b && b == 2);
+                Assert.Equal((byte)TeamPositionCode.前排1, LastEvent(OperationEventCode.武将队伍_武将下阵).Parameters[1]);
+            },
+            (OperationEventCode.武将队伍_队伍信息, SubEventCode.武将队伍_队伍信息, team));
+        }
+
+        [Fact]
         public void RenameHero_StartsFromTheSelectedHeroAndSendsItsIdWithTheTypedName()
         {
             WithEvents(() =>

@@ -43,6 +43,9 @@ namespace Hope.Tests
             }
         }
 
+        /// <summary>The latest bubble message shown.</summary>
+        protected static string Bubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
+
         protected int Count(OperationEventCode code) =>
             client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
                 && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
