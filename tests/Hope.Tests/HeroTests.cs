@@ -30,13 +30,14 @@ namespace Hope.Tests
                 (OperationEventCode.武将_装备_列表, SubEventCode.武将_装备_列表, P((1, new Dictionary<byte, object>[0]))),
             }.Concat(more).ToArray();
 
-        /// <summary>Meta rows the heroes need (the shipped workbooks hold none): hero type 101, a level 30 weapon and a gain.</summary>
+        /// <summary>Meta rows the heroes need (the shipped workbooks hold none): hero type 101, a level 30 weapon, a gain and a skill.</summary>
         static void HeroMeta()
         {
             Meta(new AnimalObject { Id = 101, AnimalName = "关羽", Quality = AnimalQualityTypeCode.神将, Country = CountryTypeCode.蜀,
                 PrefabModel = MetaTable<ModelObject>.ItemList.First(), Star0 = new List<ByteItem>() }, a => a.Id == 101);
             Meta(new EquipmentObject { Id = 9001, Name = "青锋剑", Level = 30, Part = EquipmentPartTypeCode.武器, Icon = "w30" }, e => e.Id == 9001);
             Meta(new GainObject { Id = 201, Name = "攻击", DisplayName = "攻击", ShowType = "数值" }, g => g.Id == 201);
+            Meta(new SpellObject { Id = Spell, Name = "横扫", Icon = "s250", Level1 = "一级", Level2 = "二级" }, sp => sp.Id == Spell);
         }
 
         /// <summary>A refine-needs push: can refine, 12 and 5 pearls held, the gains kept and, if any, those not yet saved.</summary>
@@ -203,6 +204,43 @@ namespace Hope.Tests
             },
             (OperationEventCode.武将队伍_队伍信息, SubEventCode.武将队伍_队伍信息, team));
         }
+
+        [Fact]
+        public void RerollHeroSkills_RefusedBelowLevel30_RerollsWithLocksAndMode_ThenSaves()
+        {
+            Dictionary<byte, object> Needs(bool unsaved) => P((1, new object[] { new ByteItem { Id = Spell, V = 1 } }),
+                (2, unsaved ? new object[] { new ByteItem { Id = Spell, V = 2 } } : new object[0]), (3, 5), (4, 2));
+            WithEvents(() =>
+            {
+                var heroes = OpenHeroes();
+                heroes.点击技能洗练按钮();
+                Assert.Equal("武将30级后开启洗练技能", Bubble);
+
+                var view = 视图_武将洗练技能.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.RandomSpells.Count == 1);
+                Assert.Equal(("关羽", 5, 2), (view.AnimalName, view.CurrentPropAmount, view.TargetPropAmount));
+                Assert.False(view.HasUnsaved);
+
+                view.LockList[0].ClickCommand.Execute();
+                view.切换高级洗练();
+                view.开始洗练();
+                ClientFixture.Until(() => view.HasUnsaved && view.UnsavedRandomSpells.Count == 1);
+                var reroll = LastEvent(OperationEventCode.武将_洗练技能);
+                Assert.Equal((GuanYu, false, true), ((ObjectId)reroll.Parameters[1], reroll.Parameters[2], reroll.Parameters[3]));
+                Assert.Equal(new[] { true, false, false, false, false }, reroll.Parameters[4]);
+
+                view.保存新技能();
+                ClientFixture.Until(() => !view.HasUnsaved);
+                Assert.Equal(GuanYu, LastEvent(OperationEventCode.武将_保存洗练技能).Parameters[1]);
+            },
+            HeroReplies(
+                (OperationEventCode.武将_洗练技能_需求, SubEventCode.武将_洗练技能_需求, Needs(false)),
+                (OperationEventCode.武将_洗练技能, SubEventCode.武将_洗练技能_需求, Needs(true)),
+                (OperationEventCode.武将_保存洗练技能, SubEventCode.武将_洗练技能_需求, Needs(false))));
+        }
+
+        const byte Spell = 250;
 
         [Fact]
         public void RenameHero_StartsFromTheSelectedHeroAndSendsItsIdWithTheTypedName()
