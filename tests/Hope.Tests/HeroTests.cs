@@ -243,6 +243,47 @@ namespace Hope.Tests
         const byte Spell = 250;
 
         [Fact]
+        public void RefineDivineWeapon_ListsTheWeaponsPicksTheMarkedOne_RefinesAndSaves()
+        {
+            var sword = new ObjectId("650000000000000000000031");
+            Dictionary<byte, object> Needs(int kept, int unsaved = 0)
+            {
+                var needs = P((1, true), (2, 12), (3, new object[] { new IntItem { Id = 201, V = kept } }));
+                if (unsaved != 0) needs[4] = new object[] { new IntItem { Id = 201, V = unsaved } };
+                return needs;
+            }
+            WithEvents(() =>
+            {
+                EnterLevel();
+                HeroMeta();
+                Meta(new SBObject { PropTypeId = 9101, Name = "轩辕剑", Level = 1, Part = EquipmentPartTypeCode.武器, Icon = "sb1", Style = "剑" }, x => x.PropTypeId == 9101);
+                Meta(new SBObject { PropTypeId = 9102, Name = "轩辕剑", Level = 2, Part = EquipmentPartTypeCode.武器, Icon = "sb2", Style = "剑" }, x => x.PropTypeId == 9102);
+                Meta(new PropObject { Id = 9102, Name = "轩辕剑", Icon = "sb2", FunctionTypeName = "神兵", Enable = true }, x => x.Id == 9102);
+                var view = 视图_神兵炼化.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.RefineGain.Count == 1);
+                Assert.Equal((byte)4, view.LuckAmount);
+                Assert.Equal(("一级神兵", "二级神兵"), (view.Label0, view.LabelTarget));
+                Assert.Equal(sword, LastEvent(OperationEventCode.神兵_获取炼化需求).Parameters[1]);
+                Assert.Equal(UnityEngine.Color.green, view.TextColor1);
+
+                view.设置超级炼化();
+                view.开始炼化();
+                ClientFixture.Until(() => view.HasUnsaved);
+                Assert.Equal((sword, true), ((ObjectId)LastEvent(OperationEventCode.神兵_开始炼化).Parameters[1], LastEvent(OperationEventCode.神兵_开始炼化).Parameters[2]));
+                Assert.Equal("30", view.UnsavedGain.Single().GainValue);
+                view.保存炼化属性();
+                ClientFixture.Until(() => !view.HasUnsaved);
+                Assert.Equal("30", view.RefineGain.Single().GainValue);
+            },
+            (OperationEventCode.道具_获取可炼化神兵列表, SubEventCode.道具_获取可炼化神兵列表,
+                P((1, new[] { P((1, sword), (2, (short)9101)) }), (2, sword), (3, (byte)4))),
+            (OperationEventCode.神兵_获取炼化需求, SubEventCode.神兵_获取炼化需求, Needs(15)),
+            (OperationEventCode.神兵_开始炼化, SubEventCode.神兵_获取炼化需求, Needs(15, 30)),
+            (OperationEventCode.神兵_保存炼化属性, SubEventCode.神兵_获取炼化需求, Needs(30)));
+        }
+
+        [Fact]
         public void RenameHero_StartsFromTheSelectedHeroAndSendsItsIdWithTheTypedName()
         {
             WithEvents(() =>
