@@ -208,6 +208,40 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void Talents_ShowAPlan_RerollAndSaveItsSkills_ActivateIt()
+        {
+            const byte spell = 250;
+            Dictionary<byte, object> Talents(bool unsaved, byte active) => P((1, new object[] { new ByteItem { Id = spell, V = 1 } }),
+                (2, unsaved ? new object[] { new ByteItem { Id = spell, V = 2 } } : new object[0]), (3, 5), (4, 2), (5, (byte)2), (6, active));
+            WithEvents(() =>
+            {
+                EnterLevel();
+                Meta(new SpellObject { Id = spell, Name = "横扫", Icon = "s250", Level1 = "一级", Level2 = "二级" }, sp => sp.Id == spell);
+                视图_角色.Instance.激活天赋3();
+                var view = 视图_角色洗练技能.Instance;
+                view.View.Show();
+                view.切换方案2按钮.Execute();
+                ClientFixture.Until(() => view.RandomSpells.Count == 1 && view.SolutionType == 视图_角色洗练技能.PlayerSpellSolutionType.方案2);
+                Assert.Equal((byte)2, LastEvent(OperationEventCode.角色天赋切换).Parameters[1]);
+                Assert.Equal((byte)TalentNumber.天赋3, LastEvent(OperationEventCode.切换天赋).Parameters[1]);
+                Assert.False(view.HasUnsaved);
+
+                view.开始洗练();
+                ClientFixture.Until(() => view.HasUnsaved && view.UnsavedRandomSpells.Count == 1);
+                view.保存新技能();
+                ClientFixture.Until(() => !view.HasUnsaved);
+                Assert.NotNull(LastEvent(OperationEventCode.角色天赋替换二));
+                view.激活方案2按钮.Execute();
+                ClientFixture.Until(() => view.ActiveSolution == 视图_角色洗练技能.PlayerSpellSolutionType.方案2);
+                Assert.Equal((byte)2, LastEvent(OperationEventCode.角色天赋方案切换).Parameters[1]);
+            },
+            (OperationEventCode.角色天赋切换, SubEventCode.角色天赋获取, Talents(false, 1)),
+            (OperationEventCode.角色天赋开始洗练二, SubEventCode.角色天赋获取, Talents(true, 1)),
+            (OperationEventCode.角色天赋替换二, SubEventCode.角色天赋获取, Talents(false, 1)),
+            (OperationEventCode.角色天赋方案切换, SubEventCode.角色天赋获取, Talents(false, 2)));
+        }
+
+        [Fact]
         public void CharacterPanel_ShowsDetailAndGear_AndTakesOffA神兵()
         {
             GearMeta();
