@@ -242,6 +242,38 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void OfficialRank_ShowsTheCurrentRankAndItsStipend_BrowsesUpToTheTopRank_Donates()
+        {
+            Dictionary<byte, object> Current(int donated) =>
+                P((1, (byte)2), (2, "县令"), (3, 50), (4, donated), (5, "再充值50"), (6, 100), (7, 100), (8, (byte)3), (9, 5), (10, 6));
+            WithEvents(() =>
+            {
+                EnterLevel();
+                var view = 视图_官职系统.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.ActiveVipName == "县令" && view.VipName == "县令");
+                Assert.Equal((0.5f, 0.25f), (view.PayBar, view.DonateBar));
+                Assert.Equal(300, view.SliverDayAmount);
+                Assert.True(view.ActiveLevel);
+
+                // Browsing stops at the top rank the server named (3).
+                int asked = Count(OperationEventCode.VIP_ANY_INFO);
+                view.NextCommand.Execute();
+                view.NextCommand.Execute();
+                ClientFixture.Until(() => Count(OperationEventCode.VIP_ANY_INFO) == asked + 2);
+                Assert.Equal((byte)3, LastEvent(OperationEventCode.VIP_ANY_INFO).Parameters[1]);
+
+                view.ReceiveSliverCommand.Execute();
+                view.DonateCommand.Execute();
+                ClientFixture.Until(() => view.DonateBar == 0.75f);
+                Assert.NotNull(LastEvent(OperationEventCode.VIP_RECEIVE_SILVER));
+            },
+            (OperationEventCode.VIP_CURRENT_INFO, SubEventCode.VIP_CURRENT_INFO, Current(25)),
+            (OperationEventCode.VIP_ANY_INFO, SubEventCode.VIP_ANY_INFO, P((1, (byte)2), (2, "县令"), (3, "充值100"), (4, "每日俸禄"), (5, 300), (6, 3))),
+            (OperationEventCode.VIP_DONATE, SubEventCode.VIP_CURRENT_INFO, Current(75)));
+        }
+
+        [Fact]
         public void CharacterPanel_ShowsDetailAndGear_AndTakesOffA神兵()
         {
             GearMeta();
