@@ -92,6 +92,36 @@ namespace Hope.Tests
                 : P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = 201, V = kept } }), (5, new object[] { new IntItem { Id = 201, V = unsaved } }));
 
         [Fact]
+        public void EquipmentDetail_ShowsBaseAndRefinedGains_RefiningOpensOnlyFromLevel30()
+        {
+            var gear29 = P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)29), (3, (short)0), (4, (short)0)) }));
+            WithEvents(() =>
+            {
+                var panel = OpenPanel();
+                panel.武器.ClickCommand.Execute();
+                var detail = 视图_角色装备详情.Instance;
+                detail.View.Show();
+                ClientFixture.Until(() => detail.RefineGain.Count == 1);
+                Assert.Equal(("青锋剑", "50"), (detail.EquipmentName, detail.BaseGain.Single().GainValue));
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.角色_装备_详情).Parameters[1]);
+                detail.点击装备炼化按钮();
+                Assert.NotEqual("装备30级后开启炼化", Bubble);
+
+                Meta(new EquipmentObject { Id = 8999, Name = "铁剑", Level = 29, Part = EquipmentPartTypeCode.武器, Icon = "w29" }, e => e.Id == 8999);
+                client.Replies.Events[(short)OperationEventCode.角色_装备_列表].Events[0] = client.Replies.SubEvent((short)SubEventCode.角色_装备_列表, gear29);
+                panel.View.Hide();
+                panel.View.Show();
+                ClientFixture.Until(() => panel.武器.Level == 29);
+                panel.武器.ClickCommand.Execute();
+                detail.点击装备炼化按钮();
+                Assert.Equal("装备30级后开启炼化", Bubble);
+            },
+            (OperationEventCode.角色_详情, SubEventCode.角色_详情, Detail()),
+            (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),
+            (OperationEventCode.角色_装备_详情, SubEventCode.角色_装备_详情, P((1, new object[] { new IntItem { Id = 201, V = 15 } }))));
+        }
+
+        [Fact]
         public void RefineEquipment_RefinesTheChosenPartThenSavesTheNewGains()
         {
             WithEvents(() =>
