@@ -284,6 +284,26 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void CampBonus_ShowsEachCampsBonusAndTheStarsOfItsHeroes()
+        {
+            WithEvents(() =>
+            {
+                // The view lists the hero types the meta holds when the level starts.
+                EnterLevel();
+                HeroMeta();
+                EnterLevel();
+                var view = 视图_武将_阵营加成.Instance;
+                var guanYu = view.蜀国列表.Single(h => h.Meta.Id == 101);
+                view.View.Show();
+                ClientFixture.Until(() => view.蜀加成 == 0.25f);
+                Assert.Equal((0.1f, 0f), (view.魏加成, view.吴加成));
+                Assert.Equal((6, 1.5f, true), (guanYu.Star, guanYu.Amount, guanYu.ShowStarAmount));
+            },
+            (OperationEventCode.Code_142_CampBonusInfo, SubEventCode.Code_142_CampBonusInfo,
+                P((1, 10), (2, 25), (3, 0), (4, 0), (5, new[] { P((1, (byte)101), (2, (byte)6), (3, 150)) }))));
+        }
+
+        [Fact]
         public void RenameHero_StartsFromTheSelectedHeroAndSendsItsIdWithTheTypedName()
         {
             WithEvents(() =>
