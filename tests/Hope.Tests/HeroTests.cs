@@ -35,7 +35,8 @@ namespace Hope.Tests
         {
             Meta(new AnimalObject { Id = 101, AnimalName = "关羽", Quality = AnimalQualityTypeCode.神将, Country = CountryTypeCode.蜀,
                 PrefabModel = MetaTable<ModelObject>.ItemList.First(), Star0 = new List<ByteItem>() }, a => a.Id == 101);
-            Meta(new EquipmentObject { Id = 9001, Name = "青锋剑", Level = 30, Part = EquipmentPartTypeCode.武器, Icon = "w30" }, e => e.Id == 9001);
+            Meta(new EquipmentObject { Id = 9001, Name = "青锋剑", Level = 30, Part = EquipmentPartTypeCode.武器, Icon = "w30", Desc = "剑",
+                PlayerBaseGain = { new IntItem { Id = 201, V = 50 } } }, e => e.Id == 9001);
             Meta(new GainObject { Id = 201, Name = "攻击", DisplayName = "攻击", ShowType = "数值" }, g => g.Id == 201);
             Meta(new SpellObject { Id = Spell, Name = "横扫", Icon = "s250", Level1 = "一级", Level2 = "二级" }, sp => sp.Id == Spell);
         }
