@@ -305,6 +305,28 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void HeroBag_AnEmpty神兵SlotListsTheBagsWeaponsForThatPartAndHero()
+        {
+            var sword = new ObjectId("650000000000000000000041");
+            WithEvents(() =>
+            {
+                var heroes = OpenHeroes();
+                Meta(new PropObject { Id = 9101, Name = "轩辕剑", Icon = "sb", Desc = "神兵", FunctionTypeName = "神兵", Enable = true }, p => p.Id == 9101);
+                heroes.切换神兵按钮.Execute();
+                heroes.武器.ClickCommand.Execute();
+                var bag = 视图_武将背包.Instance;
+                ClientFixture.Until(() => bag.ViewModelList.Count == 1);
+                Assert.True(bag.View.IsVisible);
+                Assert.Equal("武将<color=orange>关羽</color>可用的", bag.Title1);
+                var ask = LastEvent(OperationEventCode.武将_背包_列表);
+                Assert.Equal(((byte)EquipmentTypeCode.神兵, (byte)EquipmentPartTypeCode.武器, GuanYu),
+                    (ask.Parameters[2], ask.Parameters[3], (ObjectId)ask.Parameters[4]));
+                Assert.Equal(sword, bag.ViewModelList[0].Id);
+            },
+            HeroReplies((OperationEventCode.武将_背包_列表, SubEventCode.武将_背包_列表, P((1, new[] { P((0, sword), (2, (short)9101), (3, 1)) })))));
+        }
+
+        [Fact]
         public void RenameHero_StartsFromTheSelectedHeroAndSendsItsIdWithTheTypedName()
         {
             WithEvents(() =>
