@@ -121,9 +121,9 @@ namespace Hope.Tests
         [Fact]
         public void DailyCheckIn_ShowListsTheDaysAndClaimsTodayOrMakesUpAMissedDay()
         {
-            InLevel.Prop(9101, "铜钱");
+            InLevel.Prop(9701, "铜钱");
             Dictionary<byte, object> Day(byte day, DailyCheckinStatus status) =>
-                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)9101 }, { 4, 100 * day } };
+                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)9701 }, { 4, 100 * day } };
             var days = new Dictionary<byte, object>
             {
                 { 1, new[] { Day(1, DailyCheckinStatus.已签到), Day(2, DailyCheckinStatus.已漏签), Day(3, DailyCheckinStatus.可领取), Day(4, DailyCheckinStatus.不可用) } },
@@ -168,13 +168,13 @@ namespace Hope.Tests
 
         static Reply Lottery(ClientFixture client, short code, int lotteryId) => InLevel.Push(client, code, new Dictionary<byte, object>
         {
-            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 9102, V = 5 } } }, { 3, new object[0] },
+            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 9702, V = 5 } } }, { 3, new object[0] },
         });
 
         /// <summary>The lottery view shown with a ten-slot wheel (ids 101..110) and a log of two wins.</summary>
         void ShowWheel()
         {
-            InLevel.Prop(9102, "元宝");
+            InLevel.Prop(9702, "元宝");
             InLevel.Enter(client);
             视图_福利抽奖.Instance.View.Show();
             ClientFixture.Until(() => 视图_福利抽奖.Instance.LotteryItemList.Count == 10 && 视图_福利抽奖.Instance.LogList.Count == 2);
@@ -185,7 +185,7 @@ namespace Hope.Tests
             [(short)OperationEventCode.福利_抽奖_奖品列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_奖品列表, new Dictionary<byte, object>
             {
                 { 1, 20 }, { 2, 3 }, { 5, true },
-                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)9102 } }).ToArray() },
+                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)9702 } }).ToArray() },
             }),
             [(short)OperationEventCode.福利_抽奖_中奖记录] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录,
                 new Dictionary<byte, object> { { 1, new[] { "甲抽中元宝", "乙抽中元宝" } } }),
@@ -240,7 +240,7 @@ namespace Hope.Tests
             var replies = WheelReplies(104);
             replies[(short)OperationEventCode.福利_抽奖_累充列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_累充列表, new Dictionary<byte, object>
             {
-                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 9102, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
+                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 9702, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
                 { 2, 120 },
             });
             replies[(short)OperationEventCode.福利_抽奖_累充领取] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录_添加,
@@ -263,10 +263,10 @@ namespace Hope.Tests
         [Fact]
         public void LevelGiftPacks_ShowListsThePacksWithTheRemindedOneRingedAndClaimsOne()
         {
-            InLevel.Prop(9101, "铜钱");
+            InLevel.Prop(9701, "铜钱");
             Dictionary<byte, object> Pack(short id, string name, bool received) => new Dictionary<byte, object>
             {
-                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 9101, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
+                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 9701, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
             };
             var list = new Reply { Events =
             {
@@ -422,7 +422,7 @@ namespace Hope.Tests
         [Fact]
         public void RedDotsHelpAndInfo_ADotHidesOnceClickedTodayTheDockLightsWhatTheServerFlagsAndHelpOpensOnItsTopic()
         {
-            foreach (var (id, category, title) in new[] { (9101, "新手", "移动"), (9102, "战斗", "布阵"), (9103, "战斗", "技能") })
+            foreach (var (id, category, title) in new[] { (9701, "新手", "移动"), (9702, "战斗", "布阵"), (9103, "战斗", "技能") })
                 if (MetaTable<HelpItemObject>.ItemList.All(h => h.Id != id))
                     MetaTable<HelpItemObject>.Insert(new HelpItemObject { Id = id, Category = category, Title = title, Content = title + "说明" });
             var clicked = new Reply { Events =

@@ -197,11 +197,11 @@ namespace Hope.Tests
         {
             if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "通天塔"))
                 MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 20, Name = "通天塔" });
-            InLevel.Prop(9101, "铜钱");
+            InLevel.Prop(9701, "铜钱");
             var page = new Dictionary<byte, object>
             {
                 { 1, (byte)8 }, { 2, new[] { new Dictionary<byte, object> { { 1, (byte)1 }, { 2, "甲" }, { 3, (byte)30 }, { 4, (byte)5 } } } },
-                { 3, new short[] { 9101 } }, { 4, (short)0 }, { 5, (byte)3 },
+                { 3, new short[] { 9701 } }, { 4, (short)0 }, { 5, (byte)3 },
             };
             InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.通天塔请求] = InLevel.Push(client, (short)SubEventCode.通天塔_页面数据, page) }, () =>
             {
