@@ -167,6 +167,10 @@ namespace Hope.Example
             Object<PayController>();
             Object<WechatListener>();
             Object<PlayerInputController>();
+            // The guide: its manager, the highlight mask over the target button and the model its text binds to.
+            Object<GuideManager>();
+            Object<RectGuidanceController>();
+            Object<新手指引>();
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using System.Linq;
+using Hope.Stubs.GameServer;
+using Components.IPL.Scripts;
+using Hope.Common.Code;
+using Hope.Common.Meta.Model;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Hope.Tests
+{
+    [Collection("client")]
+    public class GuideTests
+    {
+        readonly ClientFixture client;
+
+        public GuideTests(ClientFixture client) => this.client = client;
+
+        void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        List<short> Sent(OperationEventCode code) => client.Game.Received
+            .Where(r => r.OperationCode == (byte)OperationCode.Event && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code)
+            .Select(r => System.Convert.ToInt16(r.Parameters[1])).ToList();
+
+        /// <summary>
+        /// In the level, a button of the heroes view carrying guide id 200, as its prefab does; showing the
+        /// view asks the server for guide 200, which answers with the 新手指引 sub-event for guideId.
+        /// </summary>
+        Button OpenHeroesGuide(short guideId, bool enter = true)
+        {
+            if (enter) EnterLevel();
+            // Inactive while its id is set, as a prefab's serialized id is there before Awake registers it.
+            var go = new GameObject("guide button");
+            go.SetActive(false);
+            go.transform.SetParent(视图_武将.Instance.transform);
+            var button = go.AddComponent<Button>();
+            go.AddComponent<GuideButton>().GuideId = 200;
+            go.SetActive(true);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(80, 40);
+            var code = (short)OperationEventCode.新手指引_操作请求指引;
+            client.Replies.Events.TryGetValue(code, out var old);
+            client.Replies.Events[code] = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.新手指引, new Dictionary<byte, object> {
+                { 1, guideId }, { 2, (byte)GuideItemPosition.上方 }, { 3, "点击武将" }, { 4, "" }, { 5, "" }, { 6, "按钮" }, { 7, true }, { 8, "" } }) } };
+            try
+            {
+                int asked = Sent(OperationEventCode.新手指引_操作请求指引).Count;
+                视图_武将.Instance.View.Show();
+                ClientFixture.Until(() => Sent(OperationEventCode.新手指引_操作请求指引).Count > asked);
+                Assert.Equal(200, Sent(OperationEventCode.新手指引_操作请求指引).Last());
+                ClientFixture.Until(() => GuideManager.Instance.GuideId == guideId);
+            }
+            finally
+            {
+                if (old == null) client.Replies.Events.Remove(code); else client.Replies.Events[code] = old;
+            }
+            return button;
+        }
+
+        [Fact]
+        public void Guide_TheServersGuideHighlightsItsButtonAndIKnowAndSkipAreSent()
+        {
+            var button = OpenHeroesGuide(200);
+            var mask = RectGuidanceController.Instance;
+            Assert.Same(button.transform, mask.Target);
+            Assert.True(mask.Highlight.gameObject.activeSelf);
+            Assert.Equal(new Vector2(80, 40), mask.Highlight.sizeDelta);
+            Assert.Equal("点击武将", 新手指引.Instance.Message);
+            Assert.True(新手指引.Instance.ForceClickTarget);
+            Assert.Equal(new Vector2(0.5f, 1f), mask.TextContainer.pivot);
+
+            // Clicking the highlighted button is "我知道了": the id goes to the server and the mask clears.
+            int known = Sent(OperationEventCode.新手指引_操作我知道了).Count;
+            button.onClick.Invoke();
+            ClientFixture.Until(() => Sent(OperationEventCode.新手指引_操作我知道了).Count > known);
+            Assert.Equal(200, Sent(OperationEventCode.新手指引_操作我知道了).Last());
+            Assert.Null(mask.Target);
+            Assert.Equal("", 新手指引.Instance.Message);
+            Assert.False(mask.Highlight.gameObject.activeSelf);
+
+            // Shown again, the player skips the tutorial instead.
+            GuideManager.Instance.ShowGuide(200, GuideItemPosition.中间, "再看", "", "");
+            int skipped = Sent(OperationEventCode.新手指引_操作跳过教程).Count;
+            GuideManager.Instance.跳过教程();
+            ClientFixture.Until(() => Sent(OperationEventCode.新手指引_操作跳过教程).Count > skipped);
+            Assert.Equal(200, Sent(OperationEventCode.新手指引_操作跳过教程).Last());
+            Assert.Null(mask.Target);
+        }
+
+        [Fact]
+        public void Guide_WithNoGuideNothingIsSentAndAnUnregisteredButtonShowsNothing()
+        {
+            EnterLevel();
+            int known = Sent(OperationEventCode.新手指引_操作我知道了).Count, skipped = Sent(OperationEventCode.新手指引_操作跳过教程).Count;
+            GuideManager.Instance.我知道了();
+            GuideManager.Instance.跳过教程();
+            // A later request arrives after anything sent before it.
+            int asked = Sent(OperationEventCode.新手指引_操作请求指引).Count;
+            GuideManager.ShowGuide(5);
+            ClientFixture.Until(() => Sent(OperationEventCode.新手指引_操作请求指引).Count > asked);
+            Assert.Equal(known, Sent(OperationEventCode.新手指引_操作我知道了).Count);
+            Assert.Equal(skipped, Sent(OperationEventCode.新手指引_操作跳过教程).Count);
+
+            OpenHeroesGuide(999, enter: false);
+            Assert.Null(RectGuidanceController.Instance.Target);
+            Assert.True(string.IsNullOrEmpty(新手指引.Instance.Message));
+        }
+    }
+}
