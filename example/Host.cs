@@ -14,6 +14,7 @@ using Components.Player.Scripts;
 using Doozy.Engine.Nody;
 using Doozy.Engine.Nody.Models;
 using Doozy.Engine.UI;
+using Hope.Client;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
@@ -167,6 +168,7 @@ namespace Hope.Example
             Object<PayController>();
             Object<WechatListener>();
             Object<PlayerInputController>();
+            PlayerPanel();
             View<LevelLoadingScreen>("GamePanel", "level loading");
             Graph("Dock", ("default", new UIView[0]), ("非战斗边栏", Views("Dock", "视图_Dock", "视图_HUD", "视图_小地图HUD")),
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
@@ -225,6 +227,18 @@ namespace Hope.Example
                         seat.Template.transform.position = new Vector3((camp == BattleScreenCamp.友方 ? -1 : 1) * (1 + (int)row), 0, order);
                         position.Seats.Add(seat);
                     }
+        }
+
+        /// <summary>The player panel as its prefab holds it: a tab panel whose 属性 page is first and whose 加点 page is the point editor.</summary>
+        static void PlayerPanel()
+        {
+            var player = View<PlayerViewModel>("Dock").GetComponent<PlayerViewModel>();
+            player.Panel = Child(player, "Panel").gameObject.AddComponent<PanelTab>();
+            Wire(player.Panel, null);
+            player.PointEditor = Child(player.Panel, "加点").gameObject.AddComponent<FreePointAllocationEditor>();
+            player.PointEditor.DataContextName = nameof(FreePointAllocationEditor);
+            foreach (var page in new[] { Child(player.Panel, "属性").gameObject, player.PointEditor.gameObject })
+                player.Panel.Pages.Add(new PanelTab.Page { PageName = page.name, Btn = Child(player.Panel, page.name + "按钮").gameObject.AddComponent<UnityEngine.UI.Button>(), ItemList = new System.Collections.Generic.List<GameObject> { page } });
         }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>
