@@ -167,7 +167,10 @@ namespace Hope.Example
             Object<PangleManager>();
             Object<PayController>();
             Object<WechatListener>();
-            Object<PlayerInputController>();
+            // The input controller under its scene name, the main camera and the master canvas the share button hides the controller and switches for a shot.
+            Object<PlayerInputController>().gameObject.name = "Player Input Controller";
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+            new GameObject("Canvas - MasterCanvas Expand", typeof(Canvas), typeof(UICanvas));
             // The guide: its manager, the highlight mask over the target button and the model its text binds to.
             Object<GuideManager>();
             Object<RectGuidanceController>();

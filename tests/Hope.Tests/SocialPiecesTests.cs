@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Components.IPL.Scripts;
+using Hope.Common.Code;
+using Hope.Stubs.GameServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Hope.Tests
+{
+    /// <summary>Social pieces (jobs.md §2 H8, H11): the share buttons, the links opened in a browser, the footer trigger.</summary>
+    [Collection("client")]
+    public class SocialPiecesTests
+    {
+        readonly ClientFixture client;
+
+        public SocialPiecesTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Logged in, past the anti-addiction check, in the level.</summary>
+        void EnterLevel()
+        {
+            var (account, token) = client.Account();
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs act with the console captured and returns what it printed.</summary>
+        static string Console(Action act)
+        {
+            var saved = System.Console.Out;
+            var writer = new StringWriter();
+            System.Console.SetOut(TextWriter.Synchronized(writer));
+            try { act(); }
+            finally { System.Console.SetOut(saved); }
+            return writer.ToString();
+        }
+
+        static string Shot => Path.Combine(Application.persistentDataPath, "y110share.jpg");
+
+        [Fact]
+        public void CaptureButton_ClickSavesTheScreenForTapTapAndPutsTheSceneBack()
+        {
+            EnterLevel();
+            File.Delete(Shot);
+            var canvas = GameObject.Find("Canvas - MasterCanvas Expand").GetComponent<Canvas>();
+            var input = GameObject.Find("Player Input Controller");
+            var button = new GameObject("一键发布").AddComponent<CaptureButton>();
+            button.GetComponent<Button>().onClick.Invoke();
+            // For the shot the canvas renders through the camera and the input controller is hidden.
+            Assert.Equal(RenderMode.ScreenSpaceCamera, canvas.renderMode);
+            Assert.False(input.activeSelf);
+            ClientFixture.Until(() => File.Exists(Shot) && input.activeSelf);
+            Assert.Equal(RenderMode.ScreenSpaceOverlay, canvas.renderMode);
+        }
+
+        [Fact]
+        public void CaptureScreen_SavesTheScreenAndHandsItToTheWeChatShare()
+        {
+            EnterLevel();
+            File.Delete(Shot);
+            var output = Console(() =>
+            {
+                new GameObject("截屏").AddComponent<CaptureScreen>().截屏();
+                ClientFixture.Until(() => File.Exists(Shot));
+                EngineHost.RunUntil(() => false, 0.2f);
+            });
+            Assert.Contains("filePath is " + Shot, output);
+            Assert.Contains("---微信分享图片", output);
+        }
+
+        [Fact]
+        public void UrlBrowser_AndTheServersOpenBrowserSubEvent_OpenTheAddress()
+        {
+            EnterLevel();
+            var link = new GameObject("帮助中心").AddComponent<UrlBrowser>();
+            link.Url = "https://help.example.org/faq";
+            Assert.Contains("Application.OpenURL: https://help.example.org/faq", Console(() => link.GetComponent<Button>().onClick.Invoke()));
+
+            // The server opens an address: here in answer to the level's finished loading.
+            var saved = client.Replies.Events[(short)OperationEventCode.CliFinishLoad];
+            var open = client.Replies.SubEvent((short)SubEventCode.客户端打开浏览器ByURL, new Dictionary<byte, object> { [1] = "https://news.example.org/" });
+            client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = new Reply { Events = { open, saved.Events[0] } };
+            var output = "";
+            try
+            {
+                output = Console(() =>
+                {
+                    EnterLevel();
+                    EngineHost.RunUntil(() => false, 1f);
+                });
+            }
+            finally { client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = saved; }
+            Assert.Contains("Application.OpenURL: https://news.example.org/", output);
+        }
+
+        [Fact]
+        public void FooterTrigger_TheHerosFooterEnteringATeleporterAsksTheServerToTeleport()
+        {
+            EnterLevel();
+            ClientFixture.Until(() => HeroManager.Instance.ViewModel?.MyBinder != null && HeroManager.Instance.ViewModel.MyBinder.ModelBox.FooterTrigger.CanTriggerEnter2D);
+            var footer = HeroManager.Instance.ViewModel.MyBinder.ModelBox.FooterTrigger;
+            var door = new GameObject("传送门");
+            door.AddComponent<MmoTeleporter>().TeleportId = 7;
+            int before = client.Game.Received.Count;
+            // What the engine does when the footer's collider enters the door's trigger.
+            typeof(FooterTrigger).GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(footer, new object[] { door.AddComponent<Collider2D>() });
+            ExitGames.Client.Photon.OperationRequest sent = null;
+            ClientFixture.Until(() => (sent = client.Game.Received.Skip(before).FirstOrDefault(r => r.OperationCode == (byte)OperationCode.Team_SceneProcess)) != null);
+            Assert.Equal(7, Convert.ToInt32(sent.Parameters[1]));
+        }
+    }
+}
