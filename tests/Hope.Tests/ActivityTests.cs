@@ -21,11 +21,7 @@ namespace Hope.Tests
         public static void Enter(ClientFixture client)
         {
             client.Game.Received.Clear(); // a request read later is this test's own
-            var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
-            TaptapManager.IsChinaVerify = true;
-            视图_主页默认界面.Instance.EnterGame();
-            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+            client.EnterLevel();
         }
 
         /// <summary>Runs the test with the game server answering the event operation as given, then restores its reply.</summary>

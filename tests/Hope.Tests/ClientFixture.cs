@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Components.IPL.Scripts;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
@@ -55,6 +57,30 @@ namespace Hope.Tests
         }
 
         static bool Level1Done => 视图_服务器列表.SelectedServer != null;
+
+        /// <summary>Logged in behind the anti-addiction check, then into the level.</summary>
+        public void EnterLevel()
+        {
+            var (account, token) = Account();
+            Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            TaptapManager.IsChinaVerify = true;
+            视图_主页默认界面.Instance.EnterGame();
+            Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+        }
+
+        /// <summary>Runs the test with the game server answering these event operations, then restores the table.</summary>
+        public void WithEvents(Dictionary<short, Reply> replies, Action test)
+        {
+            var saved = replies.Keys.ToDictionary(k => k, k => Replies.Events.GetValueOrDefault(k));
+            foreach (var r in replies) Replies.Events[r.Key] = r.Value;
+            try { test(); }
+            finally
+            {
+                foreach (var s in saved)
+                    if (s.Value == null) Replies.Events.Remove(s.Key);
+                    else Replies.Events[s.Key] = s.Value;
+            }
+        }
 
         public static void Until(Func<bool> condition, float seconds = 20) => Assert.True(EngineHost.RunUntil(condition, seconds));
 

@@ -213,11 +213,7 @@ namespace Hope.Tests
         [Fact]
         public void RestartBattleView_AutoBattleAsksForANewRoomWhenABattleEnds()
         {
-            var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
-            TaptapManager.IsChinaVerify = true;
-            视图_主页默认界面.Instance.EnterGame();
-            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+            client.EnterLevel();
             var view = 重开_战斗界面.Instance;
             Assert.True(view.AutoBattle);
             BattleRoundStageEvent.Trigger(new System.Collections.Generic.Dictionary<byte, object> { { 1, (short)3 }, { 2, Hope.Common.Model.RoundStageTypeCode.开始 }, { 3, (byte)5 } });

@@ -19,11 +19,7 @@ namespace Hope.Tests
 
         void EnterLevel()
         {
-            var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
-            TaptapManager.IsChinaVerify = true;
-            视图_主页默认界面.Instance.EnterGame();
-            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+            client.EnterLevel();
         }
 
         List<short> Sent(OperationEventCode code) => client.Game.Received

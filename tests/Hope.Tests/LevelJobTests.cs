@@ -21,11 +21,7 @@ namespace Hope.Tests
         /// <summary>Logged in past the anti-addiction check, entered, and the level scene ready.</summary>
         protected void EnterLevel()
         {
-            var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
-            TaptapManager.IsChinaVerify = true;
-            视图_主页默认界面.Instance.EnterGame();
-            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+            client.EnterLevel();
         }
 
         /// <summary>Runs test with the server answering each event operation by pushing the given sub-event, then restores the table.</summary>

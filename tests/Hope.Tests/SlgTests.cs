@@ -22,29 +22,10 @@ namespace Hope.Tests
 
         public SlgTests(ClientFixture client) => this.client = client;
 
-        /// <summary>Logged in behind the anti-addiction check, then into the level.</summary>
-        void EnterLevel()
-        {
-            var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
-            TaptapManager.IsChinaVerify = true;
-            视图_主页默认界面.Instance.EnterGame();
-            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
-        }
+        void EnterLevel() => client.EnterLevel();
 
-        /// <summary>Runs the test with the game server answering the event operations as given, then restores them.</summary>
-        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test)
-        {
-            var saved = replies.Keys.ToDictionary(k => k, k => client.Replies.Events.GetValueOrDefault((short)k));
-            foreach (var r in replies) client.Replies.Events[(short)r.Key] = r.Value;
-            try { test(); }
-            finally
-            {
-                foreach (var s in saved)
-                    if (s.Value == null) client.Replies.Events.Remove((short)s.Key);
-                    else client.Replies.Events[(short)s.Key] = s.Value;
-            }
-        }
+        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test) =>
+            client.WithEvents(replies.ToDictionary(r => (short)r.Key, r => r.Value), test);
 
         Reply Push(params (SubEventCode Code, Dictionary<byte, object> Parameters)[] events)
         {

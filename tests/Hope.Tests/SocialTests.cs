@@ -23,11 +23,7 @@ namespace Hope.Tests
         /// <summary>Logged in, past the anti-addiction check, in the level.</summary>
         void EnterLevel()
         {
-            var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
-            TaptapManager.IsChinaVerify = true;
-            视图_主页默认界面.Instance.EnterGame();
-            ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready);
+            client.EnterLevel();
         }
 
         /// <summary>Runs the test with the game server answering the event operations as given, then restores them.</summary>
