@@ -53,15 +53,18 @@ namespace Hope.Example
             Settings = Asset<GameSettings>("GameSettings.json");
             AdFunctionScriptOld.RewardAdWatched -= AdWatched;
             AdFunctionScriptOld.RewardAdWatched += AdWatched;
+            AdFunctionScriptOld.AdLoaded -= AdLoaded;
+            AdFunctionScriptOld.AdLoaded += AdLoaded;
             EngineHost.RegisterScene("Level0", 0, Level0);
             EngineHost.RegisterScene(Settings.HomeSceneName, 1, HomeScene);
             EngineHost.RegisterScene(Settings.CreateCharacterSceneName, 2, CreateCharacterScene);
             EngineHost.RegisterScene(Settings.LevelSceneName, 3, LevelScene);
+            EngineHost.RegisterScene(TTGameSceneName, 4, TTGameScene);
             // The level's views are prefabs that Level3_IPL instantiates by label: every view of the client
             // that no earlier scene holds.
             var earlier = new[] { typeof(LoadingViewModel), typeof(视图_更新进度), typeof(视图_主页默认界面), typeof(视图_服务器列表),
                 typeof(视图_用户登录), typeof(视图_用户注册), typeof(视图_设定密码), typeof(视图_选择角色), typeof(视图_公告),
-                typeof(TopMessageViewModel), typeof(视图_冒泡消息), typeof(LevelLoadingScreen) };
+                typeof(TopMessageViewModel), typeof(视图_冒泡消息), typeof(LevelLoadingScreen), typeof(TTGameManager) };
             foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => IsView(t) && !earlier.Contains(t)))
                 EngineHost.RegisterPrefab(type.Name, go =>
                 {
@@ -74,9 +77,20 @@ namespace Hope.Example
             EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
         }
 
-        /// <summary>The ad SDK's callbacks, as the scene hands them to the views: a rewarded ad watched to its end, then closed.</summary>
+        /// <summary>The ad SDK's callbacks, as the scene hands them on: an ad loaded, shown by the ad-points game.</summary>
+        static void AdLoaded()
+        {
+            if (TTAdManager.Instance != null) TTAdManager.Instance.OnAdLoad();
+        }
+
+        /// <summary>A rewarded ad watched to its end: the ad-points game settles it, the client's views claim it, then it is closed.</summary>
         static void AdWatched(string rid)
         {
+            if (TTGameManager.Instance != null)
+            {
+                TTGameManager.Instance.OnVideoComplete(rid);
+                return;
+            }
             视图_浏览广告.OnVideoComplete();
             视图_浏览广告.OnAdClosed();
             if (视图_广告特权.Instance != null) 视图_广告特权.Instance.OnVideoComplete(rid);
@@ -98,6 +112,22 @@ namespace Hope.Example
             for (var b = t.BaseType; b != null; b = b.BaseType)
                 if (b.IsGenericType && b.GetGenericTypeDefinition() == typeof(BaseViewModel<>)) return true;
             return false;
+        }
+
+        public const string TTGameSceneName = "TTGame";
+
+        /// <summary>
+        /// The ad-points leaderboard game, a product of its own on the same scripts: its one scene holds the TapTap,
+        /// ad and leaderboard managers, their inspector values from TTGame.json.
+        /// </summary>
+        static void TTGameScene()
+        {
+            Messages();
+            var values = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(AssetFile("TTGame.json")));
+            JsonConvert.PopulateObject(values[nameof(TTTapManager)].ToString(), Object<TTTapManager>());
+            JsonConvert.PopulateObject(values[nameof(TTAdManager)].ToString(), Object<TTAdManager>());
+            View<TTGameManager>("TTGame");
+            View<global::Components.CommonUi.Scripts.视图_礼物提示框>("GamePanel");
         }
 
         /// <summary>Scene 0: the persistent managers and the patch view its graph opens first.</summary>

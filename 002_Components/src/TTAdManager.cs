@@ -33,7 +33,7 @@ public class TTAdManager : MonoBehaviour
         string adResult = "";
         // Blocking GET for the slot id. On failure the response text is shown as a toast and no ad
         // is loaded.
-        if (CommonTools.SendGet($"https://www.adservice.example/api/ask/adid?app_id={TTTapManager.Instance.AppId}&last_slot_id={adId}&device_id={SystemInfo.deviceUniqueIdentifier}&union_id={UnityWebRequest.EscapeURL(PangleManager.PlayerId)}", out adResult, ""))
+        if (CommonTools.SendGet($"{TTTapManager.Instance.AdServer}/api/ask/adid?app_id={TTTapManager.Instance.AppId}&last_slot_id={adId}&device_id={SystemInfo.deviceUniqueIdentifier}&union_id={UnityWebRequest.EscapeURL(PangleManager.PlayerId)}", out adResult, ""))
         {
             Debug.LogFormat("请求成功:" + adResult);
             adId = adResult;

@@ -232,7 +232,7 @@ public class TTGameManager : BaseViewModel<TTGameManager>
         Debug.LogFormat("**********------ test?" + rid);
         try
         {
-            string url = "https://api.adserver.example/api/ask/advalue?app_id="+TTTapManager.Instance.AppId +
+            string url = TTTapManager.Instance.AdServer + "/api/ask/advalue?app_id="+TTTapManager.Instance.AppId +
                          "&last_slot_id=" + PangleManager.UnitId+"&device_id="+SystemInfo.deviceUniqueIdentifier+"&union_id="+UnityWebRequest.EscapeURL(PangleManager.PlayerId)+"&rid="+rid;
             Debug.LogFormat("-----ask for ad value url="+url);
             string result;
@@ -270,7 +270,7 @@ public class TTGameManager : BaseViewModel<TTGameManager>
     public void OnAdError(int code)
     {
         Debug.LogFormat("OnAdError : " + PangleManager.UnitId);
-        string url = "https://api.adserver.example/api/ask/adid?app_id="+TTTapManager.Instance.AppId +
+        string url = TTTapManager.Instance.AdServer + "/api/ask/adid?app_id="+TTTapManager.Instance.AppId +
                      "&last_slot_id=" + PangleManager.UnitId+"&device_id="+SystemInfo.deviceUniqueIdentifier+"&union_id="+UnityWebRequest.EscapeURL(PangleManager.PlayerId);
         Debug.LogFormat("-----error url="+url);
         string result;

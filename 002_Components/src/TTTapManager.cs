@@ -34,6 +34,9 @@ public class TTTapManager: MonoBehaviour
     [Header("开发者中心->龙门吊->账号与鉴权->游客登录->Client Token")]
     public string ClientToken;
 
+    [Header("广告服务器地址")]
+    public string AdServer;
+
     #endregion
 
     public static TDSUser User;

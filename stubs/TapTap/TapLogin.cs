@@ -1,4 +1,5 @@
-// Stand-in for the TapTap SDK: login, moment, TapDB, achievements and bootstrap for a player who is not signed in to TapTap.
+// Stand-in for the TapTap SDK: login, moment, TapDB, achievements and bootstrap for a player who is not signed in to TapTap
+// (only a test may sign its own user in, TDSUser.SignedIn).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -29,7 +30,9 @@ namespace TapTap.Login
         // Nobody can sign in to TapTap here: the login ends as cancelled.
         public static Task<AccessToken> Login() => Task.FromException<AccessToken>(new TapException(LoginCanceled, "login canceled"));
 
-        public static Task<Profile> FetchProfile() => Task.FromException<Profile>(new TapException(LoginCanceled, "not logged in"));
+        public static Task<Profile> FetchProfile() => TapTap.Bootstrap.TDSUser.SignedIn == null
+            ? Task.FromException<Profile>(new TapException(LoginCanceled, "not logged in"))
+            : Task.FromResult(new Profile { name = (string)TapTap.Bootstrap.TDSUser.SignedIn["nickname"], unionid = TapTap.Bootstrap.TDSUser.SignedIn.Username });
 
         public static AccessToken GetAccessToken() => null;
 
@@ -154,11 +157,18 @@ namespace TapTap.Bootstrap
 
     public class TDSUser : LCUser
     {
-        public static Task<TDSUser> GetCurrent() => Task.FromResult<TDSUser>(null);
+        // Nobody is signed in unless a test signs its own user in; signing in from the game ends as cancelled.
+        public static TDSUser SignedIn;
+
+        public static Task<TDSUser> GetCurrent() => Task.FromResult(SignedIn);
 
         public static Task<TDSUser> LoginWithTapTap() => Task.FromException<TDSUser>(new TapException(TapTap.Login.TapLogin.LoginCanceled, "login canceled"));
 
-        public static Task Logout() => Task.CompletedTask;
+        public static Task Logout()
+        {
+            SignedIn = null;
+            return Task.CompletedTask;
+        }
     }
 
     namespace Internal

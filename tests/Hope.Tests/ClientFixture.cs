@@ -5,6 +5,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using Hope.Example;
+using Hope.Stubs.AdServer;
 using Hope.Stubs.ApiServer;
 using Hope.Stubs.GameServer;
 using Newtonsoft.Json.Linq;
@@ -22,6 +23,7 @@ namespace Hope.Tests
         public readonly ReplyTable Replies;
         public readonly GameServer Game;
         public readonly ApiServer Api;
+        public readonly AdServer Ads = new AdServer(("slot-a", 120), ("slot-b", 80));
         public readonly ConcurrentQueue<string> ApiLog = new ConcurrentQueue<string>();
         readonly string assets = Path.Combine(Path.GetTempPath(), "hope-tests-assets-" + Guid.NewGuid().ToString("N"));
 
@@ -37,16 +39,20 @@ namespace Hope.Tests
             var settings = JObject.Parse(File.ReadAllText(Path.Combine(assets, "GameSettings.json")));
             settings["ApiServer"] = "http://127.0.0.1:" + apiPort;
             File.WriteAllText(Path.Combine(assets, "GameSettings.json"), settings.ToString());
+            var game = JObject.Parse(File.ReadAllText(Path.Combine(assets, "TTGame.json")));
+            game["TTTapManager"]["AdServer"] = "http://127.0.0.1:" + Ads.Start(0);
+            File.WriteAllText(Path.Combine(assets, "TTGame.json"), game.ToString());
         }
 
-        /// <summary>A fresh client with its own PlayerPrefs, at scene 0; prefs is run before the first frame.</summary>
-        public void Start(Action prefs = null)
+        /// <summary>A fresh client with its own PlayerPrefs, at scene 0 or the given one; prefs is run before the first frame.</summary>
+        public void Start(Action prefs = null, string scene = null)
         {
             EngineHost.AssetFolder = assets;
             Host.Setup(Path.Combine(assets, "prefs-" + Guid.NewGuid().ToString("N")));
             视图_服务器列表.SelectedServer = null;
             prefs?.Invoke();
-            EngineHost.LoadFirstScene();
+            if (scene == null) EngineHost.LoadFirstScene();
+            else UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
         }
 
         /// <summary>Boots to the home screen, as a new user sees it after the patch.</summary>
@@ -99,6 +105,7 @@ namespace Hope.Tests
         {
             Game.Stop();
             Api.Stop();
+            Ads.Stop();
         }
     }
 
