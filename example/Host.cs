@@ -128,6 +128,8 @@ namespace Hope.Example
             JsonConvert.PopulateObject(values[nameof(TTAdManager)].ToString(), Object<TTAdManager>());
             View<TTGameManager>("TTGame");
             View<global::Components.CommonUi.Scripts.视图_礼物提示框>("GamePanel");
+            // The camera the share shot renders through.
+            new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         }
 
         /// <summary>Scene 0: the persistent managers and the patch view its graph opens first.</summary>

@@ -68,7 +68,13 @@ namespace TapTap.Moment
 
         public static void DirectlyOpen(Orientation orientation, string page, Dictionary<string, object> extras) { }
 
-        public static void Publish(Orientation orientation, string[] imagePaths, string content) { }
+        // The moments a signed-in player published: their images and text.
+        public static readonly List<(string[] Images, string Content)> Published = new List<(string[] Images, string Content)>();
+
+        public static void Publish(Orientation orientation, string[] imagePaths, string content)
+        {
+            if (TapTap.Bootstrap.TDSUser.SignedIn != null) Published.Add((imagePaths, content));
+        }
 
         public static void Close() { }
 

@@ -69,6 +69,13 @@ namespace Hope.Tests
             Assert.StartsWith("/api/ask/adid?", asked[0]);
             Assert.Contains("last_slot_id=slot-a", asked[1]);
             Assert.Contains("&rid=", asked[1]);
+
+            TTTapManager.Instance.一键发布();
+            Assert.True(Game.Capturing);
+            ClientFixture.Until(() => !Game.Capturing);
+            var moment = TapTap.Moment.TapMoment.Published.Last();
+            Assert.Equal($"我在手机天梯赛中获得了120分，达到了第{mine.Rank}名，有人敢和我比比吗？", moment.Content);
+            Assert.True(System.IO.File.Exists(moment.Images.Single()));
         }
 
         [Fact]
