@@ -1,5 +1,5 @@
-// The start: the two stand-in servers on this machine, then the client's scene 0, then the frame loop at the
-// client's target frame rate until the process is stopped.
+// The start: the two stand-in servers on this machine, then the client's scene 0 (or, asked for, the ad-points
+// game's scene with its ad server), then the frame loop at the target frame rate until the process is stopped.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,19 +17,43 @@ namespace Hope.Example
         public const int GameServerPort = 5055;
         public const int ApiServerPort = 5080;
 
+        public const int AdServerPort = 5090;
+
+        /// <summary>No argument: the client. "TTGame" and its ad slots (slotId=points): the ad-points game instead, with its ad server.</summary>
         public static void Main(string[] args)
         {
-            var gameServer = new GameServer(ReplyTable.Load(Path.Combine(AppContext.BaseDirectory, "replies.json")));
-            gameServer.Start(GameServerPort);
-            var apiServer = new Hope.Stubs.ApiServer.ApiServer(GameServerPort);
-            apiServer.Start(ApiServerPort);
-            Console.WriteLine($"game server stand-in on 127.0.0.1:{GameServerPort}, web API stand-in on 127.0.0.1:{ApiServerPort}");
+            var stops = new List<Action>();
+            bool adGame = args.Length > 0 && args[0] == Host.TTGameSceneName;
+            if (adGame)
+            {
+                var slots = Hope.Stubs.AdServer.AdServer.ParseSlots(args.Skip(1));
+                if (slots == null)
+                {
+                    Console.Error.WriteLine("usage: Hope.Example [TTGame <slotId>=<points> ...]");
+                    Environment.Exit(2);
+                }
+                var adServer = new Hope.Stubs.AdServer.AdServer(slots);
+                adServer.Start(AdServerPort);
+                stops.Add(adServer.Stop);
+                Console.WriteLine($"ad server stand-in on 127.0.0.1:{AdServerPort}, {slots.Length} ad slots");
+            }
+            else
+            {
+                var gameServer = new GameServer(ReplyTable.Load(Path.Combine(AppContext.BaseDirectory, "replies.json")));
+                gameServer.Start(GameServerPort);
+                var apiServer = new Hope.Stubs.ApiServer.ApiServer(GameServerPort);
+                apiServer.Start(ApiServerPort);
+                stops.Add(gameServer.Stop);
+                stops.Add(apiServer.Stop);
+                Console.WriteLine($"game server stand-in on 127.0.0.1:{GameServerPort}, web API stand-in on 127.0.0.1:{ApiServerPort}");
+            }
 
             Host.Setup(Path.Combine(AppContext.BaseDirectory, "PersistentData"));
             // What Unity's editor would show: each scene loaded and each view shown.
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[host] scene {scene.name} loaded");
             var shown = new HashSet<UIView>();
-            EngineHost.LoadFirstScene();
+            if (adGame) SceneManager.LoadScene(Host.TTGameSceneName);
+            else EngineHost.LoadFirstScene();
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             while (!stop.IsSet)
@@ -41,8 +65,7 @@ namespace Hope.Example
                 shown.RemoveWhere(v => !v.IsVisible);
                 stop.Wait(TimeSpan.FromSeconds(frame));
             }
-            gameServer.Stop();
-            apiServer.Stop();
+            stops.ForEach(halt => halt());
         }
     }
 }

@@ -60,10 +60,16 @@ namespace Hope.Stubs.AdServer
             return (404, "not found");
         }
 
+        /// <summary>Slots given as slotId=points; null when one is not in that form.</summary>
+        public static (string SlotId, long Points)[] ParseSlots(IEnumerable<string> args) {
+            var pairs = args.Select(a => a.Split('=')).ToList();
+            if (pairs.Any(p => p.Length != 2 || !long.TryParse(p[1], out _))) return null;
+            return pairs.Select(p => (p[0], long.Parse(p[1]))).ToArray();
+        }
+
         public static void Main(string[] args) {
-            var slots = args.Skip(1).Select(a => a.Split('=')).Where(p => p.Length == 2 && long.TryParse(p[1], out _))
-                .Select(p => (p[0], long.Parse(p[1]))).ToArray();
-            if (args.Length < 1 || !int.TryParse(args[0], out int port) || slots.Length != args.Length - 1) {
+            var slots = ParseSlots(args.Skip(1));
+            if (args.Length < 1 || !int.TryParse(args[0], out int port) || slots == null) {
                 Console.Error.WriteLine("usage: AdServer <port> <slotId>=<points> ...");
                 Environment.Exit(2);
                 return;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Components.IPL.Scripts;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Meta;
@@ -25,17 +24,7 @@ namespace Hope.Tests
         }
 
         /// <summary>Runs the test with the game server answering the event operation as given, then restores its reply.</summary>
-        public static void With(ClientFixture client, Dictionary<short, Reply> replies, Action test)
-        {
-            var saved = replies.Keys.ToDictionary(k => k, k => client.Replies.Events.GetValueOrDefault(k));
-            foreach (var r in replies) client.Replies.Events[r.Key] = r.Value;
-            try { test(); }
-            finally
-            {
-                foreach (var s in saved)
-                    if (s.Value == null) client.Replies.Events.Remove(s.Key); else client.Replies.Events[s.Key] = s.Value;
-            }
-        }
+        public static void With(ClientFixture client, Dictionary<short, Reply> replies, Action test) => client.WithEvents(replies, test);
 
         /// <summary>A reply pushing one sub-event.</summary>
         public static Reply Push(ClientFixture client, short code, Dictionary<byte, object> parameters) =>
@@ -48,16 +37,13 @@ namespace Hope.Tests
         /// <summary>The last event operation with this sub-code the client sent, waiting for it.</summary>
         public static OperationRequest Sent(ClientFixture client, short code)
         {
-            Func<OperationRequest> last = () => client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
-                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == code);
+            Func<OperationRequest> last = () => client.SentEvents(code).LastOrDefault();
             ClientFixture.Until(() => last() != null);
             return last();
         }
 
         /// <summary>Number of event operations with this sub-code sent so far.</summary>
-        public static int Count(ClientFixture client, short code) =>
-            client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
-                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == code);
+        public static int Count(ClientFixture client, short code) => client.SentEvents(code).Count();
 
         /// <summary>A prop row as the 道具 table would load it.</summary>
         public static void Prop(short id, string name)
@@ -66,7 +52,7 @@ namespace Hope.Tests
                 MetaTable<PropObject>.Insert(new PropObject { Id = id, Name = name, Icon = name + ".png" });
         }
 
-        public static string LastBubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
+        public static string LastBubble => ClientFixture.LastBubble;
     }
 
     [Collection("client")]

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Components.Battle.Scripts;
 using Components.IPL.Scripts;
-using Assets.Other.Components.Map.Scripts;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Model;
-using Hope.Common.Protocol;
 using Hope.Stubs.GameServer;
 using MongoDB.Bson;
 using UnityEngine;
@@ -58,9 +56,6 @@ namespace Hope.Tests
             }
         }
 
-        OperationRequest LastEvent(OperationEventCode code) => client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
-            && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
-
         [Fact]
         public void Battle_StartsWithUnitsOnTheirSeatsTakesAnAttackAndEnds()
         {
@@ -83,8 +78,8 @@ namespace Hope.Tests
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover);
                 // The player picks the enemy with a physical attack, as an instruction's target click does.
                 战斗界面.Instance.SendAction("物理攻击", units[1].Seat, BattleInstructionType.PhysicalAttack, 0, 0, ObjectId.Empty);
-                ClientFixture.Until(() => LastEvent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
-                var order = LastEvent(OperationEventCode.战斗指令).Parameters;
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
+                var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
                 Assert.Equal((byte)BattleInstructionType.PhysicalAttack, System.Convert.ToByte(order[1]));
                 Assert.Equal(Enemy, order[2]);
                 Assert.Empty(units);
@@ -120,7 +115,7 @@ namespace Hope.Tests
                 战斗界面.Instance.战斗加速();
                 ClientFixture.Until(() => 战斗界面.Instance.Speed == 2);
                 Assert.Equal(2f, Time.timeScale);
-                Assert.Equal((byte)1, System.Convert.ToByte(LastEvent(OperationEventCode.战斗加速).Parameters[1]));
+                Assert.Equal((byte)1, System.Convert.ToByte(client.LastSent(OperationEventCode.战斗加速).Parameters[1]));
             }
             finally
             {
@@ -146,7 +141,7 @@ namespace Hope.Tests
                 战斗界面.Instance.战斗加速();
                 ClientFixture.Until(() => client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.战斗指令) > orders);
-                var order = LastEvent(OperationEventCode.战斗指令).Parameters;
+                var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
                 var action = 视图_战斗_自动指令.Instance.CharacterAction;
                 Assert.Equal((byte)action.InstructionType, System.Convert.ToByte(order[1]));
                 Assert.Equal(action.SkillId, System.Convert.ToByte(order[3]));

@@ -1,13 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using Components.IPL.Scripts;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
-using Hope.Stubs.GameServer;
 using UnityEngine;
 using Assets.Scripts;
 using Xunit;
@@ -73,11 +69,11 @@ namespace Hope.Tests
                 Assert.Equal(100, view.TargetGold);
                 Assert.Equal(Color.red, view.GoldColor);
                 Assert.Equal(Color.green, view.PropList[0].TextColor);
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.角色_装备_升级需求).Parameters[1]);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.角色_装备_升级需求).Parameters[1]);
 
                 view.升级装备();
                 ClientFixture.Until(() => view.Level == 31);
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.角色_装备_升级).Parameters[1]);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.角色_装备_升级).Parameters[1]);
                 Assert.False(view.HasNextLevel);
             },
             (OperationEventCode.角色_详情, SubEventCode.角色_详情, Detail()),
@@ -103,9 +99,9 @@ namespace Hope.Tests
                 detail.View.Show();
                 ClientFixture.Until(() => detail.RefineGain.Count == 1);
                 Assert.Equal(("青锋剑", "50"), (detail.EquipmentName, detail.BaseGain.Single().GainValue));
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.角色_装备_详情).Parameters[1]);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.角色_装备_详情).Parameters[1]);
                 detail.点击装备炼化按钮();
-                Assert.NotEqual("装备30级后开启炼化", Bubble);
+                Assert.NotEqual("装备30级后开启炼化", ClientFixture.LastBubble);
 
                 Meta(new EquipmentObject { Id = 8999, Name = "铁剑", Level = 29, Part = EquipmentPartTypeCode.武器, Icon = "w29" }, e => e.Id == 8999);
                 client.Replies.Events[(short)OperationEventCode.角色_装备_列表].Events[0] = client.Replies.SubEvent((short)SubEventCode.角色_装备_列表, gear29);
@@ -114,7 +110,7 @@ namespace Hope.Tests
                 ClientFixture.Until(() => panel.武器.Level == 29);
                 panel.武器.ClickCommand.Execute();
                 detail.点击装备炼化按钮();
-                Assert.Equal("装备30级后开启炼化", Bubble);
+                Assert.Equal("装备30级后开启炼化", ClientFixture.LastBubble);
             },
             (OperationEventCode.角色_详情, SubEventCode.角色_详情, Detail()),
             (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),
@@ -139,13 +135,13 @@ namespace Hope.Tests
                 view.设置高级炼化(true);
                 view.炼化装备();
                 ClientFixture.Until(() => view.HasUnsaved);
-                var refine = LastEvent(OperationEventCode.角色_装备_炼化);
+                var refine = client.LastSent(OperationEventCode.角色_装备_炼化);
                 Assert.Equal(new object[] { (byte)EquipmentPartTypeCode.武器, true, false }, new[] { refine.Parameters[1], refine.Parameters[2], refine.Parameters[3] });
                 Assert.Equal("30", view.UnsavedGain.Single().GainValue);
 
                 view.保存属性();
                 ClientFixture.Until(() => !view.HasUnsaved);
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.角色_装备_保存炼化属性).Parameters[1]);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.角色_装备_保存炼化属性).Parameters[1]);
                 Assert.Equal("30", view.RefineGain.Single().GainValue);
                 Assert.Empty(view.UnsavedGain);
             },
@@ -173,7 +169,7 @@ namespace Hope.Tests
                 view.SubmitCommand.Execute();
                 Assert.False(view.View.IsVisible);
                 ClientFixture.Until(() => panel.PlayerName == "乙");
-                Assert.Equal("乙", LastEvent(OperationEventCode.玩家修改名字).Parameters[1]);
+                Assert.Equal("乙", client.LastSent(OperationEventCode.玩家修改名字).Parameters[1]);
             },
             (OperationEventCode.角色_详情, SubEventCode.角色_详情, Detail()),
             (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),
@@ -193,19 +189,19 @@ namespace Hope.Tests
                 ClientFixture.Until(() => view.ViewModelList.Count == 2);
                 Assert.True(view.ViewModelList[1].Active);
 
-                int worn = Count(OperationEventCode.C_角色_装备称谓_1113), off = Count(OperationEventCode.C_角色_卸下称谓_1114);
+                int worn = client.SentCount(OperationEventCode.C_角色_装备称谓_1113), off = client.SentCount(OperationEventCode.C_角色_卸下称谓_1114);
                 view.UpCommand.Execute();
                 view.DownCommand.Execute();
                 view.ViewModelList[0].ClickCommand.Execute();
                 ClientFixture.Until(() => view.Content == "攻击+10");
-                Assert.Equal((worn, off), (Count(OperationEventCode.C_角色_装备称谓_1113), Count(OperationEventCode.C_角色_卸下称谓_1114)));
+                Assert.Equal((worn, off), (client.SentCount(OperationEventCode.C_角色_装备称谓_1113), client.SentCount(OperationEventCode.C_角色_卸下称谓_1114)));
 
                 view.UpCommand.Execute();
                 ClientFixture.Until(() => view.ViewModelList[0].Active && view.IsTitleActive);
                 Assert.False(view.ViewModelList[1].Active);
                 view.DownCommand.Execute();
                 ClientFixture.Until(() => !view.ViewModelList[0].Active && !view.IsTitleActive);
-                Assert.Equal(sword, LastEvent(OperationEventCode.C_角色_卸下称谓_1114).Parameters[1]);
+                Assert.Equal(sword, client.LastSent(OperationEventCode.C_角色_卸下称谓_1114).Parameters[1]);
             },
             (OperationEventCode.C_角色_称谓列表_1111, SubEventCode.C_角色_称谓列表_1111,
                 P((1, new[] { P((1, sword), (2, "剑圣"), (3, false)), P((1, knight), (2, "侠客"), (3, true)) }))),
@@ -252,18 +248,18 @@ namespace Hope.Tests
                 view.View.Show();
                 view.切换方案2按钮.Execute();
                 ClientFixture.Until(() => view.RandomSpells.Count == 1 && view.SolutionType == 视图_角色洗练技能.PlayerSpellSolutionType.方案2);
-                Assert.Equal((byte)2, LastEvent(OperationEventCode.角色天赋切换).Parameters[1]);
-                Assert.Equal((byte)TalentNumber.天赋3, LastEvent(OperationEventCode.切换天赋).Parameters[1]);
+                Assert.Equal((byte)2, client.LastSent(OperationEventCode.角色天赋切换).Parameters[1]);
+                Assert.Equal((byte)TalentNumber.天赋3, client.LastSent(OperationEventCode.切换天赋).Parameters[1]);
                 Assert.False(view.HasUnsaved);
 
                 view.开始洗练();
                 ClientFixture.Until(() => view.HasUnsaved && view.UnsavedRandomSpells.Count == 1);
                 view.保存新技能();
                 ClientFixture.Until(() => !view.HasUnsaved);
-                Assert.NotNull(LastEvent(OperationEventCode.角色天赋替换二));
+                Assert.NotNull(client.LastSent(OperationEventCode.角色天赋替换二));
                 view.激活方案2按钮.Execute();
                 ClientFixture.Until(() => view.ActiveSolution == 视图_角色洗练技能.PlayerSpellSolutionType.方案2);
-                Assert.Equal((byte)2, LastEvent(OperationEventCode.角色天赋方案切换).Parameters[1]);
+                Assert.Equal((byte)2, client.LastSent(OperationEventCode.角色天赋方案切换).Parameters[1]);
             },
             (OperationEventCode.角色天赋切换, SubEventCode.角色天赋获取, Talents(false, 1)),
             (OperationEventCode.角色天赋开始洗练二, SubEventCode.角色天赋获取, Talents(true, 1)),
@@ -287,16 +283,16 @@ namespace Hope.Tests
                 Assert.True(view.ActiveLevel);
 
                 // Browsing stops at the top rank the server named (3).
-                int asked = Count(OperationEventCode.VIP_ANY_INFO);
+                int asked = client.SentCount(OperationEventCode.VIP_ANY_INFO);
                 view.NextCommand.Execute();
                 view.NextCommand.Execute();
-                ClientFixture.Until(() => Count(OperationEventCode.VIP_ANY_INFO) == asked + 2);
-                Assert.Equal((byte)3, LastEvent(OperationEventCode.VIP_ANY_INFO).Parameters[1]);
+                ClientFixture.Until(() => client.SentCount(OperationEventCode.VIP_ANY_INFO) == asked + 2);
+                Assert.Equal((byte)3, client.LastSent(OperationEventCode.VIP_ANY_INFO).Parameters[1]);
 
                 view.ReceiveSliverCommand.Execute();
                 view.DonateCommand.Execute();
                 ClientFixture.Until(() => view.DonateBar == 0.75f);
-                Assert.NotNull(LastEvent(OperationEventCode.VIP_RECEIVE_SILVER));
+                Assert.NotNull(client.LastSent(OperationEventCode.VIP_RECEIVE_SILVER));
             },
             (OperationEventCode.VIP_CURRENT_INFO, SubEventCode.VIP_CURRENT_INFO, Current(25)),
             (OperationEventCode.VIP_ANY_INFO, SubEventCode.VIP_ANY_INFO, P((1, (byte)2), (2, "县令"), (3, "充值100"), (4, "每日俸禄"), (5, 300), (6, 3))),
@@ -321,20 +317,20 @@ namespace Hope.Tests
                 Assert.Equal(40, view.Ap);
                 Assert.Equal(new[] { "攻击" }, view.GainList.Select(g => g.Name));
                 Assert.Equal("青锋剑", view.武器.Name);
-                Assert.NotNull(LastEvent(OperationEventCode.查询属性));
+                Assert.NotNull(client.LastSent(OperationEventCode.查询属性));
 
                 // On the 神兵 tab the weapon slot holds 轩辕剑: its detail opens and the server is asked for its menu.
                 view.切换神兵按钮.Execute();
                 view.武器.ClickCommand.Execute();
                 ClientFixture.Until(() => 视图_道具实例详情.Instance.MenuItems.Count == 1);
-                var open = LastEvent(OperationEventCode.卸载装备);
+                var open = client.LastSent(OperationEventCode.卸载装备);
                 Assert.Equal((byte)EquipmentPartTypeCode.武器, open.Parameters[1]);
                 Assert.Equal((byte)EquipmentTypeCode.神兵, open.Parameters[2]);
                 Assert.Equal("轩辕剑", 视图_道具实例详情.Instance.EquipmentName);
 
                 视图_道具实例详情.Instance.MenuItems[0].ClickCommand.Execute();
-                ClientFixture.Until(() => LastEvent(OperationEventCode.卸下装备) != null);
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.卸下装备).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.卸下装备) != null);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.卸下装备).Parameters[1]);
             },
             (OperationEventCode.角色_详情, SubEventCode.角色_详情, detail),
             (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Components.IPL.Scripts;
 using System.Collections.Concurrent;
+using ExitGames.Client.Photon;
+using Hope.Common.Code;
 using System.IO;
 using System.Linq;
 using Hope.Example;
@@ -87,6 +89,30 @@ namespace Hope.Tests
                     else Replies.Events[s.Key] = s.Value;
             }
         }
+
+        public void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test) =>
+            WithEvents(replies.ToDictionary(r => (short)r.Key, r => r.Value), test);
+
+        /// <summary>A reply pushing these sub-events in turn.</summary>
+        public Reply Push(params (SubEventCode Code, Dictionary<byte, object> Parameters)[] events)
+        {
+            var reply = new Reply();
+            foreach (var e in events) reply.Events.Add(Replies.SubEvent((short)e.Code, e.Parameters));
+            return reply;
+        }
+
+        public Reply Push(SubEventCode code, Dictionary<byte, object> parameters) => Push((code, parameters));
+
+        /// <summary>The event operations with this sub-operation code the client sent so far (past the first skip requests), oldest first.</summary>
+        public IEnumerable<OperationRequest> SentEvents(short code, int skip = 0) => Game.Received.Skip(skip).Where(r =>
+            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == code);
+
+        public OperationRequest LastSent(OperationEventCode code) => SentEvents((short)code).LastOrDefault();
+
+        public int SentCount(OperationEventCode code) => SentEvents((short)code).Count();
+
+        /// <summary>The latest bubble message shown.</summary>
+        public static string LastBubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
 
         public static void Until(Func<bool> condition, float seconds = 20) => Assert.True(EngineHost.RunUntil(condition, seconds));
 

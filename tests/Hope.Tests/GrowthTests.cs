@@ -114,7 +114,7 @@ namespace Hope.Tests
             {
                 var library = OpenLibrary();
                 Assert.Equal("青锋剑", library.ZBName);
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.OPERATION_REQUEST_EQUIPMENT).Parameters[1]);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.OPERATION_REQUEST_EQUIPMENT).Parameters[1]);
                 Assert.Equal("干将", library.SBName);
                 Assert.Equal("一级神兵", library.SBLevel);
                 Assert.Equal(3, library.GemstoneLevel);
@@ -122,11 +122,11 @@ namespace Hope.Tests
                 Assert.False(library.HasXQ);
 
                 library.点击宝石();
-                ClientFixture.Until(() => LastEvent(OperationEventCode.OPERATION_REQUEST_ANIMALGEMSTONE) != null);
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.OPERATION_REQUEST_ANIMALGEMSTONE).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.OPERATION_REQUEST_ANIMALGEMSTONE) != null);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.OPERATION_REQUEST_ANIMALGEMSTONE).Parameters[1]);
                 library.SBDownCommand.Execute();
-                ClientFixture.Until(() => LastEvent(OperationEventCode.OPERATION_REQUEST_UNLOADANIMALSB) != null);
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.OPERATION_REQUEST_UNLOADANIMALSB).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.OPERATION_REQUEST_UNLOADANIMALSB) != null);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.OPERATION_REQUEST_UNLOADANIMALSB).Parameters[1]);
                 Assert.False(library.View.IsVisible);
             }, GearReplies());
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Hope.Stubs.GameServer;
-using Components.IPL.Scripts;
 using Hope.Common.Code;
 using Hope.Common.Meta.Model;
 using UnityEngine;
@@ -17,14 +16,7 @@ namespace Hope.Tests
 
         public GuideTests(ClientFixture client) => this.client = client;
 
-        void EnterLevel()
-        {
-            client.EnterLevel();
-        }
-
-        List<short> Sent(OperationEventCode code) => client.Game.Received
-            .Where(r => r.OperationCode == (byte)OperationCode.Event && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code)
-            .Select(r => System.Convert.ToInt16(r.Parameters[1])).ToList();
+        List<short> Sent(OperationEventCode code) => client.SentEvents((short)code).Select(r => System.Convert.ToInt16(r.Parameters[1])).ToList();
 
         /// <summary>
         /// In the level, a button of the heroes view carrying guide id 200, as its prefab does; showing the
@@ -32,7 +24,7 @@ namespace Hope.Tests
         /// </summary>
         Button OpenHeroesGuide(short guideId, bool enter = true)
         {
-            if (enter) EnterLevel();
+            if (enter) client.EnterLevel();
             // Inactive while its id is set, as a prefab's serialized id is there before Awake registers it.
             var go = new GameObject("guide button");
             go.SetActive(false);
@@ -93,7 +85,7 @@ namespace Hope.Tests
         [Fact]
         public void Guide_WithNoGuideNothingIsSentAndAnUnregisteredButtonShowsNothing()
         {
-            EnterLevel();
+            client.EnterLevel();
             int known = Sent(OperationEventCode.新手指引_操作我知道了).Count, skipped = Sent(OperationEventCode.新手指引_操作跳过教程).Count;
             GuideManager.Instance.我知道了();
             GuideManager.Instance.跳过教程();

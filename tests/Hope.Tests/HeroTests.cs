@@ -63,18 +63,18 @@ namespace Hope.Tests
                 ClientFixture.Until(() => view.RefineGain.Count == 1 && view.Name == "青锋剑");
                 Assert.Equal("关羽", view.AnimalName);
                 Assert.Equal(UnityEngine.Color.green, view.TextColor1);
-                Assert.Equal(GuanYu, LastEvent(OperationEventCode.武将_装备_列表).Parameters[1]);
+                Assert.Equal(GuanYu, client.LastSent(OperationEventCode.武将_装备_列表).Parameters[1]);
 
                 view.设置高级炼化(true);
                 view.炼化装备();
                 ClientFixture.Until(() => view.HasUnsaved);
-                var refine = LastEvent(OperationEventCode.武将_装备_炼化);
+                var refine = client.LastSent(OperationEventCode.武将_装备_炼化);
                 Assert.Equal(new object[] { (byte)EquipmentPartTypeCode.武器, true, false }, new[] { refine.Parameters[1], refine.Parameters[2], refine.Parameters[3] });
                 Assert.Equal("30", view.UnsavedGain.Single().GainValue);
 
                 view.保存属性();
                 ClientFixture.Until(() => !view.HasUnsaved);
-                Assert.Equal((byte)EquipmentPartTypeCode.武器, LastEvent(OperationEventCode.武将_装备_保存炼化属性).Parameters[1]);
+                Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.武将_装备_保存炼化属性).Parameters[1]);
                 Assert.Equal("30", view.RefineGain.Single().GainValue);
             },
             HeroReplies().Where(r => r.Item1 != OperationEventCode.武将_装备_列表).Concat(new[]
@@ -108,7 +108,7 @@ namespace Hope.Tests
 
                 view.SetAnimalActive(true);
                 ClientFixture.Until(() => view.ViewModelList[0].Active);
-                Assert.Equal(true, LastEvent(OperationEventCode.武将_设置参战).Parameters[2]);
+                Assert.Equal(true, client.LastSent(OperationEventCode.武将_设置参战).Parameters[2]);
                 view.SetAnimalFollow(true);
                 ClientFixture.Until(() => view.IsFollow);
 
@@ -116,9 +116,9 @@ namespace Hope.Tests
                 view.修炼_速度();
                 view.删除武将();
                 ClientFixture.Until(() => view.ViewModelList.Count == 1);
-                Assert.Equal(GuanYu, LastEvent(OperationEventCode.武将_升星).Parameters[1]);
-                Assert.Equal((byte)AnimalEntityCode.Sp, LastEvent(OperationEventCode.修炼).Parameters[2]);
-                Assert.Equal(GuanYu, LastEvent(OperationEventCode.武将_删除).Parameters[1]);
+                Assert.Equal(GuanYu, client.LastSent(OperationEventCode.武将_升星).Parameters[1]);
+                Assert.Equal((byte)AnimalEntityCode.Sp, client.LastSent(OperationEventCode.修炼).Parameters[2]);
+                Assert.Equal(GuanYu, client.LastSent(OperationEventCode.武将_删除).Parameters[1]);
                 // The first left is selected, and its detail asked for.
                 Assert.Equal("张飞", view.ViewModelList.Single(h => h.Selected).AnimalName);
                 Assert.Equal(ZhangFei, UiState.SelectedAnimal.Id);
@@ -146,16 +146,16 @@ namespace Hope.Tests
 
                 view.选择阵营("蜀");
                 Assert.Equal("蜀国阵营", view.RangeName);
-                int sent = Count(OperationEventCode.武将_招募_一次);
+                int sent = client.SentCount(OperationEventCode.武将_招募_一次);
                 view.TestAdd();
                 view.TestAdd();
                 ClientFixture.Until(() => 视图_获得武将提示.Instance.View.IsVisible);
                 Assert.Equal("关羽", 视图_获得武将提示.Instance.AnimalName);
                 Assert.False(视图_获得武将提示.Instance.HasNext);
                 // The second press was refused while the first was pending: one recruit went out.
-                Assert.Equal(sent + 1, Count(OperationEventCode.武将_招募_一次));
-                Assert.Equal((byte)CountryTypeCode.蜀, LastEvent(OperationEventCode.武将_招募_一次).Parameters[1]);
-                Assert.Equal(true, LastEvent(OperationEventCode.武将_招募_一次).Parameters[2]);
+                Assert.Equal(sent + 1, client.SentCount(OperationEventCode.武将_招募_一次));
+                Assert.Equal((byte)CountryTypeCode.蜀, client.LastSent(OperationEventCode.武将_招募_一次).Parameters[1]);
+                Assert.Equal(true, client.LastSent(OperationEventCode.武将_招募_一次).Parameters[2]);
 
                 视图_获得武将提示.Instance.ClickCommand.Execute();
                 Assert.False(视图_获得武将提示.Instance.View.IsVisible);
@@ -185,23 +185,23 @@ namespace Hope.Tests
                 Assert.Equal("主角", view.TeamItemList.Single(t => t.TeamPosition == TeamPositionCode.后排3).AnimalName);
 
                 // A bench hero goes nowhere before a slot is picked, and the character's slot stays.
-                int deploys = Count(OperationEventCode.武将队伍_武将上阵);
+                int deploys = client.SentCount(OperationEventCode.武将队伍_武将上阵);
                 view.ViewModelList[0].ClickCommand.Execute();
-                Assert.Equal("请首先在右侧选择武将出战位置", Bubble);
+                Assert.Equal("请首先在右侧选择武将出战位置", ClientFixture.LastBubble);
                 view.TeamItemList.Single(t => t.TeamPosition == TeamPositionCode.后排3).ClickCommand.Execute();
-                Assert.Equal("主角位置不可替换", Bubble);
+                Assert.Equal("主角位置不可替换", ClientFixture.LastBubble);
 
                 front2.ClickCommand.Execute();
                 view.ViewModelList[0].ClickCommand.Execute();
-                ClientFixture.Until(() => Count(OperationEventCode.武将队伍_武将上阵) == deploys + 1);
-                var deploy = LastEvent(OperationEventCode.武将队伍_武将上阵);
+                ClientFixture.Until(() => client.SentCount(OperationEventCode.武将队伍_武将上阵) == deploys + 1);
+                var deploy = client.LastSent(OperationEventCode.武将队伍_武将上阵);
                 Assert.Equal((GuanYu, (byte)TeamPositionCode.前排2), ((ObjectId)deploy.Parameters[1], deploy.Parameters[2]));
 
                 front1.ClickCommand.Execute();
                 Assert.Equal(("未分配", false), (front1.AnimalName, front1.IsReady));
                 view.ClickPageTab("队伍2");
-                ClientFixture.Until(() => LastEvent(OperationEventCode.武将队伍_切换激活状态)?.Parameters[1] is byte b && b == 2);
-                Assert.Equal((byte)TeamPositionCode.前排1, LastEvent(OperationEventCode.武将队伍_武将下阵).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.武将队伍_切换激活状态)?.Parameters[1] is byte b && b == 2);
+                Assert.Equal((byte)TeamPositionCode.前排1, client.LastSent(OperationEventCode.武将队伍_武将下阵).Parameters[1]);
             },
             (OperationEventCode.武将队伍_队伍信息, SubEventCode.武将队伍_队伍信息, team));
         }
@@ -215,7 +215,7 @@ namespace Hope.Tests
             {
                 var heroes = OpenHeroes();
                 heroes.点击技能洗练按钮();
-                Assert.Equal("武将30级后开启洗练技能", Bubble);
+                Assert.Equal("武将30级后开启洗练技能", ClientFixture.LastBubble);
 
                 var view = 视图_武将洗练技能.Instance;
                 view.View.Show();
@@ -227,13 +227,13 @@ namespace Hope.Tests
                 view.切换高级洗练();
                 view.开始洗练();
                 ClientFixture.Until(() => view.HasUnsaved && view.UnsavedRandomSpells.Count == 1);
-                var reroll = LastEvent(OperationEventCode.武将_洗练技能);
+                var reroll = client.LastSent(OperationEventCode.武将_洗练技能);
                 Assert.Equal((GuanYu, false, true), ((ObjectId)reroll.Parameters[1], reroll.Parameters[2], reroll.Parameters[3]));
                 Assert.Equal(new[] { true, false, false, false, false }, reroll.Parameters[4]);
 
                 view.保存新技能();
                 ClientFixture.Until(() => !view.HasUnsaved);
-                Assert.Equal(GuanYu, LastEvent(OperationEventCode.武将_保存洗练技能).Parameters[1]);
+                Assert.Equal(GuanYu, client.LastSent(OperationEventCode.武将_保存洗练技能).Parameters[1]);
             },
             HeroReplies(
                 (OperationEventCode.武将_洗练技能_需求, SubEventCode.武将_洗练技能_需求, Needs(false)),
@@ -265,13 +265,13 @@ namespace Hope.Tests
                 ClientFixture.Until(() => view.RefineGain.Count == 1);
                 Assert.Equal((byte)4, view.LuckAmount);
                 Assert.Equal(("一级神兵", "二级神兵"), (view.Label0, view.LabelTarget));
-                Assert.Equal(sword, LastEvent(OperationEventCode.神兵_获取炼化需求).Parameters[1]);
+                Assert.Equal(sword, client.LastSent(OperationEventCode.神兵_获取炼化需求).Parameters[1]);
                 Assert.Equal(UnityEngine.Color.green, view.TextColor1);
 
                 view.设置超级炼化();
                 view.开始炼化();
                 ClientFixture.Until(() => view.HasUnsaved);
-                Assert.Equal((sword, true), ((ObjectId)LastEvent(OperationEventCode.神兵_开始炼化).Parameters[1], LastEvent(OperationEventCode.神兵_开始炼化).Parameters[2]));
+                Assert.Equal((sword, true), ((ObjectId)client.LastSent(OperationEventCode.神兵_开始炼化).Parameters[1], client.LastSent(OperationEventCode.神兵_开始炼化).Parameters[2]));
                 Assert.Equal("30", view.UnsavedGain.Single().GainValue);
                 view.保存炼化属性();
                 ClientFixture.Until(() => !view.HasUnsaved);
@@ -318,7 +318,7 @@ namespace Hope.Tests
                 ClientFixture.Until(() => bag.ViewModelList.Count == 1);
                 Assert.True(bag.View.IsVisible);
                 Assert.Equal("武将<color=orange>关羽</color>可用的", bag.Title1);
-                var ask = LastEvent(OperationEventCode.武将_背包_列表);
+                var ask = client.LastSent(OperationEventCode.武将_背包_列表);
                 Assert.Equal(((byte)EquipmentTypeCode.神兵, (byte)EquipmentPartTypeCode.武器, GuanYu),
                     (ask.Parameters[2], ask.Parameters[3], (ObjectId)ask.Parameters[4]));
                 Assert.Equal(sword, bag.ViewModelList[0].Id);
@@ -339,8 +339,8 @@ namespace Hope.Tests
                 rename.PlayerName = "云长";
                 rename.SubmitCommand.Execute();
                 Assert.False(rename.View.IsVisible);
-                ClientFixture.Until(() => LastEvent(OperationEventCode.Code_141_AnimalModifyName)?.Parameters[2] as string == "云长");
-                Assert.Equal(GuanYu, LastEvent(OperationEventCode.Code_141_AnimalModifyName).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.Code_141_AnimalModifyName)?.Parameters[2] as string == "云长");
+                Assert.Equal(GuanYu, client.LastSent(OperationEventCode.Code_141_AnimalModifyName).Parameters[1]);
             }, HeroReplies());
         }
     }

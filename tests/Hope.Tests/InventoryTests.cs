@@ -74,8 +74,7 @@ namespace Hope.Tests
         protected static Dictionary<byte, object> Item(ObjectId id, short propTypeId, int amount) =>
             new Dictionary<byte, object> { { 0, id }, { 2, propTypeId }, { 3, amount }, { 4, false } };
 
-        protected OperationRequest Sent(OperationEventCode code) => client.Game.Received.Skip(start).LastOrDefault(r =>
-            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
+        protected OperationRequest Sent(OperationEventCode code) => client.SentEvents((short)code, start).LastOrDefault();
 
         protected OperationRequest Sent(OperationCode code) => client.Game.Received.Skip(start).LastOrDefault(r => r.OperationCode == (byte)code);
     }

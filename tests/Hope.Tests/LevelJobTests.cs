@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Components.IPL.Scripts;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Stubs.GameServer;
-using UnityEngine;
 
 namespace Hope.Tests
 {
@@ -38,17 +36,6 @@ namespace Hope.Tests
                     if (pair.Value == null) events.Remove(pair.Key); else events[pair.Key] = pair.Value;
             }
         }
-
-        /// <summary>The latest bubble message shown.</summary>
-        protected static string Bubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
-
-        protected int Count(OperationEventCode code) =>
-            client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
-                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
-
-        protected OperationRequest LastEvent(OperationEventCode code) =>
-            client.Game.Received.LastOrDefault(r => r.OperationCode == (byte)OperationCode.Event
-                && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
 
         protected static void Meta<T>(T row, Func<T, bool> same) where T : IExcelRow, new()
         {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Hope.Common.Code;
-using Hope.Common.Model;
 using MongoDB.Bson;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Components.IPL.Scripts;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Meta;
@@ -10,7 +9,6 @@ using Hope.Common.Model;
 using Hope.Common.Protocol;
 using Hope.Stubs.GameServer;
 using MongoDB.Bson;
-using UnityEngine;
 using Xunit;
 
 namespace Hope.Tests
@@ -21,17 +19,6 @@ namespace Hope.Tests
         readonly ClientFixture client;
 
         public SiegeTests(ClientFixture client) => this.client = client;
-
-        void EnterLevel() => client.EnterLevel();
-
-        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test) =>
-            client.WithEvents(replies.ToDictionary(r => (short)r.Key, r => r.Value), test);
-
-        Reply Push(SubEventCode code, Dictionary<byte, object> parameters) =>
-            new Reply { Events = { client.Replies.SubEvent((short)code, parameters) } };
-
-        OperationRequest LastSent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
-            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
 
         static readonly ObjectId Me = new ObjectId("650000000000000000000001");
 
@@ -57,9 +44,9 @@ namespace Hope.Tests
         [Fact]
         public void SiegeHome_ShowsKingAndOfficials_TheKingAssignsAPost()
         {
-            EnterLevel();
+            client.EnterLevel();
             Posts();
-            var king = Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
+            var king = client.Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
             {
                 [1] = new[] { Post(201, Me, "Hero"), Post(202, ObjectId.Empty, null), Post(203, ObjectId.Empty, null) },
             });
@@ -67,8 +54,8 @@ namespace Hope.Tests
             {
                 PlayerId = new ObjectId("650000000000000000000002"), PlayerName = "乙", FactionName = "蜀", ModelId = MetaTable<ModelObject>.ItemList[0].Id,
             });
-            var members = Push(SubEventCode.攻城战_分配官职_人员列表, new Dictionary<byte, object> { [1] = new[] { member } });
-            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.攻城战_王城信息] = king, [OperationEventCode.攻城战_分配官职_人员列表] = members }, () =>
+            var members = client.Push(SubEventCode.攻城战_分配官职_人员列表, new Dictionary<byte, object> { [1] = new[] { member } });
+            client.WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.攻城战_王城信息] = king, [OperationEventCode.攻城战_分配官职_人员列表] = members }, () =>
             {
                 var home = 视图_攻城战_首页.Instance;
                 home.View.Show();
@@ -84,8 +71,8 @@ namespace Hope.Tests
                 home.PlayerList[0].ClickCommand.Execute();
                 Assert.True(home.HasTargetPlayer);
                 home.确认分配官职();
-                ClientFixture.Until(() => LastSent(OperationEventCode.攻城战_分配官职) != null);
-                var sent = LastSent(OperationEventCode.攻城战_分配官职);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.攻城战_分配官职) != null);
+                var sent = client.LastSent(OperationEventCode.攻城战_分配官职);
                 Assert.Equal(new ObjectId("650000000000000000000002"), sent.Parameters[1]);
                 Assert.Equal((byte)202, sent.Parameters[2]);
             });
@@ -93,9 +80,8 @@ namespace Hope.Tests
 
         static CityObject City() => Meta(new CityObject { Id = 301, Name = "长安", AwardContent = "金币" }, c => c.Id == 301);
 
-        static string LastBubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
 
-        Reply Cities() => Push(SubEventCode.攻城战_城池列表, new Dictionary<byte, object>
+        Reply Cities() => client.Push(SubEventCode.攻城战_城池列表, new Dictionary<byte, object>
         {
             [1] = new[] { new Dictionary<byte, object> { [1] = City().Id, [2] = (byte)CityStatus.战斗中, [4] = "银两", [9] = "蜀", [10] = Me, [11] = "Hero" } },
         });
@@ -113,29 +99,29 @@ namespace Hope.Tests
         [Fact]
         public void SiegeHome_ARegionTabListsItsCities_ClaimsRewardAndSalary_OnlyTheKingAssigns()
         {
-            EnterLevel();
+            client.EnterLevel();
             Posts();
-            var otherKing = Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
+            var otherKing = client.Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
             {
                 [1] = new[] { Post(201, new ObjectId("650000000000000000000002"), "乙"), Post(202, ObjectId.Empty, null) },
             });
-            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.攻城战_城池列表] = Cities(), [OperationEventCode.攻城战_王城信息] = otherKing }, () =>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.攻城战_城池列表] = Cities(), [OperationEventCode.攻城战_王城信息] = otherKing }, () =>
             {
                 var home = HomeWithCity();
-                Assert.Equal((byte)4, LastSent(OperationEventCode.攻城战_城池列表).Parameters[1]);
+                Assert.Equal((byte)4, client.LastSent(OperationEventCode.攻城战_城池列表).Parameters[1]);
                 var city = home.CityList[0];
                 Assert.Equal(("长安", "蜀", true, CityStatus.战斗中), (city.Name, city.FactionName, city.IsMaster, city.CityStatus));
 
                 city.GetAwardCommand.Execute();
                 home.领取工资();
-                ClientFixture.Until(() => LastSent(OperationEventCode.攻城战_领取工资) != null);
-                Assert.Equal((short)301, LastSent(OperationEventCode.攻城战_领取奖励).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.攻城战_领取工资) != null);
+                Assert.Equal((short)301, client.LastSent(OperationEventCode.攻城战_领取奖励).Parameters[1]);
 
                 // Another player is king: a post can't be assigned.
                 home.ClickPageTab("王城");
                 ClientFixture.Until(() => home.PositiveOfficialPositionList.Count == 1 && home.KingVm.Entity != null);
                 home.PositiveOfficialPositionList[0].AssignCommand.Execute();
-                Assert.Equal("只有国王才能分配官职", LastBubble);
+                Assert.Equal("只有国王才能分配官职", ClientFixture.LastBubble);
                 Assert.Equal(视图_攻城战_首页.CityPageTab.王城, home.PageTab);
             });
         }
@@ -143,21 +129,21 @@ namespace Hope.Tests
         [Fact]
         public void CityDetail_OpenedFromACityRow_SendsWithdrawsAndSpeedsUpAHero_ListsAttackersAndReports()
         {
-            EnterLevel();
+            client.EnterLevel();
             var model = MetaTable<ModelObject>.ItemList[0];
             var hero = new ObjectId("650000000000000000000009");
             var battle = new ObjectId("650000000000000000000010");
-            var detail = Push(SubEventCode.攻城战_城池详情, new Dictionary<byte, object> { [1] = (short)301, [2] = (byte)CityStatus.开战中, [3] = (short)60, [5] = "魏", [6] = (short)3, [7] = "蜀", [8] = (short)5 });
-            var attackers = Push(SubEventCode.攻城战_进攻列表, new Dictionary<byte, object>
+            var detail = client.Push(SubEventCode.攻城战_城池详情, new Dictionary<byte, object> { [1] = (short)301, [2] = (byte)CityStatus.开战中, [3] = (short)60, [5] = "魏", [6] = (short)3, [7] = "蜀", [8] = (short)5 });
+            var attackers = client.Push(SubEventCode.攻城战_进攻列表, new Dictionary<byte, object>
             {
                 [1] = new[] { new Dictionary<byte, object> { [1] = hero, [2] = model.Id, [3] = (byte)CityAnimalStatus.进攻中, [4] = (short)30, [5] = "关羽", [6] = "蜀", [7] = "乙" } },
             });
-            var mine = Push(SubEventCode.攻城战_我的武将, new Dictionary<byte, object>
+            var mine = client.Push(SubEventCode.攻城战_我的武将, new Dictionary<byte, object>
             {
                 [1] = new[] { new Dictionary<byte, object> { [1] = hero, [2] = model.Id, [3] = "关羽", [4] = (byte)CityAnimalStatus.空闲中 } },
             });
-            var reports = Push(SubEventCode.攻城战_城池战报, new Dictionary<byte, object> { [1] = new[] { new Dictionary<byte, object> { [1] = battle, [2] = "蜀军攻下长安" } } });
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            var reports = client.Push(SubEventCode.攻城战_城池战报, new Dictionary<byte, object> { [1] = new[] { new Dictionary<byte, object> { [1] = battle, [2] = "蜀军攻下长安" } } });
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.攻城战_城池列表] = Cities(), [OperationEventCode.攻城战_城池详情] = detail, [OperationEventCode.攻城战_进攻列表] = attackers,
                 [OperationEventCode.攻城战_我的武将] = mine, [OperationEventCode.攻城战_战报列表] = reports,
@@ -175,29 +161,29 @@ namespace Hope.Tests
                 city.MyList[0].AttackCommand.Execute();
                 city.MyList[0].CancelCommand.Execute();
                 city.MyList[0].SpeedUpCommand.Execute();
-                ClientFixture.Until(() => LastSent(OperationEventCode.攻城战_使用加速道具) != null);
-                Assert.Equal(new object[] { (short)301, hero }, new[] { LastSent(OperationEventCode.攻城战_出战).Parameters[1], LastSent(OperationEventCode.攻城战_出战).Parameters[2] });
-                Assert.Equal(hero, LastSent(OperationEventCode.攻城战_撤回).Parameters[1]);
-                Assert.Equal(hero, LastSent(OperationEventCode.攻城战_使用加速道具).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.攻城战_使用加速道具) != null);
+                Assert.Equal(new object[] { (short)301, hero }, new[] { client.LastSent(OperationEventCode.攻城战_出战).Parameters[1], client.LastSent(OperationEventCode.攻城战_出战).Parameters[2] });
+                Assert.Equal(hero, client.LastSent(OperationEventCode.攻城战_撤回).Parameters[1]);
+                Assert.Equal(hero, client.LastSent(OperationEventCode.攻城战_使用加速道具).Parameters[1]);
 
                 city.ClickPageTab("战报");
                 ClientFixture.Until(() => city.LogList.Count == 1);
                 Assert.Equal("蜀军攻下长安", city.LogList[0].Content);
                 city.LogList[0].ClickCommand.Execute();
-                ClientFixture.Until(() => LastSent(OperationEventCode.攻城战_战报详情) != null);
-                Assert.Equal(battle, LastSent(OperationEventCode.攻城战_战报详情).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.攻城战_战报详情) != null);
+                Assert.Equal(battle, client.LastSent(OperationEventCode.攻城战_战报详情).Parameters[1]);
             });
         }
 
         [Fact]
         public void UnderAttackAlert_ShowsTheCityAndOpensItsDetail()
         {
-            EnterLevel();
+            client.EnterLevel();
             City();
             var alert = 视图_攻城战_被攻击提醒.Instance;
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
-                [OperationEventCode.攻城战_进攻列表] = Push(SubEventCode.OnAttackedAlram, new Dictionary<byte, object> { [1] = (short)301 }),
+                [OperationEventCode.攻城战_进攻列表] = client.Push(SubEventCode.OnAttackedAlram, new Dictionary<byte, object> { [1] = (short)301 }),
             }, () =>
             {
                 // The alert comes as a push; here it rides on the answer to a request the test makes the client send.
@@ -213,7 +199,7 @@ namespace Hope.Tests
         [Fact]
         public void AttackPoint_ShowsTheAnnouncementSetBeforeIt()
         {
-            EnterLevel();
+            client.EnterLevel();
             视图_攻城战_进攻据点.Announcement = new AnnouncementObject { title = "据点", content = "明日开战" };
             视图_攻城战_进攻据点.Instance.View.Show();
             ClientFixture.Until(() => 视图_攻城战_进攻据点.Instance.Title == "据点");
@@ -223,23 +209,23 @@ namespace Hope.Tests
         [Fact]
         public void ImperialCity_AttackWithChosenHeroes_Rally_MyTroopsAndReports_NoHeroChosenIsRefused()
         {
-            EnterLevel();
+            client.EnterLevel();
             if (!MetaTable<AnimalObject>.ItemList.Any(a => a.Id == 401))
                 MetaTable<AnimalObject>.ItemList.Add(new AnimalObject { Id = 401, AnimalName = "关羽", PrefabModel = MetaTable<ModelObject>.ItemList[0] });
             var hero = new ObjectId("650000000000000000000051");
-            var heroes = Push(SubEventCode.皇城争夺战_可用武将列表, new Dictionary<byte, object>
+            var heroes = client.Push(SubEventCode.皇城争夺战_可用武将列表, new Dictionary<byte, object>
             {
                 [1] = new[] { NetworkDataContract<KingBattleAnimalContract>.Serialize(new KingBattleAnimalContract { Id = hero, AnimalType = 401, Name = "关羽", Star = 3, Power = 900 }) },
             });
-            var troops = Push(SubEventCode.皇城争夺战_我的部队_全量刷新, new Dictionary<byte, object>
+            var troops = client.Push(SubEventCode.皇城争夺战_我的部队_全量刷新, new Dictionary<byte, object>
             {
                 [1] = new[] { NetworkDataContract<KingBattleMarchContract>.Serialize(new KingBattleMarchContract { Id = hero, OwnerName = "Hero", FactionName = "蜀", AnimalAmount = 1, Second = 30 }) },
             });
-            var reports = Push(SubEventCode.皇城争夺战_战报列表, new Dictionary<byte, object>
+            var reports = client.Push(SubEventCode.皇城争夺战_战报列表, new Dictionary<byte, object>
             {
                 [1] = new[] { NetworkDataContract<KingBattleLogContract>.Serialize(new KingBattleLogContract { BattleId = hero, BlueFactionName = "魏", RedFactionName = "蜀" }) },
             });
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.皇城武将_余留武将列表] = heroes, [OperationEventCode.皇城信息_我的部队] = troops, [OperationEventCode.皇城信息_战报列表] = reports,
             }, () =>
@@ -249,7 +235,7 @@ namespace Hope.Tests
                 city.点击发起进攻按钮();
                 ClientFixture.Until(() => city.AnimalList.Count == 1 && city.显示我的武将);
                 city.确认发起进攻();
-                Assert.Equal("请选择至少一个武将", LastBubble);
+                Assert.Equal("请选择至少一个武将", ClientFixture.LastBubble);
                 Assert.False(city.显示我的武将);
 
                 city.点击发起进攻按钮();
@@ -258,8 +244,8 @@ namespace Hope.Tests
                 city.确认发起进攻();
                 city.点击发起集结按钮();
                 city.点击取消集结按钮();
-                ClientFixture.Until(() => LastSent(OperationEventCode.帮派集结_撤销集结) != null && LastSent(OperationEventCode.帮派集结_发起集结) != null);
-                Assert.Equal(new[] { hero }, (ObjectId[])LastSent(OperationEventCode.皇城信息_发起进攻).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.帮派集结_撤销集结) != null && client.LastSent(OperationEventCode.帮派集结_发起集结) != null);
+                Assert.Equal(new[] { hero }, (ObjectId[])client.LastSent(OperationEventCode.皇城信息_发起进攻).Parameters[1]);
 
                 city.ClickPageTab("我的");
                 ClientFixture.Until(() => city.我的部队.Count == 1);
@@ -273,7 +259,7 @@ namespace Hope.Tests
         [Fact]
         public void PalaceChallengeInput_SendsThePlayerAndGold_ANegativeAmountStaysOpen()
         {
-            EnterLevel();
+            client.EnterLevel();
             var input = 视图_皇宫挑战输入框.Instance;
             视图_皇宫挑战输入框.Show();
             ClientFixture.Until(() => input.View.IsVisible && input.SubmitCommand != null);
@@ -283,8 +269,8 @@ namespace Hope.Tests
             Assert.True(input.View.IsVisible);
             input.GoldAmount = 500;
             input.SubmitCommand.Execute();
-            ClientFixture.Until(() => LastSent(OperationEventCode.GM_皇宫挑战) != null && !input.View.IsVisible);
-            var sent = LastSent(OperationEventCode.GM_皇宫挑战).Parameters;
+            ClientFixture.Until(() => client.LastSent(OperationEventCode.GM_皇宫挑战) != null && !input.View.IsVisible);
+            var sent = client.LastSent(OperationEventCode.GM_皇宫挑战).Parameters;
             Assert.Equal((12, 500), (sent[1], sent[2]));
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Components.IPL.Scripts;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
 using Hope.Common.Meta;
@@ -10,7 +9,6 @@ using Hope.Common.Model;
 using Hope.Common.Protocol;
 using Hope.Stubs.GameServer;
 using MongoDB.Bson;
-using UnityEngine;
 using Xunit;
 
 namespace Hope.Tests
@@ -21,21 +19,6 @@ namespace Hope.Tests
         readonly ClientFixture client;
 
         public SlgTests(ClientFixture client) => this.client = client;
-
-        void EnterLevel() => client.EnterLevel();
-
-        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test) =>
-            client.WithEvents(replies.ToDictionary(r => (short)r.Key, r => r.Value), test);
-
-        Reply Push(params (SubEventCode Code, Dictionary<byte, object> Parameters)[] events)
-        {
-            var reply = new Reply();
-            foreach (var e in events) reply.Events.Add(client.Replies.SubEvent((short)e.Code, e.Parameters));
-            return reply;
-        }
-
-        OperationRequest LastSent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
-            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
 
         static readonly ObjectId Me = new ObjectId("650000000000000000000001");
         static readonly LandVector Castle = new LandVector(12, 7);
@@ -50,7 +33,7 @@ namespace Hope.Tests
                 MetaTable<SLGBuildingObject>.ItemList.Add(new SLGBuildingObject { Id = 1, BuildingId = 1, Level = 1, Name = "兵营" });
             var building = NetworkDataContract<BuildingInfo>.Serialize(new BuildingInfo { BuildingId = 1, Level = 1 });
             var currency = NetworkDataContract<CurrencyEntity>.Serialize(new CurrencyEntity { Wood = 300 });
-            client.Replies.Events[(short)OperationEventCode.SLG_城内信息] = Push(
+            client.Replies.Events[(short)OperationEventCode.SLG_城内信息] = client.Push(
                 (SubEventCode.SLG_城内信息, new Dictionary<byte, object> { [1] = Castle, [2] = new[] { building } }),
                 (SubEventCode.更新货币, currency));
             GraphNodeLoader.LoadNode("攻城战", "SLG");
@@ -62,14 +45,14 @@ namespace Hope.Tests
         [Fact]
         public void SlgMap_TownShowsBuildings_OutsideShowsTheCastleRegion_ALandOpensItsDetailAndMenu()
         {
-            EnterLevel();
-            var outside = Push((SubEventCode.SLG_城外信息, new Dictionary<byte, object> { [1] = Castle.Region, [2] = new[] { Land(Castle, Me, SLGResourceType.城堡) } }));
+            client.EnterLevel();
+            var outside = client.Push((SubEventCode.SLG_城外信息, new Dictionary<byte, object> { [1] = Castle.Region, [2] = new[] { Land(Castle, Me, SLGResourceType.城堡) } }));
             var other = new LandVector(13, 7);
-            var detail = Push((SubEventCode.SLG_地块详情, new Dictionary<byte, object>
+            var detail = client.Push((SubEventCode.SLG_地块详情, new Dictionary<byte, object>
             {
                 [1] = Land(other, new ObjectId("650000000000000000000002"), SLGResourceType.木材, "乙"), [2] = new List<object> { (byte)SLGMenuType.攻击 }, [3] = 90,
             }));
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_城外信息] = outside, [OperationEventCode.SLG_城外点击土地] = detail,
             }, () =>
@@ -81,17 +64,17 @@ namespace Hope.Tests
                 var castle = slg.CityList.First(t => t.Lv == Castle);
                 ClientFixture.Until(() => castle.MasterName == "我的城堡");
                 Assert.True(castle.IsMaster);
-                Assert.Equal(Castle.Region, (LandRegion)LastSent(OperationEventCode.SLG_城外信息).Parameters[1]);
+                Assert.Equal(Castle.Region, (LandRegion)client.LastSent(OperationEventCode.SLG_城外信息).Parameters[1]);
                 Assert.Equal("空地", slg.CityList.First(t => t.Lv == other).MasterName);
 
                 slg.CityList.First(t => t.Lv == other).ClickCommand.Execute();
                 var land = 视图_SLG_地块详情.Instance;
                 ClientFixture.Until(() => land.View.IsVisible && land.MasterName == "乙");
-                Assert.Equal(other, (LandVector)LastSent(OperationEventCode.SLG_城外点击土地).Parameters[1]);
+                Assert.Equal(other, (LandVector)client.LastSent(OperationEventCode.SLG_城外点击土地).Parameters[1]);
                 Assert.Equal(SLGMenuType.攻击, land.MenuList.Single().MenuType);
                 land.MenuList[0].ClickCommand.Execute();
-                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_出征配置) != null && !land.View.IsVisible);
-                Assert.Equal((byte)SLGMenuType.攻击, LastSent(OperationEventCode.SLG_出征配置).Parameters[2]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.SLG_出征配置) != null && !land.View.IsVisible);
+                Assert.Equal((byte)SLGMenuType.攻击, client.LastSent(OperationEventCode.SLG_出征配置).Parameters[2]);
             });
         }
 
@@ -108,14 +91,14 @@ namespace Hope.Tests
         [Fact]
         public void MarchSetup_OpensFromALandMenu_SendsTheChosenCommandersAndSoldiers_NoneChosenIsRefused()
         {
-            EnterLevel();
+            client.EnterLevel();
             var target = new LandVector(13, 7);
-            var setup = Push((SubEventCode.SLG_确认出征设置, new Dictionary<byte, object>
+            var setup = client.Push((SubEventCode.SLG_确认出征设置, new Dictionary<byte, object>
             {
                 [1] = target, [2] = 75, [3] = (byte)FormationAction.攻击, [5] = 50, [7] = "魏", [8] = "魏",
                 [4] = new[] { Commander("650000000000000000000021", false), Commander("650000000000000000000022", true) },
             }));
-            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.SLG_出征配置] = setup }, () =>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.SLG_出征配置] = setup }, () =>
             {
                 NetworkFactory.SendOperationEvent(OperationEventCode.SLG_出征配置, target, (byte)SLGMenuType.攻击);
                 var march = 视图_SLG_出征设置.Instance;
@@ -131,8 +114,8 @@ namespace Hope.Tests
                 march.OnSoldierBarChanged(37.8f);
                 Assert.Equal("37/50", march.SoldierSelected);
                 march.出征();
-                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_确认出征设置) != null && !march.View.IsVisible);
-                var sent = LastSent(OperationEventCode.SLG_确认出征设置).Parameters;
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.SLG_确认出征设置) != null && !march.View.IsVisible);
+                var sent = client.LastSent(OperationEventCode.SLG_确认出征设置).Parameters;
                 Assert.Equal(target, (LandVector)sent[1]);
                 Assert.Equal(new[] { new ObjectId("650000000000000000000021") }, (ObjectId[])sent[3]);
                 Assert.Equal(37, sent[4]);
@@ -142,7 +125,7 @@ namespace Hope.Tests
         [Fact]
         public void MarchQueue_ARowOpensItsDetail_RecallAndSpeedUpWithGold()
         {
-            EnterLevel();
+            client.EnterLevel();
             var fid = new ObjectId("650000000000000000000031");
             var header = new FormationHeaderInfo { FormationId = fid, FormationAction = FormationAction.攻击, TotalSecond = 100, PastSecond = 40 };
             var queues = (SubEventCode.SLG_出征队列_全量刷新发送, new Dictionary<byte, object>
@@ -154,18 +137,18 @@ namespace Hope.Tests
                 FormationId = fid, FormationAction = FormationAction.攻击, TotalSecond = 100, PastSecond = 40, OwnerName = "Hero", TargetName = "乙",
                 TargetVector = new LandVector(13, 7), OwnerVector = Castle, TotalSoldierAmount = 1000,
             });
-            var detail = Push((SubEventCode.SLG_行军队列详情, new Dictionary<byte, object>
+            var detail = client.Push((SubEventCode.SLG_行军队列详情, new Dictionary<byte, object>
             {
                 [1] = full, [2] = new[] { new Dictionary<byte, object> { [1] = Animal().Id, [2] = "Hero", [3] = 900 } },
             }));
-            var speed = Push((SubEventCode.SLG_队列加速, new Dictionary<byte, object> { [1] = fid, [2] = 61 }));
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            var speed = client.Push((SubEventCode.SLG_队列加速, new Dictionary<byte, object> { [1] = fid, [2] = 61 }));
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_出征队列_位置] = detail, [OperationEventCode.SLG_队列加速] = speed,
             }, () =>
             {
                 var slg = OpenSlg();
-                client.Replies.Events[(short)OperationEventCode.SLG_城内信息] = Push(queues);
+                client.Replies.Events[(short)OperationEventCode.SLG_城内信息] = client.Push(queues);
                 slg.ClickPageTab("城内");
                 ClientFixture.Until(() => slg.FormationList.Count == 1);
 
@@ -174,8 +157,8 @@ namespace Hope.Tests
                 ClientFixture.Until(() => queue.View.IsVisible);
                 Assert.Equal(("Hero", "乙", 1000), (queue.OwnerName, queue.TargetName, queue.AnimalList.Single().SoldierAmount));
                 queue.召回();
-                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_行军队列指令) != null);
-                Assert.Equal((byte)FormationAction.Relocate, LastSent(OperationEventCode.SLG_行军队列指令).Parameters[2]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.SLG_行军队列指令) != null);
+                Assert.Equal((byte)FormationAction.Relocate, client.LastSent(OperationEventCode.SLG_行军队列指令).Parameters[2]);
 
                 queue.View.Show();
                 queue.加速();
@@ -183,21 +166,21 @@ namespace Hope.Tests
                 ClientFixture.Until(() => speedUp.View.IsVisible);
                 Assert.Equal(GameUtils.SecondFormat(60), speedUp.RemainTimeSpan);
                 speedUp.元宝加速();
-                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_行军队列_元宝加速) != null);
-                Assert.Equal(fid, LastSent(OperationEventCode.SLG_行军队列_元宝加速).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.SLG_行军队列_元宝加速) != null);
+                Assert.Equal(fid, client.LastSent(OperationEventCode.SLG_行军队列_元宝加速).Parameters[1]);
             });
         }
 
         [Fact]
         public void Search_ACoordinateJumpsTheMapToItsRegion_AResourceSearchSendsItsType_AnUnknownTabSearchesFood()
         {
-            EnterLevel();
+            client.EnterLevel();
             var found = new LandVector(23, 9);
-            var outside = Push((SubEventCode.SLG_城外信息, new Dictionary<byte, object>
+            var outside = client.Push((SubEventCode.SLG_城外信息, new Dictionary<byte, object>
             {
                 [1] = found.Region, [2] = new[] { Land(found, new ObjectId("650000000000000000000002"), SLGResourceType.木材, "乙") }, [3] = true,
             }));
-            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_城外_搜索坐标] = outside }, () =>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_城外_搜索坐标] = outside }, () =>
             {
                 var slg = OpenSlg();
                 var search = 视图_SLG_搜索坐标.Instance;
@@ -207,7 +190,7 @@ namespace Hope.Tests
                 search.TargetY = 9;
                 search.搜索坐标();
                 ClientFixture.Until(() => !search.View.IsVisible && slg.CityList.Any(t => t.Lv == found && t.MasterName == "乙"));
-                Assert.Equal(found, (LandVector)LastSent(OperationEventCode.SLG_城外_搜索坐标).Parameters[1]);
+                Assert.Equal(found, (LandVector)client.LastSent(OperationEventCode.SLG_城外_搜索坐标).Parameters[1]);
                 Assert.Equal(found.Region, slg.CurrentLandRegion);
                 Assert.True(视图_攻城战_SLG.EnableDrag);
 
@@ -215,8 +198,8 @@ namespace Hope.Tests
                 resource.View.Show();
                 resource.ClickPageTab("木材");
                 resource.搜索资源();
-                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_城外_搜索资源) != null);
-                Assert.Equal((byte)SLGResourceType.木材, LastSent(OperationEventCode.SLG_城外_搜索资源).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.SLG_城外_搜索资源) != null);
+                Assert.Equal((byte)SLGResourceType.木材, client.LastSent(OperationEventCode.SLG_城外_搜索资源).Parameters[1]);
                 resource.ClickPageTab("no such tab");
                 Assert.Equal(SLGResourceType.Food, resource.ResourceType);
             });
@@ -228,13 +211,13 @@ namespace Hope.Tests
         [Fact]
         public void Building_ARowOpensItsDetail_UpgradeShowsWhatItNeeds_ABusyBuildingCantUpgrade()
         {
-            EnterLevel();
+            client.EnterLevel();
             if (!MetaTable<SLGBuildingObject>.ItemList.Any(b => b.BuildingId == 1 && b.Level == 2))
                 MetaTable<SLGBuildingObject>.ItemList.Add(new SLGBuildingObject { Id = 2, BuildingId = 1, Level = 2, Name = "兵营", RequireWood = 200, RequireGrain = 500, RequireBuildingLevel = 1, Duration = 60 });
-            var needs = Push((SubEventCode.SLG_建筑物升级需求, Building(SLGWorkingStatus.空闲)));
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            var needs = client.Push((SubEventCode.SLG_建筑物升级需求, Building(SLGWorkingStatus.空闲)));
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
-                [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_建筑物_位置] = Push((SubEventCode.SLG_BuildingDetail, Building(SLGWorkingStatus.空闲))),
+                [OperationEventCode.SLG_城内信息] = null, [OperationEventCode.SLG_建筑物_位置] = client.Push((SubEventCode.SLG_BuildingDetail, Building(SLGWorkingStatus.空闲))),
                 [OperationEventCode.SLG_BuildingUpgrade] = needs,
             }, () =>
             {
@@ -249,10 +232,10 @@ namespace Hope.Tests
                 // The town's 300 wood meets the 200 asked; no grain was counted against the 500.
                 Assert.Equal(new[] { ("Lv.1/Lv.1", true), ("300/200", true), ("0/500", false) }, upgrade.ResourceList.Select(r => (r.Content, r.IsMeet)));
                 upgrade.正常升级();
-                ClientFixture.Until(() => LastSent(OperationEventCode.SLG_建筑物升级) != null && !upgrade.View.IsVisible);
-                Assert.Equal((byte)1, LastSent(OperationEventCode.SLG_建筑物升级).Parameters[1]);
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.SLG_建筑物升级) != null && !upgrade.View.IsVisible);
+                Assert.Equal((byte)1, client.LastSent(OperationEventCode.SLG_建筑物升级).Parameters[1]);
 
-                client.Replies.Events[(short)OperationEventCode.SLG_BuildingUpgrade] = Push((SubEventCode.SLG_建筑物升级需求, Building(SLGWorkingStatus.升级中)));
+                client.Replies.Events[(short)OperationEventCode.SLG_BuildingUpgrade] = client.Push((SubEventCode.SLG_建筑物升级需求, Building(SLGWorkingStatus.升级中)));
                 detail.View.Show();
                 detail.升级建筑物();
                 ClientFixture.Until(() => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content == "该建筑物不可升级");
@@ -262,25 +245,25 @@ namespace Hope.Tests
         [Fact]
         public void Reports_TheBattleListOpensAReportsDetail()
         {
-            EnterLevel();
+            client.EnterLevel();
             var id = new ObjectId("650000000000000000000041");
             var brief = NetworkDataContract<SLGFormationLogInfo>.Serialize(new SLGFormationLogInfo { Id = id, Title = "攻打(13,7)", Win = true, LandVector = new LandVector(13, 7), CreatedAt = DateTime.Now });
             var side = NetworkDataContract<SLGBattleLogItemInfo>.Serialize(new SLGBattleLogItemInfo { OwnerName = "Hero", SoldierEliminateAmount = 120 });
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
-                [OperationEventCode.SLG_FormationReport] = Push((SubEventCode.SLG_FormationReportList, new Dictionary<byte, object> { [1] = (byte)FormationAction.Battle, [2] = new[] { brief } })),
-                [OperationEventCode.SLG_FormationReportById] = Push((SubEventCode.SLG_FormationReportDetail, new Dictionary<byte, object> { [1] = brief, [2] = side, [3] = side, [6] = id })),
+                [OperationEventCode.SLG_FormationReport] = client.Push((SubEventCode.SLG_FormationReportList, new Dictionary<byte, object> { [1] = (byte)FormationAction.Battle, [2] = new[] { brief } })),
+                [OperationEventCode.SLG_FormationReportById] = client.Push((SubEventCode.SLG_FormationReportDetail, new Dictionary<byte, object> { [1] = brief, [2] = side, [3] = side, [6] = id })),
             }, () =>
             {
                 var list = 视图_SLG_战报列表.Instance;
                 list.View.Show();
                 ClientFixture.Until(() => list.战斗报告.Count == 1);
-                Assert.Equal((byte)FormationAction.Battle, LastSent(OperationEventCode.SLG_FormationReport).Parameters[1]);
+                Assert.Equal((byte)FormationAction.Battle, client.LastSent(OperationEventCode.SLG_FormationReport).Parameters[1]);
                 list.战斗报告[0].ClickCommand.Execute();
                 var detail = 视图_SLG_战报详情.Instance;
                 ClientFixture.Until(() => detail.View.IsVisible);
                 Assert.Equal(("攻打(13,7)", true, "Hero", 120), (detail.BriefVm.Title, detail.HasBattle, detail.AttackerVm.OwnerName, detail.AttackerVm.SoldierEliminateAmount));
-                Assert.Equal(id, LastSent(OperationEventCode.SLG_FormationReportById).Parameters[1]);
+                Assert.Equal(id, client.LastSent(OperationEventCode.SLG_FormationReportById).Parameters[1]);
             });
         }
     }

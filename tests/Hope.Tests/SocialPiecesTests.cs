@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Components.IPL.Scripts;
 using Hope.Common.Code;
 using Hope.Stubs.GameServer;
 using UnityEngine;
@@ -19,12 +18,6 @@ namespace Hope.Tests
         readonly ClientFixture client;
 
         public SocialPiecesTests(ClientFixture client) => this.client = client;
-
-        /// <summary>Logged in, past the anti-addiction check, in the level.</summary>
-        void EnterLevel()
-        {
-            client.EnterLevel();
-        }
 
         /// <summary>Runs act with the console captured and returns what it printed.</summary>
         static string Console(Action act)
@@ -42,7 +35,7 @@ namespace Hope.Tests
         [Fact]
         public void CaptureButton_ClickSavesTheScreenForTapTapAndPutsTheSceneBack()
         {
-            EnterLevel();
+            client.EnterLevel();
             File.Delete(Shot);
             var canvas = GameObject.Find("Canvas - MasterCanvas Expand").GetComponent<Canvas>();
             var input = GameObject.Find("Player Input Controller");
@@ -58,7 +51,7 @@ namespace Hope.Tests
         [Fact]
         public void CaptureScreen_SavesTheScreenAndHandsItToTheWeChatShare()
         {
-            EnterLevel();
+            client.EnterLevel();
             File.Delete(Shot);
             var output = Console(() =>
             {
@@ -73,7 +66,7 @@ namespace Hope.Tests
         [Fact]
         public void UrlBrowser_AndTheServersOpenBrowserSubEvent_OpenTheAddress()
         {
-            EnterLevel();
+            client.EnterLevel();
             var link = new GameObject("帮助中心").AddComponent<UrlBrowser>();
             link.Url = "https://help.example.org/faq";
             Assert.Contains("Application.OpenURL: https://help.example.org/faq", Console(() => link.GetComponent<Button>().onClick.Invoke()));
@@ -87,7 +80,7 @@ namespace Hope.Tests
             {
                 output = Console(() =>
                 {
-                    EnterLevel();
+                    client.EnterLevel();
                     EngineHost.RunUntil(() => false, 1f);
                 });
             }
@@ -98,7 +91,7 @@ namespace Hope.Tests
         [Fact]
         public void FooterTrigger_TheHerosFooterEnteringATeleporterAsksTheServerToTeleport()
         {
-            EnterLevel();
+            client.EnterLevel();
             ClientFixture.Until(() => HeroManager.Instance.ViewModel?.MyBinder != null && HeroManager.Instance.ViewModel.MyBinder.ModelBox.FooterTrigger.CanTriggerEnter2D);
             var footer = HeroManager.Instance.ViewModel.MyBinder.ModelBox.FooterTrigger;
             var door = new GameObject("传送门");

@@ -20,31 +20,7 @@ namespace Hope.Tests
 
         public SocialTests(ClientFixture client) => this.client = client;
 
-        /// <summary>Logged in, past the anti-addiction check, in the level.</summary>
-        void EnterLevel()
-        {
-            client.EnterLevel();
-        }
-
-        /// <summary>Runs the test with the game server answering the event operations as given, then restores them.</summary>
-        void WithEvents(Dictionary<OperationEventCode, Reply> replies, Action test)
-        {
-            var events = client.Replies.Events;
-            var saved = replies.Keys.ToDictionary(k => k, k => events.TryGetValue((short)k, out var r) ? r : null);
-            foreach (var p in replies) events[(short)p.Key] = p.Value;
-            try { test(); }
-            finally
-            {
-                foreach (var p in saved)
-                    if (p.Value == null) events.Remove((short)p.Key); else events[(short)p.Key] = p.Value;
-            }
-        }
-
         EventData Sub(SubEventCode code, Dictionary<byte, object> parameters) => client.Replies.SubEvent((short)code, parameters);
-
-        /// <summary>The last event operation of this code the client sent, or null.</summary>
-        OperationRequest Sent(OperationEventCode code) => client.Game.Received.LastOrDefault(r =>
-            r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
 
         /// <summary>Does act, runs frames until the client sends an event operation of this code, and returns it.</summary>
         OperationRequest Sends(OperationEventCode code, Action act)
@@ -52,8 +28,7 @@ namespace Hope.Tests
             int before = client.Game.Received.Count;
             act();
             OperationRequest sent = null;
-            ClientFixture.Until(() => (sent = client.Game.Received.Skip(before).LastOrDefault(r =>
-                r.OperationCode == (byte)OperationCode.Event && Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code)) != null);
+            ClientFixture.Until(() => (sent = client.SentEvents((short)code, before).LastOrDefault()) != null);
             return sent;
         }
 
@@ -65,9 +40,9 @@ namespace Hope.Tests
         public void Chat_SendInTheWorldChannel_TheBroadcastShowsInWorldCombinedAndBar()
         {
             var broadcast = new Reply { Events = { Sub(SubEventCode.On频道_广播世界消息, new Dictionary<byte, object> { [1] = Other, [2] = "路人", [3] = (byte)1, [4] = "大家好" }) } };
-            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.OperationSendChannelMessage] = broadcast }, () =>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.OperationSendChannelMessage] = broadcast }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var chat = 视图_聊天频道.Instance;
                 视图_聊天面板.Instance.OnClickChatPanel();
                 Assert.True(chat.View.IsVisible);
@@ -75,7 +50,7 @@ namespace Hope.Tests
                 chat._InputField.text = "大家好";
                 chat.SendMessage();
                 ClientFixture.Until(() => chat.世界消息列表.Count == 1 && 视图_聊天面板.Instance.ViewModelList.Count == 1);
-                var sent = Sent(OperationEventCode.OperationSendChannelMessage);
+                var sent = client.LastSent(OperationEventCode.OperationSendChannelMessage);
                 Assert.Equal((byte)ChatChannelTypeCode.世界频道, sent.Parameters[1]);
                 Assert.Equal("大家好", sent.Parameters[2]);
                 Assert.Equal("", chat._InputField.text);
@@ -99,7 +74,7 @@ namespace Hope.Tests
         [Fact]
         public void Friends_ListThenChatThenClearHistory()
         {
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.FriendList] = new Reply { Events = { Sub(SubEventCode.FriendListResponse, new Dictionary<byte, object> { [1] = new[] { Friend(Other, "老友") } }) } },
                 [OperationEventCode.FriendHistoryList] = new Reply { Events = { Sub(SubEventCode.FriendHistoryListResponse, new Dictionary<byte, object> { [1] = Other, [2] = new[] { Line("在吗", FriendChatHistoryType.接收方) } }) } },
@@ -107,7 +82,7 @@ namespace Hope.Tests
                 [OperationEventCode.FriendRemoveAllMessage] = new Reply { Events = { Sub(SubEventCode.FriendRemoveAllMessage, new Dictionary<byte, object> { [1] = Other }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var friends = 视图_好友.Instance;
                 friends.View.Show();
                 ClientFixture.Until(() => friends.TotalFriends == 1);
@@ -123,12 +98,12 @@ namespace Hope.Tests
 
                 friend.ClickCommand.Execute();
                 ClientFixture.Until(() => friend.IsHistoryLoaded);
-                Assert.Equal(Other, Sent(OperationEventCode.FriendHistoryList).Parameters[1]);
+                Assert.Equal(Other, client.LastSent(OperationEventCode.FriendHistoryList).Parameters[1]);
                 Assert.Equal("老友", friend.ChatList.Single().Name);
 
                 friends.发送消息();
                 ClientFixture.Until(() => friend.ChatList.Count == 2);
-                Assert.Equal("在", Sent(OperationEventCode.FriendSendMessage).Parameters[2]);
+                Assert.Equal("在", client.LastSent(OperationEventCode.FriendSendMessage).Parameters[2]);
                 Assert.Equal(HeroManager.HeroName, friend.ChatList[1].Name);
                 Assert.False(friend.HasUnread);
 
@@ -144,7 +119,7 @@ namespace Hope.Tests
         {
             var battle = ObjectId.Parse("650000000000000000000004");
             var content = new Reply();
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.MailList] = new Reply { Events = { Sub(SubEventCode.MailList, new Dictionary<byte, object> {
                     [1] = new[] { new Dictionary<byte, object> { [0] = MailId, [2] = "奖励", [5] = false, [6] = false, [7] = new DateTime(2026, 1, 1) } }, [2] = 1, [3] = 1 }) } },
@@ -153,7 +128,7 @@ namespace Hope.Tests
                 [OperationEventCode.MailDelete] = new Reply { Events = { Sub(SubEventCode.MailDelete, new Dictionary<byte, object> { [1] = MailId }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 // The shipped tables hold no props: one the mail's attachment names.
                 Hope.Common.Meta.MetaTable<Hope.Common.Meta.Model.PropObject>.Insert(new Hope.Common.Meta.Model.PropObject { Id = 900, Name = "附件" });
                 content.Events.Add(Sub(SubEventCode.MailContent, new Dictionary<byte, object> {
@@ -167,7 +142,7 @@ namespace Hope.Tests
 
                 item.ClickCommand.Execute();
                 ClientFixture.Until(() => mail.Content == "请查收");
-                Assert.Equal(MailId, Sent(OperationEventCode.MailContent).Parameters[1]);
+                Assert.Equal(MailId, client.LastSent(OperationEventCode.MailContent).Parameters[1]);
                 Assert.True(item.IsRead);
                 Assert.Equal(0, mail.UnreadAmount);
                 Assert.True(mail.HasProp);
@@ -192,19 +167,19 @@ namespace Hope.Tests
         public void FindFriends_SearchPickAndAsk_RecommendedAndAskByFid()
         {
             var Third = ObjectId.Parse("650000000000000000000005");
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.好友_搜索玩家] = new Reply { Events = { Sub(SubEventCode.好友_搜索玩家, new Dictionary<byte, object> { [1] = new[] { Found(Other, "路人") } }) } },
                 [OperationEventCode.FriendRecommend] = new Reply { Events = { Sub(SubEventCode.FriendRecomendResponse, new Dictionary<byte, object> { [1] = new[] { Found(Third, "推荐人") } }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var search = 视图_好友_搜索玩家.Instance;
                 search.View.Show();
                 search.searchString.text = "路";
                 search.搜索();
                 ClientFixture.Until(() => search.ViewModelList.Count == 1);
-                Assert.Equal("路", Sent(OperationEventCode.好友_搜索玩家).Parameters[1]);
+                Assert.Equal("路", client.LastSent(OperationEventCode.好友_搜索玩家).Parameters[1]);
                 Assert.Equal(20, search.ViewModelList[0].Level);
 
                 search.ViewModelList[0].ClickCommand.Execute();
@@ -230,7 +205,7 @@ namespace Hope.Tests
             var Third = ObjectId.Parse("650000000000000000000005");
             Dictionary<byte, object> Asker(ObjectId id, string name) =>
                 new Dictionary<byte, object> { [0] = id, [3] = (byte)1, [4] = name, [5] = 8 };
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.好友_申请列表] = new Reply { Events = { Sub(SubEventCode.好友_申请列表, new Dictionary<byte, object> { [1] = new[] { Asker(Other, "求友") } }) } },
                 [OperationEventCode.好友_处理好友申请] = new Reply { Events = {
@@ -238,7 +213,7 @@ namespace Hope.Tests
                     Sub(SubEventCode.好友_新申请通知, Asker(Third, "又一个")) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var requests = 视图_好友_申请列表.Instance;
                 requests.View.Show();
                 ClientFixture.Until(() => requests.TotalCount == 1);
@@ -246,7 +221,7 @@ namespace Hope.Tests
                 requests.ViewModelList[0].ClickCommand.Execute();
                 requests.同意();
                 ClientFixture.Until(() => requests.ViewModelList.Count == 1 && requests.ViewModelList[0].Name == "又一个");
-                var sent = Sent(OperationEventCode.好友_处理好友申请);
+                var sent = client.LastSent(OperationEventCode.好友_处理好友申请);
                 Assert.Equal(Other, sent.Parameters[1]);
                 Assert.Equal((byte)ProcessFriendRequestResult.Accepted, sent.Parameters[2]);
                 Assert.False(requests.HasSelectedItem);
@@ -275,7 +250,7 @@ namespace Hope.Tests
         {
             var team = new Reply();
             var teammateMenu = new Reply();
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.OperationSendChannelMessage] = new Reply { Events = { Sub(SubEventCode.On频道_广播世界消息, new Dictionary<byte, object> { [1] = Other, [2] = "路人", [3] = (byte)1, [4] = "组队吗" }) } },
                 [OperationEventCode.OperationGetActorInfo] = new Reply { Events = { Sub(SubEventCode.On玩家详情, Menu(Other, "路人", OperationMenuCode.申请入队)) } },
@@ -285,7 +260,7 @@ namespace Hope.Tests
                 [OperationEventCode.玩家信息] = teammateMenu,
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var chat = 视图_聊天频道.Instance;
                 chat.View.Show();
                 chat._InputField.text = "组队吗";
@@ -331,7 +306,7 @@ namespace Hope.Tests
         {
             var create = new Reply();
             var match = new Reply();
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.创建队伍] = create,
                 [OperationEventCode.开始匹配队伍] = match,
@@ -339,7 +314,7 @@ namespace Hope.Tests
                 [OperationEventCode.离开队伍] = new Reply { Events = { Sub(SubEventCode.离开队伍, new Dictionary<byte, object>()) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 create.Events.Add(Team(false));
                 match.Events.Add(Team(true));
                 var list = 视图_组队_队员列表.Instance;
@@ -368,14 +343,14 @@ namespace Hope.Tests
         public void TeamApplications_TheLeaderIsAlertedListsAcceptsAndClears()
         {
             var applicant = new Dictionary<byte, object> { [1] = Other, [2] = "申请人", [3] = 15, [4] = (byte)1 };
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.创建队伍] = new Reply { Events = { Sub(SubEventCode.提示是否接受入队, new Dictionary<byte, object>()) } },
                 [OperationEventCode.获取申请列表] = new Reply { Events = { Sub(SubEventCode.获取申请列表, new Dictionary<byte, object> { [1] = new[] { applicant } }) } },
                 [OperationEventCode.清空申请列表] = new Reply { Events = { Sub(SubEventCode.获取申请列表, new Dictionary<byte, object> { [1] = new Dictionary<byte, object>[0] }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var list = 视图_组队_队员列表.Instance;
                 list.View.Show();
                 list.创建队伍();
@@ -397,7 +372,7 @@ namespace Hope.Tests
         [Fact]
         public void VoiceMessage_HoldTheMicThenTheRecognisedTextIsSentToTheChosenChannel()
         {
-            EnterLevel();
+            client.EnterLevel();
             var voice = 视图_语音消息.Instance;
             视图_聊天面板.Instance.按下话筒();
             Assert.True(voice.View.IsVisible);
@@ -422,12 +397,12 @@ namespace Hope.Tests
         [Fact]
         public void WorldBell_SendTheTextAndTheBroadcastScrollsAndGoesToTheSystemChannel()
         {
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.千里传音] = new Reply { Events = { Sub(SubEventCode.千里传音, new Dictionary<byte, object> { [1] = "Hero", [2] = "今晚攻城" }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var send = global::Components.CommonUi.Scripts.视图_铃铛发送界面.Instance;
                 send.View.Show();
                 send.Content = "今晚攻城";
@@ -449,12 +424,12 @@ namespace Hope.Tests
                 [(byte)ParameterCode.Id] = FactionId, [2] = "天下会", [3] = (byte)3, [5] = (byte)24, [6] = (byte)30,
                 [12] = "雄霸", [(byte)ParameterCode.Default] = 1, [(byte)ParameterCode.Message] = "欢迎加入",
             };
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.帮派_列表] = new Reply { Events = { Sub(SubEventCode.帮派_列表, new Dictionary<byte, object> { [(byte)ParameterCode.Default] = new[] { faction } }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var list = 视图_帮派列表.Instance;
                 list.View.Show();
                 ClientFixture.Until(() => list.ViewModelList.Count == 1);
@@ -509,7 +484,7 @@ namespace Hope.Tests
             };
             var applicant = new Dictionary<byte, object> { [0] = Other, [(byte)FactionCandidateCode.PlayerName] = "聂风", [(byte)FactionCandidateCode.PlayerLevel] = (byte)20 };
             var details = new Reply();
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.帮派_成员信息列表] = new Reply { Events = {
                     Sub(SubEventCode.帮派_成员信息列表, new Dictionary<byte, object> { [(byte)ParameterCode.Default] = new[] { member } }),
@@ -519,7 +494,7 @@ namespace Hope.Tests
                 [OperationEventCode.BelongFaction_ApplyList] = new Reply { Events = { Sub(SubEventCode.BelongFaction_ApplyList, new Dictionary<byte, object> { [(byte)ParameterCode.List] = new[] { applicant } }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 details.Events.Add(FactionDetails());
                 var members = 视图_帮派成员列表.Instance;
                 members.View.Show();
@@ -550,9 +525,9 @@ namespace Hope.Tests
         public void FactionAffairs_DetailsAndLog_SettingsSaved_Donation_Leaving()
         {
             var details = new Reply();
-            WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.帮派_帮派详情] = details }, () =>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.帮派_帮派详情] = details }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 details.Events.Add(FactionDetails());
                 details.Events.Add(Sub(SubEventCode.帮派_事件记录, new Dictionary<byte, object> { [(byte)ParameterCode.Default] = new[] { "秦霜加入了帮派", "聂风捐献了资金" } }));
                 var affairs = 视图_帮派内政.Instance;
@@ -596,7 +571,7 @@ namespace Hope.Tests
         [Fact]
         public void QQGroupAndShop_TheServerOpensThemAndAPhoneWithoutTheAppIsToldSo()
         {
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.发送邮件] = new Reply { Events = {
                     Sub(SubEventCode.打开QQ群, new Dictionary<byte, object> { [1] = "group-key" }) } },
@@ -604,7 +579,7 @@ namespace Hope.Tests
                     Sub(SubEventCode.客户端打开浏览器淘宝, new Dictionary<byte, object> { [1] = "https://shop.example/item" }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var join = Button<JoinQQGroup>();
                 ClientFixture.Until(() => true);
                 Sends(OperationEventCode.发送邮件, () => Click(join));
@@ -630,7 +605,7 @@ namespace Hope.Tests
             client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = new Reply { Events = { Sub(SubEventCode.SubEvent3436, new Dictionary<byte, object>()), saved.Events[0] } };
             try
             {
-                EnterLevel();
+                client.EnterLevel();
                 ClientFixture.Until(() => 视图_分享界面.Instance.View.IsVisible);
             }
             finally { client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = saved; }
@@ -648,12 +623,12 @@ namespace Hope.Tests
         public void TapTapActivity_ListsThePostsAndALikeSendsThePostId()
         {
             var post = new Dictionary<byte, object> { [1] = 7, [2] = "晒截图", [3] = "post-7", [4] = 12 };
-            WithEvents(new Dictionary<OperationEventCode, Reply>
+            client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
                 [OperationEventCode.活动_Tap_List] = new Reply { Events = { Sub(SubEventCode.活动_Tap_List, new Dictionary<byte, object> { [1] = new[] { post } }) } },
             }, () =>
             {
-                EnterLevel();
+                client.EnterLevel();
                 var activity = 视图_TapTap活动.Instance;
                 activity.View.Show();
                 ClientFixture.Until(() => activity.ItemList.Count == 1);

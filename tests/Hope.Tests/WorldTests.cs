@@ -34,17 +34,14 @@ namespace Hope.Tests
                 && HeroManager.Instance.ViewModel?.MyBinder != null && HeroManager.ClientReady);
         }
 
-        int Sent(OperationEventCode code) => client.Game.Received.Count(r =>
-            r.OperationCode == (byte)OperationCode.Event && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)code);
-
         [Fact]
         public void LoadMap_PlacesTheHeroAndAnswersMapReady()
         {
-            int ready = Sent(OperationEventCode.MapReady), relog = Sent(OperationEventCode.System_ClientReLogin);
+            int ready = client.SentCount(OperationEventCode.MapReady), relog = client.SentCount(OperationEventCode.System_ClientReLogin);
             EnterLevel();
-            ClientFixture.Until(() => Sent(OperationEventCode.进度通知) > 0 && !LevelLoadingScreen.Instance.isLoading);
-            Assert.Equal(ready + 1, Sent(OperationEventCode.MapReady));
-            Assert.Equal(relog, Sent(OperationEventCode.System_ClientReLogin));
+            ClientFixture.Until(() => client.SentCount(OperationEventCode.进度通知) > 0 && !LevelLoadingScreen.Instance.isLoading);
+            Assert.Equal(ready + 1, client.SentCount(OperationEventCode.MapReady));
+            Assert.Equal(relog, client.SentCount(OperationEventCode.System_ClientReLogin));
             Assert.Equal("新手村", 视图_小地图HUD.Instance.MapName);
             var hero = HeroManager.Instance.ViewModel;
             Assert.Equal("Hero", hero.MmoName);
@@ -77,9 +74,9 @@ namespace Hope.Tests
         [Fact]
         public void Minimap_ShowsTheMapsNpcsAndTeleportersAndAsksForItsMonsters()
         {
-            int asked = Sent(OperationEventCode.申请地图上静态怪物);
+            int asked = client.SentCount(OperationEventCode.申请地图上静态怪物);
             EnterLevel();
-            Assert.True(Sent(OperationEventCode.申请地图上静态怪物) > asked);
+            Assert.True(client.SentCount(OperationEventCode.申请地图上静态怪物) > asked);
             var map = MetaTable<MapObject>.ItemList.First(p => p.Name == "新手村");
             // The shipped tables hold no NPC or teleporter of this map: the test adds one of each, and a hidden NPC.
             var npc = new NpcObject { Name = "村长", Map = map, Position = new Vector(10, 10), ShowInMiniMap = true };
@@ -191,7 +188,7 @@ namespace Hope.Tests
                 Assert.Equal(("村长", "欢迎"), (panel.NpcName, panel.Content));
                 Assert.Equal("领取礼包", panel.ItemList.Single().Title);
                 panel.ItemList[0].ClickCommand.Execute();
-                ClientFixture.Until(() => Sent(OperationEventCode.点击NPC菜单项) > 0);
+                ClientFixture.Until(() => client.SentCount(OperationEventCode.点击NPC菜单项) > 0);
                 var click = client.Game.Received.Last(r => r.OperationCode == (byte)OperationCode.Event
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.点击NPC菜单项);
                 Assert.Equal(new object[] { (byte)7, (byte)2 }, click.Parameters.Where(p => p.Key != (byte)ParameterCode.SubOperationCode).OrderBy(p => p.Key).Select(p => p.Value));
@@ -252,9 +249,9 @@ namespace Hope.Tests
                 // The latest pushed row is selected and listed first.
                 Assert.Equal(new[] { "清理山贼", "拜见村长" }, bar.ItemList.Select(i => i.Title));
 
-                int follows = Sent(OperationEventCode.自动完成任务);
+                int follows = client.SentCount(OperationEventCode.自动完成任务);
                 bar.ItemList[1].ClickCommand.Execute();
-                ClientFixture.Until(() => Sent(OperationEventCode.自动完成任务) > follows);
+                ClientFixture.Until(() => client.SentCount(OperationEventCode.自动完成任务) > follows);
                 Assert.Equal("拜见村长", bar.ItemList[0].Title);
 
                 bar.ItemList.Single(i => i.Id == 4).DropCommand.Execute();
