@@ -16,32 +16,20 @@ namespace Hope.Tests
     {
         public CharacterTests(ClientFixture client) : base(client) { }
 
-        /// <summary>Meta rows the character's gear needs (the shipped workbooks hold none): a level 30 and 31 weapon, a 神兵 and a gain.</summary>
-        static void GearMeta()
-        {
-            Meta(new EquipmentObject { Id = 9001, Name = "青锋剑", Level = 30, Part = EquipmentPartTypeCode.武器, Icon = "w30", Desc = "剑",
-                PlayerBaseGain = { new IntItem { Id = 201, V = 50 } } }, e => e.Id == 9001);
-            Meta(new EquipmentObject { Id = 9002, Name = "青锋剑", Level = 31, Part = EquipmentPartTypeCode.武器, Icon = "w31" }, e => e.Id == 9002);
-            Meta(new GainObject { Id = 201, Name = "攻击", DisplayName = "攻击", ShowType = "数值" }, g => g.Id == 201);
-            Meta(new PropObject { Id = 9101, Name = "轩辕剑", Icon = "sb", Desc = "神兵", FunctionTypeName = "神兵", Enable = true }, p => p.Id == 9101);
-            Meta(new SBObject { PropTypeId = 9101, Name = "轩辕剑", Level = 1, Part = EquipmentPartTypeCode.武器, Icon = "sb", Style = "剑" }, s => s.PropTypeId == 9101);
-        }
-
         /// <summary>The character detail: 甲, type 1, level 12, a quarter of its exp and health, one gain.</summary>
         static Dictionary<byte, object> Detail() =>
             P((2, 7), (3, "甲"), (4, (byte)1), (5, 12), (6, 250L), (7, 1000L), (23, ""),
                 (13, new CreatureAttribute { Ap = 40, Sp = 9, Hp = 30, HpMax = 120, Mp = 5, MpMax = 10, Df = 3, Mf = 2 }),
-                (11, new object[] { new IntItem { Id = 201, V = 15 } }));
+                (11, new object[] { new IntItem { Id = Attack, V = 15 } }));
 
 
-        /// <summary>The equipment list: the weapon at level 30 holding the 神兵 9101.</summary>
+        /// <summary>The equipment list: the weapon at level 30 holding the level 1 轩辕剑.</summary>
         static Dictionary<byte, object> GearList() =>
-            P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)30), (3, (short)9101), (4, (short)0)) }));
+            P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)30), (3, Sword), (4, (short)0)) }));
 
         /// <summary>Opens the character panel and waits for its gear; a click on a normal slot then picks that equipment.</summary>
         视图_角色 OpenPanel()
         {
-            GearMeta();
             EnterLevel();
             var panel = 视图_角色.Instance;
             panel.View.Show();
@@ -52,14 +40,13 @@ namespace Hope.Tests
         [Fact]
         public void UpgradeEquipment_ShowsTheNeedsAndSendsTheUpgradeOfTheChosenPart()
         {
-            Meta(new PropObject { Id = 9201, Name = "精铁", Icon = "iron", Enable = true }, p => p.Id == 9201);
-            var needs = P((1, 80), (2, 100), (3, new object[] { new PropRequirementItem { PropTypeId = 9201, RealAmount = 3, RequirementAmount = 2 } }));
+            var needs = P((1, 80), (2, 100), (3, new object[] { new PropRequirementItem { PropTypeId = 5001, RealAmount = 3, RequirementAmount = 2 } }));
             var upgraded = P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)31)) }));
             WithEvents(() =>
             {
                 var panel = OpenPanel();
                 panel.武器.ClickCommand.Execute();
-                Assert.Equal(9001, UiState.SelectedPlayerEquipment.Id);
+                Assert.Equal(10002, UiState.SelectedPlayerEquipment.Id);
 
                 var view = 视图_角色装备升级.Instance;
                 view.View.Show();
@@ -84,8 +71,8 @@ namespace Hope.Tests
 
         /// <summary>A refine-needs push: can refine, 12 and 5 pearls held, the gains kept and, if any, those not yet saved.</summary>
         static Dictionary<byte, object> RefineNeeds(int kept, int unsaved = 0) =>
-            unsaved == 0 ? P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = 201, V = kept } }))
-                : P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = 201, V = kept } }), (5, new object[] { new IntItem { Id = 201, V = unsaved } }));
+            unsaved == 0 ? P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = Attack, V = kept } }))
+                : P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = Attack, V = kept } }), (5, new object[] { new IntItem { Id = Attack, V = unsaved } }));
 
         [Fact]
         public void EquipmentDetail_ShowsBaseAndRefinedGains_RefiningOpensOnlyFromLevel30()
@@ -103,7 +90,6 @@ namespace Hope.Tests
                 detail.点击装备炼化按钮();
                 Assert.NotEqual("装备30级后开启炼化", ClientFixture.LastBubble);
 
-                Meta(new EquipmentObject { Id = 8999, Name = "铁剑", Level = 29, Part = EquipmentPartTypeCode.武器, Icon = "w29" }, e => e.Id == 8999);
                 client.Replies.Events[(short)OperationEventCode.角色_装备_列表].Events[0] = client.Replies.SubEvent((short)SubEventCode.角色_装备_列表, gear29);
                 panel.View.Hide();
                 panel.View.Show();
@@ -114,7 +100,7 @@ namespace Hope.Tests
             },
             (OperationEventCode.角色_详情, SubEventCode.角色_详情, Detail()),
             (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),
-            (OperationEventCode.角色_装备_详情, SubEventCode.角色_装备_详情, P((1, new object[] { new IntItem { Id = 201, V = 15 } }))));
+            (OperationEventCode.角色_装备_详情, SubEventCode.角色_装备_详情, P((1, new object[] { new IntItem { Id = Attack, V = 15 } }))));
         }
 
         [Fact]
@@ -236,13 +222,11 @@ namespace Hope.Tests
         [Fact]
         public void Talents_ShowAPlan_RerollAndSaveItsSkills_ActivateIt()
         {
-            const byte spell = 250;
-            Dictionary<byte, object> Talents(bool unsaved, byte active) => P((1, new object[] { new ByteItem { Id = spell, V = 1 } }),
-                (2, unsaved ? new object[] { new ByteItem { Id = spell, V = 2 } } : new object[0]), (3, 5), (4, 2), (5, (byte)2), (6, active));
+            Dictionary<byte, object> Talents(bool unsaved, byte active) => P((1, new object[] { new ByteItem { Id = Spell, V = 1 } }),
+                (2, unsaved ? new object[] { new ByteItem { Id = Spell, V = 2 } } : new object[0]), (3, 5), (4, 2), (5, (byte)2), (6, active));
             WithEvents(() =>
             {
                 EnterLevel();
-                Meta(new SpellObject { Id = spell, Name = "横扫", Icon = "s250", Level1 = "一级", Level2 = "二级" }, sp => sp.Id == spell);
                 视图_角色.Instance.激活天赋3();
                 var view = 视图_角色洗练技能.Instance;
                 view.View.Show();
@@ -302,7 +286,6 @@ namespace Hope.Tests
         [Fact]
         public void CharacterPanel_ShowsDetailAndGear_AndTakesOffA神兵()
         {
-            GearMeta();
             var detail = Detail();
             WithEvents(() =>
             {

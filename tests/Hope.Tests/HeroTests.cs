@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
 using Hope.Common.Code;
-using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using MongoDB.Bson;
@@ -30,22 +29,11 @@ namespace Hope.Tests
                 (OperationEventCode.武将_装备_列表, SubEventCode.武将_装备_列表, P((1, new Dictionary<byte, object>[0]))),
             }.Concat(more).ToArray();
 
-        /// <summary>Meta rows the heroes need (the shipped workbooks hold none): hero type 101, a level 30 weapon, a gain and a skill.</summary>
-        static void HeroMeta()
-        {
-            Meta(new AnimalObject { Id = 101, AnimalName = "关羽", Quality = AnimalQualityTypeCode.神将, Country = CountryTypeCode.蜀,
-                PrefabModel = MetaTable<ModelObject>.ItemList.First(), Star0 = new List<ByteItem>() }, a => a.Id == 101);
-            Meta(new EquipmentObject { Id = 9001, Name = "青锋剑", Level = 30, Part = EquipmentPartTypeCode.武器, Icon = "w30", Desc = "剑",
-                PlayerBaseGain = { new IntItem { Id = 201, V = 50 } } }, e => e.Id == 9001);
-            Meta(new GainObject { Id = 201, Name = "攻击", DisplayName = "攻击", ShowType = "数值" }, g => g.Id == 201);
-            Meta(new SpellObject { Id = Spell, Name = "横扫", Icon = "s250", Level1 = "一级", Level2 = "二级" }, sp => sp.Id == Spell);
-        }
-
         /// <summary>A refine-needs push: can refine, 12 and 5 pearls held, the gains kept and, if any, those not yet saved.</summary>
         static Dictionary<byte, object> RefineNeeds(int kept, int unsaved = 0)
         {
-            var needs = P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = 201, V = kept } }));
-            if (unsaved != 0) needs[5] = new object[] { new IntItem { Id = 201, V = unsaved } };
+            var needs = P((1, true), (2, 12), (3, 5), (6, 50), (4, new object[] { new IntItem { Id = Attack, V = kept } }));
+            if (unsaved != 0) needs[5] = new object[] { new IntItem { Id = Attack, V = unsaved } };
             return needs;
         }
 
@@ -89,7 +77,6 @@ namespace Hope.Tests
         视图_武将 OpenHeroes()
         {
             EnterLevel();
-            HeroMeta();
             var view = 视图_武将.Instance;
             view.View.Show();
             ClientFixture.Until(() => view.ViewModelList.Count == 2 && view.AnimalName == "关羽");
@@ -135,7 +122,6 @@ namespace Hope.Tests
             WithEvents(() =>
             {
                 EnterLevel();
-                HeroMeta();
                 var view = 视图_武将招募.Instance;
                 view.View.Show();
                 ClientFixture.Until(() => view.Price == 10);
@@ -241,25 +227,19 @@ namespace Hope.Tests
                 (OperationEventCode.武将_保存洗练技能, SubEventCode.武将_洗练技能_需求, Needs(false))));
         }
 
-        const byte Spell = 250;
-
         [Fact]
         public void RefineDivineWeapon_ListsTheWeaponsPicksTheMarkedOne_RefinesAndSaves()
         {
             var sword = new ObjectId("650000000000000000000031");
             Dictionary<byte, object> Needs(int kept, int unsaved = 0)
             {
-                var needs = P((1, true), (2, 12), (3, new object[] { new IntItem { Id = 201, V = kept } }));
-                if (unsaved != 0) needs[4] = new object[] { new IntItem { Id = 201, V = unsaved } };
+                var needs = P((1, true), (2, 12), (3, new object[] { new IntItem { Id = Attack, V = kept } }));
+                if (unsaved != 0) needs[4] = new object[] { new IntItem { Id = Attack, V = unsaved } };
                 return needs;
             }
             WithEvents(() =>
             {
                 EnterLevel();
-                HeroMeta();
-                Meta(new SBObject { PropTypeId = 9101, Name = "轩辕剑", Level = 1, Part = EquipmentPartTypeCode.武器, Icon = "sb1", Style = "剑" }, x => x.PropTypeId == 9101);
-                Meta(new SBObject { PropTypeId = 9102, Name = "轩辕剑", Level = 2, Part = EquipmentPartTypeCode.武器, Icon = "sb2", Style = "剑" }, x => x.PropTypeId == 9102);
-                Meta(new PropObject { Id = 9102, Name = "轩辕剑", Icon = "sb2", FunctionTypeName = "神兵", Enable = true }, x => x.Id == 9102);
                 var view = 视图_神兵炼化.Instance;
                 view.View.Show();
                 ClientFixture.Until(() => view.RefineGain.Count == 1);
@@ -278,7 +258,7 @@ namespace Hope.Tests
                 Assert.Equal("30", view.RefineGain.Single().GainValue);
             },
             (OperationEventCode.道具_获取可炼化神兵列表, SubEventCode.道具_获取可炼化神兵列表,
-                P((1, new[] { P((1, sword), (2, (short)9101)) }), (2, sword), (3, (byte)4))),
+                P((1, new[] { P((1, sword), (2, Sword)) }), (2, sword), (3, (byte)4))),
             (OperationEventCode.神兵_获取炼化需求, SubEventCode.神兵_获取炼化需求, Needs(15)),
             (OperationEventCode.神兵_开始炼化, SubEventCode.神兵_获取炼化需求, Needs(15, 30)),
             (OperationEventCode.神兵_保存炼化属性, SubEventCode.神兵_获取炼化需求, Needs(30)));
@@ -290,8 +270,6 @@ namespace Hope.Tests
             WithEvents(() =>
             {
                 // The view lists the hero types the meta holds when the level starts.
-                EnterLevel();
-                HeroMeta();
                 EnterLevel();
                 var view = 视图_武将_阵营加成.Instance;
                 var guanYu = view.蜀国列表.Single(h => h.Meta.Id == 101);
@@ -311,7 +289,6 @@ namespace Hope.Tests
             WithEvents(() =>
             {
                 var heroes = OpenHeroes();
-                Meta(new PropObject { Id = 9101, Name = "轩辕剑", Icon = "sb", Desc = "神兵", FunctionTypeName = "神兵", Enable = true }, p => p.Id == 9101);
                 heroes.切换神兵按钮.Execute();
                 heroes.武器.ClickCommand.Execute();
                 var bag = 视图_武将背包.Instance;
@@ -323,7 +300,7 @@ namespace Hope.Tests
                     (ask.Parameters[2], ask.Parameters[3], (ObjectId)ask.Parameters[4]));
                 Assert.Equal(sword, bag.ViewModelList[0].Id);
             },
-            HeroReplies((OperationEventCode.武将_背包_列表, SubEventCode.武将_背包_列表, P((1, new[] { P((0, sword), (2, (short)9101), (3, 1)) })))));
+            HeroReplies((OperationEventCode.武将_背包_列表, SubEventCode.武将_背包_列表, P((1, new[] { P((0, sword), (2, Sword), (3, 1)) })))));
         }
 
         [Fact]

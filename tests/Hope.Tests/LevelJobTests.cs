@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.Meta;
-using Hope.Common.Meta.Model;
 using Hope.Stubs.GameServer;
 
 namespace Hope.Tests
@@ -15,6 +13,10 @@ namespace Hope.Tests
         protected readonly ClientFixture client;
 
         protected LevelJobTests(ClientFixture client) => this.client = client;
+
+        /// <summary>Shipped meta ids: the gain 伤害 (shown as 攻击) of 35增益属性, the skill 横扫千军 of 27武将技能, the level 1 轩辕剑 of 45神兵 (its item id).</summary>
+        protected const byte Attack = 15, Spell = 1;
+        protected const short Sword = 15001;
 
         /// <summary>Logged in past the anti-addiction check, entered, and the level scene ready.</summary>
         protected void EnterLevel()
@@ -35,11 +37,6 @@ namespace Hope.Tests
                 foreach (var pair in saved)
                     if (pair.Value == null) events.Remove(pair.Key); else events[pair.Key] = pair.Value;
             }
-        }
-
-        protected static void Meta<T>(T row, Func<T, bool> same) where T : IExcelRow, new()
-        {
-            if (!MetaTable<T>.ItemList.Any(same)) MetaTable<T>.ItemList.Add(row);
         }
 
         /// <summary>A parameter table from key and value pairs.</summary>

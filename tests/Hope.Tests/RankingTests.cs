@@ -27,6 +27,8 @@ namespace Hope.Tests
                 [(short)OperationEventCode.PlayerLevelRank] = InLevel.Push(client, (short)SubEventCode.PlayerLevelRankEvent, board),
                 [(short)OperationEventCode.SLGSoldierEliminateRank] = InLevel.Push(client, (short)SubEventCode.SLGSoldierEliminateRankEvent,
                     new Dictionary<byte, object> { { 1, new[] { new Dictionary<byte, object> { { 1, (byte)1 }, { 2, "甲" }, { 3, "魏" }, { 4, 900 } } } } }),
+                [(short)OperationEventCode.VipLevelRank] = InLevel.Push(client, (short)SubEventCode.VipLevelRankEvent,
+                    new Dictionary<byte, object> { { 1, new[] { new Dictionary<byte, object> { { 1, (byte)1 }, { 2, "甲" }, { 3, "魏" }, { 4, (byte)2 } } } } }),
             };
             InLevel.With(client, replies, () =>
             {
@@ -57,6 +59,10 @@ namespace Hope.Tests
                     vm.点击排行榜按钮(kind.Key);
                     InLevel.Sent(client, (short)kind.Value);
                 }
+                // The hero board asks for the default hero, 张飞 (24) of the shipped 30武将; the office board names each rank from 50VIP.
+                Assert.Equal((short)24, InLevel.Sent(client, (short)OperationEventCode.RankHeroCountry).Parameters[1]);
+                ClientFixture.Until(() => vm.官职排行榜.Count == 1);
+                Assert.Equal("县令", vm.官职排行榜[0].RankValue);
             });
         }
 

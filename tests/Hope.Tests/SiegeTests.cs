@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
@@ -22,30 +21,16 @@ namespace Hope.Tests
 
         static readonly ObjectId Me = new ObjectId("650000000000000000000001");
 
-        static T Meta<T>(T row, Func<T, bool> same) where T : IExcelRow, new()
-        {
-            if (!MetaTable<T>.ItemList.Any(same)) MetaTable<T>.ItemList.Add(row);
-            return row;
-        }
-
         static Dictionary<byte, object> Post(byte positionId, ObjectId player, string name) =>
             NetworkDataContract<PlayerOfficialPositionItemEntity>.Serialize(new PlayerOfficialPositionItemEntity
             {
                 PositionId = positionId, PlayerId = player, PlayerName = name, ModelId = MetaTable<ModelObject>.ItemList[0].Id,
             });
 
-        static void Posts()
-        {
-            Meta(new OfficialPositionObject { Id = 201, Name = "皇帝", Type = OfficialPositionType.王城 }, p => p.Id == 201);
-            Meta(new OfficialPositionObject { Id = 202, Name = "丞相", Type = OfficialPositionType.正向职位 }, p => p.Id == 202);
-            Meta(new OfficialPositionObject { Id = 203, Name = "奸臣", Type = OfficialPositionType.逆向职位 }, p => p.Id == 203);
-        }
-
         [Fact]
         public void SiegeHome_ShowsKingAndOfficials_TheKingAssignsAPost()
         {
             client.EnterLevel();
-            Posts();
             var king = client.Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
             {
                 [1] = new[] { Post(201, Me, "Hero"), Post(202, ObjectId.Empty, null), Post(203, ObjectId.Empty, null) },
@@ -78,12 +63,12 @@ namespace Hope.Tests
             });
         }
 
-        static CityObject City() => Meta(new CityObject { Id = 301, Name = "长安", AwardContent = "金币" }, c => c.Id == 301);
-
+        /// <summary>长安, the 凉州 city of the shipped 47城池.</summary>
+        const short City = 301;
 
         Reply Cities() => client.Push(SubEventCode.攻城战_城池列表, new Dictionary<byte, object>
         {
-            [1] = new[] { new Dictionary<byte, object> { [1] = City().Id, [2] = (byte)CityStatus.战斗中, [4] = "银两", [9] = "蜀", [10] = Me, [11] = "Hero" } },
+            [1] = new[] { new Dictionary<byte, object> { [1] = City, [2] = (byte)CityStatus.战斗中, [4] = "银两", [9] = "蜀", [10] = Me, [11] = "Hero" } },
         });
 
         /// <summary>The siege home on the 凉州 tab, the server listing one city held by the player.</summary>
@@ -100,7 +85,6 @@ namespace Hope.Tests
         public void SiegeHome_ARegionTabListsItsCities_ClaimsRewardAndSalary_OnlyTheKingAssigns()
         {
             client.EnterLevel();
-            Posts();
             var otherKing = client.Push(SubEventCode.攻城战_王城信息, new Dictionary<byte, object>
             {
                 [1] = new[] { Post(201, new ObjectId("650000000000000000000002"), "乙"), Post(202, ObjectId.Empty, null) },
@@ -115,7 +99,7 @@ namespace Hope.Tests
                 city.GetAwardCommand.Execute();
                 home.领取工资();
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.攻城战_领取工资) != null);
-                Assert.Equal((short)301, client.LastSent(OperationEventCode.攻城战_领取奖励).Parameters[1]);
+                Assert.Equal(City, client.LastSent(OperationEventCode.攻城战_领取奖励).Parameters[1]);
 
                 // Another player is king: a post can't be assigned.
                 home.ClickPageTab("王城");
@@ -133,7 +117,7 @@ namespace Hope.Tests
             var model = MetaTable<ModelObject>.ItemList[0];
             var hero = new ObjectId("650000000000000000000009");
             var battle = new ObjectId("650000000000000000000010");
-            var detail = client.Push(SubEventCode.攻城战_城池详情, new Dictionary<byte, object> { [1] = (short)301, [2] = (byte)CityStatus.开战中, [3] = (short)60, [5] = "魏", [6] = (short)3, [7] = "蜀", [8] = (short)5 });
+            var detail = client.Push(SubEventCode.攻城战_城池详情, new Dictionary<byte, object> { [1] = City, [2] = (byte)CityStatus.开战中, [3] = (short)60, [5] = "魏", [6] = (short)3, [7] = "蜀", [8] = (short)5 });
             var attackers = client.Push(SubEventCode.攻城战_进攻列表, new Dictionary<byte, object>
             {
                 [1] = new[] { new Dictionary<byte, object> { [1] = hero, [2] = model.Id, [3] = (byte)CityAnimalStatus.进攻中, [4] = (short)30, [5] = "关羽", [6] = "蜀", [7] = "乙" } },
@@ -162,7 +146,7 @@ namespace Hope.Tests
                 city.MyList[0].CancelCommand.Execute();
                 city.MyList[0].SpeedUpCommand.Execute();
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.攻城战_使用加速道具) != null);
-                Assert.Equal(new object[] { (short)301, hero }, new[] { client.LastSent(OperationEventCode.攻城战_出战).Parameters[1], client.LastSent(OperationEventCode.攻城战_出战).Parameters[2] });
+                Assert.Equal(new object[] { City, hero }, new[] { client.LastSent(OperationEventCode.攻城战_出战).Parameters[1], client.LastSent(OperationEventCode.攻城战_出战).Parameters[2] });
                 Assert.Equal(hero, client.LastSent(OperationEventCode.攻城战_撤回).Parameters[1]);
                 Assert.Equal(hero, client.LastSent(OperationEventCode.攻城战_使用加速道具).Parameters[1]);
 
@@ -179,15 +163,14 @@ namespace Hope.Tests
         public void UnderAttackAlert_ShowsTheCityAndOpensItsDetail()
         {
             client.EnterLevel();
-            City();
             var alert = 视图_攻城战_被攻击提醒.Instance;
             client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
-                [OperationEventCode.攻城战_进攻列表] = client.Push(SubEventCode.OnAttackedAlram, new Dictionary<byte, object> { [1] = (short)301 }),
+                [OperationEventCode.攻城战_进攻列表] = client.Push(SubEventCode.OnAttackedAlram, new Dictionary<byte, object> { [1] = City }),
             }, () =>
             {
                 // The alert comes as a push; here it rides on the answer to a request the test makes the client send.
-                NetworkFactory.SendOperationEvent(OperationEventCode.攻城战_进攻列表, (short)301);
+                NetworkFactory.SendOperationEvent(OperationEventCode.攻城战_进攻列表, City);
                 ClientFixture.Until(() => alert.View.IsVisible);
                 Assert.Equal("长安", alert.CityName);
                 alert.ClickCommand.Execute();
@@ -210,12 +193,10 @@ namespace Hope.Tests
         public void ImperialCity_AttackWithChosenHeroes_Rally_MyTroopsAndReports_NoHeroChosenIsRefused()
         {
             client.EnterLevel();
-            if (!MetaTable<AnimalObject>.ItemList.Any(a => a.Id == 401))
-                MetaTable<AnimalObject>.ItemList.Add(new AnimalObject { Id = 401, AnimalName = "关羽", PrefabModel = MetaTable<ModelObject>.ItemList[0] });
             var hero = new ObjectId("650000000000000000000051");
             var heroes = client.Push(SubEventCode.皇城争夺战_可用武将列表, new Dictionary<byte, object>
             {
-                [1] = new[] { NetworkDataContract<KingBattleAnimalContract>.Serialize(new KingBattleAnimalContract { Id = hero, AnimalType = 401, Name = "关羽", Star = 3, Power = 900 }) },
+                [1] = new[] { NetworkDataContract<KingBattleAnimalContract>.Serialize(new KingBattleAnimalContract { Id = hero, AnimalType = 101, Name = "关羽", Star = 3, Power = 900 }) },
             });
             var troops = client.Push(SubEventCode.皇城争夺战_我的部队_全量刷新, new Dictionary<byte, object>
             {

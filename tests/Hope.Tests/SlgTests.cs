@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.Meta;
-using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using Hope.Common.Protocol;
 using Hope.Stubs.GameServer;
@@ -29,8 +27,6 @@ namespace Hope.Tests
         /// <summary>The SLG view opened by its graph node; the town holds a level-1 barracks and the player has 300 wood.</summary>
         视图_攻城战_SLG OpenSlg()
         {
-            if (!MetaTable<SLGBuildingObject>.ItemList.Any(b => b.BuildingId == 1 && b.Level == 1))
-                MetaTable<SLGBuildingObject>.ItemList.Add(new SLGBuildingObject { Id = 1, BuildingId = 1, Level = 1, Name = "兵营" });
             var building = NetworkDataContract<BuildingInfo>.Serialize(new BuildingInfo { BuildingId = 1, Level = 1 });
             var currency = NetworkDataContract<CurrencyEntity>.Serialize(new CurrencyEntity { Wood = 300 });
             client.Replies.Events[(short)OperationEventCode.SLG_城内信息] = client.Push(
@@ -78,15 +74,11 @@ namespace Hope.Tests
             });
         }
 
-        static AnimalObject Animal()
-        {
-            var animal = MetaTable<AnimalObject>.ItemList.FirstOrDefault(a => a.Id == 401);
-            if (animal == null) MetaTable<AnimalObject>.ItemList.Add(animal = new AnimalObject { Id = 401, AnimalName = "关羽", PrefabModel = MetaTable<ModelObject>.ItemList[0] });
-            return animal;
-        }
+        /// <summary>关羽, a hero type of the shipped 30武将.</summary>
+        const short GuanYu = 101;
 
         static Dictionary<byte, object> Commander(string id, bool busy) =>
-            new Dictionary<byte, object> { [1] = new ObjectId(id), [2] = Animal().Id, [3] = 900, [4] = "关羽", [5] = busy, [6] = 30 };
+            new Dictionary<byte, object> { [1] = new ObjectId(id), [2] = GuanYu, [3] = 900, [4] = "关羽", [5] = busy, [6] = 30 };
 
         [Fact]
         public void MarchSetup_OpensFromALandMenu_SendsTheChosenCommandersAndSoldiers_NoneChosenIsRefused()
@@ -139,7 +131,7 @@ namespace Hope.Tests
             });
             var detail = client.Push((SubEventCode.SLG_行军队列详情, new Dictionary<byte, object>
             {
-                [1] = full, [2] = new[] { new Dictionary<byte, object> { [1] = Animal().Id, [2] = "Hero", [3] = 900 } },
+                [1] = full, [2] = new[] { new Dictionary<byte, object> { [1] = GuanYu, [2] = "Hero", [3] = 900 } },
             }));
             var speed = client.Push((SubEventCode.SLG_队列加速, new Dictionary<byte, object> { [1] = fid, [2] = 61 }));
             client.WithEvents(new Dictionary<OperationEventCode, Reply>
@@ -212,8 +204,6 @@ namespace Hope.Tests
         public void Building_ARowOpensItsDetail_UpgradeShowsWhatItNeeds_ABusyBuildingCantUpgrade()
         {
             client.EnterLevel();
-            if (!MetaTable<SLGBuildingObject>.ItemList.Any(b => b.BuildingId == 1 && b.Level == 2))
-                MetaTable<SLGBuildingObject>.ItemList.Add(new SLGBuildingObject { Id = 2, BuildingId = 1, Level = 2, Name = "兵营", RequireWood = 200, RequireGrain = 500, RequireBuildingLevel = 1, Duration = 60 });
             var needs = client.Push((SubEventCode.SLG_建筑物升级需求, Building(SLGWorkingStatus.空闲)));
             client.WithEvents(new Dictionary<OperationEventCode, Reply>
             {
