@@ -283,7 +283,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void HeroBag_AnEmpty神兵SlotListsTheBagsWeaponsForThatPartAndHero()
+        public void HeroBag_AnEmpty神兵SlotListsTheWeaponsForThatPartAndHero_AddingExpListsTheExpPills()
         {
             var sword = new ObjectId("650000000000000000000041");
             WithEvents(() =>
@@ -299,6 +299,12 @@ namespace Hope.Tests
                 Assert.Equal(((byte)EquipmentTypeCode.神兵, (byte)EquipmentPartTypeCode.武器, GuanYu),
                     (ask.Parameters[2], ask.Parameters[3], (ObjectId)ask.Parameters[4]));
                 Assert.Equal(sword, bag.ViewModelList[0].Id);
+
+                // Adding exp lists the bag's 武将经验丹 (item 5004 of 29道具) for the hero.
+                bag.View.Hide();
+                heroes.添加经验值();
+                ClientFixture.Until(() => client.LastSent(OperationEventCode.武将_背包_列表).Parameters.ContainsKey(1));
+                Assert.Equal(((short)5004, GuanYu), ((short)client.LastSent(OperationEventCode.武将_背包_列表).Parameters[1], (ObjectId)client.LastSent(OperationEventCode.武将_背包_列表).Parameters[4]));
             },
             HeroReplies((OperationEventCode.武将_背包_列表, SubEventCode.武将_背包_列表, P((1, new[] { P((0, sword), (2, Sword), (3, 1)) })))));
         }
