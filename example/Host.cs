@@ -16,6 +16,7 @@ using Doozy.Engine.Nody.Models;
 using Doozy.Engine.UI;
 using Hope.Client;
 using Hope.Common.Meta;
+using Hope.Common.Code;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using Newtonsoft.Json;
@@ -60,6 +61,7 @@ namespace Hope.Example
             EngineHost.RegisterScene(Settings.CreateCharacterSceneName, 2, CreateCharacterScene);
             EngineHost.RegisterScene(Settings.LevelSceneName, 3, LevelScene);
             EngineHost.RegisterScene(TTGameSceneName, 4, TTGameScene);
+            EngineHost.RegisterScene(TestSceneName, 5, TestScene);
             // The level's views are prefabs that Level3_IPL instantiates by label: every view of the client
             // that no earlier scene holds.
             var earlier = new[] { typeof(LoadingViewModel), typeof(视图_更新进度), typeof(视图_主页默认界面), typeof(视图_服务器列表),
@@ -72,6 +74,7 @@ namespace Hope.Example
                     // The tower's prefab holds the award texts of the top three; blank here.
                     go.GetComponent<视图_通天塔>()?.前三名奖励内容.AddRange(new[] { "", "", "" });
                     MiniMap(go.GetComponent<视图_小地图>());
+                    Parts(go);
                 }, Settings.Level3_UI_Label);
             // The battle panel's model is one of the level's UI prefabs too.
             EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
@@ -132,6 +135,50 @@ namespace Hope.Example
             new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         }
 
+        public const string TestSceneName = "TestScene";
+
+        /// <summary>
+        /// The developers' test scene: the battle-effect debugger with every effect the battle plays, the icon loader,
+        /// two battle models and a character model with their animation tools, the fight test's boxes, the binding
+        /// test, and the GameManager3/NetworkFactory3 harness on the game server that TestScene.json names.
+        /// </summary>
+        static void TestScene()
+        {
+            var values = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(AssetFile("TestScene.json")));
+            Object<GameManager3>();
+            JsonConvert.PopulateObject(values[nameof(NetworkFactory3)].ToString(), Object<NetworkFactory3>());
+            var effects = Enum.GetNames(typeof(EffectTypeCode));
+            foreach (var effect in effects) EngineHost.RegisterPrefab("技能特效/" + effect + ".prefab", go => go.AddComponent<BattleSpell>());
+            var debugger = Object<SpellDebuggerViewModel>();
+            debugger.SpellList.AddRange(effects);
+            debugger.Character = Child(debugger, "Character").gameObject.AddComponent<CharacterModelBox>();
+            debugger.Effects = effects.Select(e => Child(debugger, e).gameObject).ToArray();
+            Object<IconLoaderTest>();
+            var models = Object<ModelTest>();
+            models.CampA = Model<BattleAnimancerUnit>(models, "CampA");
+            models.CampB = Model<BattleAnimancerUnit>(models, "CampB");
+            var animation = Object<DebugAnimation>();
+            animation.Model = Model<CharacterModel>(animation, "Model");
+            new GameObject("left box");
+            new GameObject("right box");
+            Object<fighttest>();
+            Object<TestBind>();
+        }
+
+        /// <summary>A model with its Animancer, each animation transition holding a blank clip; their lengths, 1 s, 2 s, … in field order, tell them apart.</summary>
+        static T Model<T>(Component parent, string name) where T : MonoBehaviour
+        {
+            var go = Child(parent, name).gameObject;
+            go.SetActive(false);
+            go.AddComponent<Animancer.AnimancerComponent>();
+            var model = go.AddComponent<T>();
+            float length = 1;
+            foreach (var field in typeof(T).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(Animancer.ClipState.Transition)))
+                field.SetValue(model, new Animancer.ClipState.Transition { Clip = Child(model, field.Name).gameObject, Length = length++ });
+            go.SetActive(true);
+            return model;
+        }
+
         /// <summary>Scene 0: the persistent managers and the patch view its graph opens first.</summary>
         static void Level0()
         {
@@ -154,6 +201,7 @@ namespace Hope.Example
         {
             Object<Level1_IPL>();
             Object<LoginController>();
+            Object<WechatListener>();
             Messages();
             var home = View<视图_主页默认界面>("Level1");
             var servers = View<视图_服务器列表>("Level1");
@@ -173,6 +221,7 @@ namespace Hope.Example
         {
             Messages();
             Models();
+            Object<Level2_IPL>();
             Object<CreateCharacterViewModel>();
         }
 
@@ -199,6 +248,7 @@ namespace Hope.Example
             Object<PangleManager>();
             Object<PayController>();
             Object<WechatListener>();
+            Object<AdminGestureListener>();
             // The input controller under its scene name, the main camera and the master canvas the share button hides the controller and switches for a shot.
             Object<PlayerInputController>().gameObject.name = "Player Input Controller";
             new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
@@ -278,6 +328,63 @@ namespace Hope.Example
             player.PointEditor.DataContextName = nameof(FreePointAllocationEditor);
             foreach (var page in new[] { Child(player.Panel, "属性").gameObject, player.PointEditor.gameObject })
                 player.Panel.Pages.Add(new PanelTab.Page { PageName = page.name, Btn = Child(player.Panel, page.name + "按钮").gameObject.AddComponent<UnityEngine.UI.Button>(), ItemList = new System.Collections.Generic.List<GameObject> { page } });
+        }
+
+        /// <summary>
+        /// The buttons and scripts a level prefab holds beside its view, with their inspector values: the currency bar's
+        /// "+" for each currency whose balance the token shop shows, the market's sales log, a red dot on the button of
+        /// each alert, help and info, the activities' detail and menu buttons, the share and TapTap buttons and links,
+        /// and the hero panel's growth-point editor.
+        /// </summary>
+        static void Parts(GameObject go)
+        {
+            if (go.GetComponent<视图_货币>() != null)
+                foreach (var currency in new[] { CurrencyTypeCode.金币, CurrencyTypeCode.现金点券, CurrencyTypeCode.威望, CurrencyTypeCode.战圣币, CurrencyTypeCode.红宝石 })
+                    Button<ClickCurrencyButton>(go, currency + "+", b => { b.Currency = currency; b.IsPlus = true; });
+            if (go.GetComponent<视图_商品列表>() != null) Button<SubOperationSender>(go, "交易记录", s => s.Code = nameof(OperationEventCode.交易_查询));
+            foreach (RedAlertType alert in Enum.GetValues(typeof(RedAlertType)))
+                if (go.GetComponent(alert == RedAlertType.免费十连招募 ? typeof(视图_武将招募) : typeof(视图_Dock)) != null)
+                    Button<红点控制器>(go, alert.ToString(), c =>
+                    {
+                        c.Target = Child(c, "红点").gameObject;
+                        c.AlertType = alert;
+                        c.AlertTypeList = new System.Collections.Generic.List<RedAlertType> { alert };
+                    });
+            if (go.GetComponent<视图_Dock>() != null) Button<帮助中心>(go, "帮助中心", h => h.Id = 1);
+            if (go.GetComponent<视图_游戏基本信息>() != null) Button<ReadSystemConfigButton>(go, "系统配置", r => r.Id = 1);
+            // Each activity view's own buttons name the activity its code looks up; the list's 师徒系统 has a fixed id.
+            foreach (var (view, name) in new[] { (typeof(视图_通天塔), "通天塔"), (typeof(视图_个人联赛), "个人联赛") })
+                if (go.GetComponent(view) != null)
+                {
+                    Button<ActivityInvoker>(go, "活动详情", a => a.ActivityName = name);
+                    Button<ActivityOperationSender>(go, "基础数据", a => { a.ActivityName = name; a.Code = (byte)HopeActivityMenuAction.基础数据; });
+                }
+            if (go.GetComponent<视图_活动>() != null)
+                Button<ActivityOperationSender>(go, "师徒系统", a => { a.ActivityId = VirtualActivityType.师徒系统; a.Code = (byte)HopeActivityMenuAction.基础数据; });
+            if (go.GetComponent<视图_系统设置>() != null)
+            {
+                Child(go.transform, "截屏").gameObject.AddComponent<CaptureScreen>();
+                Button<JoinQQGroup>(go, "加入QQ群", null);
+                Button<TapReviewButton>(go, "TapTap评价", null);
+                Button<UrlBrowser>(go, "官方网站", u => u.Url = "http://www.dalravan.example/");
+            }
+            if (go.GetComponent<视图_TapTap活动>() != null)
+            {
+                Button<CaptureButton>(go, "一键发布", c => c.Content = "");
+                Button<TapSceneLoader>(go, "绑定TapTap", null);
+            }
+            if (go.GetComponent<视图_武将>() != null) Child(go.transform, "加点").gameObject.AddComponent<AnimalGainEditor>();
+        }
+
+        /// <summary>A button under parent holding T, its inspector values set before it wakes.</summary>
+        static void Button<T>(GameObject parent, string name, Action<T> set) where T : Component
+        {
+            var go = Child(parent.transform, name).gameObject;
+            go.SetActive(false);
+            go.AddComponent<UnityEngine.UI.Button>();
+            var component = go.AddComponent<T>();
+            set?.Invoke(component);
+            go.SetActive(true);
         }
 
         /// <summary>Stand-ins for views a prefab will hold, so a graph node can name them before they exist.</summary>

@@ -1,5 +1,5 @@
 // The start: the two stand-in servers on this machine, then the client's scene 0 (or, asked for, the ad-points
-// game's scene with its ad server), then the frame loop at the target frame rate until the process is stopped.
+// game's scene with its ad server, or the developers' test scene), then the frame loop at the target frame rate until the process is stopped.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +19,10 @@ namespace Hope.Example
 
         public const int AdServerPort = 5090;
 
-        /// <summary>No argument: the client. "TTGame" and its ad slots (slotId=points): the ad-points game instead, with its ad server.</summary>
+        /// <summary>
+        /// No argument: the client. "TTGame" and its ad slots (slotId=points): the ad-points game instead, with its ad server.
+        /// "TestScene": the developers' test scene instead, with the same stand-in servers as the client.
+        /// </summary>
         public static void Main(string[] args)
         {
             var stops = new List<Action>();
@@ -52,7 +55,7 @@ namespace Hope.Example
             // What Unity's editor would show: each scene loaded and each view shown.
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine($"[host] scene {scene.name} loaded");
             var shown = new HashSet<UIView>();
-            if (adGame) SceneManager.LoadScene(Host.TTGameSceneName);
+            if (adGame || args.FirstOrDefault() == Host.TestSceneName) SceneManager.LoadScene(args[0]);
             else EngineHost.LoadFirstScene();
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };

@@ -390,21 +390,14 @@ namespace Hope.Tests
             });
         }
 
-        /// <summary>A button of a prefab holding the component T, set up by set before it wakes.</summary>
-        static Button Button<T>(Action<T> set) where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            var button = go.AddComponent<Button>();
-            set(go.AddComponent<T>());
-            go.SetActive(true);
-            return button;
-        }
+        /// <summary>The button holding T under the view's prefab, which matches.</summary>
+        static Button Button<T>(Component view, Func<T, bool> which = null) where T : Component =>
+            view.GetComponentsInChildren<T>().Single(which ?? (_ => true)).GetComponent<Button>();
 
         [Fact]
         public void RedDotsHelpAndInfo_ADotHidesOnceClickedTodayTheDockLightsWhatTheServerFlagsAndHelpOpensOnItsTopic()
         {
-            foreach (var (id, category, title) in new[] { (9701, "新手", "移动"), (9702, "战斗", "布阵"), (9103, "战斗", "技能") })
+            foreach (var (id, category, title) in new[] { (9701, "新手", "移动"), (9702, "战斗", "布阵"), (1, "战斗", "技能") })
                 if (MetaTable<HelpItemObject>.ItemList.All(h => h.Id != id))
                     MetaTable<HelpItemObject>.Insert(new HelpItemObject { Id = id, Category = category, Title = title, Content = title + "说明" });
             var clicked = new Reply { Events =
@@ -415,13 +408,9 @@ namespace Hope.Tests
             InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.玩家点击了红点] = clicked }, () =>
             {
                 InLevel.Enter(client);
-                var dot = new GameObject("红点");
-                var redDot = Button<红点控制器>(c =>
-                {
-                    c.Target = dot;
-                    c.AlertType = RedAlertType.打开超级月卡;
-                    c.AlertTypeList = new List<RedAlertType> { RedAlertType.打开超级月卡 };
-                });
+                // The dock's button that opens the super month card, and its red dot.
+                var redDot = Button<红点控制器>(视图_Dock.Instance, c => c.AlertType == RedAlertType.打开超级月卡);
+                var dot = redDot.GetComponent<红点控制器>().Target;
                 Assert.True(dot.activeSelf);
                 redDot.onClick.Invoke();
                 Assert.False(dot.activeSelf);
@@ -432,24 +421,25 @@ namespace Hope.Tests
                 redDot.onClick.Invoke();
                 Assert.Equal(sent, InLevel.Count(client, (short)OperationEventCode.玩家点击了红点));
 
-                Button<帮助中心>(h => h.Id = 9103).onClick.Invoke();
+                Button<帮助中心>(视图_Dock.Instance).onClick.Invoke();
                 var help = 视图_帮助中心.Instance;
                 Assert.True(help.View.IsVisible);
                 Assert.Equal("技能说明", help.Content);
                 Assert.Equal(new[] { "布阵", "技能" }, help.TitleList.Select(t => t.Title));
                 Assert.True(help.CategoryList.Single(c => c.Category == "战斗").Selected);
 
-                Button<ReadSystemConfigButton>(r => r.Id = 7).onClick.Invoke();
-                Assert.Equal(7, InLevel.Sent(client, (short)OperationEventCode.ViewSystemConfig).Parameters[1]);
+                Button<ReadSystemConfigButton>(视图_游戏基本信息.Instance).onClick.Invoke();
+                Assert.Equal(1, InLevel.Sent(client, (short)OperationEventCode.ViewSystemConfig).Parameters[1]);
             });
         }
 
         [Fact]
         public void ActivityButtons_DetailShowsTheTableRowAndMenuButtonsSendTheActivityIdByNameOrFixedId()
         {
-            if (MetaTable<ActivityObject>.ItemList.All(a => a.Id != 3))
-                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 3, Name = "讨伐", Desc = "讨伐山贼", Icon = "讨伐.png", RewardString = "铜钱x100" });
-            var list = new Dictionary<byte, object> { { 1, new[] { Activity(3, "讨伐") } }, { 2, (byte)0 } };
+            if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "个人联赛"))
+                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 12, Name = "个人联赛", Desc = "一对一匹配", Icon = "个人联赛.png", RewardString = "铜钱x100" });
+            var league = MetaTable<ActivityObject>.ItemList.First(a => a.Name == "个人联赛");
+            var list = new Dictionary<byte, object> { { 1, new[] { Activity(league.Id, "个人联赛") } }, { 2, (byte)0 } };
             InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
             {
                 InLevel.Enter(client);
@@ -459,14 +449,15 @@ namespace Hope.Tests
                 视图_活动.Instance.ItemList[0].ShowDetailCommand.Execute();
                 var detail = 视图_活动详情.Instance;
                 Assert.True(detail.View.IsVisible);
-                Assert.Equal(("讨伐", "讨伐山贼", "铜钱x100"), (detail.ItemName, detail.ItemDesc, detail.PropList));
+                Assert.Equal((league.Name, league.Desc, league.RewardString), (detail.ItemName, detail.ItemDesc, detail.PropList));
 
-                Button<ActivityInvoker>(a => a.ActivityName = "讨伐").onClick.Invoke();
-                Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.ShowActivityDetail).Parameters[1]);
-                Button<ActivityOperationSender>(a => { a.ActivityName = "讨伐"; a.Code = 2; }).onClick.Invoke();
+                // The league view's buttons name their activity; the list's 师徒系统 button has its fixed id.
+                Button<ActivityInvoker>(视图_个人联赛.Instance).onClick.Invoke();
+                Assert.Equal(league.Id, InLevel.Sent(client, (short)OperationEventCode.ShowActivityDetail).Parameters[1]);
+                Button<ActivityOperationSender>(视图_个人联赛.Instance).onClick.Invoke();
                 var byName = InLevel.Sent(client, (short)OperationEventCode.InvokeActivityMenu);
-                Assert.Equal(((byte)3, (byte)2), (byName.Parameters[1], byName.Parameters[2]));
-                Button<ActivityOperationSender>(a => { a.ActivityId = VirtualActivityType.师徒系统; a.ActivityName = "讨伐"; a.Code = 1; }).onClick.Invoke();
+                Assert.Equal((league.Id, (byte)HopeActivityMenuAction.基础数据), (byName.Parameters[1], byName.Parameters[2]));
+                Button<ActivityOperationSender>(视图_活动.Instance).onClick.Invoke();
                 ClientFixture.Until(() => (byte)InLevel.Sent(client, (short)OperationEventCode.InvokeActivityMenu).Parameters[1] == (byte)VirtualActivityType.师徒系统);
             });
         }

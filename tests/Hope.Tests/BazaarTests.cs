@@ -43,7 +43,7 @@ namespace Hope.Tests
 
             // A payment reported paid (here by the test's own call) asks for the status and reloads the category.
             int lists = client.Game.Received.Count(r => r.Parameters.TryGetValue(255, out var c) && (short)c == (short)OperationEventCode.集市_商品列表);
-            new GameObject("WechatListener").AddComponent<WechatListener>().OnWxPayResponse("0");
+            GameObject.Find("WechatListener").GetComponent<WechatListener>().OnWxPayResponse("0");
             ClientFixture.Until(() => Sent(OperationEventCode.GetPurchaseStatus) != null);
             ClientFixture.Until(() => client.Game.Received.Count(r => r.Parameters.TryGetValue(255, out var c) && (short)c == (short)OperationEventCode.集市_商品列表) > lists);
         }

@@ -38,12 +38,17 @@ namespace Hope.Tests
             Directory.CreateDirectory(assets);
             foreach (var file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Assets")))
                 File.Copy(file, Path.Combine(assets, Path.GetFileName(file)));
-            var settings = JObject.Parse(File.ReadAllText(Path.Combine(assets, "GameSettings.json")));
-            settings["ApiServer"] = "http://127.0.0.1:" + apiPort;
-            File.WriteAllText(Path.Combine(assets, "GameSettings.json"), settings.ToString());
-            var game = JObject.Parse(File.ReadAllText(Path.Combine(assets, "TTGame.json")));
-            game["TTTapManager"]["AdServer"] = "http://127.0.0.1:" + Ads.Start(0);
-            File.WriteAllText(Path.Combine(assets, "TTGame.json"), game.ToString());
+            Point("GameSettings.json", s => s["ApiServer"] = "http://127.0.0.1:" + apiPort);
+            Point("TTGame.json", s => s["TTTapManager"]["AdServer"] = "http://127.0.0.1:" + Ads.Start(0));
+            Point("TestScene.json", s => s["NetworkFactory3"]["ServerUrl"] = "127.0.0.1:" + Api.GameServerPort);
+        }
+
+        /// <summary>Points an asset's setting at a stand-in of this fixture.</summary>
+        void Point(string asset, Action<JObject> set)
+        {
+            var values = JObject.Parse(File.ReadAllText(Path.Combine(assets, asset)));
+            set(values);
+            File.WriteAllText(Path.Combine(assets, asset), values.ToString());
         }
 
         /// <summary>A fresh client with its own PlayerPrefs, at scene 0 or the given one; prefs is run before the first frame.</summary>

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>M3: the developer tools that ship in the client, each on its host object as a dev scene holds it.</summary>
+    /// <summary>M3: the developer tools that ship in the client, found in the host's test scene.</summary>
     [Collection("client")]
     public class DevToolTests
     {
@@ -21,24 +21,20 @@ namespace Hope.Tests
 
         public DevToolTests(ClientFixture client) => this.client = client;
 
-        /// <summary>A fresh engine with no scene loaded: the dev scene's objects are made by the test.</summary>
-        static void DevScene() => Host.Setup(Path.Combine(Path.GetTempPath(), "hope-dev-prefs-" + Guid.NewGuid().ToString("N")));
+        /// <summary>A fresh client started in the test scene, as `dotnet run --project example -- TestScene` starts it, its objects started.</summary>
+        void DevScene()
+        {
+            client.Start(scene: Host.TestSceneName);
+            ClientFixture.Until(() => GameObject.Find(nameof(TestBind)) != null);
+            Frames();
+        }
+
+        /// <summary>The test scene's object holding T.</summary>
+        static T Find<T>() where T : Component => GameObject.Find(typeof(T).Name).GetComponent<T>();
 
         static void Frames(int n = 1)
         {
             for (int i = 0; i < n; i++) EngineHost.RunFrame();
-        }
-
-        /// <summary>What the scene serializes: every animation transition of a model filled, its clip set; length tells them apart.</summary>
-        static T Model<T>() where T : MonoBehaviour
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.AddComponent<AnimancerComponent>();
-            var model = go.AddComponent<T>();
-            float length = 1;
-            foreach (var field in typeof(T).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(ClipState.Transition)))
-                field.SetValue(model, new ClipState.Transition { Clip = new GameObject("clip"), Length = length++ });
-            return model;
         }
 
         static float Playing(Component model) => model.GetComponent<AnimancerComponent>().CurrentState.Length;
@@ -59,12 +55,13 @@ namespace Hope.Tests
         [Fact]
         public void GameManager3_AndNetworkFactory3_AuthThenLevelIsReady_AndSimulatedBattleAtDoubleSpeed()
         {
-            DevScene();
-            var manager = Host.Object<GameManager3>();
-            var network = Host.Object<NetworkFactory3>();
-            network.ServerUrl = "127.0.0.1:" + client.Api.GameServerPort;
             int before = client.Game.Received.Count;
-            Assert.DoesNotContain("Exception", Logged(() => ClientFixture.Until(() => client.Game.Received.Skip(before).Any(IsLevelIsReady))));
+            Assert.DoesNotContain("Exception", Logged(() =>
+            {
+                DevScene();
+                ClientFixture.Until(() => client.Game.Received.Skip(before).Any(IsLevelIsReady));
+            }));
+            var manager = Find<GameManager3>();
             var auth = client.Game.Received.Skip(before).First(r => r.OperationCode == (byte)OperationCode.Auth);
             Assert.Equal(Host.LocalSettings.AppVersion, auth.Parameters[1]);
             Assert.Equal((byte)OsType.Android, auth.Parameters[6]);
@@ -88,14 +85,10 @@ namespace Hope.Tests
         public void SpellDebugger_ListsTheSpellsAndAClickPlaysOneOnTheCharacter()
         {
             DevScene();
-            EngineHost.RegisterPrefab("技能特效/火球.prefab", go => go.AddComponent<BattleSpell>());
-            var debugger = Host.Object<SpellDebuggerViewModel>();
-            debugger.SpellList.AddRange(new[] { "火球", "冰箭" });
-            debugger.Character = new GameObject("character").AddComponent<CharacterModelBox>();
-            debugger.Effects = new[] { new GameObject("a"), new GameObject("b") };
-            Frames();
+            var debugger = Find<SpellDebuggerViewModel>();
             Assert.Same(debugger, BindingManager.Instance.GetSource("SpellDebuggerViewModel"));
-            Assert.Equal(new[] { "火球", "冰箭" }, debugger.ViewModelList.Select(v => v.EffectName));
+            // Every effect the battle plays by its name.
+            Assert.Equal(Enum.GetNames(typeof(EffectTypeCode)), debugger.ViewModelList.Select(v => v.EffectName));
 
             debugger.ViewModelList[0].ClickCommand.Execute();
             ClientFixture.Until(() => debugger.Character.transform.childCount == 1);
@@ -105,8 +98,7 @@ namespace Hope.Tests
             string log = Logged(() => ClientFixture.Until(() => debugger.Character.transform.childCount == 0));
             Assert.Contains("执行完毕", log);
 
-            debugger.NextEffect();
-            debugger.NextEffect();
+            foreach (var effect in debugger.Effects) debugger.NextEffect();
             Assert.Equal(0, debugger.EffectIndex);
             debugger.LastEffect();
             Assert.Equal(0, debugger.EffectIndex);
@@ -116,7 +108,7 @@ namespace Hope.Tests
         public void IconLoader_LoadsTheArrowSpriteAndTheAvatarSet()
         {
             DevScene();
-            var loader = Host.Object<IconLoaderTest>();
+            var loader = Find<IconLoaderTest>();
             loader.StartLoadArrow();
             loader.StartLoadFireball();
             ClientFixture.Until(() => loader.Arrow.sprite != null && IconConverter.SpriteSet != null);
@@ -130,9 +122,7 @@ namespace Hope.Tests
         public void DebugAnimation_ButtonsPlayTheModelsClips()
         {
             DevScene();
-            var tool = Host.Object<DebugAnimation>();
-            tool.Model = Model<CharacterModel>();
-            Frames();
+            var tool = Find<DebugAnimation>();
             Assert.Equal(LengthOf(tool.Model, "_Idle"), Playing(tool.Model));
             tool.攻击();
             Assert.Equal(LengthOf(tool.Model, "_Attack"), Playing(tool.Model));
@@ -156,11 +146,7 @@ namespace Hope.Tests
         public void ModelTest_CampAAttacksCampBThenCampBAttacksBack()
         {
             DevScene();
-            var test = Host.Object<ModelTest>();
-            test.CampA = Model<BattleAnimancerUnit>();
-            test.CampB = Model<BattleAnimancerUnit>();
-            test.CampA.Awake();
-            test.CampB.Awake();
+            var test = Find<ModelTest>();
             test.PlaySequence();
             Assert.Equal(LengthOf(test.CampA, "_Attack"), Playing(test.CampA));
             ClientFixture.Until(() => Playing(test.CampB) == LengthOf(test.CampB, "_Attacked"));
@@ -172,9 +158,8 @@ namespace Hope.Tests
         [Fact]
         public void TestBind_RegistersItselfWithItsNames()
         {
-            DevScene();
-            var bind = Host.Object<TestBind>();
-            Assert.DoesNotContain("Exception", Logged(() => Frames()));
+            Assert.DoesNotContain("Exception", Logged(DevScene));
+            var bind = Find<TestBind>();
             Assert.Same(bind, BindingManager.Instance.GetSource("TestBind"));
             Assert.Equal("aaa", bind.PlayerName);
             Assert.Equal("东方剑客", bind.ModelName);
@@ -194,17 +179,20 @@ namespace Hope.Tests
         [Fact]
         public void SmallTools_FightTestMoveToPositionAndDebuger()
         {
-            DevScene();
-            new GameObject("left box");
-            new GameObject("right box");
-            new GameObject("fight").AddComponent<fighttest>();
-            var follower = Host.Object<movetoposition>();
-            follower.target = new GameObject("target");
-            follower.target.transform.position = new Vector3(1, 2, 3);
-            Host.Object<myoperation>();
-            Host.Object<RectGuidanceController>();
-            var debug = Host.Object<debuger>();
-            Assert.DoesNotContain("Exception", Logged(() => Frames(2)));
+            movetoposition follower = null;
+            debuger debug = null;
+            Assert.DoesNotContain("Exception", Logged(() =>
+            {
+                DevScene();
+                Assert.NotNull(Find<fighttest>());
+                follower = Host.Object<movetoposition>();
+                follower.target = new GameObject("target");
+                follower.target.transform.position = new Vector3(1, 2, 3);
+                Host.Object<myoperation>();
+                Host.Object<RectGuidanceController>();
+                debug = Host.Object<debuger>();
+                Frames(2);
+            }));
             Assert.Equal(new Vector3(1, 2, 3), follower.transform.position);
             debug.OnClickButton1();
             debug.OnClickButton2();

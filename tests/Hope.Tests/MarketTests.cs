@@ -133,10 +133,8 @@ namespace Hope.Tests
             {
                 new Dictionary<byte, object> { { 1, sold }, { 2, (short)9001 }, { 3, 2 }, { 4, 15 }, { 5, 30 }, { 6, 3 }, { 7, 27 }, { 8, new System.DateTime(2026, 3, 4, 5, 6, 7) } },
             })));
-            var go = new GameObject("交易记录");
-            go.AddComponent<Button>();
-            go.AddComponent<SubOperationSender>().Code = "交易_查询";
-            go.GetComponent<Button>().onClick.Invoke();
+            // The market's log button.
+            视图_商品列表.Instance.GetComponentInChildren<SubOperationSender>().GetComponent<Button>().onClick.Invoke();
             var log = 视图_交易记录.Instance;
             ClientFixture.Until(() => log.View.IsVisible);
             Assert.True(log.ShowSellLog);

@@ -123,12 +123,8 @@ namespace Hope.Tests
             EnterLevel();
             On(OperationEventCode.点击代币商店按钮, Sub(SubEventCode.打开货币商店, (1, "威望商店"), (2, (byte)CurrencyTypeCode.威望), (3, false)));
             On(OperationEventCode.静态货币商店_获取列表V2, Sub(SubEventCode.静态货币商店_获取列表V2, (1, new[] { Contract(20, 9001, 1, 50) })));
-            var go = new GameObject("威望+");
-            go.AddComponent<Button>();
-            var button = go.AddComponent<ClickCurrencyButton>();
-            button.Currency = CurrencyTypeCode.威望;
-            button.IsPlus = true;
-            go.GetComponent<Button>().onClick.Invoke();
+            // The currency bar's "+" beside 威望.
+            视图_货币.Instance.GetComponentsInChildren<ClickCurrencyButton>().Single(b => b.Currency == CurrencyTypeCode.威望).GetComponent<Button>().onClick.Invoke();
 
             var shop = 视图_静态货币商店.Instance;
             ClientFixture.Until(() => shop.ViewModelList.Count == 1);

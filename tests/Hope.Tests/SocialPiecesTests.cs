@@ -39,8 +39,8 @@ namespace Hope.Tests
             File.Delete(Shot);
             var canvas = GameObject.Find("Canvas - MasterCanvas Expand").GetComponent<Canvas>();
             var input = GameObject.Find("Player Input Controller");
-            var button = new GameObject("一键发布").AddComponent<CaptureButton>();
-            button.GetComponent<Button>().onClick.Invoke();
+            // The TapTap page's one-tap publish button.
+            视图_TapTap活动.Instance.GetComponentInChildren<CaptureButton>().GetComponent<Button>().onClick.Invoke();
             // For the shot the canvas renders through the camera and the input controller is hidden.
             Assert.Equal(RenderMode.ScreenSpaceCamera, canvas.renderMode);
             Assert.False(input.activeSelf);
@@ -55,7 +55,7 @@ namespace Hope.Tests
             File.Delete(Shot);
             var output = Console(() =>
             {
-                new GameObject("截屏").AddComponent<CaptureScreen>().截屏();
+                视图_系统设置.Instance.GetComponentInChildren<CaptureScreen>().截屏();
                 ClientFixture.Until(() => File.Exists(Shot));
                 EngineHost.RunUntil(() => false, 0.2f);
             });
@@ -67,9 +67,9 @@ namespace Hope.Tests
         public void UrlBrowser_AndTheServersOpenBrowserSubEvent_OpenTheAddress()
         {
             client.EnterLevel();
-            var link = new GameObject("帮助中心").AddComponent<UrlBrowser>();
-            link.Url = "https://help.example.org/faq";
-            Assert.Contains("Application.OpenURL: https://help.example.org/faq", Console(() => link.GetComponent<Button>().onClick.Invoke()));
+            // The settings' link to the game's site.
+            var link = 视图_系统设置.Instance.GetComponentInChildren<UrlBrowser>();
+            Assert.Contains("Application.OpenURL: http://www.dalravan.example/", Console(() => link.GetComponent<Button>().onClick.Invoke()));
 
             // The server opens an address: here in answer to the level's finished loading.
             var saved = client.Replies.Events[(short)OperationEventCode.CliFinishLoad];

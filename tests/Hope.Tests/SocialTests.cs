@@ -558,13 +558,8 @@ namespace Hope.Tests
                 Sends(OperationEventCode.帮派_脱离帮派, affairs.脱离帮派);
             });
         }
-        /// <summary>A button in the level carrying T, as a scene holds it.</summary>
-        static T Button<T>() where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.AddComponent<UnityEngine.UI.Button>();
-            return go.AddComponent<T>();
-        }
+        /// <summary>The button carrying T on the view's prefab.</summary>
+        static T Button<T>(Component view) where T : Component => view.GetComponentInChildren<T>();
 
         static void Click(Component button) => button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
@@ -580,19 +575,16 @@ namespace Hope.Tests
             }, () =>
             {
                 client.EnterLevel();
-                var join = Button<JoinQQGroup>();
-                ClientFixture.Until(() => true);
+                var join = Button<JoinQQGroup>(视图_系统设置.Instance);
                 Sends(OperationEventCode.发送邮件, () => Click(join));
                 ClientFixture.Until(() => TopMessageViewModel.Instance.Message != null && TopMessageViewModel.Instance.Message.StartsWith("未安装手机QQ或者版本不支持"));
 
-                var review = Button<TapReviewButton>();
-                ClientFixture.Until(() => true);
+                var review = Button<TapReviewButton>(视图_系统设置.Instance);
                 Assert.Equal(TaptapManager.Unionid, Sends(OperationEventCode.S_TapTapReview, () => Click(review)).Parameters[1]);
                 ClientFixture.Until(() => TopMessageViewModel.Instance.Message == "未安装手机淘宝或者版本不支持");
 
                 // A TapTap page button with no page binds the TapTap account instead.
-                var tapPage = Button<TapSceneLoader>();
-                ClientFixture.Until(() => true);
+                var tapPage = Button<TapSceneLoader>(视图_TapTap活动.Instance);
                 Sends(OperationEventCode.S_TapTapBind, () => Click(tapPage));
             });
         }
