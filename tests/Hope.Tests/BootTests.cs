@@ -70,6 +70,16 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void WechatLogin_TheAppsAnswerReachesTheHomeScenesListener_AndAnUnboundAccountIsRefused()
+        {
+            client.Boot();
+            // The WeChat app answers the log-in through native code, to the listener by its name.
+            GameObject.Find("WechatListener").GetComponent<WechatListener>().OnWxLoginResponse("wx-code");
+            ClientFixture.Until(() => TopMessageViewModel.Instance.Message == "not_bound");
+            Assert.False(GameManager.IsLogin);
+        }
+
+        [Fact]
         public void Register_WithPhoneAndCode()
         {
             client.Boot();

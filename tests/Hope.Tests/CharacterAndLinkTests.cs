@@ -50,6 +50,7 @@ namespace Hope.Tests
                 视图_主页默认界面.Instance.EnterGame();
                 ClientFixture.Until(() => CreateCharacterViewModel.Instance != null && CreateCharacterViewModel.Instance.ViewModelList.Count > 0);
                 Assert.Equal(GameManager.Settings.CreateCharacterSceneName, SceneManager.GetActiveScene().name);
+                Assert.NotNull(Level2_IPL.Instance);
                 var create = CreateCharacterViewModel.Instance;
                 Assert.Equal(MetaTable<CharacterObject>.ItemList.Count(c => c.Enable), create.ViewModelList.Count);
                 Assert.True(create.ViewModelList[0].Selected);

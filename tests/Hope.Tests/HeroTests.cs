@@ -327,6 +327,20 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void GrowthPoints_TheHeroPanelHoldsItsPointEditor_WhichSavesAndResetsThePoints()
+        {
+            WithEvents(() =>
+            {
+                var editor = OpenHeroes().GetComponentInChildren<AnimalGainEditor>();
+                Assert.Same(editor, Peppermint.DataBinding.BindingManager.Instance.GetSource("AnimalGainEditor"));
+                editor.SavePoint();
+                editor.ResetPoint();
+                ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.AnimalResetGainPoint));
+                Assert.Contains(client.Game.Received, r => r.OperationCode == (byte)OperationCode.AnimalSavePoint);
+            }, HeroReplies());
+        }
+
+        [Fact]
         public void RenameHero_StartsFromTheSelectedHeroAndSendsItsIdWithTheTypedName()
         {
             WithEvents(() =>
