@@ -89,12 +89,12 @@ public class 视图_每日签到 : BaseViewModel<视图_每日签到>
 
     private void OnClickMilestone1()
     {
-
+        NetworkFactory.SendOperationEvent(OperationEventCode.福利_签到_里程碑1);
     }
 
     private void OnClickMilestone2()
     {
-       
+        NetworkFactory.SendOperationEvent(OperationEventCode.福利_签到_里程碑2);
     }
 
     protected override void OnShowStart()

@@ -130,7 +130,7 @@ public class 视图_服务器列表 : BaseViewModel<视图_服务器列表>
         ViewModelList.Add(vm);
 
         //设置角色列表.
-        var tmpPlayer = players.FirstOrDefault(p => p.server_id == vm.ServerId);
+        var tmpPlayer = players.FirstOrDefault(p => p.server_id == vm.ServerId && ViewModelList.All(v => v.PlayerObject != p));
         if (tmpPlayer != null)
         {
             vm.SetupPlayer(tmpPlayer);

@@ -131,6 +131,11 @@ namespace Hope.Tests
                 vm.ViewModelList[0].ClickCommand.Execute();
                 vm.ViewModelList[3].ClickCommand.Execute();
                 Assert.Equal(sent, client.Game.Received.Count);
+                // The milestone buttons claim their rewards.
+                vm.Milestone1Command.Execute();
+                InLevel.Sent(client, (short)OperationEventCode.福利_签到_里程碑1);
+                vm.Milestone2Command.Execute();
+                InLevel.Sent(client, (short)OperationEventCode.福利_签到_里程碑2);
             });
         }
 

@@ -33,10 +33,14 @@ namespace Hope.Tests
         {
             var (account, token) = client.Account();
             client.Api.Store.AddPlayer(new GamePlayerObject { user_id = account.Id, name = "老王", character_id = 1, server_id = 1, level = 3 });
+            var last = client.Api.Store.AddPlayer(new GamePlayerObject { user_id = account.Id, name = "小李", character_id = 2, server_id = 1, level = 5 });
+            last.updated_at = last.updated_at.AddMinutes(1);
             client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
 
             Assert.Equal("127.0.0.1:" + client.Api.GameServerPort, 视图_服务器列表.SelectedServer.url);
-            ClientFixture.Until(() => 视图_服务器列表.Instance.ViewModelList.Any(s => s.HasPlayer));
+            // Two characters on one server: a row each, the last played among them.
+            ClientFixture.Until(() => 视图_服务器列表.Instance.ViewModelList.Count(s => s.HasPlayer) == 2);
+            Assert.Equal(new[] { "小李", "老王" }, 视图_服务器列表.Instance.ViewModelList.Select(s => s.PlayerName).Where(n => n != null).OrderBy(n => n, System.StringComparer.Ordinal));
             Assert.True(视图_公告.Instance.View.IsVisible);
         }
 
@@ -52,11 +56,14 @@ namespace Hope.Tests
             ClientFixture.Until(() => TopMessageViewModel.Instance.Message == "用户名或密码错误");
             Assert.False(GameManager.IsLogin);
 
+            client.Api.Store.AddPlayer(new GamePlayerObject { user_id = account.Id, name = "老王", character_id = 1, server_id = 1, level = 3 });
             login.Password = "right1";
             login.点击账号登录按钮();
             ClientFixture.Until(() => GameManager.IsLogin);
             Assert.Equal(account.Id, GameManager.UserId);
             Assert.False(login.View.IsVisible);
+            // Logged in, my characters are loaded without a restart.
+            ClientFixture.Until(() => 视图_服务器列表.Instance.ViewModelList.Any(s => s.PlayerName == "老王"));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Hope.Common.Code;
 using Hope.Common.Model;
 using Hope.Common.Protocol;
@@ -31,6 +32,18 @@ namespace Hope.Tests
             Assert.Equal(source.PlayerLevel, copy.PlayerLevel);
             Assert.Equal(source.PlayerRace, copy.PlayerRace);
             Assert.Equal(source.CreatedAt, copy.CreatedAt);
+        }
+
+        [Fact]
+        public void NetworkDataContract_ReadsAListMemberAsSerializeWritesItAndAsAnArray()
+        {
+            var source = new PlayerEntity { Gains = { new IntItem { Id = 1, V = 30 }, new IntItem { Id = 4, V = 7 } } };
+            var dic = NetworkDataContract<PlayerEntity>.Serialize(source);
+            var copy = NetworkDataContract<PlayerEntity>.Deserialize(dic, new PlayerEntity());
+            Assert.Equal(new[] { (1, 30), (4, 7) }, copy.Gains.Select(g => ((int)g.Id, g.V)));
+
+            dic[11] = source.Gains.ToArray();
+            Assert.Equal(2, NetworkDataContract<PlayerEntity>.Deserialize(dic, new PlayerEntity()).Gains.Count);
         }
 
         [Fact]

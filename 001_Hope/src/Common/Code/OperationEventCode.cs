@@ -134,6 +134,8 @@ namespace Hope.Common.Code
         福利_签到_奖励列表 = (short)SubEventCode.福利_签到_奖励列表,
         福利_签到_领取 = (short)SubEventCode.福利_签到_签到,
         福利_签到_金条补签 = (short)SubEventCode.福利_签到_补签,
+        福利_签到_里程碑1 = (short)SubEventCode.福利_签到_里程碑1,
+        福利_签到_里程碑2 = (short)SubEventCode.福利_签到_里程碑2,
         月卡页面 = (short)SubEventCode.福利_月卡状态,
         福利_月卡_状态 = (short)SubEventCode.福利_月卡状态,
         福利_月卡状态 = (short)SubEventCode.福利_月卡状态,

@@ -118,7 +118,7 @@ namespace Hope.Common.Protocol
             var list = new List<Expression>();
             //取得child type property properties
             var properties = childType.GetProperties();
-            // List properties are read back from an object[] entry, element by element, into a
+            // List properties are read back from a list or array entry, element by element, into a
             // freshly created list of the property's own type.
             foreach (var item in properties)
             {
@@ -141,7 +141,8 @@ namespace Hope.Common.Protocol
                     //初始化ppt assign(ExBase.ppt,new List<type>())
                     var assignptt = Expression.Assign(Expression.Property(exChildT, item.Name), Expression.New(item.PropertyType));
                     //取出這個property的值 dic[attr.Code] Type:dynamic
-                    var listValue = Expression.Convert(Expression.Property(exDic, "Item", Expression.Constant(attr.Code, typeof(byte))), typeof(object[]));
+                    var listValue = Expression.Call(typeof(Enumerable), nameof(Enumerable.Cast), new[] { typeof(object) },
+                        Expression.Convert(Expression.Property(exDic, "Item", Expression.Constant(attr.Code, typeof(byte))), typeof(IEnumerable)));
                     //lable block
                     var loopVar = Expression.Parameter(typeof(object),"loopVar");
                     //取出child type propertythis._____.list.Add(();

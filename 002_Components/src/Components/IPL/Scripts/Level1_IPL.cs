@@ -84,6 +84,7 @@ namespace Components.IPL.Scripts
 
         public void OnUserLogin()
         {
+            StartCoroutine(视图_服务器列表.Instance.LoadMyPlayers());
         }
 
         IEnumerator LoadAnnouncement()
