@@ -72,9 +72,67 @@ namespace Hope.Example
                     // The tower's prefab holds the award texts of the top three; blank here.
                     go.GetComponent<视图_通天塔>()?.前三名奖励内容.AddRange(new[] { "", "", "" });
                     MiniMap(go.GetComponent<视图_小地图>());
+                    BattleOrders(go.GetComponent<视图_战斗_手动指令>());
+                    GuideButtons(go);
+                    TaskRows(go.GetComponent<视图_任务栏>());
                 }, Settings.Level3_UI_Label);
             // The battle panel's model is one of the level's UI prefabs too.
             EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
+            // The map's teleporter: its data and the trigger the hero's footer walks into.
+            EngineHost.RegisterPrefab("Teleporter", go => { go.AddComponent<MmoTeleporter>(); go.AddComponent<BoxCollider2D>().isTrigger = true; });
+        }
+
+        /// <summary>The manual-order panel's buttons, each holding its instruction and the setter that hands it to the battle panel as the hero's.</summary>
+        static void BattleOrders(视图_战斗_手动指令 panel)
+        {
+            if (panel == null) return;
+            var orders = new[] { ("物理攻击", typeof(BI_物理攻击)), ("技能1", typeof(BI_技能)), ("技能2", typeof(BI_技能)), ("道具", typeof(BI_道具)),
+                ("防御", typeof(BI_防御)), ("保护", typeof(BI_保护)), ("召唤", typeof(BI_召唤)), ("召还", typeof(BI_召还)), ("逃跑", typeof(BI_逃跑)) };
+            foreach (var (name, type) in orders)
+            {
+                var button = Child(panel, name).gameObject.AddComponent<UnityEngine.UI.Button>();
+                var order = (BattleInstruction)button.gameObject.AddComponent(type);
+                Wire(order, null);
+                if (order is BI_技能 skill) skill.SkillIndex = (byte)(name == "技能1" ? 1 : 2);
+                var setter = button.gameObject.AddComponent<BattleInstructionSetter>();
+                setter.BI = order;
+                setter.Owner = BiOwner.人物;
+            }
+        }
+
+        /// <summary>The guide ids each view asks the server for; its prefab holds a button for each.</summary>
+        static readonly (Type View, short[] Ids)[] Guides = { (typeof(视图_武将), new short[] { 200, 4 }), (typeof(视图_装备库), new short[] { 3 }) };
+
+        static void GuideButtons(GameObject view)
+        {
+            foreach (var id in Guides.Where(g => view.GetComponent(g.View) != null).SelectMany(g => g.Ids))
+            {
+                var button = Child(view.transform, "guide " + id);
+                button.gameObject.AddComponent<GuideButton>().GuideId = id;
+                ((RectTransform)button).sizeDelta = new Vector2(80, 40);
+            }
+        }
+
+        /// <summary>
+        /// The quest bar's list: its scroll rect's viewport and content, and a row under the content for each quest, whose
+        /// prefab hands the row and its button to the row's model for the guide.
+        /// </summary>
+        static void TaskRows(视图_任务栏 bar)
+        {
+            if (bar == null) return;
+            bar.ScrollRect.viewport = (RectTransform)Child(bar.ScrollRect, "Viewport");
+            bar.ScrollRect.content = (RectTransform)Child(bar.ScrollRect.viewport, "Content");
+            bar.ItemList.CollectionChanged += (_, e) =>
+            {
+                foreach (视图_任务栏.ItemViewModel vm in e.NewItems ?? new object[0])
+                {
+                    vm.Rect = (RectTransform)Child(bar.ScrollRect.content, "quest " + vm.Id);
+                    vm.ButtonRect = (RectTransform)Child(vm.Rect, "Button");
+                    vm.ButtonRect.gameObject.AddComponent<UnityEngine.UI.Button>();
+                }
+                foreach (视图_任务栏.ItemViewModel vm in e.OldItems ?? new object[0])
+                    if (vm.Rect != null) UnityEngine.Object.Destroy(vm.Rect.gameObject);
+            };
         }
 
         /// <summary>The ad SDK's callbacks, as the scene hands them on: an ad loaded, shown by the ad-points game.</summary>
@@ -180,7 +238,14 @@ namespace Hope.Example
         static void Models()
         {
             foreach (var prefab in MetaTable<ModelObject>.ItemList.Select(m => m.ModelPrefab).Append(GameManager.DefaultModelName))
-                EngineHost.RegisterPrefab(prefab, go => go.AddComponent<CharacterModel>());
+                EngineHost.RegisterPrefab(prefab, go => Clips(go.AddComponent<CharacterModel>()));
+        }
+
+        /// <summary>The model's animation clips (attack, hit, idle, walk, death): blank placeholders, as missing art is.</summary>
+        static void Clips(CharacterModel model)
+        {
+            foreach (var field in typeof(CharacterModel).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(Animancer.ClipState.Transition)))
+                field.SetValue(model, new Animancer.ClipState.Transition());
         }
 
         /// <summary>The level scene: its IPL and the views reached through X.Instance before the map loads.</summary>
@@ -231,7 +296,12 @@ namespace Hope.Example
                 go.AddComponent<Peppermint.DataBinding.DataContext>().Source = vm;
                 var box = go.AddComponent<CharacterModelBox>();
                 box.FooterTrigger = Child(box, "Footer").gameObject.AddComponent<FooterTrigger>();
+                box.FooterTrigger.gameObject.AddComponent<BoxCollider2D>();
                 var binder = go.AddComponent<Peppermint.DataBinding.MmoItemBinder>();
+                // The speech text sits in its own bubble, hidden until the unit speaks.
+                var bubble = Child(binder, "Bubble");
+                binder.MessageText = Child(bubble, "MessageText").gameObject.AddComponent<UnityEngine.UI.Text>();
+                bubble.gameObject.SetActive(false);
                 Wire(binder, null);
                 binder.ModelBox = box;
                 binder.MmoPath = go.AddComponent<MmoPath>();
@@ -250,6 +320,8 @@ namespace Hope.Example
                 go.AddComponent<Peppermint.DataBinding.DataContext>().Source = vm;
                 go.AddComponent<CharacterModelBox>();
                 go.AddComponent<Peppermint.DataBinding.BattleItemBinder>();
+                // The collider a tap on the unit hits.
+                go.AddComponent<BoxCollider>();
             }
             foreach (Assets.Scripts.视图.BattleItemViewModel vm in e.OldItems ?? new object[0])
                 if (vm.Binder != null) UnityEngine.Object.Destroy(vm.Binder.gameObject);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: cameras, canvases, renderers, animators, audio, particles and physics as plain members that keep what is set.
-// No rendering and no physics simulation: raycasts hit nothing.
+// No rendering and no physics simulation: raycasts hit nothing; 2D triggers are told when colliders begin or end to overlap (Engine).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -196,9 +196,26 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
     }
 
+    // 2D physics works on the ground plane the scripts move units on (x, z): a collider covers a box there around its object.
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
+
+        internal virtual Vector2 BoxSize => Vector2.zero;
+
+        internal bool Overlaps(Collider2D other)
+        {
+            Vector3 a = transform.position, b = other.transform.position;
+            Vector2 size = (BoxSize + other.BoxSize) / 2;
+            return Math.Abs(a.x - b.x) < size.x && Math.Abs(a.z - b.z) < size.y;
+        }
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+
+        internal override Vector2 BoxSize => size;
     }
 
     public class Collision2D

@@ -35,7 +35,7 @@ namespace UnityEngine
             Engine.Run(() => SceneManagement.SceneManager.LoadNow(first.Key, SceneManagement.LoadSceneMode.Single));
         }
 
-        // One frame: scene loads, finished async work, Start, Update, invokes, coroutines, LateUpdate, end-of-frame, destroys.
+        // One frame: scene loads, finished async work, Start, 2D triggers, Update, invokes, coroutines, LateUpdate, end-of-frame, destroys.
         public static void RunFrame(float deltaTime = 1f / 60f) => Engine.Run(() => Engine.Frame(deltaTime));
 
         // Runs frames until the condition holds (true) or the wall-clock limit passes (false).
@@ -61,6 +61,7 @@ namespace UnityEngine
             Engine.s_coroutines.Clear();
             Engine.s_invokes.Clear();
             Engine.s_destroyQueue.Clear();
+            Engine.s_overlaps.Clear();
             Engine.s_building = 0;
             while (Engine.s_posted.TryDequeue(out _)) { }
             SceneManagement.SceneManager.ResetAll();
@@ -80,7 +81,8 @@ namespace UnityEngine
         internal static readonly List<Invocation> s_invokes = new List<Invocation>();
         internal static readonly List<Object> s_destroyQueue = new List<Object>();
         internal static readonly ConcurrentQueue<Action> s_posted = new ConcurrentQueue<Action>();
-        private static readonly Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string, Type), MethodInfo> s_messages = new Dictionary<(Type, string, Type), MethodInfo>();
+        internal static readonly HashSet<(Collider2D, Collider2D)> s_overlaps = new HashSet<(Collider2D, Collider2D)>();
         private static readonly SynchronizationContext s_context = new MainThreadContext();
 
         internal class Invocation
@@ -117,6 +119,7 @@ namespace UnityEngine
             List<MonoBehaviour> behaviours = LiveBehaviours();
             foreach (MonoBehaviour b in behaviours)
                 if (!b.m_started && b.m_enabledState && !b.m_destroyed) { b.m_started = true; Send(b, "Start"); }
+            Triggers();
             foreach (MonoBehaviour b in behaviours)
                 if (b.m_started && b.m_enabledState && !b.m_destroyed) Send(b, "Update");
 
@@ -138,6 +141,27 @@ namespace UnityEngine
                 if (!co.m_done && co.m_wait is WaitForEndOfFrame) Step(co);
 
             DestroyPending();
+        }
+
+        // 2D physics: when two active 2D colliders, one a trigger, begin (end) to overlap, every script on each one's
+        // object is sent OnTriggerEnter2D (OnTriggerExit2D) with the other collider.
+        private static void Triggers()
+        {
+            List<Collider2D> colliders = s_objects.Where(go => !go.m_destroyed).SelectMany(go => go.m_components.OfType<Collider2D>())
+                .Where(c => c.m_enabledState && !c.m_destroyed).ToList();
+            s_overlaps.RemoveWhere(p => !colliders.Contains(p.Item1) || !colliders.Contains(p.Item2));
+            for (int i = 0; i < colliders.Count; i++)
+                for (int j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    bool overlap = (a.isTrigger || b.isTrigger) && a.Overlaps(b);
+                    if (overlap == (s_overlaps.Contains((a, b)) || s_overlaps.Contains((b, a)))) continue;
+                    if (overlap) s_overlaps.Add((a, b)); else s_overlaps.RemoveWhere(p => p == (a, b) || p == (b, a));
+                    string message = overlap ? "OnTriggerEnter2D" : "OnTriggerExit2D";
+                    foreach (var (self, other) in new[] { (a, b), (b, a) })
+                        foreach (MonoBehaviour mb in self.gameObject.m_components.OfType<MonoBehaviour>().ToArray())
+                            if (!mb.m_destroyed) Send(mb, message, other);
+                }
         }
 
         private static List<MonoBehaviour> LiveBehaviours()
@@ -202,15 +226,23 @@ namespace UnityEngine
             foreach (GameObject go in s_objects.Where(g => g.transform.parent == null).ToList()) Refresh(go);
         }
 
-        internal static MethodInfo FindMessage(Type type, string name)
+        internal static MethodInfo FindMessage(Type type, string name, Type argument = null)
         {
             lock (s_messages)
             {
-                if (s_messages.TryGetValue((type, name), out MethodInfo found)) return found;
+                if (s_messages.TryGetValue((type, name, argument), out MethodInfo found)) return found;
+                Type[] parameters = argument == null ? Type.EmptyTypes : new[] { argument };
                 for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                return s_messages[(type, name)] = found;
+                    found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
+                return s_messages[(type, name, argument)] = found;
             }
+        }
+
+        // A trigger message, given the other collider.
+        private static void Send(MonoBehaviour mb, string message, Collider2D other)
+        {
+            MethodInfo m = FindMessage(mb.GetType(), message, typeof(Collider2D));
+            if (m != null) Guard(() => m.Invoke(mb, new object[] { other }));
         }
 
         // Calls a message method found by name (private ones too); an IEnumerator Start runs as a coroutine.

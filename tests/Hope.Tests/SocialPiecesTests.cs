@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Hope.Common.Code;
 using Hope.Stubs.GameServer;
 using UnityEngine;
@@ -11,7 +10,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Social pieces (jobs.md §2 H8, H11): the share buttons, the links opened in a browser, the footer trigger.</summary>
+    /// <summary>Social pieces (jobs.md §2 H11): the share buttons, the links opened in a browser.</summary>
     [Collection("client")]
     public class SocialPiecesTests
     {
@@ -86,23 +85,6 @@ namespace Hope.Tests
             }
             finally { client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = saved; }
             Assert.Contains("Application.OpenURL: https://news.example.org/", output);
-        }
-
-        [Fact]
-        public void FooterTrigger_TheHerosFooterEnteringATeleporterAsksTheServerToTeleport()
-        {
-            client.EnterLevel();
-            ClientFixture.Until(() => HeroManager.Instance.ViewModel?.MyBinder != null && HeroManager.Instance.ViewModel.MyBinder.ModelBox.FooterTrigger.CanTriggerEnter2D);
-            var footer = HeroManager.Instance.ViewModel.MyBinder.ModelBox.FooterTrigger;
-            var door = new GameObject("传送门");
-            door.AddComponent<MmoTeleporter>().TeleportId = 7;
-            int before = client.Game.Received.Count;
-            // What the engine does when the footer's collider enters the door's trigger.
-            typeof(FooterTrigger).GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.NonPublic)
-                .Invoke(footer, new object[] { door.AddComponent<Collider2D>() });
-            ExitGames.Client.Photon.OperationRequest sent = null;
-            ClientFixture.Until(() => (sent = client.Game.Received.Skip(before).FirstOrDefault(r => r.OperationCode == (byte)OperationCode.Team_SceneProcess)) != null);
-            Assert.Equal(7, Convert.ToInt32(sent.Parameters[1]));
         }
     }
 }

@@ -78,12 +78,10 @@ namespace Hope.Tests
             EnterLevel();
             Assert.True(client.SentCount(OperationEventCode.申请地图上静态怪物) > asked);
             var map = MetaTable<MapObject>.ItemList.First(p => p.Name == "新手村");
-            // The shipped tables hold no NPC or teleporter of this map: the test adds one of each, and a hidden NPC.
+            // The shipped tables hold no NPC of this map: the test adds one, and a hidden NPC; its teleporter is shipped.
             var npc = new NpcObject { Name = "村长", Map = map, Position = new Vector(10, 10), ShowInMiniMap = true };
             var hidden = new NpcObject { Name = "路人", Map = map, Position = new Vector(5, 5) };
-            var teleporter = new TeleporterObject { From = "新手村", Target = "主城", TeleportPosition = new Vector(40, 40) };
             MetaTable<NpcObject>.ItemList.AddRange(new[] { npc, hidden });
-            MetaTable<TeleporterObject>.ItemList.Add(teleporter);
             try
             {
                 视图_小地图.Instance.View.Show();
@@ -97,8 +95,23 @@ namespace Hope.Tests
             {
                 MetaTable<NpcObject>.ItemList.Remove(npc);
                 MetaTable<NpcObject>.ItemList.Remove(hidden);
-                MetaTable<TeleporterObject>.ItemList.Remove(teleporter);
             }
+        }
+
+        [Fact]
+        public void Teleporter_TheHeroWalkingOntoTheMapsTeleporterAsksTheServerToTeleport()
+        {
+            EnterLevel();
+            var teleporter = MetaTable<TeleporterObject>.ItemList.Single(t => t.From == "新手村");
+            Assert.Contains(MetaTable<MapObject>.ItemList, m => m.Name == teleporter.Target);
+            ClientFixture.Until(() => MapManager.Instance.TeleportContainer.GetComponentInChildren<MmoTeleporter>()?.TeleportId == teleporter.Id);
+            int before = client.Game.Received.Count;
+            // The player taps the ground on the teleporter; the hero walks there and its footer enters the trigger.
+            HeroManager.Instance.OnPointerClickGround(VectorConverter.VectorToVector2(teleporter.TeleportPosition), new List<GameObject>());
+            OperationRequest sent = null;
+            ClientFixture.Until(() => (sent = client.Game.Received.Skip(before).FirstOrDefault(r => r.OperationCode == (byte)OperationCode.Team_SceneProcess)) != null);
+            Assert.Equal(teleporter.Id, System.Convert.ToInt32(sent.Parameters[1]));
+            Assert.True(Vector3.Distance(HeroManager.Instance.ViewModel.MyBinder.transform.position, VectorConverter.VectorToVector2(teleporter.TeleportPosition)) < 1.5f);
         }
 
         /// <summary>Runs the test with the game server answering the event operation as given, then restores its reply.</summary>
