@@ -32,12 +32,16 @@ namespace Hope.Tests
         static Dictionary<byte, object> Unit(BattleUnitId id, string name) => new Dictionary<byte, object> {
             { 1, id }, { 2, name }, { 3, 1 }, { 4, 100 }, { 5, 100 }, { 6, 50 }, { 7, 50 }, { 15, new Dictionary<byte, byte>() } };
 
-        /// <summary>In the level; once the client reports its progress the server starts a battle of the hero against one enemy.</summary>
+        /// <summary>
+        /// In the level; once the client reports its progress the server starts a battle of the hero against one enemy
+        /// and asks for the hero's order.
+        /// </summary>
         void EnterBattle()
         {
             var start = new Reply { Events = { Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
                 { (byte)ParameterCode.战斗阵营, (byte)BattleCamp.LeftCamp },
-                { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } }) } };
+                { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } }),
+                Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)InputStageTypeCode.人物 } }) } };
             var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
             client.Replies.Events[(short)OperationEventCode.进度通知] = start;
             try
@@ -47,7 +51,7 @@ namespace Hope.Tests
                 TaptapManager.IsChinaVerify = true;
                 视图_主页默认界面.Instance.EnterGame();
                 ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready && BattleManager.IsBattleActive
-                    && BattleManager.Instance.BattleItemViewModelList.Count == 2);
+                    && BattleManager.Instance.BattleItemViewModelList.Count == 2 && 战斗界面.Instance.inputStageTypeCode == InputStageTypeCode.人物);
             }
             finally
             {
@@ -76,8 +80,10 @@ namespace Hope.Tests
 
                 int recovers = client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover);
-                // The player picks the enemy with a physical attack, as an instruction's target click does.
-                战斗界面.Instance.SendAction("物理攻击", units[1].Seat, BattleInstructionType.PhysicalAttack, 0, 0, ObjectId.Empty);
+                // The player presses the manual-order panel's 物理攻击 button, then taps the enemy (the engine's raycast hits its collider).
+                Order<BI_物理攻击>();
+                ClientFixture.Until(() => units[1].Binder != null);
+                BattleManager.Instance.OnClickTarget(new[] { new RaycastHit { collider = units[1].Binder.GetComponent<Collider>() } });
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
                 var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
                 Assert.Equal((byte)BattleInstructionType.PhysicalAttack, System.Convert.ToByte(order[1]));
@@ -94,10 +100,18 @@ namespace Hope.Tests
             }
         }
 
+        /// <summary>Presses the manual-order panel's button that holds the instruction T.</summary>
+        static void Order<T>() where T : BattleInstruction =>
+            视图_战斗_手动指令.Instance.GetComponentsInChildren<BattleInstructionSetter>().Single(s => s.BI is T).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+
         [Fact]
-        public void Battle_LeavingAsksTheServerToEndIt()
+        public void Battle_FleeingSendsTheFleeOrderAndLeavingAsksTheServerToEndIt()
         {
             EnterBattle();
+            int orders = client.SentCount(OperationEventCode.战斗指令);
+            Order<BI_逃跑>();
+            ClientFixture.Until(() => client.SentCount(OperationEventCode.战斗指令) > orders);
+            Assert.Equal((byte)BattleInstructionType.逃跑, System.Convert.ToByte(client.LastSent(OperationEventCode.战斗指令).Parameters[1]));
             战斗界面.Instance.EndBattle();
             ClientFixture.Until(() => client.Game.Received.Any(r => r.OperationCode == (byte)OperationCode.EndBattle));
         }

@@ -19,20 +19,13 @@ namespace Hope.Tests
         List<short> Sent(OperationEventCode code) => client.SentEvents((short)code).Select(r => System.Convert.ToInt16(r.Parameters[1])).ToList();
 
         /// <summary>
-        /// In the level, a button of the heroes view carrying guide id 200, as its prefab does; showing the
-        /// view asks the server for guide 200, which answers with the 新手指引 sub-event for guideId.
+        /// In the level, the heroes view's prefab holds the button of guide 200; showing the view asks the server
+        /// for guide 200, which answers with the 新手指引 sub-event for guideId.
         /// </summary>
         Button OpenHeroesGuide(short guideId, bool enter = true)
         {
             if (enter) client.EnterLevel();
-            // Inactive while its id is set, as a prefab's serialized id is there before Awake registers it.
-            var go = new GameObject("guide button");
-            go.SetActive(false);
-            go.transform.SetParent(视图_武将.Instance.transform);
-            var button = go.AddComponent<Button>();
-            go.AddComponent<GuideButton>().GuideId = 200;
-            go.SetActive(true);
-            ((RectTransform)go.transform).sizeDelta = new Vector2(80, 40);
+            var button = 视图_武将.Instance.GetComponentsInChildren<GuideButton>().Single(b => b.GuideId == 200).GetComponent<Button>();
             var code = (short)OperationEventCode.新手指引_操作请求指引;
             client.Replies.Events.TryGetValue(code, out var old);
             client.Replies.Events[code] = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.新手指引, new Dictionary<byte, object> {
@@ -99,6 +92,30 @@ namespace Hope.Tests
             OpenHeroesGuide(999, enter: false);
             Assert.Null(RectGuidanceController.Instance.Target);
             Assert.True(string.IsNullOrEmpty(新手指引.Instance.Message));
+        }
+
+        [Fact]
+        public void Guide_TheQuestBarGuideHighlightsTheButtonOfTheQuestRowItNames()
+        {
+            // Once the client reports its progress two quests are pushed, then a guide of the 任务栏 kind naming the 主线 quest.
+            var pushed = client.Push((SubEventCode.刷新任务栏, new Dictionary<byte, object> { { 1, (byte)3 }, { 2, (byte)0 }, { 3, "拜见村长" }, { 4, "" }, { 5, true }, { 6, "主线" } }),
+                (SubEventCode.刷新任务栏, new Dictionary<byte, object> { { 1, (byte)4 }, { 2, (byte)0 }, { 3, "清理山贼" }, { 4, "" }, { 5, true }, { 6, "支线" } }),
+                (SubEventCode.新手指引, new Dictionary<byte, object> {
+                    { 1, (short)7 }, { 2, (byte)GuideItemPosition.中间 }, { 3, "点击任务" }, { 4, "" }, { 5, "" }, { 6, "任务栏" }, { 7, false }, { 8, "主线" } }));
+            client.WithEvents(new Dictionary<OperationEventCode, Reply> { { OperationEventCode.进度通知, pushed } }, () =>
+            {
+                client.EnterLevel();
+                ClientFixture.Until(() => RectGuidanceController.Instance.Target != null);
+                var row = 视图_任务栏.Instance.ItemList.Single(i => i.ActivityName == "主线");
+                Assert.Same(row.ButtonRect, RectGuidanceController.Instance.Target);
+                Assert.Equal("点击任务", 新手指引.Instance.Message);
+
+                // The row now carries the guide's button: pressing it is "我知道了" for guide 7.
+                int known = Sent(OperationEventCode.新手指引_操作我知道了).Count;
+                row.Rect.GetComponent<Button>().OnPointerClick(null);
+                ClientFixture.Until(() => Sent(OperationEventCode.新手指引_操作我知道了).Count > known);
+                Assert.Equal(7, Sent(OperationEventCode.新手指引_操作我知道了).Last());
+            });
         }
     }
 }

@@ -134,12 +134,13 @@ namespace Hope.Tests
         {
             var player = Unit("660000000000000000000001", MmoTypeCode.玩家, "甲");
             var npc = Unit("660000000000000000000002", MmoTypeCode.Npc, "村长");
-            // Once the client reports its progress, two units come into view; the move request brings one's move and the other's leave.
+            // Once the client reports its progress, two units come into view; the move request brings one's move and words, and the other's leave.
             var arrive = new Reply { Events = {
                 Sub(SubEventCode.MmoInstanceAdd, player, new List<object>(), (byte)1, new Vector(20, 20)),
                 Sub(SubEventCode.MmoInstanceAdd, npc, new List<object>(), (byte)1, new Vector(30, 30)) } };
             var move = new Reply { Events = {
                 Sub(SubEventCode.MmoMove, player.Id, new Vector(22, 20)),
+                Sub(SubEventCode.MmoSay, player.Id, "你好"),
                 Sub(SubEventCode.MmoInstanceRemove, npc.Id) } };
             WithEvent(OperationEventCode.进度通知, arrive, () =>
             {
@@ -154,13 +155,22 @@ namespace Hope.Tests
                     Assert.Equal("甲", other.MmoName);
                     ClientFixture.Until(() => other.MyBinder.transform.position == new Vector3(20, 0, 20));
                     var npcBinder = units.First(u => u.Id == npc.Id).MyBinder;
+                    ClientFixture.Until(() => other.MyBinder.ModelBox.Model?._Animancer.CurrentState != null);
+                    var animancer = other.MyBinder.ModelBox.Model._Animancer;
+                    var idle = animancer.CurrentState;
 
                     视图_小地图.Instance.View.Show();
                     ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
                     视图_小地图.Instance.MiniMapRect.GetComponent<MiniMapDriver>().OnPointerClick(null);
                     ClientFixture.Until(() => units.Count == 2 && npcBinder == null);
                     Assert.Equal(new Vector3(22, 0, 20), other.Destination);
-                    ClientFixture.Until(() => Vector3.Distance(other.MyBinder.transform.position, new Vector3(22, 0, 20)) < 0.2f);
+                    // It walks there, then stands idle again; its words show in its bubble, which fades away while the unit stays.
+                    var bubble = other.MyBinder.MessageText.transform.parent.gameObject;
+                    Assert.Equal(("你好", true), (other.MyBinder.MessageText.text, bubble.activeSelf));
+                    ClientFixture.Until(() => animancer.CurrentState != idle);
+                    ClientFixture.Until(() => Vector3.Distance(other.MyBinder.transform.position, new Vector3(22, 0, 20)) < 0.2f && animancer.CurrentState == idle);
+                    ClientFixture.Until(() => !bubble.activeSelf);
+                    Assert.True(other.MyBinder.gameObject.activeInHierarchy);
                 }
                 finally
                 {
