@@ -155,8 +155,8 @@ namespace UnityEngine
                 {
                     Collider2D a = colliders[i], b = colliders[j];
                     bool overlap = (a.isTrigger || b.isTrigger) && a.Overlaps(b);
-                    if (overlap == (s_overlaps.Contains((a, b)) || s_overlaps.Contains((b, a)))) continue;
-                    if (overlap) s_overlaps.Add((a, b)); else s_overlaps.RemoveWhere(p => p == (a, b) || p == (b, a));
+                    // Objects keep their order in s_objects, so a pair is always met as (a, b).
+                    if (overlap ? !s_overlaps.Add((a, b)) : !s_overlaps.Remove((a, b))) continue;
                     string message = overlap ? "OnTriggerEnter2D" : "OnTriggerExit2D";
                     foreach (var (self, other) in new[] { (a, b), (b, a) })
                         foreach (MonoBehaviour mb in self.gameObject.m_components.OfType<MonoBehaviour>().ToArray())
