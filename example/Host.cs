@@ -72,6 +72,7 @@ namespace Hope.Example
                     // The tower's prefab holds the award texts of the top three; blank here.
                     go.GetComponent<视图_通天塔>()?.前三名奖励内容.AddRange(new[] { "", "", "" });
                     MiniMap(go.GetComponent<视图_小地图>());
+                    Sellers(go);
                 }, Settings.Level3_UI_Label);
             // The battle panel's model is one of the level's UI prefabs too.
             EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
@@ -103,6 +104,15 @@ namespace Hope.Example
             map.MiniMapRect.gameObject.AddComponent<MiniMapDriver>();
             Wire(map.npcItemTemplate.AddComponent<MiniMapNpcItem>(), null);
             map.teleportTemplate.AddComponent<UnityEngine.UI.Text>();
+        }
+
+        /// <summary>The NPC shops' prefabs name their seller: an NPC of 7地图单位, whose goods are in 23商店物品.</summary>
+        static void Sellers(GameObject go)
+        {
+            var drugs = go.GetComponent<视图_药店>();
+            if (drugs != null) drugs.SellerName = "药店掌柜";
+            var goods = go.GetComponent<视图_杂货店>();
+            if (goods != null) goods.SellerName = "杂货商";
         }
 
         static bool IsView(Type t)

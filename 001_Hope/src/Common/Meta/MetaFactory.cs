@@ -163,11 +163,7 @@ namespace Hope.Common.Meta
             {
                 log?.Invoke("********************解析excel出错了:" + excelName);
             }
-            // Looks up the first key for this type, so for a type listed under two names the log
-            // may show the other name.
-            var pair = ExcelTypes.FirstOrDefault(p => p.Value == T);
-
-            log?.Invoke("共加载了" + length + "个(" + pair.Key + ")");
+            log?.Invoke("共加载了" + length + "个(" + excelName + ")");
         }
 
         /// <summary>
