@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using Hope.Common.Code;
-using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using Hope.Stubs.GameServer;
@@ -44,13 +43,6 @@ namespace Hope.Tests
 
         /// <summary>Number of event operations with this sub-code sent so far.</summary>
         public static int Count(ClientFixture client, short code) => client.SentEvents(code).Count();
-
-        /// <summary>A prop row as the 道具 table would load it.</summary>
-        public static void Prop(short id, string name)
-        {
-            if (MetaTable<PropObject>.ItemList.All(p => p.Id != id))
-                MetaTable<PropObject>.Insert(new PropObject { Id = id, Name = name, Icon = name + ".png" });
-        }
 
         public static string LastBubble => ClientFixture.LastBubble;
     }
@@ -103,9 +95,8 @@ namespace Hope.Tests
         [Fact]
         public void DailyCheckIn_ShowListsTheDaysAndClaimsTodayOrMakesUpAMissedDay()
         {
-            InLevel.Prop(9701, "铜钱");
             Dictionary<byte, object> Day(byte day, DailyCheckinStatus status) =>
-                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)9701 }, { 4, 100 * day } };
+                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)1004 }, { 4, 100 * day } };
             var days = new Dictionary<byte, object>
             {
                 { 1, new[] { Day(1, DailyCheckinStatus.已签到), Day(2, DailyCheckinStatus.已漏签), Day(3, DailyCheckinStatus.可领取), Day(4, DailyCheckinStatus.不可用) } },
@@ -120,7 +111,7 @@ namespace Hope.Tests
                 var vm = 视图_每日签到.Instance;
                 Assert.Equal((byte)1, vm.CheckinAmount);
                 Assert.Equal(300, vm.ViewModelList[2].Amount);
-                Assert.Equal("铜钱.png", vm.ViewModelList[2].Sprite);
+                Assert.Equal("道具/铜钱.png", vm.ViewModelList[2].Sprite);
 
                 vm.ViewModelList[2].ClickCommand.Execute();
                 Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.福利_签到_领取).Parameters[1]);
@@ -150,13 +141,12 @@ namespace Hope.Tests
 
         static Reply Lottery(ClientFixture client, short code, int lotteryId) => InLevel.Push(client, code, new Dictionary<byte, object>
         {
-            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 9702, V = 5 } } }, { 3, new object[0] },
+            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 1005, V = 5 } } }, { 3, new object[0] },
         });
 
         /// <summary>The lottery view shown with a ten-slot wheel (ids 101..110) and a log of two wins.</summary>
         void ShowWheel()
         {
-            InLevel.Prop(9702, "元宝");
             InLevel.Enter(client);
             视图_福利抽奖.Instance.View.Show();
             ClientFixture.Until(() => 视图_福利抽奖.Instance.LotteryItemList.Count == 10 && 视图_福利抽奖.Instance.LogList.Count == 2);
@@ -167,7 +157,7 @@ namespace Hope.Tests
             [(short)OperationEventCode.福利_抽奖_奖品列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_奖品列表, new Dictionary<byte, object>
             {
                 { 1, 20 }, { 2, 3 }, { 5, true },
-                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)9702 } }).ToArray() },
+                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)1005 } }).ToArray() },
             }),
             [(short)OperationEventCode.福利_抽奖_中奖记录] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录,
                 new Dictionary<byte, object> { { 1, new[] { "甲抽中元宝", "乙抽中元宝" } } }),
@@ -222,7 +212,7 @@ namespace Hope.Tests
             var replies = WheelReplies(104);
             replies[(short)OperationEventCode.福利_抽奖_累充列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_累充列表, new Dictionary<byte, object>
             {
-                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 9702, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
+                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 1005, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
                 { 2, 120 },
             });
             replies[(short)OperationEventCode.福利_抽奖_累充领取] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录_添加,
@@ -245,10 +235,9 @@ namespace Hope.Tests
         [Fact]
         public void LevelGiftPacks_ShowListsThePacksWithTheRemindedOneRingedAndClaimsOne()
         {
-            InLevel.Prop(9701, "铜钱");
             Dictionary<byte, object> Pack(short id, string name, bool received) => new Dictionary<byte, object>
             {
-                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 9701, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
+                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 1004, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
             };
             var list = new Reply { Events =
             {
@@ -404,9 +393,6 @@ namespace Hope.Tests
         [Fact]
         public void RedDotsHelpAndInfo_ADotHidesOnceClickedTodayTheDockLightsWhatTheServerFlagsAndHelpOpensOnItsTopic()
         {
-            foreach (var (id, category, title) in new[] { (9701, "新手", "移动"), (9702, "战斗", "布阵"), (9103, "战斗", "技能") })
-                if (MetaTable<HelpItemObject>.ItemList.All(h => h.Id != id))
-                    MetaTable<HelpItemObject>.Insert(new HelpItemObject { Id = id, Category = category, Title = title, Content = title + "说明" });
             var clicked = new Reply { Events =
             {
                 client.Replies.SubEvent((short)SubEventCode.红点_今日已点击列表, new Dictionary<byte, object> { { 1, new[] { (byte)RedAlertType.打开超级月卡 } } }),
@@ -432,10 +418,10 @@ namespace Hope.Tests
                 redDot.onClick.Invoke();
                 Assert.Equal(sent, InLevel.Count(client, (short)OperationEventCode.玩家点击了红点));
 
-                Button<帮助中心>(h => h.Id = 9103).onClick.Invoke();
+                Button<帮助中心>(h => h.Id = 3).onClick.Invoke();
                 var help = 视图_帮助中心.Instance;
                 Assert.True(help.View.IsVisible);
-                Assert.Equal("技能说明", help.Content);
+                Assert.Equal("战斗中点击技能按钮释放技能。", help.Content);
                 Assert.Equal(new[] { "布阵", "技能" }, help.TitleList.Select(t => t.Title));
                 Assert.True(help.CategoryList.Single(c => c.Category == "战斗").Selected);
 
@@ -447,8 +433,6 @@ namespace Hope.Tests
         [Fact]
         public void ActivityButtons_DetailShowsTheTableRowAndMenuButtonsSendTheActivityIdByNameOrFixedId()
         {
-            if (MetaTable<ActivityObject>.ItemList.All(a => a.Id != 3))
-                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 3, Name = "讨伐", Desc = "讨伐山贼", Icon = "讨伐.png", RewardString = "铜钱x100" });
             var list = new Dictionary<byte, object> { { 1, new[] { Activity(3, "讨伐") } }, { 2, (byte)0 } };
             InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
             {

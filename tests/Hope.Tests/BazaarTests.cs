@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Hope.Common.Code;
-using Hope.Common.Meta.Model;
 using Hope.Common.Protocol;
 using MongoDB.Bson;
 using UnityEngine;
@@ -18,13 +17,12 @@ namespace Hope.Tests
         [Fact]
         public void G8_Bazaar_BrowseBuy_AndOnlyAPaidOrderAsksForItsStatus()
         {
-            new PropObject { Id = 9003, Name = "灵芝", Icon = "灵芝", Desc = "药材", FunctionTypeName = "材料", MarketSupport = true, Category1 = "药材" }.Insert();
             EnterLevel();
             var bazaar = 视图_集市_商品列表.Instance;
             var herbs = bazaar.CategoryList.Single(c => c.Category == "药材");
             On(OperationEventCode.集市_商品列表, Sub(SubEventCode.集市_商品列表, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, "SN1" }, { 2, (short)9003 }, { 3, 5 }, { 4, 2.5f }, { 5, (byte)1 }, { 6, (byte)0 } },
+                new Dictionary<byte, object> { { 1, "SN1" }, { 2, (short)1003 }, { 3, 5 }, { 4, 2.5f }, { 5, (byte)1 }, { 6, (byte)0 } },
             })));
             bazaar.View.Show();
             herbs.ClickCommand.Execute();
@@ -55,7 +53,7 @@ namespace Hope.Tests
             var pill = ObjectId.GenerateNewId();
             On(OperationEventCode.集市_获取未上架物品, Sub(SubEventCode.集市_获取未上架物品, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, pill }, { 2, (short)9001 }, { 3, 5 } },
+                new Dictionary<byte, object> { { 1, pill }, { 2, (short)1001 }, { 3, 5 } },
             })));
             视图_集市_上架物品.Show("");
             var sell = 视图_集市_上架物品.Instance;
@@ -79,7 +77,7 @@ namespace Hope.Tests
             EnterLevel();
             On(OperationEventCode.集市_列出摊位, Sub(SubEventCode.集市_列出摊位, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, "SN7" }, { 2, (short)9001 }, { 3, 4 }, { 4, 2.5f }, { 5, (byte)3 }, { 6, (byte)BazaarStatusTypeCode.已上架 } },
+                new Dictionary<byte, object> { { 1, "SN7" }, { 2, (short)1001 }, { 3, 4 }, { 4, 2.5f }, { 5, (byte)3 }, { 6, (byte)BazaarStatusTypeCode.已上架 } },
             })));
             var stall = 视图_集市_列出摊位.Instance;
             stall.View.Show();

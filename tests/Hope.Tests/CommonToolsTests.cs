@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
 using Hope.Common.Model;
@@ -7,19 +9,26 @@ using Xunit;
 
 namespace Hope.Tests
 {
+    /// <summary>In the client's collection, so that loading the shipped items runs apart from a boot that loads them too.</summary>
+    [Collection("client")]
     public class CommonToolsTests
     {
+        /// <summary>The shipped 道具 workbook, read from Excel.bytes as the patch view reads it.</summary>
         static CommonToolsTests()
         {
-            MetaTable<PropObject>.Insert(new PropObject { Id = 7, Name = "金疮药" });
-            MetaTable<PropObject>.Insert(new PropObject { Id = 9, Name = "回城符" });
+            var zip = new ZipInputStream(File.OpenRead(Path.Combine(AppContext.BaseDirectory, "Assets", "Excel.bytes"))) { Password = "111111" };
+            while (zip.GetNextEntry().Name != "29道具.bytes") { }
+            var book = new MemoryStream();
+            zip.CopyTo(book);
+            book.Position = 0;
+            MetaFactory.LoadStream("29道具", book, null);
         }
 
         [Fact]
         public void ParsePropList_ResolvesNamesToIdsAndAmounts()
         {
-            var list = CommonTools.ParsePropList("金疮药:3|回城符:1");
-            Assert.Equal(new[] { (7, 3), (9, 1) }, list.ConvertAll(p => (p.Id, p.V)));
+            var list = CommonTools.ParsePropList("回春丹:3|回城符:1");
+            Assert.Equal(new[] { (1001, 3), (1006, 1) }, list.ConvertAll(p => (p.Id, p.V)));
             Assert.Empty(CommonTools.ParsePropList(""));
         }
 
@@ -27,8 +36,8 @@ namespace Hope.Tests
         public void ParsePropList_RefusesUnknownNamesAndNonPositiveAmounts()
         {
             Assert.Throws<Exception>(() => CommonTools.ParsePropList("不存在:1"));
-            Assert.Throws<Exception>(() => CommonTools.ParsePropList("金疮药:0"));
-            Assert.Throws<IndexOutOfRangeException>(() => CommonTools.ParsePropList("金疮药:1|"));
+            Assert.Throws<Exception>(() => CommonTools.ParsePropList("回春丹:0"));
+            Assert.Throws<IndexOutOfRangeException>(() => CommonTools.ParsePropList("回春丹:1|"));
         }
 
         [Fact]

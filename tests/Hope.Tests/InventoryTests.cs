@@ -41,19 +41,11 @@ namespace Hope.Tests
             }
         }
 
-        internal static void Props()
+        /// <summary>Logged in, behind the anti-addiction check, then into the level with its map.</summary>
+        protected void EnterLevel()
         {
-            new PropObject { Id = 9001, Name = "回春丹", Icon = "回春丹", Desc = "回复血量", FunctionTypeName = "药品", Stack = 99,
-                FromItems = { new PropFromItem { FromCode = PropFromCode.商城购买 } } }.Insert();
-            new PropObject { Id = 9002, Name = "青锋剑", Icon = "青锋剑", FunctionTypeName = "神兵", Stack = 1 }.Insert();
-        }
-
-        /// <summary>Logged in, behind the anti-addiction check, then into the level with its map; scene runs after the host's setup.</summary>
-        protected void EnterLevel(Action scene = null)
-        {
-            Props();
             var (account, token) = client.Account();
-            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); scene?.Invoke(); });
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
             TaptapManager.IsChinaVerify = true;
             视图_主页默认界面.Instance.EnterGame();
             ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready && MapManager.Meta != null);
@@ -90,7 +82,7 @@ namespace Hope.Tests
         /// <summary>The bag shown, listing five pills and a sword.</summary>
         视图_背包 OpenBag()
         {
-            On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 9001, 5), Item(sword, 9002, 1) })));
+            On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 1001, 5), Item(sword, 1002, 1) })));
             EnterLevel();
             var bag = 视图_背包.Instance;
             bag.View.Show();
@@ -105,10 +97,10 @@ namespace Hope.Tests
             Assert.Equal(视图_背包.InventoryNumber.全部, bag.CurrentInventory);
             Assert.Equal(sword, bag.SlotViewModelList2.Single().Id);
             var pills = bag.SlotViewModelList3.Single();
-            Assert.Equal((5, true, "回春丹"), (pills.Amount, pills.ShowAmount, pills.Sprite));
+            Assert.Equal((5, true, "道具/回春丹.png"), (pills.Amount, pills.ShowAmount, pills.Sprite));
 
             // Sort: the 全部 tab is asked for, then the server sorts and sends the list again.
-            On(OperationEventCode.道具_背包整理, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 9001, 5) })));
+            On(OperationEventCode.道具_背包整理, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 1001, 5) })));
             bag.整理背包();
             ClientFixture.Until(() => bag.UsedSlotAmount == 1);
             Assert.Equal((byte)视图_背包.InventoryNumber.全部, Sent(OperationEventCode.道具_显示背包).Parameters[1]);
@@ -122,12 +114,12 @@ namespace Hope.Tests
 
             // Temporary bag: its tab asks for it, and a click moves the item into the bag.
             var held = ObjectId.GenerateNewId();
-            On(OperationEventCode.道具_显示背包, Sub(SubEventCode.道具_临时_列表, (1, new[] { Item(held, 9002, 1) })));
+            On(OperationEventCode.道具_显示背包, Sub(SubEventCode.道具_临时_列表, (1, new[] { Item(held, 1002, 1) })));
             bag.ClickInventoryTemp.Execute();
             ClientFixture.Until(() => bag.SlotViewModelListTemp.Count == 1);
             Assert.Equal(视图_背包.InventoryNumber.临时, bag.CurrentInventory);
             On(OperationEventCode.道具_移动模板道具包裹, Sub(SubEventCode.道具_临时_删除, (1, held)),
-                Sub(SubEventCode.道具_添加, (1, held), (2, (short)9002), (3, 1)));
+                Sub(SubEventCode.道具_添加, (1, held), (2, (short)1002), (3, 1)));
             bag.SlotViewModelListTemp[0].ClickCommand.Execute();
             ClientFixture.Until(() => bag.SlotViewModelListTemp.Count == 0 && bag.UsedSlotAmount == 2);
             Assert.Equal(held, Sent(OperationEventCode.道具_移动模板道具包裹).Parameters[1]);
@@ -137,7 +129,7 @@ namespace Hope.Tests
         [Fact]
         public void F1_Bag_AnUnknownItemIsLeftOutAndAnAmountOfZeroEmptiesItsSlot()
         {
-            On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 9001, 5), Item(sword, 8999, 1) })));
+            On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 1001, 5), Item(sword, 4999, 1) })));
             EnterLevel();
             var bag = 视图_背包.Instance;
             bag.View.Show();
@@ -165,7 +157,7 @@ namespace Hope.Tests
             Assert.Equal(pill, Sent(OperationEventCode.道具_实例_详情).Parameters[1]);
 
             // 使用: the server asks how many, the box opens at the amount held, the typed amount is used.
-            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.输入使用数量, (1, pill), (3, (short)9001), (4, 5)));
+            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.输入使用数量, (1, pill), (3, (short)1001), (4, 5)));
             details.MenuItems[0].ClickCommand.Execute();
             var box = 视图_道具数量输入框.Instance;
             ClientFixture.Until(() => box.View.IsVisible);
@@ -180,7 +172,7 @@ namespace Hope.Tests
 
             // 丢弃
             On(OperationEventCode.道具_删除, Sub(SubEventCode.道具_删除, (1, sword)));
-            视图_道具实例详情.Show(sword, MetaTable<PropObject>.ItemList.First(p => p.Id == 9002));
+            视图_道具实例详情.Show(sword, MetaTable<PropObject>.ItemList.First(p => p.Id == 1002));
             details.DeleteProp();
             ClientFixture.Until(() => bag.UsedSlotAmount == 1);
             Assert.False(details.View.IsVisible);
@@ -192,7 +184,7 @@ namespace Hope.Tests
         {
             var bag = OpenBag();
             On(OperationEventCode.道具_实例_详情, Sub(SubEventCode.道具_实例_详情_Response, (1, ""), (2, new[] { "使用" })));
-            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.输入使用数量, (1, pill), (3, (short)9001), (4, 2)));
+            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.输入使用数量, (1, pill), (3, (short)1001), (4, 2)));
             bag.FullViewModelList.First(s => s.Id == pill).ClickCommand.Execute();
             ClientFixture.Until(() => 视图_道具实例详情.Instance.ShowMenu);
             视图_道具实例详情.Instance.MenuItems[0].ClickCommand.Execute();
@@ -213,12 +205,12 @@ namespace Hope.Tests
         public void F2_UseOnCharacter_ListsTheItemsOfThatTypeAndUsesOne()
         {
             EnterLevel();
-            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 9001, 5) })));
-            视图_角色使用道具.Show(9001);
+            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 1001, 5) })));
+            视图_角色使用道具.Show(1001);
             var view = 视图_角色使用道具.Instance;
             ClientFixture.Until(() => view.ViewModelList.Count == 1);
             Assert.Equal("回春丹", view.PropName);
-            Assert.Equal((short)9001, Sent(OperationEventCode.角色使用道具列表).Parameters[1]);
+            Assert.Equal((short)1001, Sent(OperationEventCode.角色使用道具列表).Parameters[1]);
 
             On(OperationEventCode.道具_使用, Sub(SubEventCode.道具_更新, (1, pill), (2, 4)));
             view.ViewModelList[0].ClickCommand.Execute();
@@ -231,11 +223,11 @@ namespace Hope.Tests
         {
             EnterLevel();
             On(OperationEventCode.道具_使用,
-                Sub(SubEventCode.提示_获得道具, (1, new object[] { new IntIntItem { Id = 9001, V = 3 }, new IntIntItem { Id = 8999, V = 1 } }), (2, true)),
+                Sub(SubEventCode.提示_获得道具, (1, new object[] { new IntIntItem { Id = 1001, V = 3 }, new IntIntItem { Id = 4999, V = 1 } }), (2, true)),
                 Sub(SubEventCode.礼物提示框, (1, "新手礼包"), (2, "铜钱x100")),
                 new EventData { Code = (byte)EventCode.Self_OpenConfirmPanel, Parameters = new Dictionary<byte, object> { { 1, "再开一个?" }, { 2, "礼包" } } });
-            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 9001, 5) })));
-            视图_角色使用道具.Show(9001);
+            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 1001, 5) })));
+            视图_角色使用道具.Show(1001);
             ClientFixture.Until(() => 视图_角色使用道具.Instance.ViewModelList.Count == 1);
             视图_角色使用道具.Instance.ViewModelList[0].ClickCommand.Execute();
 
@@ -265,7 +257,6 @@ namespace Hope.Tests
         public void F3_Popups_GainedActivityAlertAndStatRise()
         {
             EnterLevel();
-            new ActivityObject { Id = 7, Name = "签到", Icon = "签到" }.Insert();
             CreatureAttribute Stats(int ap) => new CreatureAttribute { Ap = ap, Sp = 5, HpMax = 100, Hp = 100 };
             On(OperationEventCode.角色_详情,
                 Sub(SubEventCode.角色_详情, (13, Stats(10))), Sub(SubEventCode.角色_详情, (13, Stats(15))),

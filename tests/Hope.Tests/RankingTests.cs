@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hope.Common.Code;
-using Hope.Common.Meta;
-using Hope.Common.Meta.Model;
 using Hope.Stubs.GameServer;
 using Xunit;
 
@@ -134,8 +132,6 @@ namespace Hope.Tests
         public void PersonalLeague_ShowAsksForThePageCountsDownAndMatchOrCancelFollowsTheServersState()
         {
             // The view finds its activity id in the 活动 table by name when the level starts.
-            if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "个人联赛"))
-                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 12, Name = "个人联赛" });
             Dictionary<byte, object> Page(bool matching) => new Dictionary<byte, object>
             {
                 { 1, (byte)2 }, { 2, (short)3661 }, { 3, new DateTime(2027, 1, 31, 20, 0, 0) }, { 4, matching }, { 5, (byte)7 }, { 6, (short)340 },
@@ -195,13 +191,10 @@ namespace Hope.Tests
         [Fact]
         public void TowerClimb_ShowPagesTheFloorsAroundMineFillsTheTopThreeAndChallengeEntersTheTower()
         {
-            if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "通天塔"))
-                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 20, Name = "通天塔" });
-            InLevel.Prop(9701, "铜钱");
             var page = new Dictionary<byte, object>
             {
                 { 1, (byte)8 }, { 2, new[] { new Dictionary<byte, object> { { 1, (byte)1 }, { 2, "甲" }, { 3, (byte)30 }, { 4, (byte)5 } } } },
-                { 3, new short[] { 9701 } }, { 4, (short)0 }, { 5, (byte)3 },
+                { 3, new short[] { 1004 } }, { 4, (short)0 }, { 5, (byte)3 },
             };
             InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.通天塔请求] = InLevel.Push(client, (short)SubEventCode.通天塔_页面数据, page) }, () =>
             {

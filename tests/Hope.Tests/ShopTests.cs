@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hope.Common.Code;
-using Hope.Common.Meta;
-using Hope.Common.Meta.Model;
 using Hope.Common.Model;
 using MongoDB.Bson;
 using UnityEngine;
@@ -26,33 +24,10 @@ namespace Hope.Tests
                 { 6, order }, { 7, price }, { 8, (byte)CurrencyTypeCode.金币 },
             };
 
-        /// <summary>The NPC shop's prefab as the scene holds it: its seller named in the inspector, the seller in the NPC table.</summary>
-        static void NpcShop<T>(string seller, Action<T> name) where T : BaseViewModel<T>
-        {
-            new NpcObject { Id = 801, Name = seller, Map = new MapObject { Id = 1 }, Position = new Vector(25, 25) }.Insert();
-            EngineHost.RegisterPrefab(typeof(T).Name, go =>
-            {
-                var view = go.AddComponent<Doozy.Engine.UI.UIView>();
-                view.ViewCategory = "Dock";
-                view.ViewName = typeof(T).Name;
-                var shop = go.AddComponent<T>();
-                shop.View = view;
-                name(shop);
-            }, Hope.Example.Host.Settings.Level3_UI_Label);
-        }
-
         [Fact]
         public void G1_NpcShops_TheSellersGoodsAreListed_AndBought()
         {
-            Props();
-            var pill = MetaTable<PropObject>.ItemList.First(p => p.Id == 9001);
-            new ShopItemObject { Id = 501, PropMeta = pill, SellerName = "药店掌柜", Price = 20, CurrencyType = CurrencyTypeCode.金币 }.Insert();
-            new ShopItemObject { Id = 601, PropMeta = pill, SellerName = "杂货商", Price = 5, CurrencyType = CurrencyTypeCode.金币 }.Insert();
-            EnterLevel(() =>
-            {
-                NpcShop<视图_药店>("药店掌柜", s => s.SellerName = "药店掌柜");
-                NpcShop<视图_杂货店>("杂货商", s => s.SellerName = "杂货商");
-            });
+            EnterLevel();
 
             var drugs = 视图_药店.Instance;
             drugs.View.Show();
@@ -63,25 +38,24 @@ namespace Hope.Tests
             Assert.Equal(80, drugs.TotalPrice);
             drugs.BuyCommand.Execute();
             ClientFixture.Until(() => Sent(OperationCode.购买店铺道具) != null);
-            Assert.Equal((501, 4), (Sent(OperationCode.购买店铺道具).Parameters[1], Sent(OperationCode.购买店铺道具).Parameters[2]));
+            Assert.Equal((1, 4), (Sent(OperationCode.购买店铺道具).Parameters[1], Sent(OperationCode.购买店铺道具).Parameters[2]));
 
             var goods = 视图_杂货店.Instance;
             goods.View.Show();
-            goods.ViewModelList.Single().ClickCommand.Execute();
+            var row2 = goods.ViewModelList.Single();
+            Assert.Equal(("回城符", 5), (row2.Name, row2.Price));
+            row2.ClickCommand.Execute();
             goods.ReduceAmountCommand.Execute();
             Assert.Equal("1", goods.TotalAmount);
             goods.BuyCommand.Execute();
             // 购买 and 购买店铺道具 are one operation code.
-            ClientFixture.Until(() => (int)Sent(OperationCode.购买).Parameters[1] == 601);
+            ClientFixture.Until(() => (int)Sent(OperationCode.购买).Parameters[1] == 2);
             Assert.Equal(1, Sent(OperationCode.购买).Parameters[2]);
         }
 
         [Fact]
         public void G1_CurrencyShop_OpenedFromTheCurrencyBar_BuysTheChosenAmount()
         {
-            Props();
-            new ShopItemObject { Id = 301, PropMeta = MetaTable<PropObject>.ItemList.First(p => p.Id == 9001), ShopName = "帮战积分",
-                Price = 25, CurrencyType = CurrencyTypeCode.帮战积分 }.Insert();
             EnterLevel();
             视图_货币.Instance.ViewModelList.First(v => v != null && v.ShopName == "帮战积分").ClickExchangeCommand.Execute();
             var shop = 视图_货币商店.Instance;
@@ -95,14 +69,14 @@ namespace Hope.Tests
             Assert.Equal(("3", 75), (shop.TotalAmount, shop.TotalPrice));
             shop.BuyCommand.Execute();
             ClientFixture.Until(() => Sent(OperationCode.购买道具) != null);
-            Assert.Equal((301, 3), (Sent(OperationCode.购买道具).Parameters[1], Sent(OperationCode.购买道具).Parameters[2]));
+            Assert.Equal((3, 3), (Sent(OperationCode.购买道具).Parameters[1], Sent(OperationCode.购买道具).Parameters[2]));
         }
 
         [Fact]
         public void G2_Mall_ListsByOrderAndBuys_TheRemainingAmountFollowsTheServer()
         {
             EnterLevel();
-            On(OperationEventCode.官方商城_获取列表V2, Sub(SubEventCode.官方商城_获取列表V2, (1, new[] { Contract(11, 9002, 2, 300), Contract(10, 9001, 1, 30) })));
+            On(OperationEventCode.官方商城_获取列表V2, Sub(SubEventCode.官方商城_获取列表V2, (1, new[] { Contract(11, 1002, 2, 300), Contract(10, 1001, 1, 30) })));
             var mall = 视图_商城.Instance;
             mall.View.Show();
             ClientFixture.Until(() => mall.ViewModelList.Count == 2);
@@ -122,7 +96,7 @@ namespace Hope.Tests
         {
             EnterLevel();
             On(OperationEventCode.点击代币商店按钮, Sub(SubEventCode.打开货币商店, (1, "威望商店"), (2, (byte)CurrencyTypeCode.威望), (3, false)));
-            On(OperationEventCode.静态货币商店_获取列表V2, Sub(SubEventCode.静态货币商店_获取列表V2, (1, new[] { Contract(20, 9001, 1, 50) })));
+            On(OperationEventCode.静态货币商店_获取列表V2, Sub(SubEventCode.静态货币商店_获取列表V2, (1, new[] { Contract(20, 1001, 1, 50) })));
             var go = new GameObject("威望+");
             go.AddComponent<Button>();
             var button = go.AddComponent<ClickCurrencyButton>();
@@ -151,8 +125,8 @@ namespace Hope.Tests
             var owner = ObjectId.GenerateNewId();
             On(OperationEventCode.心愿商店_获取列表, Sub(SubEventCode.心愿商店_获取列表, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, (short)30 }, { 2, 80 }, { 3, (short)9001 } },
-                new Dictionary<byte, object> { { 1, (short)31 }, { 2, 80 }, { 3, (short)8999 } },
+                new Dictionary<byte, object> { { 1, (short)30 }, { 2, 80 }, { 3, (short)1001 } },
+                new Dictionary<byte, object> { { 1, (short)31 }, { 2, 80 }, { 3, (short)4999 } },
             })));
             On(OperationEventCode.心愿商店_购买, Sub(SubEventCode.货币_更新, (1, owner), ((byte)PlayerCurrencySegment.WishCrystal, 920)));
             var wish = 视图_心愿商店.Instance;
@@ -164,7 +138,7 @@ namespace Hope.Tests
             ClientFixture.Until(() => wish.WishCrystal == "920");
             Assert.Equal(((short)30, 1), (Sent(OperationEventCode.心愿商店_购买).Parameters[1], Sent(OperationEventCode.心愿商店_购买).Parameters[2]));
 
-            On(OperationEventCode.On玉石商店, Sub(SubEventCode.On玉石商店_获取列表, (1, new[] { new Dictionary<byte, object> { { 1, (short)40 }, { 2, 60 }, { 3, (short)9002 } } })));
+            On(OperationEventCode.On玉石商店, Sub(SubEventCode.On玉石商店_获取列表, (1, new[] { new Dictionary<byte, object> { { 1, (short)40 }, { 2, 60 }, { 3, (short)1002 } } })));
             On(OperationEventCode.On玉石商店_购买, Sub(SubEventCode.On仓库更新_玉石, (1, owner), ((byte)PlayerCurrencySegment.Jade, 140)),
                 Sub(SubEventCode.On玉石商店_物品更新, (1, (short)40), (2, 65)));
             var jade = 视图_玉石商店.Instance;

@@ -129,10 +129,8 @@ namespace Hope.Tests
             }, () =>
             {
                 client.EnterLevel();
-                // The shipped tables hold no props: one the mail's attachment names.
-                Hope.Common.Meta.MetaTable<Hope.Common.Meta.Model.PropObject>.Insert(new Hope.Common.Meta.Model.PropObject { Id = 900, Name = "附件" });
                 content.Events.Add(Sub(SubEventCode.MailContent, new Dictionary<byte, object> {
-                    [1] = MailId, [2] = "请查收", [3] = new object[] { new IntIntItem { Id = 900, V = 5 } }, [4] = false, [5] = battle }));
+                    [1] = MailId, [2] = "请查收", [3] = new object[] { new IntIntItem { Id = 1001, V = 5 } }, [4] = false, [5] = battle }));
                 var mail = 视图_邮件.Instance;
                 mail.View.Show();
                 ClientFixture.Until(() => mail.ViewModelList.Count == 1);

@@ -69,6 +69,8 @@ namespace Hope.Tests
             Assert.Equal((25, 25), (视图_小地图.Instance.TargetX, 视图_小地图.Instance.TargetY));
             ClientFixture.Until(() => HeroManager.Instance.ViewModel.MyBinder.MmoPath.isStopped);
             Assert.True(Vector3.Distance(new Vector3(25.6f, 0, 25.6f), HeroManager.Instance.ViewModel.MyBinder.transform.position) < 0.2f);
+            // Every view that follows the hero's steps hears them, the NPC shops among them: the HUD shows where the hero is.
+            Assert.Equal((25, 25), (视图_小地图HUD.Instance.CurrentX, 视图_小地图HUD.Instance.CurrentY));
         }
 
         [Fact]
@@ -77,26 +79,21 @@ namespace Hope.Tests
             int asked = client.SentCount(OperationEventCode.申请地图上静态怪物);
             EnterLevel();
             Assert.True(client.SentCount(OperationEventCode.申请地图上静态怪物) > asked);
-            var map = MetaTable<MapObject>.ItemList.First(p => p.Name == "新手村");
-            // The shipped tables hold no NPC or teleporter of this map: the test adds one of each, and a hidden NPC.
-            var npc = new NpcObject { Name = "村长", Map = map, Position = new Vector(10, 10), ShowInMiniMap = true };
-            var hidden = new NpcObject { Name = "路人", Map = map, Position = new Vector(5, 5) };
+            // The shipped tables hold no teleporter of this map: the test adds one.
             var teleporter = new TeleporterObject { From = "新手村", Target = "主城", TeleportPosition = new Vector(40, 40) };
-            MetaTable<NpcObject>.ItemList.AddRange(new[] { npc, hidden });
             MetaTable<TeleporterObject>.ItemList.Add(teleporter);
             try
             {
                 视图_小地图.Instance.View.Show();
                 ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
                 var rect = 视图_小地图.Instance.MiniMapRect;
-                Assert.Equal(new[] { "村长" }, rect.GetComponentsInChildren<MiniMapNpcItem>().Where(i => i.gameObject.activeSelf).Select(i => i._text.text));
+                // The shipped NPCs of 新手村 but 路人, who is not shown on the minimap.
+                Assert.Equal(new[] { "村长", "药店掌柜", "杂货商" }, rect.GetComponentsInChildren<MiniMapNpcItem>().Where(i => i.gameObject.activeSelf).Select(i => i._text.text));
                 Assert.Equal(new[] { "至主城" }, rect.GetComponentsInChildren<UnityEngine.UI.Text>()
                     .Where(t => t.gameObject.activeSelf && t.transform.parent == rect.transform).Select(t => t.text));
             }
             finally
             {
-                MetaTable<NpcObject>.ItemList.Remove(npc);
-                MetaTable<NpcObject>.ItemList.Remove(hidden);
                 MetaTable<TeleporterObject>.ItemList.Remove(teleporter);
             }
         }
