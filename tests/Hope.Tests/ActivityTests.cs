@@ -96,7 +96,7 @@ namespace Hope.Tests
         public void DailyCheckIn_ShowListsTheDaysAndClaimsTodayOrMakesUpAMissedDay()
         {
             Dictionary<byte, object> Day(byte day, DailyCheckinStatus status) =>
-                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)1004 }, { 4, 100 * day } };
+                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)806 }, { 4, 100 * day } };
             var days = new Dictionary<byte, object>
             {
                 { 1, new[] { Day(1, DailyCheckinStatus.已签到), Day(2, DailyCheckinStatus.已漏签), Day(3, DailyCheckinStatus.可领取), Day(4, DailyCheckinStatus.不可用) } },
@@ -111,7 +111,7 @@ namespace Hope.Tests
                 var vm = 视图_每日签到.Instance;
                 Assert.Equal((byte)1, vm.CheckinAmount);
                 Assert.Equal(300, vm.ViewModelList[2].Amount);
-                Assert.Equal("道具/铜钱.png", vm.ViewModelList[2].Sprite);
+                Assert.Equal("道具/银币.png", vm.ViewModelList[2].Sprite);
 
                 vm.ViewModelList[2].ClickCommand.Execute();
                 Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.福利_签到_领取).Parameters[1]);
@@ -146,7 +146,7 @@ namespace Hope.Tests
 
         static Reply Lottery(ClientFixture client, short code, int lotteryId) => InLevel.Push(client, code, new Dictionary<byte, object>
         {
-            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 1005, V = 5 } } }, { 3, new object[0] },
+            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 802, V = 5 } } }, { 3, new object[0] },
         });
 
         /// <summary>The lottery view shown with a ten-slot wheel (ids 101..110) and a log of two wins.</summary>
@@ -162,7 +162,7 @@ namespace Hope.Tests
             [(short)OperationEventCode.福利_抽奖_奖品列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_奖品列表, new Dictionary<byte, object>
             {
                 { 1, 20 }, { 2, 3 }, { 5, true },
-                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)1005 } }).ToArray() },
+                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)802 } }).ToArray() },
             }),
             [(short)OperationEventCode.福利_抽奖_中奖记录] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录,
                 new Dictionary<byte, object> { { 1, new[] { "甲抽中元宝", "乙抽中元宝" } } }),
@@ -217,7 +217,7 @@ namespace Hope.Tests
             var replies = WheelReplies(104);
             replies[(short)OperationEventCode.福利_抽奖_累充列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_累充列表, new Dictionary<byte, object>
             {
-                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 1005, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
+                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 802, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
                 { 2, 120 },
             });
             replies[(short)OperationEventCode.福利_抽奖_累充领取] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录_添加,
@@ -242,7 +242,7 @@ namespace Hope.Tests
         {
             Dictionary<byte, object> Pack(short id, string name, bool received) => new Dictionary<byte, object>
             {
-                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 1004, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
+                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 806, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
             };
             var list = new Reply { Events =
             {
@@ -448,7 +448,7 @@ namespace Hope.Tests
                 视图_活动.Instance.ItemList[0].ShowDetailCommand.Execute();
                 var detail = 视图_活动详情.Instance;
                 Assert.True(detail.View.IsVisible);
-                Assert.Equal(("讨伐", "讨伐山贼", "铜钱x100"), (detail.ItemName, detail.ItemDesc, detail.PropList));
+                Assert.Equal(("讨伐", "讨伐山贼", "银币x100"), (detail.ItemName, detail.ItemDesc, detail.PropList));
 
                 Button<ActivityInvoker>(a => a.ActivityName = "讨伐").onClick.Invoke();
                 Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.ShowActivityDetail).Parameters[1]);

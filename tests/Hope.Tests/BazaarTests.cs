@@ -22,7 +22,7 @@ namespace Hope.Tests
             var herbs = bazaar.CategoryList.Single(c => c.Category == "药材");
             On(OperationEventCode.集市_商品列表, Sub(SubEventCode.集市_商品列表, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, "SN1" }, { 2, (short)1003 }, { 3, 5 }, { 4, 2.5f }, { 5, (byte)1 }, { 6, (byte)0 } },
+                new Dictionary<byte, object> { { 1, "SN1" }, { 2, (short)9 }, { 3, 5 }, { 4, 2.5f }, { 5, (byte)1 }, { 6, (byte)0 } },
             })));
             bazaar.View.Show();
             herbs.ClickCommand.Execute();
@@ -53,11 +53,11 @@ namespace Hope.Tests
             var pill = ObjectId.GenerateNewId();
             On(OperationEventCode.集市_获取未上架物品, Sub(SubEventCode.集市_获取未上架物品, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, pill }, { 2, (short)1001 }, { 3, 5 } },
+                new Dictionary<byte, object> { { 1, pill }, { 2, (short)2 }, { 3, 5 } },
             })));
             视图_集市_上架物品.Show("");
             var sell = 视图_集市_上架物品.Instance;
-            ClientFixture.Until(() => sell.SelectedName == "回春丹");
+            ClientFixture.Until(() => sell.SelectedName == "浑元丹");
 
             sell.SinglePrice = "几块";
             sell.SellCommand.Execute();
@@ -77,7 +77,7 @@ namespace Hope.Tests
             EnterLevel();
             On(OperationEventCode.集市_列出摊位, Sub(SubEventCode.集市_列出摊位, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, "SN7" }, { 2, (short)1001 }, { 3, 4 }, { 4, 2.5f }, { 5, (byte)3 }, { 6, (byte)BazaarStatusTypeCode.已上架 } },
+                new Dictionary<byte, object> { { 1, "SN7" }, { 2, (short)2 }, { 3, 4 }, { 4, 2.5f }, { 5, (byte)3 }, { 6, (byte)BazaarStatusTypeCode.已上架 } },
             })));
             var stall = 视图_集市_列出摊位.Instance;
             stall.View.Show();
@@ -88,7 +88,7 @@ namespace Hope.Tests
 
             stall.ViewModelList[0].ClickCommand.Execute();
             var relist = 视图_集市_重新上架.Instance;
-            ClientFixture.Until(() => relist.View.IsVisible && relist.SelectedName == "回春丹");
+            ClientFixture.Until(() => relist.View.IsVisible && relist.SelectedName == "浑元丹");
             relist.SellCommand.Execute();
             relist.ReceiveCommand.Execute();
             ClientFixture.Until(() => Sent(OperationEventCode.BAZAAR_OFF_SELL_OPERATION_CODE) != null);

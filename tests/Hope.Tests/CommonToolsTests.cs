@@ -27,8 +27,8 @@ namespace Hope.Tests
         [Fact]
         public void ParsePropList_ResolvesNamesToIdsAndAmounts()
         {
-            var list = CommonTools.ParsePropList("回春丹:3|回城符:1");
-            Assert.Equal(new[] { (1001, 3), (1006, 1) }, list.ConvertAll(p => (p.Id, p.V)));
+            var list = CommonTools.ParsePropList("浑元丹:3|玫瑰花:1");
+            Assert.Equal(new[] { (2, 3), (27, 1) }, list.ConvertAll(p => (p.Id, p.V)));
             Assert.Empty(CommonTools.ParsePropList(""));
         }
 
@@ -36,8 +36,8 @@ namespace Hope.Tests
         public void ParsePropList_RefusesUnknownNamesAndNonPositiveAmounts()
         {
             Assert.Throws<Exception>(() => CommonTools.ParsePropList("不存在:1"));
-            Assert.Throws<Exception>(() => CommonTools.ParsePropList("回春丹:0"));
-            Assert.Throws<IndexOutOfRangeException>(() => CommonTools.ParsePropList("回春丹:1|"));
+            Assert.Throws<Exception>(() => CommonTools.ParsePropList("浑元丹:0"));
+            Assert.Throws<IndexOutOfRangeException>(() => CommonTools.ParsePropList("浑元丹:1|"));
         }
 
         [Fact]

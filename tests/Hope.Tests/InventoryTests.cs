@@ -82,7 +82,7 @@ namespace Hope.Tests
         /// <summary>The bag shown, listing five pills and a sword.</summary>
         视图_背包 OpenBag()
         {
-            On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 1001, 5), Item(sword, 1002, 1) })));
+            On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 2, 5), Item(sword, 1002, 1) })));
             EnterLevel();
             var bag = 视图_背包.Instance;
             bag.View.Show();
@@ -97,10 +97,10 @@ namespace Hope.Tests
             Assert.Equal(视图_背包.InventoryNumber.全部, bag.CurrentInventory);
             Assert.Equal(sword, bag.SlotViewModelList2.Single().Id);
             var pills = bag.SlotViewModelList3.Single();
-            Assert.Equal((5, true, "道具/回春丹.png"), (pills.Amount, pills.ShowAmount, pills.Sprite));
+            Assert.Equal((5, true, "道具/浑元丹.png"), (pills.Amount, pills.ShowAmount, pills.Sprite));
 
             // Sort: the 全部 tab is asked for, then the server sorts and sends the list again.
-            On(OperationEventCode.道具_背包整理, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 1001, 5) })));
+            On(OperationEventCode.道具_背包整理, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 2, 5) })));
             bag.整理背包();
             ClientFixture.Until(() => bag.UsedSlotAmount == 1);
             Assert.Equal((byte)视图_背包.InventoryNumber.全部, Sent(OperationEventCode.道具_显示背包).Parameters[1]);
@@ -129,7 +129,7 @@ namespace Hope.Tests
         [Fact]
         public void F1_Bag_AnUnknownItemIsLeftOutAndAnAmountOfZeroEmptiesItsSlot()
         {
-            On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 1001, 5), Item(sword, 4999, 1) })));
+            On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 2, 5), Item(sword, 4999, 1) })));
             EnterLevel();
             var bag = 视图_背包.Instance;
             bag.View.Show();
@@ -152,17 +152,17 @@ namespace Hope.Tests
             var details = 视图_道具实例详情.Instance;
             ClientFixture.Until(() => details.ShowMenu);
             Assert.True(details.View.IsVisible);
-            Assert.Equal(("回春丹", "回复血量", "还剩5颗"), (details.EquipmentName, details.StaticContent, details.DynamicContent));
+            Assert.Equal(("浑元丹", "回复血量", "还剩5颗"), (details.EquipmentName, details.StaticContent, details.DynamicContent));
             Assert.Equal(new[] { "使用", "丢弃" }, details.MenuItems.Select(m => m.MenuCode));
             Assert.Equal(pill, Sent(OperationEventCode.道具_实例_详情).Parameters[1]);
 
             // 使用: the server asks how many, the box opens at the amount held, the typed amount is used.
-            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.输入使用数量, (1, pill), (3, (short)1001), (4, 5)));
+            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.输入使用数量, (1, pill), (3, (short)2), (4, 5)));
             details.MenuItems[0].ClickCommand.Execute();
             var box = 视图_道具数量输入框.Instance;
             ClientFixture.Until(() => box.View.IsVisible);
             Assert.Equal("使用", Sent(OperationEventCode.道具_操作菜单).Parameters[2]);
-            Assert.Equal(("回春丹", "5"), (box.PropName, box.TotalAmount));
+            Assert.Equal(("浑元丹", "5"), (box.PropName, box.TotalAmount));
             box.TotalAmount = "3";
             On(OperationEventCode.使用道具, Sub(SubEventCode.道具_更新, (1, pill), (2, 2), (3, false), (4, false)));
             box.确认使用();
@@ -184,7 +184,7 @@ namespace Hope.Tests
         {
             var bag = OpenBag();
             On(OperationEventCode.道具_实例_详情, Sub(SubEventCode.道具_实例_详情_Response, (1, ""), (2, new[] { "使用" })));
-            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.输入使用数量, (1, pill), (3, (short)1001), (4, 2)));
+            On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.输入使用数量, (1, pill), (3, (short)2), (4, 2)));
             bag.FullViewModelList.First(s => s.Id == pill).ClickCommand.Execute();
             ClientFixture.Until(() => 视图_道具实例详情.Instance.ShowMenu);
             视图_道具实例详情.Instance.MenuItems[0].ClickCommand.Execute();
@@ -205,12 +205,12 @@ namespace Hope.Tests
         public void F2_UseOnCharacter_ListsTheItemsOfThatTypeAndUsesOne()
         {
             EnterLevel();
-            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 1001, 5) })));
-            视图_角色使用道具.Show(1001);
+            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 2, 5) })));
+            视图_角色使用道具.Show(2);
             var view = 视图_角色使用道具.Instance;
             ClientFixture.Until(() => view.ViewModelList.Count == 1);
-            Assert.Equal("回春丹", view.PropName);
-            Assert.Equal((short)1001, Sent(OperationEventCode.角色使用道具列表).Parameters[1]);
+            Assert.Equal("浑元丹", view.PropName);
+            Assert.Equal((short)2, Sent(OperationEventCode.角色使用道具列表).Parameters[1]);
 
             On(OperationEventCode.道具_使用, Sub(SubEventCode.道具_更新, (1, pill), (2, 4)));
             view.ViewModelList[0].ClickCommand.Execute();
@@ -223,11 +223,11 @@ namespace Hope.Tests
         {
             EnterLevel();
             On(OperationEventCode.道具_使用,
-                Sub(SubEventCode.提示_获得道具, (1, new object[] { new IntIntItem { Id = 1001, V = 3 }, new IntIntItem { Id = 4999, V = 1 } }), (2, true)),
+                Sub(SubEventCode.提示_获得道具, (1, new object[] { new IntIntItem { Id = 2, V = 3 }, new IntIntItem { Id = 4999, V = 1 } }), (2, true)),
                 Sub(SubEventCode.礼物提示框, (1, "新手礼包"), (2, "铜钱x100")),
                 new EventData { Code = (byte)EventCode.Self_OpenConfirmPanel, Parameters = new Dictionary<byte, object> { { 1, "再开一个?" }, { 2, "礼包" } } });
-            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 1001, 5) })));
-            视图_角色使用道具.Show(1001);
+            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 2, 5) })));
+            视图_角色使用道具.Show(2);
             ClientFixture.Until(() => 视图_角色使用道具.Instance.ViewModelList.Count == 1);
             视图_角色使用道具.Instance.ViewModelList[0].ClickCommand.Execute();
 
@@ -242,7 +242,7 @@ namespace Hope.Tests
             gained.ViewModelList[0].ClickCommand.Execute();
             var info = 视图_道具静态详情.Instance;
             Assert.True(info.View.IsVisible);
-            Assert.Equal(("回春丹", "回复血量"), (info.PropName, info.PropDesc));
+            Assert.Equal(("浑元丹", "回复血量"), (info.PropName, info.PropDesc));
 
             int answers = client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.确认框);
             视图_确认框.Instance.Accept();

@@ -24,7 +24,7 @@ namespace Hope.Tests
             On(OperationEventCode.交易_请求二级分类, Sub(SubEventCode.交易_请求二级分类, (1, "药品"), (2, new Dictionary<byte, object>[0])));
             On(OperationEventCode.交易_商品列表, Sub(SubEventCode.交易_商品列表, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, listing }, { 2, (short)1001 }, { 3, 10 }, { 4, 12 }, { 5, ObjectId.Empty }, { 6, false }, { 7, (byte)0 }, { 8, 60 } },
+                new Dictionary<byte, object> { { 1, listing }, { 2, (short)2 }, { 3, 10 }, { 4, 12 }, { 5, ObjectId.Empty }, { 6, false }, { 7, (byte)0 }, { 8, 60 } },
             }), (2, 1), (3, 3)));
             var market = 视图_商品列表.Instance;
             market.View.Show();
@@ -76,19 +76,19 @@ namespace Hope.Tests
             On(OperationEventCode.交易_列出未上架物品, Sub(SubEventCode.交易_列出未上架物品, (1, new[]
             {
                 new Dictionary<byte, object> { { 1, ObjectId.GenerateNewId() }, { 2, (short)1002 }, { 3, 1 } },
-                new Dictionary<byte, object> { { 1, pill }, { 2, (short)1001 }, { 3, 5 } },
+                new Dictionary<byte, object> { { 1, pill }, { 2, (short)2 }, { 3, 5 } },
             })));
             On(OperationEventCode.交易_获取价格区间, Sub(SubEventCode.交易_获取价格区间, (1, 10), (2, 20), (3, 15)));
             // The server opens the stall on an item, in answer to the item menu's 上架.
             On(OperationEventCode.道具_实例_详情, Sub(SubEventCode.道具_实例_详情_Response, (1, ""), (2, new[] { "上架" })));
             On(OperationEventCode.道具_操作菜单, Sub(SubEventCode.界面_打开摆摊, (1, pill)));
-            视图_道具实例详情.Show(pill, Hope.Common.Meta.MetaTable<Hope.Common.Meta.Model.PropObject>.ItemList.First(p => p.Id == 1001));
+            视图_道具实例详情.Show(pill, Hope.Common.Meta.MetaTable<Hope.Common.Meta.Model.PropObject>.ItemList.First(p => p.Id == 2));
             ClientFixture.Until(() => 视图_道具实例详情.Instance.ShowMenu);
             视图_道具实例详情.Instance.MenuItems[0].ClickCommand.Execute();
             var sell = 视图_交易_上架物品.Instance;
             ClientFixture.Until(() => sell.View.IsVisible && sell.SinglePrice == "15");
-            Assert.Equal("回春丹", sell.SelectedName);
-            Assert.Equal((short)1001, Sent(OperationEventCode.交易_获取价格区间).Parameters[1]);
+            Assert.Equal("浑元丹", sell.SelectedName);
+            Assert.Equal((short)2, Sent(OperationEventCode.交易_获取价格区间).Parameters[1]);
 
             sell.AddAmountCommand.Execute();
             for (int i = 0; i < 8; i++) sell.AddPriceCommand.Execute();
@@ -106,13 +106,13 @@ namespace Hope.Tests
             var sale = ObjectId.GenerateNewId();
             On(OperationEventCode.交易_查询已上架, Sub(SubEventCode.交易_查询已上架, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, sale }, { 2, (short)1001 }, { 3, 3 }, { 4, ObjectId.Empty } },
+                new Dictionary<byte, object> { { 1, sale }, { 2, (short)2 }, { 3, 3 }, { 4, ObjectId.Empty } },
             })));
             On(OperationEventCode.交易_物品下架价格范围, Sub(SubEventCode.交易_获取价格区间, (1, 10), (2, 20), (3, 12)));
             GraphNodeLoader.LoadNode("交易市场", "重新上架");
             var relist = 视图_交易_重新上架.Instance;
             ClientFixture.Until(() => relist.View.IsVisible && relist.SinglePrice == "12");
-            Assert.Equal("回春丹", relist.SelectedName);
+            Assert.Equal("浑元丹", relist.SelectedName);
 
             relist.AddAmountCommand.Execute();
             relist.SellCommand.Execute();
@@ -131,7 +131,7 @@ namespace Hope.Tests
             var sold = ObjectId.GenerateNewId();
             On(OperationEventCode.交易_查询, Sub(SubEventCode.交易_出售记录, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, sold }, { 2, (short)1001 }, { 3, 2 }, { 4, 15 }, { 5, 30 }, { 6, 3 }, { 7, 27 }, { 8, new System.DateTime(2026, 3, 4, 5, 6, 7) } },
+                new Dictionary<byte, object> { { 1, sold }, { 2, (short)2 }, { 3, 2 }, { 4, 15 }, { 5, 30 }, { 6, 3 }, { 7, 27 }, { 8, new System.DateTime(2026, 3, 4, 5, 6, 7) } },
             })));
             var go = new GameObject("交易记录");
             go.AddComponent<Button>();
@@ -141,15 +141,15 @@ namespace Hope.Tests
             ClientFixture.Until(() => log.View.IsVisible);
             Assert.True(log.ShowSellLog);
             var row = log.SellerViewModelList.Single();
-            Assert.Equal(("回春丹", 27, "2026年03月04日05:06:07"), (row.PropName, row.TotalReceived, row.CreatedAt));
+            Assert.Equal(("浑元丹", 27, "2026年03月04日05:06:07"), (row.PropName, row.TotalReceived, row.CreatedAt));
 
             On(OperationEventCode.Op2900, Sub(SubEventCode.SubEvent2900, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, sold }, { 2, (short)1001 }, { 3, 2 }, { 4, 15 }, { 5, 90 }, { 6, true }, { 7, (byte)0 } },
+                new Dictionary<byte, object> { { 1, sold }, { 2, (short)2 }, { 3, 2 }, { 4, 15 }, { 5, 90 }, { 6, true }, { 7, (byte)0 } },
             })));
             var stall = 视图_列出摊位.Instance;
             stall.View.Show();
-            ClientFixture.Until(() => stall.ViewModelList.Count == 1 && stall.ViewModelList[0].Name == "回春丹");
+            ClientFixture.Until(() => stall.ViewModelList.Count == 1 && stall.ViewModelList[0].Name == "浑元丹");
             Assert.Equal("2小时", stall.ViewModelList[0].TimeStr);
             stall.ViewModelList[0].ClickCommand.Execute();
             ClientFixture.Until(() => Sent(OperationEventCode.Op2908) != null);

@@ -194,7 +194,7 @@ namespace Hope.Tests
             var page = new Dictionary<byte, object>
             {
                 { 1, (byte)8 }, { 2, new[] { new Dictionary<byte, object> { { 1, (byte)1 }, { 2, "甲" }, { 3, (byte)30 }, { 4, (byte)5 } } } },
-                { 3, new short[] { 1004 } }, { 4, (short)0 }, { 5, (byte)3 },
+                { 3, new short[] { 806 } }, { 4, (short)0 }, { 5, (byte)3 },
             };
             InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.通天塔请求] = InLevel.Push(client, (short)SubEventCode.通天塔_页面数据, page) }, () =>
             {

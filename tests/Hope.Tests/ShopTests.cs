@@ -32,7 +32,7 @@ namespace Hope.Tests
             var drugs = 视图_药店.Instance;
             drugs.View.Show();
             var row = drugs.ViewModelList.Single();
-            Assert.Equal(("回春丹", 20), (row.Name, row.Price));
+            Assert.Equal(("浑元丹", 20), (row.Name, row.Price));
             row.ClickCommand.Execute();
             drugs.OnAmountValueChanged("4");
             Assert.Equal(80, drugs.TotalPrice);
@@ -43,7 +43,7 @@ namespace Hope.Tests
             var goods = 视图_杂货店.Instance;
             goods.View.Show();
             var row2 = goods.ViewModelList.Single();
-            Assert.Equal(("回城符", 5), (row2.Name, row2.Price));
+            Assert.Equal(("玫瑰花", 5), (row2.Name, row2.Price));
             row2.ClickCommand.Execute();
             goods.ReduceAmountCommand.Execute();
             Assert.Equal("1", goods.TotalAmount);
@@ -61,7 +61,7 @@ namespace Hope.Tests
             var shop = 视图_货币商店.Instance;
             Assert.True(shop.View.IsVisible);
             var row = shop.ViewModelList.Single();
-            Assert.Equal(("回春丹", 25), (row.Name, row.Price));
+            Assert.Equal(("浑元丹", 25), (row.Name, row.Price));
 
             row.ClickCommand.Execute();
             shop.AddAmountCommand.Execute();
@@ -76,11 +76,11 @@ namespace Hope.Tests
         public void G2_Mall_ListsByOrderAndBuys_TheRemainingAmountFollowsTheServer()
         {
             EnterLevel();
-            On(OperationEventCode.官方商城_获取列表V2, Sub(SubEventCode.官方商城_获取列表V2, (1, new[] { Contract(11, 1002, 2, 300), Contract(10, 1001, 1, 30) })));
+            On(OperationEventCode.官方商城_获取列表V2, Sub(SubEventCode.官方商城_获取列表V2, (1, new[] { Contract(11, 1002, 2, 300), Contract(10, 2, 1, 30) })));
             var mall = 视图_商城.Instance;
             mall.View.Show();
             ClientFixture.Until(() => mall.ViewModelList.Count == 2);
-            Assert.Equal(new[] { "回春丹", "青锋剑" }, mall.ViewModelList.Select(i => i.Name));
+            Assert.Equal(new[] { "浑元丹", "青锋剑" }, mall.ViewModelList.Select(i => i.Name));
 
             On(OperationEventCode.官方商城_购买道具, Sub(SubEventCode.官方商城_物品更新, (1, (short)10), (2, 8)));
             mall.ViewModelList[0].ClickCommand.Execute();
@@ -96,7 +96,7 @@ namespace Hope.Tests
         {
             EnterLevel();
             On(OperationEventCode.点击代币商店按钮, Sub(SubEventCode.打开货币商店, (1, "威望商店"), (2, (byte)CurrencyTypeCode.威望), (3, false)));
-            On(OperationEventCode.静态货币商店_获取列表V2, Sub(SubEventCode.静态货币商店_获取列表V2, (1, new[] { Contract(20, 1001, 1, 50) })));
+            On(OperationEventCode.静态货币商店_获取列表V2, Sub(SubEventCode.静态货币商店_获取列表V2, (1, new[] { Contract(20, 2, 1, 50) })));
             var go = new GameObject("威望+");
             go.AddComponent<Button>();
             var button = go.AddComponent<ClickCurrencyButton>();
@@ -125,14 +125,14 @@ namespace Hope.Tests
             var owner = ObjectId.GenerateNewId();
             On(OperationEventCode.心愿商店_获取列表, Sub(SubEventCode.心愿商店_获取列表, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, (short)30 }, { 2, 80 }, { 3, (short)1001 } },
+                new Dictionary<byte, object> { { 1, (short)30 }, { 2, 80 }, { 3, (short)2 } },
                 new Dictionary<byte, object> { { 1, (short)31 }, { 2, 80 }, { 3, (short)4999 } },
             })));
             On(OperationEventCode.心愿商店_购买, Sub(SubEventCode.货币_更新, (1, owner), ((byte)PlayerCurrencySegment.WishCrystal, 920)));
             var wish = 视图_心愿商店.Instance;
             wish.View.Show();
             ClientFixture.Until(() => wish.ViewModelList.Count == 1);
-            Assert.Equal(("回春丹", 80), (wish.ViewModelList[0].Name, wish.ViewModelList[0].Price));
+            Assert.Equal(("浑元丹", 80), (wish.ViewModelList[0].Name, wish.ViewModelList[0].Price));
             wish.ViewModelList[0].ClickCommand.Execute();
             wish.BuyCommand.Execute();
             ClientFixture.Until(() => wish.WishCrystal == "920");

@@ -130,7 +130,7 @@ namespace Hope.Tests
             {
                 client.EnterLevel();
                 content.Events.Add(Sub(SubEventCode.MailContent, new Dictionary<byte, object> {
-                    [1] = MailId, [2] = "请查收", [3] = new object[] { new IntIntItem { Id = 1001, V = 5 } }, [4] = false, [5] = battle }));
+                    [1] = MailId, [2] = "请查收", [3] = new object[] { new IntIntItem { Id = 2, V = 5 } }, [4] = false, [5] = battle }));
                 var mail = 视图_邮件.Instance;
                 mail.View.Show();
                 ClientFixture.Until(() => mail.ViewModelList.Count == 1);
