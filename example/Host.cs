@@ -72,6 +72,8 @@ namespace Hope.Example
                     // The tower's prefab holds the award texts of the top three; blank here.
                     go.GetComponent<视图_通天塔>()?.前三名奖励内容.AddRange(new[] { "", "", "" });
                     MiniMap(go.GetComponent<视图_小地图>());
+                    // The character equipment detail's refine button leads on to the refine node.
+                    if (go.GetComponent<视图_角色装备详情>() is { } detail) detail.NextNodeName = "角色装备炼化";
                 }, Settings.Level3_UI_Label);
             // The battle panel's model is one of the level's UI prefabs too.
             EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
@@ -213,10 +215,41 @@ namespace Hope.Example
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
             Graph("其他", ("default", new UIView[0]), ("充值", Views("Dock", "视图_充值")), ("货币商店", Views("Dock", "视图_货币商店")),
                 ("静态货币商店", Views("Dock", "视图_静态货币商店")),
-                ("聊天频道", Views("Dock", "视图_聊天频道")), ("分享界面", Views("Dock", "视图_分享界面")));
+                ("聊天频道", Views("Dock", "视图_聊天频道")), ("分享界面", Views("Dock", "视图_分享界面")),
+                ("客户端更新", Views("Dock", "视图_客户端更新")), ("活动界面", Views("Dock", "视图_活动")), ("排行榜", Views("Dock", "视图_排行榜")));
             Graph("攻城战", ("default", new UIView[0]), ("城池详情", Views("Dock", "视图_攻城战_城池详情")), ("SLG", Views("Dock", "视图_攻城战_SLG")));
             Graph("交易市场", ("default", new UIView[0]), ("上架物品", Views("Dock", "视图_交易_上架物品")),
                 ("重新上架", Views("Dock", "视图_交易_重新上架")));
+            PanelGraphs();
+            BattleGraph();
+        }
+
+        /// <summary>The graphs whose nodes the character, hero, league and friend views load: each node shows the view it names.</summary>
+        static void PanelGraphs()
+        {
+            Graph("角色", ("default", new UIView[0]), ("角色装备升级", Views("Dock", "视图_角色装备升级")),
+                ("角色装备炼化", Views("Dock", "视图_角色装备炼化")), ("技能洗练", Views("Dock", "视图_角色洗练技能")));
+            Graph("武将", ("default", new UIView[0]), ("武将装备升级", Views("Dock", "视图_武将装备升级")),
+                ("武将装备炼化", Views("Dock", "视图_武将装备炼化")), ("技能洗练", Views("Dock", "视图_武将洗练技能")));
+            Graph("联赛", ("default", new UIView[0]), ("排位赛", Views("Dock", "视图_排位赛")));
+            // The mail's replay button sends every graph home before the battle plays.
+            Graph("好友", ("default", new UIView[0]));
+        }
+
+        /// <summary>
+        /// The battle panel's graph (战斗界面 and the battle instructions load its nodes): the character's order panel,
+        /// the hero's, the auto panel with the saved orders, the target prompt (战斗界面's action name and text), the
+        /// summon list (召唤视图) and the prop list (道具视图). The battle's end leaves them.
+        /// </summary>
+        static void BattleGraph()
+        {
+            var target = Views("战斗", "选择目标");
+            var props = Views("战斗", "道具视图");
+            var graph = Graph("战斗", ("default", new UIView[0]), ("人物手动指令", Views("Dock", "视图_战斗_手动指令")),
+                ("武将手动指令", Views("战斗", "武将手动指令")), ("自动战斗", Views("Dock", "视图_战斗_自动指令")), ("无指令", new UIView[0]),
+                ("选择人物攻击目标", target), ("选择人物技能目标", target), ("选择人物道具目标", target), ("选择武将道具目标", target),
+                ("人物召唤", Views("战斗", "召唤视图")), ("人物道具", props), ("武将道具", props));
+            foreach (var node in graph.Graph.Nodes.Skip(1)) node.Transitions["战斗结束"] = "default";
         }
 
         /// <summary>

@@ -68,6 +68,22 @@ namespace Hope.Tests
         };
 
         [Fact]
+        public void ActivityGuide_OpensTheActivitiesAndFindsTheActivityItNames()
+        {
+            var list = new Dictionary<byte, object> { { 1, new[] { Activity(3, "讨伐"), Activity(4, "押镖") } }, { 2, (byte)0 } };
+            var guide = InLevel.Push(client, (short)SubEventCode.新手指引, new Dictionary<byte, object> {
+                { 1, (short)7 }, { 2, (byte)GuideItemPosition.上方 }, { 3, "去押镖" }, { 4, "" }, { 5, "" }, { 6, "活动" }, { 7, false }, { 8, "押镖" } });
+            InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list), [(short)OperationEventCode.新手指引_操作请求指引] = guide }, () =>
+            {
+                InLevel.Enter(client);
+                GuideManager.ShowGuide(7);
+                ClientFixture.Until(() => 视图_活动.Instance.View.IsVisible && 视图_活动.Instance.ItemList.Count == 2);
+                // The list holds the guide's activity: the guide takes it as its target and its related info is spent.
+                ClientFixture.Until(() => GuideManager.RelatedInfo == "");
+            });
+        }
+
+        [Fact]
         public void DailyActivities_ShowListsThemGoesToOneAndClaimsAReachedLivenessTier()
         {
             var list = new Dictionary<byte, object>

@@ -22,7 +22,7 @@ namespace Hope.Tests
         static readonly BattleUnitId Hero = new BattleUnitId { Camp = BattleCamp.LeftCamp, Row = BattleRow.Front, Order = BattleUnitOrder.Order1 };
         static readonly BattleUnitId Enemy = new BattleUnitId { Camp = BattleCamp.RightCamp, Row = BattleRow.Front, Order = BattleUnitOrder.Order2 };
 
-        static EventData Fight(FightEventCode code, Dictionary<byte, object> parameters = null)
+        internal static EventData Fight(FightEventCode code, Dictionary<byte, object> parameters = null)
         {
             var data = new EventData { Code = (byte)EventCode.战斗, Parameters = parameters ?? new Dictionary<byte, object>() };
             data.Parameters[(byte)ParameterCode.事件码] = (byte)code;
@@ -32,12 +32,16 @@ namespace Hope.Tests
         static Dictionary<byte, object> Unit(BattleUnitId id, string name) => new Dictionary<byte, object> {
             { 1, id }, { 2, name }, { 3, 1 }, { 4, 100 }, { 5, 100 }, { 6, 50 }, { 7, 50 }, { 15, new Dictionary<byte, byte>() } };
 
-        /// <summary>In the level; once the client reports its progress the server starts a battle of the hero against one enemy.</summary>
-        void EnterBattle()
+        /// <summary>The server's start of a battle of the hero against one enemy.</summary>
+        internal static EventData Start() => Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
+            { (byte)ParameterCode.战斗阵营, (byte)BattleCamp.LeftCamp },
+            { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } });
+
+        /// <summary>In the level; once the client reports its progress the server starts the battle, then pushes the events given.</summary>
+        void EnterBattle(params EventData[] then)
         {
-            var start = new Reply { Events = { Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
-                { (byte)ParameterCode.战斗阵营, (byte)BattleCamp.LeftCamp },
-                { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } }) } };
+            var start = new Reply { Events = { Start() } };
+            start.Events.AddRange(then);
             var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
             client.Replies.Events[(short)OperationEventCode.进度通知] = start;
             try
@@ -66,7 +70,11 @@ namespace Hope.Tests
             int plays = Count(OperationCode.开始播放战斗录像);
             try
             {
-                EnterBattle();
+                // The server asks for the character's order: the order panel opens through its node.
+                EnterBattle(Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)InputStageTypeCode.人物 } }));
+                var manual = 视图_战斗_手动指令.Instance.View;
+                var auto = 视图_战斗_自动指令.Instance.GetComponent<Doozy.Engine.UI.UIView>();
+                Assert.True(manual.IsVisible);
                 var units = BattleManager.Instance.BattleItemViewModelList;
                 Assert.Equal(new[] { "Hero", "山贼" }, units.Select(u => u.MmoName));
                 Assert.Equal(BattleScreenCamp.友方, units[0].Seat.ScreenCamp);
@@ -78,12 +86,14 @@ namespace Hope.Tests
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover);
                 // The player picks the enemy with a physical attack, as an instruction's target click does.
                 战斗界面.Instance.SendAction("物理攻击", units[1].Seat, BattleInstructionType.PhysicalAttack, 0, 0, ObjectId.Empty);
+                Assert.True(auto.IsVisible && !manual.IsVisible);
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
                 var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
                 Assert.Equal((byte)BattleInstructionType.PhysicalAttack, System.Convert.ToByte(order[1]));
                 Assert.Equal(Enemy, order[2]);
                 Assert.Empty(units);
                 Assert.False(战斗界面.Instance.BattleStarted);
+                Assert.False(auto.IsVisible);
                 ClientFixture.Until(() => client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover) > recovers);
             }
@@ -143,6 +153,7 @@ namespace Hope.Tests
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.战斗指令) > orders);
                 var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
                 var action = 视图_战斗_自动指令.Instance.CharacterAction;
+                Assert.True(视图_战斗_自动指令.Instance.GetComponent<Doozy.Engine.UI.UIView>().IsVisible);
                 Assert.Equal((byte)action.InstructionType, System.Convert.ToByte(order[1]));
                 Assert.Equal(action.SkillId, System.Convert.ToByte(order[3]));
                 // With no saved seat the target is the other camp's 八十步 row, order 三 (compared as the byte on the wire).

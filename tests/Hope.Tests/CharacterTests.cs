@@ -61,8 +61,9 @@ namespace Hope.Tests
                 panel.武器.ClickCommand.Execute();
                 Assert.Equal(9001, UiState.SelectedPlayerEquipment.Id);
 
+                // A normal slot's click opens the upgrade view through its graph node.
                 var view = 视图_角色装备升级.Instance;
-                view.View.Show();
+                Assert.True(view.View.IsVisible);
                 ClientFixture.Until(() => view.PropList.Count == 1);
                 Assert.Equal("青锋剑", view.Name);
                 Assert.Equal(31, view.NextLevel);
@@ -101,7 +102,7 @@ namespace Hope.Tests
                 Assert.Equal(("青锋剑", "50"), (detail.EquipmentName, detail.BaseGain.Single().GainValue));
                 Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.角色_装备_详情).Parameters[1]);
                 detail.点击装备炼化按钮();
-                Assert.NotEqual("装备30级后开启炼化", ClientFixture.LastBubble);
+                Assert.True(视图_角色装备炼化.Instance.View.IsVisible);
 
                 Meta(new EquipmentObject { Id = 8999, Name = "铁剑", Level = 29, Part = EquipmentPartTypeCode.武器, Icon = "w29" }, e => e.Id == 8999);
                 client.Replies.Events[(short)OperationEventCode.角色_装备_列表].Events[0] = client.Replies.SubEvent((short)SubEventCode.角色_装备_列表, gear29);
@@ -124,8 +125,12 @@ namespace Hope.Tests
             {
                 var panel = OpenPanel();
                 panel.武器.ClickCommand.Execute();
+                // From the upgrade view, the current equipment opens the gear library, whose refine button opens the refine view.
+                视图_角色装备升级.Instance.ClickEquipmentMeta.Execute();
+                视图_装备库.Instance.ZBRefineCommand.Execute();
                 var view = 视图_角色装备炼化.Instance;
-                view.View.Show();
+                Assert.True(view.View.IsVisible);
+                Assert.False(视图_角色装备升级.Instance.View.IsVisible);
                 ClientFixture.Until(() => view.RefineGain.Count == 1);
                 Assert.Equal("青锋剑", view.Name);
                 Assert.Equal(Color.green, view.TextColor1);
@@ -244,8 +249,9 @@ namespace Hope.Tests
                 EnterLevel();
                 Meta(new SpellObject { Id = spell, Name = "横扫", Icon = "s250", Level1 = "一级", Level2 = "二级" }, sp => sp.Id == spell);
                 视图_角色.Instance.激活天赋3();
+                视图_角色.Instance.点击技能洗练按钮();
                 var view = 视图_角色洗练技能.Instance;
-                view.View.Show();
+                Assert.True(view.View.IsVisible);
                 view.切换方案2按钮.Execute();
                 ClientFixture.Until(() => view.RandomSpells.Count == 1 && view.SolutionType == 视图_角色洗练技能.PlayerSpellSolutionType.方案2);
                 Assert.Equal((byte)2, client.LastSent(OperationEventCode.角色天赋切换).Parameters[1]);

@@ -67,6 +67,19 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void ClientUpdate_TheServersNewVersionPushInTheLevelOpensTheUpdateView()
+        {
+            var push = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.客户端文件最新版本,
+                new Dictionary<byte, object> { { 1, "修复了战斗" }, { 2, "http://127.0.0.1/hope.apk" }, { 3, "hope" } }) } };
+            client.WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.CliFinishLoad] = push }, () =>
+            {
+                client.EnterLevel();
+                ClientFixture.Until(() => 视图_客户端更新.Instance.View.IsVisible);
+                Assert.Equal(("修复了战斗", "http://127.0.0.1/hope.apk"), (视图_客户端更新.Instance.Content, 视图_客户端更新.Instance.Url));
+            });
+        }
+
+        [Fact]
         public void EnterGame_WithSeveralCharactersThePickedOneEnters()
         {
             Dictionary<byte, object> Player(int id, string name) =>

@@ -57,9 +57,14 @@ namespace Hope.Tests
             {
                 var heroes = OpenHeroes();
                 ClientFixture.Until(() => heroes.武器.Level == 30);
+                // A normal slot's click opens the upgrade view; its current equipment opens the gear library, whose refine button opens the refine view.
                 heroes.武器.ClickCommand.Execute();
+                Assert.True(视图_武将装备升级.Instance.View.IsVisible);
+                视图_武将装备升级.Instance.ClickEquipmentMeta.Execute();
+                视图_装备库.Instance.ZBRefineCommand.Execute();
                 var view = 视图_武将装备炼化.Instance;
-                view.View.Show();
+                Assert.True(view.View.IsVisible);
+                Assert.False(视图_武将装备升级.Instance.View.IsVisible);
                 ClientFixture.Until(() => view.RefineGain.Count == 1 && view.Name == "青锋剑");
                 Assert.Equal("关羽", view.AnimalName);
                 Assert.Equal(UnityEngine.Color.green, view.TextColor1);
@@ -216,9 +221,16 @@ namespace Hope.Tests
                 var heroes = OpenHeroes();
                 heroes.点击技能洗练按钮();
                 Assert.Equal("武将30级后开启洗练技能", ClientFixture.LastBubble);
-
                 var view = 视图_武将洗练技能.Instance;
-                view.View.Show();
+                Assert.False(view.View.IsVisible);
+
+                // At level 30 the button opens the re-roll view.
+                var detail = client.Replies.Events[(short)OperationEventCode.武将_详情];
+                detail.Events[0].Parameters[3] = 30;
+                heroes.ViewModelList[0].ClickCommand.Execute();
+                ClientFixture.Until(() => heroes.ViewModelList[0].Level == 30);
+                heroes.点击技能洗练按钮();
+                Assert.True(view.View.IsVisible);
                 ClientFixture.Until(() => view.RandomSpells.Count == 1);
                 Assert.Equal(("关羽", 5, 2), (view.AnimalName, view.CurrentPropAmount, view.TargetPropAmount));
                 Assert.False(view.HasUnsaved);

@@ -4,6 +4,7 @@ using System.Linq;
 using Hope.Common.Code;
 using Hope.Common.Meta;
 using Hope.Common.Meta.Model;
+using Components.Battle.Scripts;
 using Hope.Stubs.GameServer;
 using Xunit;
 
@@ -32,7 +33,8 @@ namespace Hope.Tests
             {
                 InLevel.Enter(client);
                 var vm = 视图_排行榜.Instance;
-                vm.View.Show();
+                视图_排行榜.Show(视图_排行榜.RankTypeCode.等级排行榜);
+                Assert.True(vm.View.IsVisible);
                 ClientFixture.Until(() => vm.等级排行榜.Count == 2);
                 Assert.Equal("3转80", vm.等级排行榜[0].RankValue);
                 Assert.Equal(("2", "45", "Hero"), (vm.Rank, vm.RankValue, vm.PlayerName));
@@ -104,7 +106,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void RankedLeague_ShowListsTheOpponentsAChallengeNamesOneAndClosingLeaves()
+        public void RankedLeague_ShowListsTheOpponentsAChallengeNamesOne_AfterTheBattleItShowsAgain()
         {
             var memberId = MongoDB.Bson.ObjectId.GenerateNewId();
             Dictionary<byte, object> Member(MongoDB.Bson.ObjectId id, string name, short rank) => new Dictionary<byte, object>
@@ -114,20 +116,39 @@ namespace Hope.Tests
                 { (byte)ParameterCode.LeagueRemainCnt, (short)4 }, { (byte)SubParameterCode.Rank, (short)9 }, { (byte)SubParameterCode.Score, (short)880 },
                 { (byte)ParameterCode.List, new[] { Member(memberId, "甲", 8), Member(MongoDB.Bson.ObjectId.GenerateNewId(), "乙", 10) } },
             };
-            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.GetSCL] = InLevel.Push(client, (short)SubEventCode.SCLList, list) }, () =>
+            // The challenge starts a battle and closes every view; leaving the battle ends it.
+            var challenge = new Reply { Events = { BattleTests.Start(), client.Replies.SubEvent((short)SubEventCode.界面_关闭全部, new Dictionary<byte, object>()) } };
+            var saved = client.Replies.Operations.GetValueOrDefault((byte)OperationCode.EndBattle);
+            client.Replies.Operations[(byte)OperationCode.EndBattle] = new Reply { Events = { BattleTests.Fight(FightEventCode.战斗结束) } };
+            try
             {
-                InLevel.Enter(client);
-                var vm = 视图_排位赛.Instance;
-                vm.View.Show();
-                ClientFixture.Until(() => vm.LeagueEntityList.Count == 2);
-                Assert.Equal((4, 9, (short)880), (vm.RemainCount, vm.MyRank, vm.MyScore));
-                Assert.Equal(("甲", (short)8, (short)992, 60), (vm.LeagueEntityList[0].ActorName, vm.LeagueEntityList[0].Rank, vm.LeagueEntityList[0].Score, vm.LeagueEntityList[0].Level));
+                InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.GetSCL] = InLevel.Push(client, (short)SubEventCode.SCLList, list),
+                    [(short)OperationEventCode.ChallengeMem] = challenge }, () =>
+                {
+                    InLevel.Enter(client);
+                    var vm = 视图_排位赛.Instance;
+                    GraphNodeLoader.LoadNode("联赛", "排位赛");
+                    ClientFixture.Until(() => vm.LeagueEntityList.Count == 2);
+                    Assert.Equal((4, 9, (short)880), (vm.RemainCount, vm.MyRank, vm.MyScore));
+                    Assert.Equal(("甲", (short)8, (short)992, 60), (vm.LeagueEntityList[0].ActorName, vm.LeagueEntityList[0].Rank, vm.LeagueEntityList[0].Score, vm.LeagueEntityList[0].Level));
 
-                vm.LeagueEntityList[0].ChallengeCommand.Execute();
-                Assert.Equal(memberId, InLevel.Sent(client, (short)OperationEventCode.ChallengeMem).Parameters[1]);
-                vm.View.Hide();
-                InLevel.Sent(client, (short)OperationEventCode.LeaveSCL);
-            });
+                    vm.LeagueEntityList[0].ChallengeCommand.Execute();
+                    Assert.Equal(memberId, InLevel.Sent(client, (short)OperationEventCode.ChallengeMem).Parameters[1]);
+                    ClientFixture.Until(() => BattleManager.IsBattleActive && !vm.View.IsVisible);
+                    InLevel.Sent(client, (short)OperationEventCode.LeaveSCL);
+
+                    // After the battle the view's node shows it again, and it asks for the list anew.
+                    int asked = InLevel.Count(client, (short)OperationEventCode.GetSCL);
+                    战斗界面.Instance.EndBattle();
+                    ClientFixture.Until(() => !BattleManager.IsBattleActive && vm.View.IsVisible);
+                    ClientFixture.Until(() => InLevel.Count(client, (short)OperationEventCode.GetSCL) > asked);
+                });
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Operations.Remove((byte)OperationCode.EndBattle);
+                else client.Replies.Operations[(byte)OperationCode.EndBattle] = saved;
+            }
         }
 
         [Fact]
@@ -161,6 +182,10 @@ namespace Hope.Tests
                 ClientFixture.Until(() => vm.Matching);
                 vm.MatchCommand.Execute();
                 ClientFixture.Until(() => (byte)InLevel.Sent(client, (short)OperationEventCode.活动_页面交互).Parameters[2] == (byte)HopeActivityMenuAction.个人联赛_取消匹配);
+
+                vm.查看排名();
+                Assert.True(视图_排行榜.Instance.View.IsVisible);
+                InLevel.Sent(client, (short)OperationEventCode.LeagueScoreRank);
             });
         }
 
@@ -221,6 +246,10 @@ namespace Hope.Tests
                 vm.开始挑战();
                 var enter = InLevel.Sent(client, (short)OperationEventCode.通天塔进入);
                 Assert.Equal(((byte)20, (byte)ActivityCode.通天塔), (enter.Parameters[1], enter.Parameters[2]));
+
+                vm.查看通天塔排行();
+                Assert.True(视图_排行榜.Instance.View.IsVisible);
+                InLevel.Sent(client, (short)OperationEventCode.TowerFloorRank);
             });
         }
 
@@ -251,6 +280,9 @@ namespace Hope.Tests
 
                 vm.挑战();
                 InLevel.Sent(client, (short)OperationEventCode.帮派_发起攻城战);
+                vm.查看排名();
+                Assert.True(视图_排行榜.Instance.View.IsVisible);
+                InLevel.Sent(client, (short)OperationEventCode.FactionScoreRank);
                 vm.View.Hide();
                 InLevel.Sent(client, (short)OperationEventCode.帮派_推送帮战排名);
             });
