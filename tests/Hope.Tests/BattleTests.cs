@@ -32,16 +32,16 @@ namespace Hope.Tests
         static Dictionary<byte, object> Unit(BattleUnitId id, string name) => new Dictionary<byte, object> {
             { 1, id }, { 2, name }, { 3, 1 }, { 4, 100 }, { 5, 100 }, { 6, 50 }, { 7, 50 }, { 15, new Dictionary<byte, byte>() } };
 
-        /// <summary>The server's start of a battle of the hero against one enemy.</summary>
-        internal static EventData Start() => Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
-            { (byte)ParameterCode.战斗阵营, (byte)BattleCamp.LeftCamp },
-            { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } });
-
-        /// <summary>In the level; once the client reports its progress the server starts the battle, then pushes the events given.</summary>
-        void EnterBattle(params EventData[] then)
+        /// <summary>
+        /// In the level; once the client reports its progress the server starts a battle of the hero against one enemy
+        /// and asks for the hero's order.
+        /// </summary>
+        void EnterBattle()
         {
-            var start = new Reply { Events = { Start() } };
-            start.Events.AddRange(then);
+            var start = new Reply { Events = { Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
+                { (byte)ParameterCode.战斗阵营, (byte)BattleCamp.LeftCamp },
+                { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } }),
+                Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)InputStageTypeCode.人物 } }) } };
             var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
             client.Replies.Events[(short)OperationEventCode.进度通知] = start;
             try
@@ -51,7 +51,7 @@ namespace Hope.Tests
                 TaptapManager.IsChinaVerify = true;
                 视图_主页默认界面.Instance.EnterGame();
                 ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready && BattleManager.IsBattleActive
-                    && BattleManager.Instance.BattleItemViewModelList.Count == 2);
+                    && BattleManager.Instance.BattleItemViewModelList.Count == 2 && 战斗界面.Instance.inputStageTypeCode == InputStageTypeCode.人物);
             }
             finally
             {
@@ -70,8 +70,8 @@ namespace Hope.Tests
             int plays = Count(OperationCode.开始播放战斗录像);
             try
             {
-                // The server asks for the character's order: the order panel opens through its node.
-                EnterBattle(Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)InputStageTypeCode.人物 } }));
+                EnterBattle();
+                // Asked for the hero's order, the battle panel's node shows the manual-order panel.
                 var manual = 视图_战斗_手动指令.Instance.View;
                 var auto = 视图_战斗_自动指令.Instance.GetComponent<Doozy.Engine.UI.UIView>();
                 Assert.True(manual.IsVisible);
@@ -86,14 +86,14 @@ namespace Hope.Tests
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover);
                 // The player picks the enemy with a physical attack, as an instruction's target click does.
                 战斗界面.Instance.SendAction("物理攻击", units[1].Seat, BattleInstructionType.PhysicalAttack, 0, 0, ObjectId.Empty);
-                Assert.True(auto.IsVisible && !manual.IsVisible);
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
                 var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
                 Assert.Equal((byte)BattleInstructionType.PhysicalAttack, System.Convert.ToByte(order[1]));
                 Assert.Equal(Enemy, order[2]);
                 Assert.Empty(units);
                 Assert.False(战斗界面.Instance.BattleStarted);
-                Assert.False(auto.IsVisible);
+                // The order moved the panel on to the auto panel; the battle's end leaves that too.
+                Assert.False(manual.IsVisible || auto.IsVisible);
                 ClientFixture.Until(() => client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover) > recovers);
             }

@@ -117,7 +117,9 @@ namespace Hope.Tests
                 { (byte)ParameterCode.List, new[] { Member(memberId, "甲", 8), Member(MongoDB.Bson.ObjectId.GenerateNewId(), "乙", 10) } },
             };
             // The challenge starts a battle and closes every view; leaving the battle ends it.
-            var challenge = new Reply { Events = { BattleTests.Start(), client.Replies.SubEvent((short)SubEventCode.界面_关闭全部, new Dictionary<byte, object>()) } };
+            var start = BattleTests.Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
+                { (byte)ParameterCode.战斗阵营, (byte)Hope.Common.Model.BattleCamp.LeftCamp }, { (byte)ParameterCode.战斗单位列表, new Dictionary<byte, object>[0] } });
+            var challenge = new Reply { Events = { start, client.Replies.SubEvent((short)SubEventCode.界面_关闭全部, new Dictionary<byte, object>()) } };
             var saved = client.Replies.Operations.GetValueOrDefault((byte)OperationCode.EndBattle);
             client.Replies.Operations[(byte)OperationCode.EndBattle] = new Reply { Events = { BattleTests.Fight(FightEventCode.战斗结束) } };
             try
