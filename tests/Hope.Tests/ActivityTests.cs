@@ -93,7 +93,7 @@ namespace Hope.Tests
             InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
             {
                 InLevel.Enter(client);
-                视图_活动.Instance.View.Show();
+                GraphNodeLoader.LoadNode("其他", "活动界面");
                 ClientFixture.Until(() => 视图_活动.Instance.ItemList.Count == 2);
                 var vm = 视图_活动.Instance;
                 Assert.Equal(new[] { "讨伐", "新活动" }, vm.ItemList.Select(i => i.Name));
@@ -464,7 +464,7 @@ namespace Hope.Tests
             InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
             {
                 InLevel.Enter(client);
-                视图_活动.Instance.View.Show();
+                GraphNodeLoader.LoadNode("其他", "活动界面");
                 ClientFixture.Until(() => 视图_活动.Instance.ItemList.Count == 1);
                 Assert.Equal(视图_活动.AwardCode.未满足, 视图_活动.Instance.Reward1Status);
                 视图_活动.Instance.ItemList[0].ShowDetailCommand.Execute();
