@@ -45,13 +45,6 @@ namespace Hope.Tests
         /// <summary>Number of event operations with this sub-code sent so far.</summary>
         public static int Count(ClientFixture client, short code) => client.SentEvents(code).Count();
 
-        /// <summary>A prop row as the 道具 table would load it.</summary>
-        public static void Prop(short id, string name)
-        {
-            if (MetaTable<PropObject>.ItemList.All(p => p.Id != id))
-                MetaTable<PropObject>.Insert(new PropObject { Id = id, Name = name, Icon = name + ".png" });
-        }
-
         public static string LastBubble => ClientFixture.LastBubble;
     }
 
@@ -68,6 +61,22 @@ namespace Hope.Tests
         };
 
         [Fact]
+        public void ActivityGuide_OpensTheActivitiesAndFindsTheActivityItNames()
+        {
+            var list = new Dictionary<byte, object> { { 1, new[] { Activity(3, "讨伐"), Activity(4, "押镖") } }, { 2, (byte)0 } };
+            var guide = InLevel.Push(client, (short)SubEventCode.新手指引, new Dictionary<byte, object> {
+                { 1, (short)7 }, { 2, (byte)GuideItemPosition.上方 }, { 3, "去押镖" }, { 4, "" }, { 5, "" }, { 6, "活动" }, { 7, false }, { 8, "押镖" } });
+            InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list), [(short)OperationEventCode.新手指引_操作请求指引] = guide }, () =>
+            {
+                InLevel.Enter(client);
+                GuideManager.ShowGuide(7);
+                ClientFixture.Until(() => 视图_活动.Instance.View.IsVisible && 视图_活动.Instance.ItemList.Count == 2);
+                // The list holds the guide's activity: the guide takes it as its target and its related info is spent.
+                ClientFixture.Until(() => GuideManager.RelatedInfo == "");
+            });
+        }
+
+        [Fact]
         public void DailyActivities_ShowListsThemGoesToOneAndClaimsAReachedLivenessTier()
         {
             var list = new Dictionary<byte, object>
@@ -77,7 +86,7 @@ namespace Hope.Tests
             InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
             {
                 InLevel.Enter(client);
-                视图_活动.Instance.View.Show();
+                GraphNodeLoader.LoadNode("其他", "活动界面");
                 ClientFixture.Until(() => 视图_活动.Instance.ItemList.Count == 2);
                 var vm = 视图_活动.Instance;
                 Assert.Equal(new[] { "讨伐", "新活动" }, vm.ItemList.Select(i => i.Name));
@@ -103,9 +112,8 @@ namespace Hope.Tests
         [Fact]
         public void DailyCheckIn_ShowListsTheDaysAndClaimsTodayOrMakesUpAMissedDay()
         {
-            InLevel.Prop(9701, "铜钱");
             Dictionary<byte, object> Day(byte day, DailyCheckinStatus status) =>
-                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)9701 }, { 4, 100 * day } };
+                new Dictionary<byte, object> { { 1, day }, { 2, (byte)status }, { 3, (short)806 }, { 4, 100 * day } };
             var days = new Dictionary<byte, object>
             {
                 { 1, new[] { Day(1, DailyCheckinStatus.已签到), Day(2, DailyCheckinStatus.已漏签), Day(3, DailyCheckinStatus.可领取), Day(4, DailyCheckinStatus.不可用) } },
@@ -120,7 +128,7 @@ namespace Hope.Tests
                 var vm = 视图_每日签到.Instance;
                 Assert.Equal((byte)1, vm.CheckinAmount);
                 Assert.Equal(300, vm.ViewModelList[2].Amount);
-                Assert.Equal("铜钱.png", vm.ViewModelList[2].Sprite);
+                Assert.Equal("道具/银币.png", vm.ViewModelList[2].Sprite);
 
                 vm.ViewModelList[2].ClickCommand.Execute();
                 Assert.Equal((byte)3, InLevel.Sent(client, (short)OperationEventCode.福利_签到_领取).Parameters[1]);
@@ -155,13 +163,12 @@ namespace Hope.Tests
 
         static Reply Lottery(ClientFixture client, short code, int lotteryId) => InLevel.Push(client, code, new Dictionary<byte, object>
         {
-            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 9702, V = 5 } } }, { 3, new object[0] },
+            { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 802, V = 5 } } }, { 3, new object[0] },
         });
 
         /// <summary>The lottery view shown with a ten-slot wheel (ids 101..110) and a log of two wins.</summary>
         void ShowWheel()
         {
-            InLevel.Prop(9702, "元宝");
             InLevel.Enter(client);
             视图_福利抽奖.Instance.View.Show();
             ClientFixture.Until(() => 视图_福利抽奖.Instance.LotteryItemList.Count == 10 && 视图_福利抽奖.Instance.LogList.Count == 2);
@@ -172,7 +179,7 @@ namespace Hope.Tests
             [(short)OperationEventCode.福利_抽奖_奖品列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_奖品列表, new Dictionary<byte, object>
             {
                 { 1, 20 }, { 2, 3 }, { 5, true },
-                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)9702 } }).ToArray() },
+                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)802 } }).ToArray() },
             }),
             [(short)OperationEventCode.福利_抽奖_中奖记录] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录,
                 new Dictionary<byte, object> { { 1, new[] { "甲抽中元宝", "乙抽中元宝" } } }),
@@ -227,7 +234,7 @@ namespace Hope.Tests
             var replies = WheelReplies(104);
             replies[(short)OperationEventCode.福利_抽奖_累充列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_累充列表, new Dictionary<byte, object>
             {
-                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 9702, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
+                { 1, new[] { new Dictionary<byte, object> { { 1, (byte)2 }, { 2, "累充100" }, { 3, new object[] { new IntIntItem { Id = 802, V = 50 } } }, { 4, (byte)TotalPayItemStatus.可领取 } } } },
                 { 2, 120 },
             });
             replies[(short)OperationEventCode.福利_抽奖_累充领取] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录_添加,
@@ -250,10 +257,9 @@ namespace Hope.Tests
         [Fact]
         public void LevelGiftPacks_ShowListsThePacksWithTheRemindedOneRingedAndClaimsOne()
         {
-            InLevel.Prop(9701, "铜钱");
             Dictionary<byte, object> Pack(short id, string name, bool received) => new Dictionary<byte, object>
             {
-                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 9701, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
+                { 1, id }, { 2, name }, { 3, received }, { 4, new object[] { new IntIntItem { Id = 806, V = 1000 }, new IntIntItem { Id = 1, V = 1 } } },
             };
             var list = new Reply { Events =
             {
@@ -402,9 +408,6 @@ namespace Hope.Tests
         [Fact]
         public void RedDotsHelpAndInfo_ADotHidesOnceClickedTodayTheDockLightsWhatTheServerFlagsAndHelpOpensOnItsTopic()
         {
-            foreach (var (id, category, title) in new[] { (9701, "新手", "移动"), (9702, "战斗", "布阵"), (1, "战斗", "技能") })
-                if (MetaTable<HelpItemObject>.ItemList.All(h => h.Id != id))
-                    MetaTable<HelpItemObject>.Insert(new HelpItemObject { Id = id, Category = category, Title = title, Content = title + "说明" });
             var clicked = new Reply { Events =
             {
                 client.Replies.SubEvent((short)SubEventCode.红点_今日已点击列表, new Dictionary<byte, object> { { 1, new[] { (byte)RedAlertType.打开超级月卡 } } }),
@@ -429,9 +432,9 @@ namespace Hope.Tests
                 Button<帮助中心>(视图_Dock.Instance).onClick.Invoke();
                 var help = 视图_帮助中心.Instance;
                 Assert.True(help.View.IsVisible);
-                Assert.Equal("技能说明", help.Content);
-                Assert.Equal(new[] { "布阵", "技能" }, help.TitleList.Select(t => t.Title));
-                Assert.True(help.CategoryList.Single(c => c.Category == "战斗").Selected);
+                Assert.Equal("点击地面或小地图，角色就会走过去。", help.Content);
+                Assert.Equal(new[] { "移动", "对话" }, help.TitleList.Select(t => t.Title));
+                Assert.True(help.CategoryList.Single(c => c.Category == "新手").Selected);
 
                 Button<ReadSystemConfigButton>(视图_游戏基本信息.Instance).onClick.Invoke();
                 Assert.Equal(1, InLevel.Sent(client, (short)OperationEventCode.ViewSystemConfig).Parameters[1]);
@@ -441,14 +444,12 @@ namespace Hope.Tests
         [Fact]
         public void ActivityButtons_DetailShowsTheTableRowAndMenuButtonsSendTheActivityIdByNameOrFixedId()
         {
-            if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "个人联赛"))
-                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 12, Name = "个人联赛", Desc = "一对一匹配", Icon = "个人联赛.png", RewardString = "铜钱x100" });
             var league = MetaTable<ActivityObject>.ItemList.First(a => a.Name == "个人联赛");
             var list = new Dictionary<byte, object> { { 1, new[] { Activity(league.Id, "个人联赛") } }, { 2, (byte)0 } };
             InLevel.With(client, new Dictionary<short, Reply> { [2700] = InLevel.Push(client, 2700, list) }, () =>
             {
                 InLevel.Enter(client);
-                视图_活动.Instance.View.Show();
+                GraphNodeLoader.LoadNode("其他", "活动界面");
                 ClientFixture.Until(() => 视图_活动.Instance.ItemList.Count == 1);
                 Assert.Equal(视图_活动.AwardCode.未满足, 视图_活动.Instance.Reward1Status);
                 视图_活动.Instance.ItemList[0].ShowDetailCommand.Execute();

@@ -22,7 +22,7 @@ namespace Hope.Tests
         static readonly BattleUnitId Hero = new BattleUnitId { Camp = BattleCamp.LeftCamp, Row = BattleRow.Front, Order = BattleUnitOrder.Order1 };
         static readonly BattleUnitId Enemy = new BattleUnitId { Camp = BattleCamp.RightCamp, Row = BattleRow.Front, Order = BattleUnitOrder.Order2 };
 
-        static EventData Fight(FightEventCode code, Dictionary<byte, object> parameters = null)
+        internal static EventData Fight(FightEventCode code, Dictionary<byte, object> parameters = null)
         {
             var data = new EventData { Code = (byte)EventCode.战斗, Parameters = parameters ?? new Dictionary<byte, object>() };
             data.Parameters[(byte)ParameterCode.事件码] = (byte)code;
@@ -71,6 +71,10 @@ namespace Hope.Tests
             try
             {
                 EnterBattle();
+                // Asked for the hero's order, the battle panel's node shows the manual-order panel.
+                var manual = 视图_战斗_手动指令.Instance.View;
+                var auto = 视图_战斗_自动指令.Instance.GetComponent<Doozy.Engine.UI.UIView>();
+                Assert.True(manual.IsVisible);
                 var units = BattleManager.Instance.BattleItemViewModelList;
                 Assert.Equal(new[] { "Hero", "山贼" }, units.Select(u => u.MmoName));
                 Assert.Equal(BattleScreenCamp.友方, units[0].Seat.ScreenCamp);
@@ -82,6 +86,7 @@ namespace Hope.Tests
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover);
                 // The player presses the manual-order panel's 物理攻击 button, then taps the enemy (the engine's raycast hits its collider).
                 Order<BI_物理攻击>();
+                Assert.Equal("物理攻击", 战斗界面.Instance.ActionName);
                 ClientFixture.Until(() => units[1].Binder != null);
                 BattleManager.Instance.OnClickTarget(new[] { new RaycastHit { collider = units[1].Binder.GetComponent<Collider>() } });
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
@@ -90,6 +95,8 @@ namespace Hope.Tests
                 Assert.Equal(Enemy, order[2]);
                 Assert.Empty(units);
                 Assert.False(战斗界面.Instance.BattleStarted);
+                // The order moved the panel on to the auto panel; the battle's end leaves that too.
+                Assert.False(manual.IsVisible || auto.IsVisible);
                 ClientFixture.Until(() => client.Game.Received.Count(r => r.OperationCode == (byte)OperationCode.Event
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.CialloRecover) > recovers);
             }
@@ -157,6 +164,7 @@ namespace Hope.Tests
                     && System.Convert.ToInt16(r.Parameters[(byte)ParameterCode.SubOperationCode]) == (short)OperationEventCode.战斗指令) > orders);
                 var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
                 var action = 视图_战斗_自动指令.Instance.CharacterAction;
+                Assert.True(视图_战斗_自动指令.Instance.GetComponent<Doozy.Engine.UI.UIView>().IsVisible);
                 Assert.Equal((byte)action.InstructionType, System.Convert.ToByte(order[1]));
                 Assert.Equal(action.SkillId, System.Convert.ToByte(order[3]));
                 // With no saved seat the target is the other camp's 八十步 row, order 三 (compared as the byte on the wire).
