@@ -75,9 +75,68 @@ namespace Hope.Example
                     go.GetComponent<视图_通天塔>()?.前三名奖励内容.AddRange(new[] { "", "", "" });
                     MiniMap(go.GetComponent<视图_小地图>());
                     Parts(go);
+                    Sellers(go);
+                    // The character equipment detail's refine button leads on to the refine node.
+                    if (go.GetComponent<视图_角色装备详情>() is { } detail) detail.NextNodeName = "角色装备炼化";
+                    BattleOrders(go.GetComponent<视图_战斗_手动指令>());
+                    GuideButtons(go);
+                    TaskRows(go.GetComponent<视图_任务栏>());
                 }, Settings.Level3_UI_Label);
             // The battle panel's model is one of the level's UI prefabs too.
             EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
+            // The map's teleporter: its data and the trigger the hero's footer walks into.
+            EngineHost.RegisterPrefab("Teleporter", go => { go.AddComponent<MmoTeleporter>(); go.AddComponent<BoxCollider2D>().isTrigger = true; });
+        }
+
+        /// <summary>The manual-order panel's buttons, each holding its instruction and the setter that hands it to the battle panel as the hero's.</summary>
+        static void BattleOrders(视图_战斗_手动指令 panel)
+        {
+            if (panel == null) return;
+            var orders = new[] { ("物理攻击", typeof(BI_物理攻击)), ("技能1", typeof(BI_技能)), ("技能2", typeof(BI_技能)), ("道具", typeof(BI_道具)),
+                ("防御", typeof(BI_防御)), ("保护", typeof(BI_保护)), ("召唤", typeof(BI_召唤)), ("召还", typeof(BI_召还)), ("逃跑", typeof(BI_逃跑)) };
+            foreach (var (name, type) in orders)
+                Button<BattleInstructionSetter>(panel.gameObject, name, setter =>
+                {
+                    setter.BI = (BattleInstruction)setter.gameObject.AddComponent(type);
+                    Wire(setter.BI, null);
+                    if (setter.BI is BI_技能 skill) skill.SkillIndex = (byte)(name == "技能1" ? 1 : 2);
+                    setter.Owner = BiOwner.人物;
+                });
+        }
+
+        /// <summary>The guide ids each view asks the server for; its prefab holds a button for each.</summary>
+        static readonly (Type View, short[] Ids)[] Guides = { (typeof(视图_武将), new short[] { 200, 4 }), (typeof(视图_装备库), new short[] { 3 }) };
+
+        static void GuideButtons(GameObject view)
+        {
+            foreach (var id in Guides.Where(g => view.GetComponent(g.View) != null).SelectMany(g => g.Ids))
+                Button<GuideButton>(view, "guide " + id, b =>
+                {
+                    b.GuideId = id;
+                    ((RectTransform)b.transform).sizeDelta = new Vector2(80, 40);
+                });
+        }
+
+        /// <summary>
+        /// The quest bar's list: its scroll rect's viewport and content, and a row under the content for each quest, whose
+        /// prefab hands the row and its button to the row's model for the guide.
+        /// </summary>
+        static void TaskRows(视图_任务栏 bar)
+        {
+            if (bar == null) return;
+            bar.ScrollRect.viewport = (RectTransform)Child(bar.ScrollRect, "Viewport");
+            bar.ScrollRect.content = (RectTransform)Child(bar.ScrollRect.viewport, "Content");
+            bar.ItemList.CollectionChanged += (_, e) =>
+            {
+                foreach (视图_任务栏.ItemViewModel vm in e.NewItems ?? new object[0])
+                {
+                    vm.Rect = (RectTransform)Child(bar.ScrollRect.content, "quest " + vm.Id);
+                    vm.ButtonRect = (RectTransform)Child(vm.Rect, "Button");
+                    vm.ButtonRect.gameObject.AddComponent<UnityEngine.UI.Button>();
+                }
+                foreach (视图_任务栏.ItemViewModel vm in e.OldItems ?? new object[0])
+                    if (vm.Rect != null) UnityEngine.Object.Destroy(vm.Rect.gameObject);
+            };
         }
 
         /// <summary>The ad SDK's callbacks, as the scene hands them on: an ad loaded, shown by the ad-points game.</summary>
@@ -106,6 +165,15 @@ namespace Hope.Example
             map.MiniMapRect.gameObject.AddComponent<MiniMapDriver>();
             Wire(map.npcItemTemplate.AddComponent<MiniMapNpcItem>(), null);
             map.teleportTemplate.AddComponent<UnityEngine.UI.Text>();
+        }
+
+        /// <summary>The NPC shops' prefabs name their seller: an NPC of 7地图单位, whose goods are in 23商店物品.</summary>
+        static void Sellers(GameObject go)
+        {
+            var drugs = go.GetComponent<视图_药店>();
+            if (drugs != null) drugs.SellerName = "药店掌柜";
+            var goods = go.GetComponent<视图_杂货店>();
+            if (goods != null) goods.SellerName = "杂货商";
         }
 
         static bool IsView(Type t)
@@ -229,7 +297,14 @@ namespace Hope.Example
         static void Models()
         {
             foreach (var prefab in MetaTable<ModelObject>.ItemList.Select(m => m.ModelPrefab).Append(GameManager.DefaultModelName))
-                EngineHost.RegisterPrefab(prefab, go => go.AddComponent<CharacterModel>());
+                EngineHost.RegisterPrefab(prefab, go => Clips(go.AddComponent<CharacterModel>()));
+        }
+
+        /// <summary>The model's animation clips (attack, hit, idle, walk, death): blank placeholders, as missing art is.</summary>
+        static void Clips(CharacterModel model)
+        {
+            foreach (var field in typeof(CharacterModel).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(Animancer.ClipState.Transition)))
+                field.SetValue(model, new Animancer.ClipState.Transition());
         }
 
         /// <summary>The level scene: its IPL and the views reached through X.Instance before the map loads.</summary>
@@ -263,10 +338,41 @@ namespace Hope.Example
                 ("战斗边栏", new UIView[0]), ("空节点", new UIView[0]));
             Graph("其他", ("default", new UIView[0]), ("充值", Views("Dock", "视图_充值")), ("货币商店", Views("Dock", "视图_货币商店")),
                 ("静态货币商店", Views("Dock", "视图_静态货币商店")),
-                ("聊天频道", Views("Dock", "视图_聊天频道")), ("分享界面", Views("Dock", "视图_分享界面")));
+                ("聊天频道", Views("Dock", "视图_聊天频道")), ("分享界面", Views("Dock", "视图_分享界面")),
+                ("客户端更新", Views("Dock", "视图_客户端更新")), ("活动界面", Views("Dock", "视图_活动")), ("排行榜", Views("Dock", "视图_排行榜")));
             Graph("攻城战", ("default", new UIView[0]), ("城池详情", Views("Dock", "视图_攻城战_城池详情")), ("SLG", Views("Dock", "视图_攻城战_SLG")));
             Graph("交易市场", ("default", new UIView[0]), ("上架物品", Views("Dock", "视图_交易_上架物品")),
                 ("重新上架", Views("Dock", "视图_交易_重新上架")));
+            PanelGraphs();
+            BattleGraph();
+        }
+
+        /// <summary>The graphs whose nodes the character, hero, league and friend views load: each node shows the view it names.</summary>
+        static void PanelGraphs()
+        {
+            Graph("角色", ("default", new UIView[0]), ("角色装备升级", Views("Dock", "视图_角色装备升级")),
+                ("角色装备炼化", Views("Dock", "视图_角色装备炼化")), ("技能洗练", Views("Dock", "视图_角色洗练技能")));
+            Graph("武将", ("default", new UIView[0]), ("武将装备升级", Views("Dock", "视图_武将装备升级")),
+                ("武将装备炼化", Views("Dock", "视图_武将装备炼化")), ("技能洗练", Views("Dock", "视图_武将洗练技能")));
+            Graph("联赛", ("default", new UIView[0]), ("排位赛", Views("Dock", "视图_排位赛")));
+            // The mail's replay button sends every graph home before the battle plays.
+            Graph("好友", ("default", new UIView[0]));
+        }
+
+        /// <summary>
+        /// The battle panel's graph (战斗界面 and the battle instructions load its nodes): the character's order panel,
+        /// the hero's, the auto panel with the saved orders, the target prompt (战斗界面's action name and text), the
+        /// summon list (召唤视图) and the prop list (道具视图). The battle's end leaves them.
+        /// </summary>
+        static void BattleGraph()
+        {
+            var target = Views("战斗", "选择目标");
+            var props = Views("战斗", "道具视图");
+            var graph = Graph("战斗", ("default", new UIView[0]), ("人物手动指令", Views("Dock", "视图_战斗_手动指令")),
+                ("武将手动指令", Views("战斗", "武将手动指令")), ("自动战斗", Views("Dock", "视图_战斗_自动指令")), ("无指令", new UIView[0]),
+                ("选择人物攻击目标", target), ("选择人物技能目标", target), ("选择人物道具目标", target), ("选择武将道具目标", target),
+                ("人物召唤", Views("战斗", "召唤视图")), ("人物道具", props), ("武将道具", props));
+            foreach (var node in graph.Graph.Nodes.Skip(1)) node.Transitions["战斗结束"] = "default";
         }
 
         /// <summary>
@@ -281,7 +387,12 @@ namespace Hope.Example
                 go.AddComponent<Peppermint.DataBinding.DataContext>().Source = vm;
                 var box = go.AddComponent<CharacterModelBox>();
                 box.FooterTrigger = Child(box, "Footer").gameObject.AddComponent<FooterTrigger>();
+                box.FooterTrigger.gameObject.AddComponent<BoxCollider2D>();
                 var binder = go.AddComponent<Peppermint.DataBinding.MmoItemBinder>();
+                // The speech text sits in its own bubble, hidden until the unit speaks.
+                var bubble = Child(binder, "Bubble");
+                binder.MessageText = Child(bubble, "MessageText").gameObject.AddComponent<UnityEngine.UI.Text>();
+                bubble.gameObject.SetActive(false);
                 Wire(binder, null);
                 binder.ModelBox = box;
                 binder.MmoPath = go.AddComponent<MmoPath>();
@@ -300,6 +411,8 @@ namespace Hope.Example
                 go.AddComponent<Peppermint.DataBinding.DataContext>().Source = vm;
                 go.AddComponent<CharacterModelBox>();
                 go.AddComponent<Peppermint.DataBinding.BattleItemBinder>();
+                // The collider a tap on the unit hits.
+                go.AddComponent<BoxCollider>();
             }
             foreach (Assets.Scripts.视图.BattleItemViewModel vm in e.OldItems ?? new object[0])
                 if (vm.Binder != null) UnityEngine.Object.Destroy(vm.Binder.gameObject);

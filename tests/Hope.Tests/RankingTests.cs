@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hope.Common.Code;
-using Hope.Common.Meta;
-using Hope.Common.Meta.Model;
+using Components.Battle.Scripts;
 using Hope.Stubs.GameServer;
 using Xunit;
 
@@ -34,7 +33,8 @@ namespace Hope.Tests
             {
                 InLevel.Enter(client);
                 var vm = 视图_排行榜.Instance;
-                vm.View.Show();
+                视图_排行榜.Show(视图_排行榜.RankTypeCode.等级排行榜);
+                Assert.True(vm.View.IsVisible);
                 ClientFixture.Until(() => vm.等级排行榜.Count == 2);
                 Assert.Equal("3转80", vm.等级排行榜[0].RankValue);
                 Assert.Equal(("2", "45", "Hero"), (vm.Rank, vm.RankValue, vm.PlayerName));
@@ -110,7 +110,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void RankedLeague_ShowListsTheOpponentsAChallengeNamesOneAndClosingLeaves()
+        public void RankedLeague_ShowListsTheOpponentsAChallengeNamesOne_AfterTheBattleItShowsAgain()
         {
             var memberId = MongoDB.Bson.ObjectId.GenerateNewId();
             Dictionary<byte, object> Member(MongoDB.Bson.ObjectId id, string name, short rank) => new Dictionary<byte, object>
@@ -120,28 +120,47 @@ namespace Hope.Tests
                 { (byte)ParameterCode.LeagueRemainCnt, (short)4 }, { (byte)SubParameterCode.Rank, (short)9 }, { (byte)SubParameterCode.Score, (short)880 },
                 { (byte)ParameterCode.List, new[] { Member(memberId, "甲", 8), Member(MongoDB.Bson.ObjectId.GenerateNewId(), "乙", 10) } },
             };
-            InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.GetSCL] = InLevel.Push(client, (short)SubEventCode.SCLList, list) }, () =>
+            // The challenge starts a battle and closes every view; leaving the battle ends it.
+            var start = BattleTests.Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
+                { (byte)ParameterCode.战斗阵营, (byte)Hope.Common.Model.BattleCamp.LeftCamp }, { (byte)ParameterCode.战斗单位列表, new Dictionary<byte, object>[0] } });
+            var challenge = new Reply { Events = { start, client.Replies.SubEvent((short)SubEventCode.界面_关闭全部, new Dictionary<byte, object>()) } };
+            var saved = client.Replies.Operations.GetValueOrDefault((byte)OperationCode.EndBattle);
+            client.Replies.Operations[(byte)OperationCode.EndBattle] = new Reply { Events = { BattleTests.Fight(FightEventCode.战斗结束) } };
+            try
             {
-                InLevel.Enter(client);
-                var vm = 视图_排位赛.Instance;
-                vm.View.Show();
-                ClientFixture.Until(() => vm.LeagueEntityList.Count == 2);
-                Assert.Equal((4, 9, (short)880), (vm.RemainCount, vm.MyRank, vm.MyScore));
-                Assert.Equal(("甲", (short)8, (short)992, 60), (vm.LeagueEntityList[0].ActorName, vm.LeagueEntityList[0].Rank, vm.LeagueEntityList[0].Score, vm.LeagueEntityList[0].Level));
+                InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.GetSCL] = InLevel.Push(client, (short)SubEventCode.SCLList, list),
+                    [(short)OperationEventCode.ChallengeMem] = challenge }, () =>
+                {
+                    InLevel.Enter(client);
+                    var vm = 视图_排位赛.Instance;
+                    GraphNodeLoader.LoadNode("联赛", "排位赛");
+                    ClientFixture.Until(() => vm.LeagueEntityList.Count == 2);
+                    Assert.Equal((4, 9, (short)880), (vm.RemainCount, vm.MyRank, vm.MyScore));
+                    Assert.Equal(("甲", (short)8, (short)992, 60), (vm.LeagueEntityList[0].ActorName, vm.LeagueEntityList[0].Rank, vm.LeagueEntityList[0].Score, vm.LeagueEntityList[0].Level));
 
-                vm.LeagueEntityList[0].ChallengeCommand.Execute();
-                Assert.Equal(memberId, InLevel.Sent(client, (short)OperationEventCode.ChallengeMem).Parameters[1]);
-                vm.View.Hide();
-                InLevel.Sent(client, (short)OperationEventCode.LeaveSCL);
-            });
+                    vm.LeagueEntityList[0].ChallengeCommand.Execute();
+                    Assert.Equal(memberId, InLevel.Sent(client, (short)OperationEventCode.ChallengeMem).Parameters[1]);
+                    ClientFixture.Until(() => BattleManager.IsBattleActive && !vm.View.IsVisible);
+                    InLevel.Sent(client, (short)OperationEventCode.LeaveSCL);
+
+                    // After the battle the view's node shows it again, and it asks for the list anew.
+                    int asked = InLevel.Count(client, (short)OperationEventCode.GetSCL);
+                    战斗界面.Instance.EndBattle();
+                    ClientFixture.Until(() => !BattleManager.IsBattleActive && vm.View.IsVisible);
+                    ClientFixture.Until(() => InLevel.Count(client, (short)OperationEventCode.GetSCL) > asked);
+                });
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Operations.Remove((byte)OperationCode.EndBattle);
+                else client.Replies.Operations[(byte)OperationCode.EndBattle] = saved;
+            }
         }
 
         [Fact]
         public void PersonalLeague_ShowAsksForThePageCountsDownAndMatchOrCancelFollowsTheServersState()
         {
             // The view finds its activity id in the 活动 table by name when the level starts.
-            if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "个人联赛"))
-                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 12, Name = "个人联赛" });
             Dictionary<byte, object> Page(bool matching) => new Dictionary<byte, object>
             {
                 { 1, (byte)2 }, { 2, (short)3661 }, { 3, new DateTime(2027, 1, 31, 20, 0, 0) }, { 4, matching }, { 5, (byte)7 }, { 6, (short)340 },
@@ -167,6 +186,10 @@ namespace Hope.Tests
                 ClientFixture.Until(() => vm.Matching);
                 vm.MatchCommand.Execute();
                 ClientFixture.Until(() => (byte)InLevel.Sent(client, (short)OperationEventCode.活动_页面交互).Parameters[2] == (byte)HopeActivityMenuAction.个人联赛_取消匹配);
+
+                vm.查看排名();
+                Assert.True(视图_排行榜.Instance.View.IsVisible);
+                InLevel.Sent(client, (short)OperationEventCode.LeagueScoreRank);
             });
         }
 
@@ -201,13 +224,10 @@ namespace Hope.Tests
         [Fact]
         public void TowerClimb_ShowPagesTheFloorsAroundMineFillsTheTopThreeAndChallengeEntersTheTower()
         {
-            if (MetaTable<ActivityObject>.ItemList.All(a => a.Name != "通天塔"))
-                MetaTable<ActivityObject>.Insert(new ActivityObject { Id = 20, Name = "通天塔" });
-            InLevel.Prop(9701, "铜钱");
             var page = new Dictionary<byte, object>
             {
                 { 1, (byte)8 }, { 2, new[] { new Dictionary<byte, object> { { 1, (byte)1 }, { 2, "甲" }, { 3, (byte)30 }, { 4, (byte)5 } } } },
-                { 3, new short[] { 9701 } }, { 4, (short)0 }, { 5, (byte)3 },
+                { 3, new short[] { 806 } }, { 4, (short)0 }, { 5, (byte)3 },
             };
             InLevel.With(client, new Dictionary<short, Reply> { [(short)OperationEventCode.通天塔请求] = InLevel.Push(client, (short)SubEventCode.通天塔_页面数据, page) }, () =>
             {
@@ -227,6 +247,10 @@ namespace Hope.Tests
                 vm.开始挑战();
                 var enter = InLevel.Sent(client, (short)OperationEventCode.通天塔进入);
                 Assert.Equal(((byte)20, (byte)ActivityCode.通天塔), (enter.Parameters[1], enter.Parameters[2]));
+
+                vm.查看通天塔排行();
+                Assert.True(视图_排行榜.Instance.View.IsVisible);
+                InLevel.Sent(client, (short)OperationEventCode.TowerFloorRank);
             });
         }
 
@@ -257,6 +281,9 @@ namespace Hope.Tests
 
                 vm.挑战();
                 InLevel.Sent(client, (short)OperationEventCode.帮派_发起攻城战);
+                vm.查看排名();
+                Assert.True(视图_排行榜.Instance.View.IsVisible);
+                InLevel.Sent(client, (short)OperationEventCode.FactionScoreRank);
                 vm.View.Hide();
                 InLevel.Sent(client, (short)OperationEventCode.帮派_推送帮战排名);
             });

@@ -69,6 +69,8 @@ namespace Hope.Tests
             Assert.Equal((25, 25), (视图_小地图.Instance.TargetX, 视图_小地图.Instance.TargetY));
             ClientFixture.Until(() => HeroManager.Instance.ViewModel.MyBinder.MmoPath.isStopped);
             Assert.True(Vector3.Distance(new Vector3(25.6f, 0, 25.6f), HeroManager.Instance.ViewModel.MyBinder.transform.position) < 0.2f);
+            // Every view that follows the hero's steps hears them, the NPC shops among them: the HUD shows where the hero is.
+            Assert.Equal((25, 25), (视图_小地图HUD.Instance.CurrentX, 视图_小地图HUD.Instance.CurrentY));
         }
 
         [Fact]
@@ -77,28 +79,29 @@ namespace Hope.Tests
             int asked = client.SentCount(OperationEventCode.申请地图上静态怪物);
             EnterLevel();
             Assert.True(client.SentCount(OperationEventCode.申请地图上静态怪物) > asked);
-            var map = MetaTable<MapObject>.ItemList.First(p => p.Name == "新手村");
-            // The shipped tables hold no NPC or teleporter of this map: the test adds one of each, and a hidden NPC.
-            var npc = new NpcObject { Name = "村长", Map = map, Position = new Vector(10, 10), ShowInMiniMap = true };
-            var hidden = new NpcObject { Name = "路人", Map = map, Position = new Vector(5, 5) };
-            var teleporter = new TeleporterObject { From = "新手村", Target = "主城", TeleportPosition = new Vector(40, 40) };
-            MetaTable<NpcObject>.ItemList.AddRange(new[] { npc, hidden });
-            MetaTable<TeleporterObject>.ItemList.Add(teleporter);
-            try
-            {
-                视图_小地图.Instance.View.Show();
-                ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
-                var rect = 视图_小地图.Instance.MiniMapRect;
-                Assert.Equal(new[] { "村长" }, rect.GetComponentsInChildren<MiniMapNpcItem>().Where(i => i.gameObject.activeSelf).Select(i => i._text.text));
-                Assert.Equal(new[] { "至主城" }, rect.GetComponentsInChildren<UnityEngine.UI.Text>()
-                    .Where(t => t.gameObject.activeSelf && t.transform.parent == rect.transform).Select(t => t.text));
-            }
-            finally
-            {
-                MetaTable<NpcObject>.ItemList.Remove(npc);
-                MetaTable<NpcObject>.ItemList.Remove(hidden);
-                MetaTable<TeleporterObject>.ItemList.Remove(teleporter);
-            }
+            视图_小地图.Instance.View.Show();
+            ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
+            var rect = 视图_小地图.Instance.MiniMapRect;
+            // The shipped NPCs of 新手村 but 路人, who is not shown on the minimap, and its shipped teleporter to 主城.
+            Assert.Equal(new[] { "村长", "药店掌柜", "杂货商" }, rect.GetComponentsInChildren<MiniMapNpcItem>().Where(i => i.gameObject.activeSelf).Select(i => i._text.text));
+            Assert.Equal(new[] { "至主城" }, rect.GetComponentsInChildren<UnityEngine.UI.Text>()
+                .Where(t => t.gameObject.activeSelf && t.transform.parent == rect.transform).Select(t => t.text));
+        }
+
+        [Fact]
+        public void Teleporter_TheHeroWalkingOntoTheMapsTeleporterAsksTheServerToTeleport()
+        {
+            EnterLevel();
+            var teleporter = MetaTable<TeleporterObject>.ItemList.Single(t => t.From == "新手村");
+            Assert.Contains(MetaTable<MapObject>.ItemList, m => m.Name == teleporter.Target);
+            ClientFixture.Until(() => MapManager.Instance.TeleportContainer.GetComponentInChildren<MmoTeleporter>()?.TeleportId == teleporter.Id);
+            int before = client.Game.Received.Count;
+            // The player taps the ground on the teleporter; the hero walks there and its footer enters the trigger.
+            HeroManager.Instance.OnPointerClickGround(VectorConverter.VectorToVector2(teleporter.TeleportPosition), new List<GameObject>());
+            OperationRequest sent = null;
+            ClientFixture.Until(() => (sent = client.Game.Received.Skip(before).FirstOrDefault(r => r.OperationCode == (byte)OperationCode.Team_SceneProcess)) != null);
+            Assert.Equal(teleporter.Id, System.Convert.ToInt32(sent.Parameters[1]));
+            Assert.True(Vector3.Distance(HeroManager.Instance.ViewModel.MyBinder.transform.position, VectorConverter.VectorToVector2(teleporter.TeleportPosition)) < 1.5f);
         }
 
         /// <summary>Runs the test with the game server answering the event operation as given, then restores its reply.</summary>
@@ -121,12 +124,13 @@ namespace Hope.Tests
         {
             var player = Unit("660000000000000000000001", MmoTypeCode.玩家, "甲");
             var npc = Unit("660000000000000000000002", MmoTypeCode.Npc, "村长");
-            // Once the client reports its progress, two units come into view; the move request brings one's move and the other's leave.
+            // Once the client reports its progress, two units come into view; the move request brings one's move and words, and the other's leave.
             var arrive = new Reply { Events = {
                 Sub(SubEventCode.MmoInstanceAdd, player, new List<object>(), (byte)1, new Vector(20, 20)),
                 Sub(SubEventCode.MmoInstanceAdd, npc, new List<object>(), (byte)1, new Vector(30, 30)) } };
             var move = new Reply { Events = {
                 Sub(SubEventCode.MmoMove, player.Id, new Vector(22, 20)),
+                Sub(SubEventCode.MmoSay, player.Id, "你好"),
                 Sub(SubEventCode.MmoInstanceRemove, npc.Id) } };
             WithEvent(OperationEventCode.进度通知, arrive, () =>
             {
@@ -141,13 +145,22 @@ namespace Hope.Tests
                     Assert.Equal("甲", other.MmoName);
                     ClientFixture.Until(() => other.MyBinder.transform.position == new Vector3(20, 0, 20));
                     var npcBinder = units.First(u => u.Id == npc.Id).MyBinder;
+                    ClientFixture.Until(() => other.MyBinder.ModelBox.Model?._Animancer.CurrentState != null);
+                    var animancer = other.MyBinder.ModelBox.Model._Animancer;
+                    var idle = animancer.CurrentState;
 
                     视图_小地图.Instance.View.Show();
                     ClientFixture.Until(() => 视图_小地图.Instance.MapName == "新手村");
                     视图_小地图.Instance.MiniMapRect.GetComponent<MiniMapDriver>().OnPointerClick(null);
                     ClientFixture.Until(() => units.Count == 2 && npcBinder == null);
                     Assert.Equal(new Vector3(22, 0, 20), other.Destination);
-                    ClientFixture.Until(() => Vector3.Distance(other.MyBinder.transform.position, new Vector3(22, 0, 20)) < 0.2f);
+                    // It walks there, then stands idle again; its words show in its bubble, which fades away while the unit stays.
+                    var bubble = other.MyBinder.MessageText.transform.parent.gameObject;
+                    Assert.Equal(("你好", true), (other.MyBinder.MessageText.text, bubble.activeSelf));
+                    ClientFixture.Until(() => animancer.CurrentState != idle);
+                    ClientFixture.Until(() => Vector3.Distance(other.MyBinder.transform.position, new Vector3(22, 0, 20)) < 0.2f && animancer.CurrentState == idle);
+                    ClientFixture.Until(() => !bubble.activeSelf);
+                    Assert.True(other.MyBinder.gameObject.activeInHierarchy);
                 }
                 finally
                 {
