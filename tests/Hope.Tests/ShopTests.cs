@@ -80,7 +80,7 @@ namespace Hope.Tests
             var mall = 视图_商城.Instance;
             mall.View.Show();
             ClientFixture.Until(() => mall.ViewModelList.Count == 2);
-            Assert.Equal(new[] { "浑元丹", "青锋剑" }, mall.ViewModelList.Select(i => i.Name));
+            Assert.Equal(new[] { "浑元丹", "干将剑" }, mall.ViewModelList.Select(i => i.Name));
 
             On(OperationEventCode.官方商城_购买道具, Sub(SubEventCode.官方商城_物品更新, (1, (short)10), (2, 8)));
             mall.ViewModelList[0].ClickCommand.Execute();
