@@ -88,19 +88,24 @@ namespace Hope.Example
             EngineHost.RegisterPrefab("Teleporter", go => { go.AddComponent<MmoTeleporter>(); go.AddComponent<BoxCollider2D>().isTrigger = true; });
         }
 
-        /// <summary>The manual-order panel's buttons, each holding its instruction and the setter that hands it to the battle panel as the hero's.</summary>
+        /// <summary>The character's manual-order panel: a button for each of its orders.</summary>
         static void BattleOrders(视图_战斗_手动指令 panel)
         {
             if (panel == null) return;
-            var orders = new[] { ("物理攻击", typeof(BI_物理攻击)), ("技能1", typeof(BI_技能)), ("技能2", typeof(BI_技能)), ("道具", typeof(BI_道具)),
-                ("防御", typeof(BI_防御)), ("保护", typeof(BI_保护)), ("召唤", typeof(BI_召唤)), ("召还", typeof(BI_召还)), ("逃跑", typeof(BI_逃跑)) };
+            BattleOrders(panel.gameObject, BiOwner.人物, ("物理攻击", typeof(BI_物理攻击)), ("技能1", typeof(BI_技能)), ("技能2", typeof(BI_技能)),
+                ("道具", typeof(BI_道具)), ("防御", typeof(BI_防御)), ("保护", typeof(BI_保护)), ("召唤", typeof(BI_召唤)), ("召还", typeof(BI_召还)), ("逃跑", typeof(BI_逃跑)));
+        }
+
+        /// <summary>A manual-order panel's buttons, each holding its instruction and the setter that hands it to the battle panel as the owner's.</summary>
+        static void BattleOrders(GameObject panel, BiOwner owner, params (string Name, Type Type)[] orders)
+        {
             foreach (var (name, type) in orders)
-                Button<BattleInstructionSetter>(panel.gameObject, name, setter =>
+                Button<BattleInstructionSetter>(panel, name, setter =>
                 {
                     setter.BI = (BattleInstruction)setter.gameObject.AddComponent(type);
                     Wire(setter.BI, null);
                     if (setter.BI is BI_技能 skill) skill.SkillIndex = (byte)(name == "技能1" ? 1 : 2);
-                    setter.Owner = BiOwner.人物;
+                    setter.Owner = owner;
                 });
         }
 
@@ -368,8 +373,11 @@ namespace Hope.Example
         {
             var target = Views("战斗", "选择目标");
             var props = Views("战斗", "道具视图");
+            // The hero's manual-order panel: the orders that are not the character's own (skills, summons, fleeing).
+            var heroOrders = Views("战斗", "武将手动指令");
+            BattleOrders(heroOrders[0].gameObject, BiOwner.武将, ("物理攻击", typeof(BI_物理攻击)), ("道具", typeof(BI_道具)), ("防御", typeof(BI_防御)), ("保护", typeof(BI_保护)));
             var graph = Graph("战斗", ("default", new UIView[0]), ("人物手动指令", Views("Dock", "视图_战斗_手动指令")),
-                ("武将手动指令", Views("战斗", "武将手动指令")), ("自动战斗", Views("Dock", "视图_战斗_自动指令")), ("无指令", new UIView[0]),
+                ("武将手动指令", heroOrders), ("自动战斗", Views("Dock", "视图_战斗_自动指令")), ("无指令", new UIView[0]),
                 ("选择人物攻击目标", target), ("选择人物技能目标", target), ("选择人物道具目标", target), ("选择武将道具目标", target),
                 ("人物召唤", Views("战斗", "召唤视图")), ("人物道具", props), ("武将道具", props));
             foreach (var node in graph.Graph.Nodes.Skip(1)) node.Transitions["战斗结束"] = "default";

@@ -36,12 +36,12 @@ namespace Hope.Tests
         /// In the level; once the client reports its progress the server starts a battle of the hero against one enemy
         /// and asks for the hero's order.
         /// </summary>
-        void EnterBattle()
+        void EnterBattle(InputStageTypeCode stage = InputStageTypeCode.人物)
         {
             var start = new Reply { Events = { Fight(FightEventCode.战斗开始, new Dictionary<byte, object> {
                 { (byte)ParameterCode.战斗阵营, (byte)BattleCamp.LeftCamp },
                 { (byte)ParameterCode.战斗单位列表, new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") } } }),
-                Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)InputStageTypeCode.人物 } }) } };
+                Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)stage } }) } };
             var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
             client.Replies.Events[(short)OperationEventCode.进度通知] = start;
             try
@@ -51,7 +51,7 @@ namespace Hope.Tests
                 TaptapManager.IsChinaVerify = true;
                 视图_主页默认界面.Instance.EnterGame();
                 ClientFixture.Until(() => Level3_IPL.Instance != null && Level3_IPL.Instance.Ready && BattleManager.IsBattleActive
-                    && BattleManager.Instance.BattleItemViewModelList.Count == 2 && 战斗界面.Instance.inputStageTypeCode == InputStageTypeCode.人物);
+                    && BattleManager.Instance.BattleItemViewModelList.Count == 2 && 战斗界面.Instance.inputStageTypeCode == stage);
             }
             finally
             {
@@ -110,6 +110,21 @@ namespace Hope.Tests
         /// <summary>Presses the manual-order panel's button that holds the instruction T.</summary>
         static void Order<T>() where T : BattleInstruction =>
             视图_战斗_手动指令.Instance.GetComponentsInChildren<BattleInstructionSetter>().Single(s => s.BI is T).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+
+        [Fact]
+        public void Battle_AskedForTheHerosOrder_ItsPanelShowsAndItsDefendButtonSendsTheOrder()
+        {
+            EnterBattle(InputStageTypeCode.武将);
+            var panel = Doozy.Engine.UI.UIView.GetViews("战斗", "武将手动指令").Single();
+            Assert.True(panel.IsVisible);
+            Assert.False(视图_战斗_手动指令.Instance.View.IsVisible);
+            int orders = client.SentCount(OperationEventCode.战斗指令);
+            var defend = panel.GetComponentsInChildren<BattleInstructionSetter>().Single(s => s.BI is BI_防御);
+            defend.GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
+            ClientFixture.Until(() => client.SentCount(OperationEventCode.战斗指令) > orders);
+            Assert.Equal((byte)BattleInstructionType.防御, System.Convert.ToByte(client.LastSent(OperationEventCode.战斗指令).Parameters[1]));
+            Assert.Equal(BiOwner.武将, defend.BI.BiOwner);
+        }
 
         [Fact]
         public void Battle_FleeingSendsTheFleeOrderAndLeavingAsksTheServerToEndIt()
