@@ -288,6 +288,10 @@ namespace Hope.Example
                 ("用户登录", new[] { home, login }), ("用户注册", new[] { home, register }), ("设定密码", new[] { home, password }),
                 ("服务器列表", new[] { home, servers }), ("选择角色", new[] { players }), ("公告", new[] { home, notice }));
             graph.Graph.Nodes[0].Transitions["Level1 IPL 1"] = "主页默认界面";
+            // The home screen's server button opens the picker; Back leads from the pickers and pop-ups to the home screen.
+            graph.Graph.Nodes[1].Transitions["服务器列表"] = "服务器列表";
+            foreach (var node in new[] { "服务器列表", "选择角色", "公告" })
+                graph.Graph.GetNodeByName(node).Transitions[Doozy.Engine.SystemGameEvent.Back.ToString()] = "主页默认界面";
         }
 
         static void CreateCharacterScene()

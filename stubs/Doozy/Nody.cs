@@ -1,5 +1,5 @@
 // Stand-in for Doozy.Engine.Nody: graphs are engine assets, so the host gives each node the views it shows
-// and the game events that lead from it to another node.
+// and the game events that lead from it to another node (Back too: it leads only where a node names a way for it).
 using System.Collections.Generic;
 using System.Linq;
 using Doozy.Engine.Nody.Models;
@@ -24,8 +24,6 @@ namespace Doozy.Engine.Nody.Models
         public List<Node> Nodes = new List<Node>();
 
         public Node ActiveNode { get; internal set; }
-
-        internal Node PreviousNode;
 
         // The first node added is where the graph starts.
         public Node AddNode(string nodeName, params (string Category, string Name)[] views)
@@ -82,7 +80,6 @@ namespace Doozy.Engine.Nody
             Node active = Graph?.ActiveNode;
             if (active == null) return;
             if (active.Transitions.TryGetValue(message.EventName, out string target)) GoToNodeByName(target);
-            else if (message.EventName == SystemGameEvent.Back.ToString() && Graph.PreviousNode != null) Enter(Graph.PreviousNode);
         }
 
         // Leaving a node hides its views that the next node does not show; entering shows the next node's views.
@@ -90,7 +87,6 @@ namespace Doozy.Engine.Nody
         {
             Node previous = Graph.ActiveNode;
             if (node == previous) return;
-            Graph.PreviousNode = previous;
             Graph.ActiveNode = node;
             if (previous != null)
                 foreach (var view in previous.Views.Except(node.Views)) UIView.HideView(view.Category, view.Name);

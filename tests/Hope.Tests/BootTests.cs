@@ -62,8 +62,18 @@ namespace Hope.Tests
             ClientFixture.Until(() => GameManager.IsLogin);
             Assert.Equal(account.Id, GameManager.UserId);
             Assert.False(login.View.IsVisible);
-            // Logged in, my characters are loaded without a restart.
+            // Logged in, my characters are loaded without a restart; picking the last played server leaves the home screen.
             ClientFixture.Until(() => 视图_服务器列表.Instance.ViewModelList.Any(s => s.PlayerName == "老王"));
+            Assert.False(login.View.IsVisible);
+            Assert.True(视图_主页默认界面.Instance.View.IsVisible);
+            Assert.Equal(account.Id, 视图_主页默认界面.Instance.UserId);
+
+            // The home screen's server button opens the picker; a pick closes it.
+            Doozy.Engine.GameEventMessage.SendEvent("服务器列表");
+            Assert.True(视图_服务器列表.Instance.View.IsVisible);
+            视图_服务器列表.Instance.ViewModelList.First(s => s.PlayerName == "老王").ClickCommand.Execute();
+            Assert.False(视图_服务器列表.Instance.View.IsVisible);
+            Assert.True(视图_主页默认界面.Instance.View.IsVisible);
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace Hope.Tests
             // The server opens an address: here in answer to the level's finished loading.
             var saved = client.Replies.Events[(short)OperationEventCode.CliFinishLoad];
             var open = client.Replies.SubEvent((short)SubEventCode.客户端打开浏览器ByURL, new Dictionary<byte, object> { [1] = "https://news.example.org/" });
-            client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = new Reply { Events = { open, saved.Events[0] } };
+            client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = new Reply { Events = saved.Events.Prepend(open).ToList() };
             var output = "";
             try
             {

@@ -592,7 +592,7 @@ namespace Hope.Tests
         {
             // Once the level is loaded the server reminds of low stamina, which opens the share view.
             var saved = client.Replies.Events[(short)OperationEventCode.CliFinishLoad];
-            client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = new Reply { Events = { Sub(SubEventCode.SubEvent3436, new Dictionary<byte, object>()), saved.Events[0] } };
+            client.Replies.Events[(short)OperationEventCode.CliFinishLoad] = new Reply { Events = saved.Events.Prepend(Sub(SubEventCode.SubEvent3436, new Dictionary<byte, object>())).ToList() };
             try
             {
                 client.EnterLevel();
