@@ -23,9 +23,8 @@ namespace Hope.Tests
                 (11, new object[] { new IntItem { Id = Attack, V = 15 } }));
 
 
-        /// <summary>The equipment list: the weapon at level 30 holding the level 1 轩辕剑.</summary>
-        static Dictionary<byte, object> GearList() =>
-            P((1, new[] { P((1, (byte)EquipmentPartTypeCode.武器), (2, (byte)30), (3, Sword), (4, (short)0)) }));
+        /// <summary>The equipment list: gear on every part, the weapon holding the level 1 轩辕剑.</summary>
+        static Dictionary<byte, object> GearList() => Gear(Sword);
 
         /// <summary>Opens the character panel and waits for its gear; a click on a normal slot then picks that equipment.</summary>
         视图_角色 OpenPanel()
@@ -320,6 +319,12 @@ namespace Hope.Tests
                 视图_道具实例详情.Instance.MenuItems[0].ClickCommand.Execute();
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.卸下装备) != null);
                 Assert.Equal((byte)EquipmentPartTypeCode.武器, client.LastSent(OperationEventCode.卸下装备).Parameters[1]);
+
+                // Back on the normal tab every slot shows its gear; on the 仙器 tab the necklace shows its 昆仑镜.
+                view.切换普通装备按钮.Execute();
+                Assert.Equal(GearNames, view.EquipmentList.Select(e => e.Name));
+                view.切换仙器按钮.Execute();
+                Assert.Equal(("昆仑镜", true), (view.项链.Name, view.项链.Ready));
             },
             (OperationEventCode.角色_详情, SubEventCode.角色_详情, detail),
             (OperationEventCode.角色_装备_列表, SubEventCode.角色_装备_列表, GearList()),

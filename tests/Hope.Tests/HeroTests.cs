@@ -19,14 +19,14 @@ namespace Hope.Tests
 
         static Dictionary<byte, object> Hero(ObjectId id, string name) => P((0, id), (1, (short)101), (2, name), (3, 10));
 
-        /// <summary>The hero list (关羽, 张飞), the detail of 关羽 and no gear.</summary>
+        /// <summary>The hero list (关羽, 张飞), the detail of 关羽 and its gear on every part.</summary>
         static (OperationEventCode, SubEventCode, Dictionary<byte, object>)[] HeroReplies(params (OperationEventCode, SubEventCode, Dictionary<byte, object>)[] more) =>
             new[]
             {
                 (OperationEventCode.武将_列表, SubEventCode.武将_列表, P((1, new[] { Hero(GuanYu, "关羽"), Hero(ZhangFei, "张飞") }))),
                 (OperationEventCode.武将_详情, SubEventCode.武将_详情, P((0, GuanYu), (2, "关羽"), (3, 10), (6, 250L), (7, 1000L), (10, (byte)2),
                     (11, new CreatureAttribute { Ap = 30, Hp = 50, HpMax = 100, Mp = 1, MpMax = 4 }))),
-                (OperationEventCode.武将_装备_列表, SubEventCode.武将_装备_列表, P((1, new Dictionary<byte, object>[0]))),
+                (OperationEventCode.武将_装备_列表, SubEventCode.武将_装备_列表, Gear(0)),
             }.Concat(more).ToArray();
 
         /// <summary>A refine-needs push: can refine, 12 and 5 pearls held, the gains kept and, if any, those not yet saved.</summary>
@@ -295,12 +295,13 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void HeroBag_AnEmpty神兵SlotListsTheWeaponsForThatPartAndHero_AddingExpListsTheExpPills()
+        public void HeroBag_AnEmpty神兵SlotListsTheWeaponsForThatPartAndHero_AddingExpListsTheExpPills_TheNormalTabShowsEachPartsGear()
         {
             var sword = new ObjectId("650000000000000000000041");
             WithEvents(() =>
             {
                 var heroes = OpenHeroes();
+                ClientFixture.Until(() => heroes.EquipmentList.All(e => e.Ready));
                 heroes.切换神兵按钮.Execute();
                 heroes.武器.ClickCommand.Execute();
                 var bag = 视图_武将背包.Instance;
@@ -317,6 +318,10 @@ namespace Hope.Tests
                 heroes.添加经验值();
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.武将_背包_列表).Parameters.ContainsKey(1));
                 Assert.Equal(((short)5004, GuanYu), ((short)client.LastSent(OperationEventCode.武将_背包_列表).Parameters[1], (ObjectId)client.LastSent(OperationEventCode.武将_背包_列表).Parameters[4]));
+
+                // Back on the normal tab every slot shows its gear.
+                heroes.切换普通装备按钮.Execute();
+                Assert.Equal(GearNames, heroes.EquipmentList.Select(e => e.Name));
             },
             HeroReplies((OperationEventCode.武将_背包_列表, SubEventCode.武将_背包_列表, P((1, new[] { P((0, sword), (2, Sword), (3, 1)) })))));
         }
