@@ -202,15 +202,17 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F2_UseOnCharacter_ListsTheItemsOfThatTypeAndUsesOne()
+        public void F2_UseOnCharacter_TheCharacterPanelsAddExpButtonListsTheExpPillsAndUsesOne()
         {
             EnterLevel();
-            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 2, 5) })));
-            视图_角色使用道具.Show(2);
+            On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 16, 5) })));
+            // The character panel's 增加经验值 lists the 人物经验丹 (item 16 of 29道具).
+            视图_角色.Instance.增加经验值();
             var view = 视图_角色使用道具.Instance;
             ClientFixture.Until(() => view.ViewModelList.Count == 1);
-            Assert.Equal("浑元丹", view.PropName);
-            Assert.Equal((short)2, Sent(OperationEventCode.角色使用道具列表).Parameters[1]);
+            Assert.True(view.View.IsVisible);
+            Assert.Equal("人物经验丹", view.PropName);
+            Assert.Equal((short)16, Sent(OperationEventCode.角色使用道具列表).Parameters[1]);
 
             On(OperationEventCode.道具_使用, Sub(SubEventCode.道具_更新, (1, pill), (2, 4)));
             view.ViewModelList[0].ClickCommand.Execute();
