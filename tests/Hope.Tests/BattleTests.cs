@@ -112,6 +112,40 @@ namespace Hope.Tests
             视图_战斗_手动指令.Instance.GetComponentsInChildren<BattleInstructionSetter>().Single(s => s.BI is T).GetComponent<UnityEngine.UI.Button>().OnPointerClick(null);
 
         [Fact]
+        public void Battle_APropPickedFromThePropButtonsListIsUsedOnTheTappedUnit()
+        {
+            var pill = ObjectId.GenerateNewId();
+            var saved = client.Replies.Operations.GetValueOrDefault((byte)OperationCode.PropList);
+            // The server lists the battle props: three 浑元丹 (item 2 of 29道具, an order of 9战斗指令).
+            client.Replies.Operations[(byte)OperationCode.PropList] = new Reply { Parameters = { { 1, new[] { new Dictionary<byte, object> { { 0, pill }, { 1, (short)2 }, { 2, 3 } } } } } };
+            try
+            {
+                EnterBattle();
+                int orders = client.SentCount(OperationEventCode.战斗指令);
+                Order<BI_道具>();
+                var props = (BI_道具.道具视图)Peppermint.DataBinding.BindingManager.Instance.GetSource("道具视图");
+                ClientFixture.Until(() => props.ViewModelList.Count == 1);
+                Assert.Equal(("浑元丹", 3), (props.ViewModelList[0].Name, props.ViewModelList[0].Amount));
+                props.ViewModelList[0].ClickCommand.Execute();
+                Assert.Equal("浑元丹", 战斗界面.Instance.ActionName);
+
+                var units = BattleManager.Instance.BattleItemViewModelList;
+                ClientFixture.Until(() => units[0].Binder != null);
+                BattleManager.Instance.OnClickTarget(new[] { new RaycastHit { collider = units[0].Binder.GetComponent<Collider>() } });
+                ClientFixture.Until(() => client.SentCount(OperationEventCode.战斗指令) > orders);
+                var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
+                Assert.Equal((byte)BattleInstructionType.使用道具, System.Convert.ToByte(order[1]));
+                Assert.Equal((Hero, (short)2), (order[2], order[4]));
+            }
+            finally
+            {
+                if (saved == null) client.Replies.Operations.Remove((byte)OperationCode.PropList);
+                else client.Replies.Operations[(byte)OperationCode.PropList] = saved;
+                BattleManager.Instance.BTEndBattle();
+            }
+        }
+
+        [Fact]
         public void Battle_AskedForTheHerosOrder_ItsPanelShowsAndItsDefendButtonSendsTheOrder()
         {
             EnterBattle(InputStageTypeCode.武将);
