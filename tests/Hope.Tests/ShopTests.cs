@@ -31,9 +31,8 @@ namespace Hope.Tests
 
             var drugs = 视图_药店.Instance;
             drugs.View.Show();
-            var row = drugs.ViewModelList.Single();
-            Assert.Equal(("浑元丹", 20), (row.Name, row.Price));
-            row.ClickCommand.Execute();
+            Assert.Equal(new[] { ("浑元丹", 20), ("灵芝", 8) }, drugs.ViewModelList.Select(r => (r.Name, r.Price)));
+            drugs.ViewModelList[0].ClickCommand.Execute();
             drugs.OnAmountValueChanged("4");
             Assert.Equal(80, drugs.TotalPrice);
             drugs.BuyCommand.Execute();
@@ -42,14 +41,13 @@ namespace Hope.Tests
 
             var goods = 视图_杂货店.Instance;
             goods.View.Show();
-            var row2 = goods.ViewModelList.Single();
-            Assert.Equal(("玫瑰花", 5), (row2.Name, row2.Price));
-            row2.ClickCommand.Execute();
+            Assert.Equal(new[] { ("玫瑰花", 5), ("人物经验丹", 50) }, goods.ViewModelList.Select(r => (r.Name, r.Price)));
+            goods.ViewModelList[1].ClickCommand.Execute();
             goods.ReduceAmountCommand.Execute();
             Assert.Equal("1", goods.TotalAmount);
             goods.BuyCommand.Execute();
             // 购买 and 购买店铺道具 are one operation code.
-            ClientFixture.Until(() => (int)Sent(OperationCode.购买).Parameters[1] == 2);
+            ClientFixture.Until(() => (int)Sent(OperationCode.购买).Parameters[1] == 5);
             Assert.Equal(1, Sent(OperationCode.购买).Parameters[2]);
         }
 
@@ -60,10 +58,9 @@ namespace Hope.Tests
             视图_货币.Instance.ViewModelList.First(v => v != null && v.ShopName == "帮战积分").ClickExchangeCommand.Execute();
             var shop = 视图_货币商店.Instance;
             Assert.True(shop.View.IsVisible);
-            var row = shop.ViewModelList.Single();
-            Assert.Equal(("浑元丹", 25), (row.Name, row.Price));
+            Assert.Equal(new[] { ("浑元丹", 25), ("九彩云龙珠", 40) }, shop.ViewModelList.Select(r => (r.Name, r.Price)));
 
-            row.ClickCommand.Execute();
+            shop.ViewModelList[0].ClickCommand.Execute();
             shop.AddAmountCommand.Execute();
             shop.AddAmountCommand.Execute();
             Assert.Equal(("3", 75), (shop.TotalAmount, shop.TotalPrice));
