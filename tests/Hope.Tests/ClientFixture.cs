@@ -119,6 +119,17 @@ namespace Hope.Tests
         /// <summary>The latest bubble message shown.</summary>
         public static string LastBubble => 视图_冒泡消息.Instance.ItemViewModel.LastOrDefault()?.Content;
 
+        /// <summary>What the client logs (to the console) while the action runs.</summary>
+        public static string Logged(Action action)
+        {
+            var saved = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try { action(); }
+            finally { Console.SetOut(saved); }
+            return log.ToString();
+        }
+
         public static void Until(Func<bool> condition, float seconds = 20) => Assert.True(EngineHost.RunUntil(condition, seconds));
 
         /// <summary>An account with a password, and its token.</summary>

@@ -42,21 +42,11 @@ namespace Hope.Tests
         static float LengthOf(Component model, string transition) =>
             ((ClipState.Transition)model.GetType().GetField(transition, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(model)).Length;
 
-        static string Logged(Action action)
-        {
-            var saved = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { action(); }
-            finally { Console.SetOut(saved); }
-            return log.ToString();
-        }
-
         [Fact]
         public void GameManager3_AndNetworkFactory3_AuthThenLevelIsReady_AndSimulatedBattleAtDoubleSpeed()
         {
             int before = client.Game.Received.Count;
-            Assert.DoesNotContain("Exception", Logged(() =>
+            Assert.DoesNotContain("Exception", ClientFixture.Logged(() =>
             {
                 DevScene();
                 ClientFixture.Until(() => client.Game.Received.Skip(before).Any(IsLevelIsReady));
@@ -95,7 +85,7 @@ namespace Hope.Tests
             var spell = debugger.Character.transform.GetChild(0);
             Assert.NotNull(spell.GetComponent<BattleSpell>());
             Assert.Equal(new Vector3(0, 0, -2), spell.localPosition);
-            string log = Logged(() => ClientFixture.Until(() => debugger.Character.transform.childCount == 0));
+            string log = ClientFixture.Logged(() => ClientFixture.Until(() => debugger.Character.transform.childCount == 0));
             Assert.Contains("执行完毕", log);
 
             foreach (var effect in debugger.Effects) debugger.NextEffect();
@@ -158,7 +148,7 @@ namespace Hope.Tests
         [Fact]
         public void TestBind_RegistersItselfWithItsNames()
         {
-            Assert.DoesNotContain("Exception", Logged(DevScene));
+            Assert.DoesNotContain("Exception", ClientFixture.Logged(DevScene));
             var bind = Find<TestBind>();
             Assert.Same(bind, BindingManager.Instance.GetSource("TestBind"));
             Assert.Equal("aaa", bind.PlayerName);
@@ -181,7 +171,7 @@ namespace Hope.Tests
         {
             movetoposition follower = null;
             debuger debug = null;
-            Assert.DoesNotContain("Exception", Logged(() =>
+            Assert.DoesNotContain("Exception", ClientFixture.Logged(() =>
             {
                 DevScene();
                 Assert.NotNull(Find<fighttest>());
