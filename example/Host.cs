@@ -86,6 +86,8 @@ namespace Hope.Example
             EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
             // The map's teleporter: its data and the trigger the hero's footer walks into.
             EngineHost.RegisterPrefab("Teleporter", go => { go.AddComponent<MmoTeleporter>(); go.AddComponent<BoxCollider2D>().isTrigger = true; });
+            // The model prefabs under their label, ready before the patch view lists it.
+            Models();
         }
 
         /// <summary>The character's manual-order panel: a button for each of its orders.</summary>
@@ -293,16 +295,35 @@ namespace Hope.Example
         static void CreateCharacterScene()
         {
             Messages();
-            Models();
             Object<Level2_IPL>();
             Object<CreateCharacterViewModel>();
         }
 
-        /// <summary>Each model prefab of the 模型 table and the default model: blank art holding the CharacterModel the scripts reach.</summary>
+        /// <summary>The label under which the model prefabs are addressable, as GameSettings' AddressableLabels lists it.</summary>
+        const string ModelLabel = "模型";
+
+        /// <summary>
+        /// Each model prefab of the 模型 table and the default model: blank art holding the CharacterModel the scripts reach,
+        /// under ModelLabel. The catalog holds them before the patch view loads the tables, so the rows are read from Excel.bytes.
+        /// </summary>
         static void Models()
         {
-            foreach (var prefab in MetaTable<ModelObject>.ItemList.Select(m => m.ModelPrefab).Append(GameManager.DefaultModelName))
-                EngineHost.RegisterPrefab(prefab, go => Clips(go.AddComponent<CharacterModel>()));
+            using var zip = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(File.OpenRead(AssetFile(Settings.ExcelZipName + ".bytes"))) { Password = GameManager.ConfigKey };
+            while (zip.GetNextEntry().Name != "12模型.bytes") { }
+            var book = new MemoryStream();
+            zip.CopyTo(book);
+            using var reader = ExcelDataReader.ExcelReaderFactory.CreateReader(book, MetaFactory.config);
+            var prefabs = new System.Collections.Generic.List<string> { GameManager.DefaultModelName };
+            // The first row is the header, as LoadStream reads it.
+            reader.Read();
+            while (reader.Read())
+            {
+                var row = new ModelObject();
+                row.LoadFromReader(reader, null);
+                prefabs.Add(row.ModelPrefab);
+            }
+            foreach (var prefab in prefabs)
+                EngineHost.RegisterPrefab(prefab, go => Clips(go.AddComponent<CharacterModel>()), ModelLabel);
         }
 
         /// <summary>The model's animation clips (attack, hit, idle, walk, death): blank placeholders, as missing art is.</summary>
@@ -316,7 +337,6 @@ namespace Hope.Example
         static void LevelScene()
         {
             Messages();
-            Models();
             Object<Level3_IPL>();
             Object<HeroManager>();
             MapUnits(Object<MmoManager>());

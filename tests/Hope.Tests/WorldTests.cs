@@ -116,15 +116,15 @@ namespace Hope.Tests
         EventData Sub(SubEventCode code, params object[] parameters) =>
             client.Replies.SubEvent((short)code, parameters.Select((p, i) => (Key: (byte)(i + 1), p)).ToDictionary(p => p.Key, p => p.p));
 
-        static MmoClientItem Unit(string id, MmoTypeCode type, string name) =>
-            new MmoClientItem { Id = new ObjectId(id), MmoType = type, ModelTypeId = 1, Name = name, Title = "" };
+        static MmoClientItem Unit(string id, MmoTypeCode type, string name, short model = 1) =>
+            new MmoClientItem { Id = new ObjectId(id), MmoType = type, ModelTypeId = model, Name = name, Title = "" };
 
         [Fact]
         public void MapUnits_OthersAppearMoveAndLeave()
         {
             var player = Unit("660000000000000000000001", MmoTypeCode.玩家, "甲");
-            var npc = Unit("660000000000000000000002", MmoTypeCode.Npc, "村长");
-            // Once the client reports its progress, two units come into view; the move request brings one's move and words, and the other's leave.
+            var npc = Unit("660000000000000000000002", MmoTypeCode.Npc, "村长", 2);
+            // Once the client reports its progress, two units of two 12模型 models come into view; the move request brings one's move and words, and the other's leave.
             var arrive = new Reply { Events = {
                 Sub(SubEventCode.MmoInstanceAdd, player, new List<object>(), (byte)1, new Vector(20, 20)),
                 Sub(SubEventCode.MmoInstanceAdd, npc, new List<object>(), (byte)1, new Vector(30, 30)) } };
@@ -138,9 +138,16 @@ namespace Hope.Tests
                 client.Replies.Operations[(byte)OperationCode.移动请求] = move;
                 try
                 {
-                    EnterLevel();
+                    var log = ClientFixture.Logged(() =>
+                    {
+                        EnterLevel();
+                        var all = MmoManager.Instance.MmoViewModelList;
+                        ClientFixture.Until(() => all.Count == 3 && all.All(u => u.MyBinder?.ModelBox.Model != null));
+                    });
                     var units = MmoManager.Instance.MmoViewModelList;
-                    ClientFixture.Until(() => units.Count == 3 && units.All(u => u.MyBinder != null));
+                    // Each wears the model prefab its row names (角色/精灵男, 角色/精灵女), none the default.
+                    Assert.Equal(new[] { "精灵男", "精灵女" }, new[] { player.Id, npc.Id }.Select(id => units.First(u => u.Id == id).MyBinder.ModelBox.Model.name));
+                    Assert.DoesNotContain("模型不存在", log);
                     var other = units.First(u => u.Id == player.Id);
                     Assert.Equal("甲", other.MmoName);
                     ClientFixture.Until(() => other.MyBinder.transform.position == new Vector3(20, 0, 20));
