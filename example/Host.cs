@@ -86,8 +86,10 @@ namespace Hope.Example
             EngineHost.RegisterPrefab(nameof(战斗界面), go => Wire(go.AddComponent<战斗界面>(), null), Settings.Level3_UI_Label);
             // The map's teleporter: its data and the trigger the hero's footer walks into.
             EngineHost.RegisterPrefab("Teleporter", go => { go.AddComponent<MmoTeleporter>(); go.AddComponent<BoxCollider2D>().isTrigger = true; });
-            // The model prefabs under their label, ready before the patch view lists it.
+            // The model prefabs under their label, ready before the patch view lists it; the skill effects, each holding its
+            // BattleSpell, which the level's battles and the test scene's debugger play.
             Models();
+            foreach (var effect in Enum.GetNames(typeof(EffectTypeCode))) EngineHost.RegisterPrefab("技能特效/" + effect + ".prefab", go => go.AddComponent<BattleSpell>());
         }
 
         /// <summary>The character's manual-order panel: a button for each of its orders.</summary>
@@ -223,7 +225,6 @@ namespace Hope.Example
             Object<GameManager3>();
             JsonConvert.PopulateObject(values[nameof(NetworkFactory3)].ToString(), Object<NetworkFactory3>());
             var effects = Enum.GetNames(typeof(EffectTypeCode));
-            foreach (var effect in effects) EngineHost.RegisterPrefab("技能特效/" + effect + ".prefab", go => go.AddComponent<BattleSpell>());
             var debugger = Object<SpellDebuggerViewModel>();
             debugger.SpellList.AddRange(effects);
             debugger.Character = Child(debugger, "Character").gameObject.AddComponent<CharacterModelBox>();

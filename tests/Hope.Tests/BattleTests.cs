@@ -201,28 +201,40 @@ namespace Hope.Tests
             Dictionary<byte, object> Hit(int hp) => new Dictionary<byte, object> {
                 { (byte)BattleParameterCode.行为类型, (byte)BattleClientBehaviorTypeCode.静态动作 }, { enemy, Enemy }, { (byte)BattleParameterCode.HP, hp },
                 { (byte)BattleParameterCode.延迟, (byte)5 } };
+            // In round 2, with the models loaded, the hero's melee hit carrying an attack effect on the enemy and the hero's group effect.
+            var melee = new Dictionary<byte, object> { { (byte)BattleParameterCode.行为类型, (byte)BattleClientBehaviorTypeCode.近战攻击 }, { (byte)BattleParameterCode.战斗编号, Hero },
+                { (byte)BattleParameterCode.目标战斗编号, Enemy }, { (byte)BattleParameterCode.被效果的战斗编号, new[] { Enemy } },
+                { (byte)BattleParameterCode.效果代码, new[] { (byte)EffectTypeId.ExplosionStars } } };
+            var group = new Dictionary<byte, object> { { (byte)BattleParameterCode.行为类型, (byte)BattleClientBehaviorTypeCode.群体特效 }, { (byte)BattleParameterCode.战斗编号, Hero },
+                { (byte)BattleParameterCode.特效代码, (byte)EffectTypeCode.MeteorStrike } };
             var round1 = new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") };
             var round2 = new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") };
             round2[1][4] = 60;
             var replay = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.战斗_战斗录像, new Dictionary<byte, object> {
                 { 1, new object[] { round1, round2 } },
-                { 2, new object[] { new[] { Hit(60) }, new[] { Hit(30) } } } }) } };
+                { 2, new object[] { new[] { Hit(60) }, new[] { melee, group, Hit(30) } } } }) } };
             var saved = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.进度通知);
             client.Replies.Events[(short)OperationEventCode.进度通知] = replay;
             var seen = new List<(short Round, int Hp)>();
             try
             {
-                var (account, token) = client.Account();
-                client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
-                TaptapManager.IsChinaVerify = true;
-                视图_主页默认界面.Instance.EnterGame();
-                ClientFixture.Until(() => BattleManager.IsBattleActive);
-                ClientFixture.Until(() =>
+                var log = ClientFixture.Logged(() =>
                 {
-                    var unit = BattleManager.Instance.BattleItemViewModelList.FirstOrDefault(u => u.MmoName == "山贼");
-                    if (unit != null && !seen.Contains((战斗界面.Instance.Round, unit.Hp))) seen.Add((战斗界面.Instance.Round, unit.Hp));
-                    return !BattleManager.IsBattleActive;
+                    var (account, token) = client.Account();
+                    client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+                    TaptapManager.IsChinaVerify = true;
+                    视图_主页默认界面.Instance.EnterGame();
+                    ClientFixture.Until(() => BattleManager.IsBattleActive);
+                    ClientFixture.Until(() =>
+                    {
+                        var unit = BattleManager.Instance.BattleItemViewModelList.FirstOrDefault(u => u.MmoName == "山贼");
+                        if (unit != null && !seen.Contains((战斗界面.Instance.Round, unit.Hp))) seen.Add((战斗界面.Instance.Round, unit.Hp));
+                        return !BattleManager.IsBattleActive;
+                    });
                 });
+                // Both spells were triggered (each logs its end) and nothing threw.
+                Assert.Equal(2, log.Split("spell end").Length - 1);
+                Assert.DoesNotContain("Exception", log);
                 // Round 1 starts the enemy at 100 and its event takes it to 60; round 2 starts it at 60 and takes it to 30.
                 Assert.Equal(new[] { ((short)1, 60), ((short)2, 30) }, seen.Where(s => s.Hp != 100 && (s.Round, s.Hp) != (2, 60)));
                 Assert.Equal(2, 战斗界面.Instance.Round);
