@@ -19,7 +19,7 @@ namespace Hope.Client.Common
         PhysicalAttack=9,
         HpChanged=10,
         HpMaxChanged=11,
-        MpChanged=1,
+        MpChanged=12,
         MpMaxChanged=13,
         BuffsChanged=14,
         MoveToTarget=15,
