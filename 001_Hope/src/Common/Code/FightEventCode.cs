@@ -7,7 +7,7 @@ namespace Hope.Common.Code
         /// </summary>
         BattleStart=0,//战斗开始（相关于BattleStart状态）
         BattleEnd=1,//战斗结束（相关于BattleEnd状态）
-        PreviewVideo=1,
+        PreviewVideo=3,
         FormalVideo=2,
         BattleInit=4,//战斗初始化
         RoundStart=5,//大回合开始
