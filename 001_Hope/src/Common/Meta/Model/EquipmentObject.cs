@@ -119,6 +119,7 @@ namespace Hope.Common.Meta.Model
         public static List<IntItem> ParseGain(string str, Action<string> log)
         {
             List<IntItem> gainBases = new List<IntItem>();
+            if (string.IsNullOrEmpty(str)) return gainBases;
             var splitItems = str.Split('|');
             for (int i = 0; i < splitItems.Length; i++)
             {
