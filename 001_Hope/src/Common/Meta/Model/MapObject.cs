@@ -69,7 +69,7 @@ namespace Hope.Common.Meta.Model
             // Regions are separated by '|', and empty pieces are skipped. Each region is four
             // "x,y" corners joined by ':', in the order left-up, right-up, left-bottom,
             // right-bottom.
-            var freeRegionsArray = freeRegions.Split('|');
+            var freeRegionsArray = (freeRegions ?? string.Empty).Split('|');
             foreach (var freeRegion in freeRegionsArray)
             {
                 if (string.IsNullOrEmpty(freeRegion))
