@@ -293,7 +293,7 @@ namespace Hope.Common.Meta.Model
                 prop.ActionCodes.Add(PropMenuCode.装备物品);
                 // The level-5 cap matches GetLevelUpRandomResult, which always fails above level
                 // 5.
-                if (Level < 5)
+                if (Level <= 5)
                 {
                     prop.ActionCodes.Add(PropMenuCode.升级物品);
                 }
