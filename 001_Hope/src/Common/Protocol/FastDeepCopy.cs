@@ -36,8 +36,9 @@ namespace Hope.Common.Protocol
             {
                 //如果此屬性不能寫入就跳過
                 if (item.CanWrite == false) continue;
-                // Copies every writable property, attribute or not; primitives, strings, enums and
-                // ObjectId are assigned, anything else is copied recursively.
+                // Copies every writable property, attribute or not; primitives, strings, enums,
+                // ObjectId, other value types and arrays are assigned, anything else is copied
+                // recursively.
                 var ipt = typeof(T).GetProperty(item.Name);
                 //表達式取得TIn的屬性
                 var propOfTIn = Expression.Property(ExTIn, ipt);
@@ -45,7 +46,8 @@ namespace Hope.Common.Protocol
                 var propOfTOut = Expression.Property(ExTOut, ipt);
                 //如果屬性的型態是基本型態或是列舉型態
                 if (item.PropertyType.IsPrimitive == true || item.PropertyType.Equals(typeof(string)) == true
-                    || item.PropertyType.IsEnum == true || item.PropertyType == typeof(ObjectId) == true)
+                    || item.PropertyType.IsEnum == true || item.PropertyType == typeof(ObjectId) == true
+                    || item.PropertyType.IsValueType == true || item.PropertyType.IsArray == true)
                 {
                     //Tout.set(attr) = TIn.set(attr)
                     var assignTInTOut = Expression.Assign(propOfTOut, propOfTIn);
