@@ -60,14 +60,8 @@ namespace Hope.Common.Protocol
 				ConstantExpression waiting = Expression.Constant(true, typeof(bool));
 				if (propertyInfo.PropertyType.IsEnum)
 				{
-					MethodInfo method = typeof(HopeProtocol).GetMethod("Serialize", new Type[4]
-					{
-						typeof(byte),
-						typeof(byte),
-						typeof(MemoryStream),
-						typeof(bool)
-					});
-					list.Add(Expression.Call(method, Expression.Convert(arg, typeof(byte)), code, parameterExpression2, waiting));
+					MethodInfo method = typeof(HopeProtocol).GetMethods().FirstOrDefault((MethodInfo p) => p.Name == "SerializeByte");
+					list.Add(Expression.Call(method, Expression.Convert(arg, typeof(byte)), code, Expression.ArrayAccess(parameterExpression2, Expression.Constant(list2.Count - 1, typeof(int))), waiting));
 				}
 				else if (propertyInfo.PropertyType.IsGenericType && propertyInfo.PropertyType.GetGenericTypeDefinition() == typeof(List<>) && propertyInfo.PropertyType.GetGenericArguments()[0].IsClass && propertyInfo.PropertyType.GetGenericArguments()[0] != typeof(string))
 				{
@@ -197,9 +191,9 @@ namespace Hope.Common.Protocol
 				// This must pick the code the same way as the serializer, or fields will not match
 				// on the receiving side.
 				byte code = Debuger.debugMode ? b : networkDataMemberAttribute.Code;
-				// Any property type that implements IList goes through ConvertList, typed by its
-				// first generic argument. All other types go through ConvertSingle.
-				bool flag = propertyInfo.PropertyType.GetInterfaces().FirstOrDefault((Type p) => p == typeof(IList)) != null;
+				// Any non-array property type that implements IList goes through ConvertList, typed
+				// by its first generic argument. All other types go through ConvertSingle.
+				bool flag = !propertyInfo.PropertyType.IsArray && propertyInfo.PropertyType.GetInterfaces().FirstOrDefault((Type p) => p == typeof(IList)) != null;
 				if (flag)
 				{
 					MethodInfo methodInfo = typeof(HopeProtocol).GetMethods().FirstOrDefault((MethodInfo p) => p.Name == "ConvertList");
