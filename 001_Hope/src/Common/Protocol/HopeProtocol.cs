@@ -175,10 +175,6 @@ namespace Hope.Common.Protocol
 
         static object ReadCustomObject(byte[] dst, ref int index, byte custom_type = 0)
         {
-            if (custom_type == 0)
-            {
-                custom_type = ReadByte(dst, ref index);
-            }
             Type type;
             if (!CustomCodeToType.TryGetValue(custom_type, out type))
             {
@@ -404,6 +400,11 @@ namespace Hope.Common.Protocol
             WriteListSize(data.Count, ms);
             foreach (var v in data)
             {
+                if (string.IsNullOrEmpty(v))
+                {
+                    WriteListSize(0, ms);
+                    continue;
+                }
                 Serialize(v, 0, ms, false);
             }
         }
@@ -446,7 +447,6 @@ namespace Hope.Common.Protocol
             }
             else
             {
-                WriteHeader(key, ms, TypeInfo.Custom, includeTypeInfo);
                 Func<object, byte[]> serializer;
                 if (!SerializeDic.TryGetValue(data.GetType(), out serializer))
                 {
@@ -457,6 +457,7 @@ namespace Hope.Common.Protocol
                 {
                     return;
                 }
+                WriteHeader(key, ms, TypeInfo.Custom, includeTypeInfo);
 
                 byte[] writeBuffer = serializer(data);
                 short writeBufferLength = (short)writeBuffer.Length;
@@ -835,7 +836,7 @@ namespace Hope.Common.Protocol
                         dic.Add(key, stringList);
                         break;
                     case TypeInfo.Custom:
-                        dic.Add(key, ReadCustomObject(data, ref index));
+                        dic.Add(key, ReadCustomObject(data, ref index, ReadByte(data, ref index)));
                         break;
                     case TypeInfo.CustomArray:
                         byte customtype = ReadByte(data, ref index);
