@@ -131,7 +131,7 @@ namespace Hope.Common.Protocol
                 if (attr == null || attr.Ignore)
                     continue;
                 //檢查property type是否是List<>
-                var isList = item.PropertyType.GetInterfaces().FirstOrDefault(p => p == typeof(IList)) != null;
+                var isList = item.PropertyType.IsGenericType && item.PropertyType.GetInterfaces().FirstOrDefault(p => p == typeof(IList)) != null;
                 //如果是
                 if (isList)
                 {
