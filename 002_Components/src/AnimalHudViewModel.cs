@@ -90,8 +90,8 @@ public class AnimalHudViewModel : BindableMonoBehaviour
     }
     void OnDbDelete(DBDeleteEvent obj)
     {
-        // Model is assigned only by an active pet; a delete before that dereferences a null Model.
-        if (obj.EntityType == TableTypeCode.Animal && (ObjectId)obj.Id == Model.Id)
+        // Model is assigned only by an active pet; a delete before that is ignored.
+        if (obj.EntityType == TableTypeCode.Animal && Model != null && (ObjectId)obj.Id == Model.Id)
         {
             Level = 0;
             HpBar = 0;
