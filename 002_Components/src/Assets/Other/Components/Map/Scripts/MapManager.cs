@@ -274,6 +274,11 @@ namespace Assets.Other.Components.Map.Scripts
                 if (e.GameObject != null)
                 {
                     Destroy(e.GameObject);
+                    if (e.SpriteHandler.IsValid())
+                    {
+                        Addressables.Release(e.SpriteHandler);
+                    }
+                    e.SpriteHandler = default;
                 }
             }
 
@@ -285,6 +290,11 @@ namespace Assets.Other.Components.Map.Scripts
                     if (unUsed.GameObject != null)
                     {
                         Destroy(unUsed.GameObject);
+                        if (unUsed.SpriteHandler.IsValid())
+                        {
+                            Addressables.Release(unUsed.SpriteHandler);
+                        }
+                        unUsed.SpriteHandler = default;
                     }
                 }
             }
