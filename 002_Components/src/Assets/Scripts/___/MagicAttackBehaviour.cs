@@ -52,8 +52,14 @@ namespace Assets.Scripts.客户端
 
         IEnumerator LoadEffect()
         {
-            // FunctionId is unboxed straight to int, so it must hold a boxed int when the key
-            // event fires.
+            // A null FunctionId ends the step; otherwise it is unboxed straight to int, so it
+            // must hold a boxed int when the key event fires.
+            if (FunctionId == null)
+            {
+                Debug.LogErrorFormat("Magic Function id is NULL");
+                SetPreActionDone();
+                yield break;
+            }
             var skillId = (int)FunctionId;
             var skillMeta = MetaTable<BattleInstructionObject>.ItemList.FirstOrDefault(p => p.Id == skillId);
             if (skillMeta == null)
