@@ -106,9 +106,10 @@ public class BI_道具 : BattleInstruction
 
     public override void OnInit()
     {
-        // Clears the previously chosen prop id, but meta is kept, so an earlier choice can still
-        // pass the check in OnClickTarget.
+        // Clears the previously chosen prop id and meta, so a new prop must be chosen before
+        // the check in OnClickTarget passes.
         functionId = ObjectId.Empty;
+        meta = null;
 
         // The owner (hero or general) goes as a byte; the reply arrives in OnLoadBattleProps.
         NetworkFactory.SendOperation(OperationCode.PropList, new object[] { (byte)BiOwner });
