@@ -96,7 +96,6 @@ public class BattleClientUnit1 : MonoBehaviour
                 Destroy(gameObject);
             }
 
-            foreach (var kv in buffs) 
             {
                                               
                 if (灼烧.BuffInstance != null)
