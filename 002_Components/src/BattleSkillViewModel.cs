@@ -70,6 +70,7 @@ public class BattleSkillViewModel : BindableMonoBehaviour
             // If no meta entry has this id, _skill is null and the Icon read below throws.
             _skill = MetaTable<BattleInstructionObject>.ItemList.FirstOrDefault(p => p.Id == skillId);
             ClickCommand = new DelegateCommand(OnClick);
+            Consume = consume;
             Sprite = _skill.Icon;
         }
 
