@@ -119,10 +119,12 @@ public class CaptureButton : MonoBehaviour
             Console.WriteLine(e);
             throw;
         }
-
-        canvas.Canvas.renderMode = RenderMode.ScreenSpaceOverlay;
-        mmoContainer.SetActive(true);
-        
-        isCapturing = false;
+        finally
+        {
+            canvas.Canvas.renderMode = RenderMode.ScreenSpaceOverlay;
+            mmoContainer.SetActive(true);
+            
+            isCapturing = false;
+        }
     }
 }
