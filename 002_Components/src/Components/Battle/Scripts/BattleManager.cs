@@ -73,6 +73,11 @@ namespace Components.Battle.Scripts
         /// </summary>
         private void On战斗_战斗录像(EventData response)
          {
+             if (BattleType != ClientBattleType.空闲)
+             {
+                 视图_冒泡消息.ShowMessage("有未结束的客户端战斗,无法播放录像");
+                 return;
+             }
              response.TryReadDic(1, out IList battleInfoList);
              response.TryReadDic(2, out IList battleVideoList);
              _battleVideoInfo=new BattleVideoInfo();
@@ -421,6 +426,7 @@ public static bool Readonly;
             if (vm != null && vm.Meta.Id != meta.Id)
             {
                 BattleItemViewModelList.Remove(vm);
+                vm = null;
             }
             
             if (vm == null)
@@ -473,7 +479,8 @@ public static bool Readonly;
                 vm.Angle = leftAngle + meta.RotationFix;
             }
 
-            BattleItemViewModelList.Add(vm);
+            if (!BattleItemViewModelList.Contains(vm))
+                BattleItemViewModelList.Add(vm);
 
             seat.IsModelLoaded = true;//模型载入完成
         }
