@@ -142,6 +142,14 @@ namespace Components.IPL.Scripts
             else
             {
                 var userRet = JsonUtility.FromJson<UserInfo>(webRequestUser.downloadHandler.text);
+                UserId = userRet.id;
+                PlayerPrefs.SetString("Token", at.access_token);
+                PlayerPrefs.SetInt("UserId", userRet.id);
+                PlayerPrefs.SetString("Nickname", userRet.nickname);
+                PlayerPrefs.SetString("Headimgurl", userRet.headimgurl);
+                TopMessageViewModel.Show("欢迎回来" + userRet.nickname);
+                UIView.HideView("GamePanel","login");
+                HomeMainViewModel.Instance.RefreshHome();
             }
             // Runs on both success and failure, so the loader is always hidden here.
             Loading.SetActive(false);
