@@ -64,9 +64,10 @@ namespace Components.Mmo.Scripts
         {
             GameUtils.TryReadDic(response.Parameters, 1, out ObjectId id);
             GameUtils.TryReadDic(response.Parameters, 2, out string content);
-            Debug.LogFormat("message is " + content);
+            Debug.LogFormat("message is {0}", content);
             // Speech for an id with no view model, or with no binder, is dropped.
-            MmoViewModelList.FirstOrDefault(p => p.Id == id)?.MyBinder.Say(content);
+            var vm = MmoViewModelList.FirstOrDefault(p => p.Id == id);
+            if (vm != null && vm.MyBinder) { vm.MyBinder.Say(content); }
         }
 
         void OnDestroy()
