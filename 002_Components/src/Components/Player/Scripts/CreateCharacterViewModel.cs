@@ -41,6 +41,8 @@ namespace Components.Player.Scripts
 
         GameObject currentModel;
 
+        int modelLoadVersion;
+
         #region SomeField
         
         #region CharacterName
@@ -372,13 +374,8 @@ namespace Components.Player.Scripts
             // The source is registered under this exact name, so the bindings in the scene must
             // use the same string to find it.
             BindingHelper.AddSource("CreateCharacterViewModel", this);
-            // Init selects the first character, which overwrites the skill and race texts assigned
-            // just below it.
-            Init();
-            
-            
-            // These fixed texts are assigned after Init and so replace the first character's skill
-            // and race texts until another character is picked.
+            // These fixed texts are assigned before Init, which replaces them with the first
+            // character's skill and race texts.
             Spell1Name = "横扫千军";
             Spell1Desc = "连续攻击敌方三个目标,对每个目标造成100%物理伤害";
             
@@ -391,6 +388,10 @@ namespace Components.Player.Scripts
 
             RaceDesc3 = "群体法术伤害";
             RaceDesc4 = "天生具有超强的法术操控能力，群体伤害的王者";
+
+            // Init selects the first character, which overwrites the skill and race texts assigned
+            // just above it.
+            Init();
         }
 
         private void OnDestroy()
@@ -475,16 +476,21 @@ namespace Components.Player.Scripts
             {
                 Destroy(model.gameObject);
             }
-            // Several fast clicks each start a load, and every load that finishes adds its model
-            // to the container; a model from an earlier click can still appear after the container
-            // was cleared.
+            // Several fast clicks each start a load; only the load from the latest click keeps its
+            // model, and earlier ones release theirs when they finish.
+            int version = ++modelLoadVersion;
             var prefab = Addressables.InstantiateAsync(vm.Meta.ModelMeta.ModelPrefab, ModelContainer,true,true);
            
 
             prefab.Completed += obj =>
             {
-                // currentModel points at whichever load finished last, not always at the latest
-                // click.
+                if (version != modelLoadVersion)
+                {
+                    Addressables.ReleaseInstance(obj.Result);
+                    return;
+                }
+
+                // currentModel points at the model from the latest click.
                 currentModel = obj.Result;
 
                 StartCoroutine(OnCreateModel(obj.Result));
