@@ -450,10 +450,10 @@ public class GameManager : MonoBehaviour
             // 进入服务器
             response.Parameters.TryReadDic(1, out int crossServerId);
             response.Parameters.TryReadDic(2, out string serverName);
-            // The server here goes into OriginalServerId, the same field the Auth reply fills only
-            // for a non-cross server.
-            OriginalServerId = crossServerId;
-            OriginalServerName = serverName;
+            // The cross server goes into ServerId, so OriginalServerId keeps the home server that
+            // the Auth reply filled.
+            ServerId = crossServerId;
+            ServerName = serverName;
             DisconnectReason = ClientDisconnectReason.进入跨服;
             NetworkFactory.Instance.Disconnect();
             return;
