@@ -52,8 +52,8 @@ public class GameMap
 	public int TileX { get; private set; }
 	public int TileY { get; private set; }
 	/// <summary>
-	/// Returns null outside the area. Otherwise the offset is floored per axis, so an offset of
-	/// (12, 3) with 5.12 tiles gives cell (2, 0).
+	/// Returns null outside the area or inside a dropped partial edge tile. Otherwise the offset
+	/// is floored per axis, so an offset of (12, 3) with 5.12 tiles gives cell (2, 0).
 	/// </summary>
 	public MapRegion GetRegion(Vector position)
 	{
@@ -65,6 +65,10 @@ public class GameMap
 
 		int x = (int)(p.X / this.TileDimensions.X);
 		int y = (int)(p.Y / this.TileDimensions.Y);
+		if (x >= this.TileX || y >= this.TileY)
+		{
+			return null;
+		}
 		return this.worldRegions[y][x];
 
 	}
