@@ -71,15 +71,15 @@ public class GuideManager : MonoBehaviour
         {
             return;
         }
-        // Ids must be unique; a duplicate keeps the first registered button and only logs an
-        // error.
-        if (Buttons.ContainsKey(guideButton.GuideId))
+        // Ids must be unique; a duplicate of a live button keeps the first registered button and
+        // only logs an error. An entry whose button was destroyed is replaced.
+        if (Buttons.TryGetValue(guideButton.GuideId, out GuideButton existing) && existing != null)
         {
             Debug.LogErrorFormat("新手指引按钮注册失败: name= {0},guideId = {1}, 不能重复注册", guideButton.gameObject.name, guideButton.GuideId);
             return;
         }
 
-        Buttons.Add(guideButton.GuideId, guideButton);
+        Buttons[guideButton.GuideId] = guideButton;
         Debug.LogFormat("成功注册新手指引按钮,name={0},guideId={1},总数={2}", guideButton.gameObject.name, guideButton.GuideId, Buttons.Count);
     }
 
@@ -183,18 +183,18 @@ public class GuideManager : MonoBehaviour
     }
     public void ShowGuide(short guideId, GuideItemPosition guideItemPosition, string message, string graphName, string nodeName)
     {
-        // The button must already be registered; an unknown id logs an error and shows nothing.
+        //1.打开界面.界面显示会注册所有按钮
+        if (!string.IsNullOrEmpty(graphName) && !string.IsNullOrEmpty(nodeName))
+        {
+            GraphNodeLoader.LoadNode(graphName, nodeName);
+        }
+
+        // The button must be registered once the view is open; an unknown id logs an error and shows nothing.
         bool find = Buttons.TryGetValue(guideId, out GuideButton guideButton);
         if (!find)
         {
             Debug.LogErrorFormat("新手指引按钮未注册: guideId = {0}", guideId);
             return;
-        }
-
-        //1.打开界面.界面显示会注册所有按钮
-        if (!string.IsNullOrEmpty(graphName) && !string.IsNullOrEmpty(nodeName))
-        {
-            GraphNodeLoader.LoadNode(graphName, nodeName);
         }
 
         //2.打开聚焦和蒙版
