@@ -327,6 +327,7 @@ public class HeroManager : BindableMonoBehaviour
         if (mapObject == null)
         {
             Debug.LogErrorFormat($"目标地图不存在:{mapId}");
+            IsTeleporting = false;
             yield break;
         }
 
