@@ -52,6 +52,7 @@ namespace Hope.Components.Responses
             var newResponse = Expression.MemberInit(Expression.New(type), Expression.Bind(typeof(ResponseComponent).GetField("Parameters"), dataExpr));
             var returnTarget = Expression.Label(type);
 
+            if (list.Count == 0) list.Add(Expression.Empty());
             BlockExpression block = Expression.Block(list);
 
 
