@@ -663,6 +663,10 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
             response = (HttpWebResponse)request.GetResponse();
         } catch (WebException e) {
             response = (HttpWebResponse)e.Response;
+            if (response == null) {
+                content = "HTTP请求失败";
+                return false;
+            }
         }
         var responseStream = response.GetResponseStream();
         content = string.Empty;
