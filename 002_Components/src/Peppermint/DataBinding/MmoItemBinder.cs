@@ -298,7 +298,7 @@ namespace Peppermint.DataBinding
                 // list changes during the loop do not break enumeration.
                 foreach (var item in Components.Mmo.Scripts.MmoManager.Instance.MmoViewModelList.Where(p => p.Leader == this.ViewModel).ToList())
                 {
-                    item.MyBinder.MmoPath?.StopMove();
+                    item.MyBinder?.MmoPath?.StopMove();
                     item.TeleportPosition = destination;
                 }
             }
