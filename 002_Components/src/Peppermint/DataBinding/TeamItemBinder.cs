@@ -20,6 +20,8 @@ namespace Peppermint.DataBinding
         private IDataContext dataContext;
         private List<IBinding> bindingList;
         [HideInInspector] public MmoPath MmoPath;
+        private int loadVersion;
+        private GameObject currentModel;
 
         // Use this for initialization
         void Start()
@@ -78,6 +80,7 @@ namespace Peppermint.DataBinding
 
         private IEnumerator LoadModelAsync(string modelName)
         {
+            int version = ++loadVersion;
             ModelObject modelMeta = MetaTable<ModelObject>.ItemList.FirstOrDefault(p => p.Name == modelName);
             if(modelMeta == null)
                 yield break;
@@ -88,8 +91,16 @@ namespace Peppermint.DataBinding
             yield return asyncHandler;
             if (asyncHandler.Status != UnityEngine.ResourceManagement.AsyncOperations.AsyncOperationStatus.Succeeded)
                 yield break;
+            if (version != loadVersion)
+            {
+                Addressables.ReleaseInstance(asyncHandler.Result);
+                yield break;
+            }
 
             GameObject gameObject = asyncHandler.Result;
+            if (currentModel != null)
+                Addressables.ReleaseInstance(currentModel);
+            currentModel = gameObject;
             gameObject.transform.localPosition = Vector3.zero;
             // This replaces the model reference held by the CharacterModelBox.
             ModelBox.Model = gameObject.GetComponent<CharacterModel>();
