@@ -13,7 +13,7 @@ public class SpellManager: MonoBehaviour
         Instance = this;
         // This is the same component as this, so the children searched are this object's own.
         var manager = gameObject.GetComponent<SpellManager>();
-        var spells = manager.GetComponentsInChildren<BattleSpell>();
+        var spells = manager.GetComponentsInChildren<BattleSpell>(true);
         foreach (var spell in spells)
         {
             // When two children share a code the first one found is kept and later ones are only
