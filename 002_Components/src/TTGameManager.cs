@@ -78,7 +78,7 @@ public class TTGameManager : BaseViewModel<TTGameManager>
     public bool Capturing
     {
         get { return _capturing; }
-        set { SetProperty(ref _capturing, value, "_capturing"); }
+        set { SetProperty(ref _capturing, value, "Capturing"); }
     }
     
 
