@@ -79,17 +79,24 @@ public class TTTapManager: MonoBehaviour
     /// </summary>
     private async Task CheckUserStatus()
     {
-        var query = new LCQuery<LCObject>("app_config");
-        query.WhereEqualTo("key", "version");
-        var v = await query.First();
-        if (v != null)
+        try
         {
-            if (Convert.ToInt32(v["value"]) > AppVersionId) //判断版本
+            var query = new LCQuery<LCObject>("app_config");
+            query.WhereEqualTo("key", "version");
+            var v = await query.First();
+            if (v != null)
             {
-                
-                await TTGameManager.Instance.获取更新提示();
-                TTGameManager.Instance.ShowUpdate = true;
+                if (Convert.ToInt32(v["value"]) > AppVersionId) //判断版本
+                {
+                    
+                    await TTGameManager.Instance.获取更新提示();
+                    TTGameManager.Instance.ShowUpdate = true;
+                }
             }
+        }
+        catch (Exception e)
+        {
+            Debug.Log("获取版本配置出错:"+e.Message);
         }
         
         User = await TDSUser.GetCurrent();
