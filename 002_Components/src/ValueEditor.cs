@@ -38,6 +38,7 @@ public class ValueEditor : MonoBehaviour
     public void Reset()
     {
         currentPoint = initPoint;
+        pointText.text = currentPoint.ToString();
         UpdateSubButtonStatus();
     }
 
