@@ -111,7 +111,7 @@ public class 视图_3D模型 : BindableMonoBehaviour
             }
             if(ModelGameObject != null)
             {
-                GameObject.Destroy(ModelGameObject);
+                Addressables.ReleaseInstance(ModelGameObject);
             }
             Meta = modelObject;
 
