@@ -98,8 +98,9 @@ public class 视图_货币 : BaseViewModel<视图_货币>
         };
         _factionBattleScoreVm.ClickHelpCommand = new DelegateCommand(() => { 视图_帮助中心.Show(1); });
         _factionBattleScoreVm.ClickExchangeCommand = new DelegateCommand(() => { 视图_货币商店.Show("帮战积分"); });
-        // _goldVm is not assigned in this class, so the entry added here may be null.
-        ViewModelList.Add(_goldVm);
+        // _goldVm is not assigned in this class, so it is added only when it has been set.
+        if (_goldVm != null)
+            ViewModelList.Add(_goldVm);
         ViewModelList.Add(_factionBattleScoreVm);
 
         // 立即请求一次货币信息
