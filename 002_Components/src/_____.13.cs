@@ -216,12 +216,20 @@ public class 视图_邮件 : BaseViewModel<视图_邮件>
     {
         UnityEngine.Debug.LogFormat("成功领取道具");
         response.Parameters.TryReadDic(1, out ObjectId id);
-        // Only the list entry is flagged. The detail panel's IsReceived and the attachment flags
-        // keep their old values until the mail is read again.
+        // The list entry is flagged. When it is the open mail, the detail panel's IsReceived and
+        // the attachment flags are flagged as well.
         ItemViewModel vm = ViewModelList.FirstOrDefault(p => p.Id == id);
         if (vm != null)
         {
             vm.IsReceived = true;
+            if (vm == _selectedVm)
+            {
+                IsReceived = true;
+                foreach (PropItemViewModel prop in PropList)
+                {
+                    prop.IsReceived = true;
+                }
+            }
         }
     }
 
