@@ -50,6 +50,7 @@ public class 视图_小地图 : BaseViewModel<视图_小地图>
     private float o_map_width;
     private float o_map_height;
     private bool isOpen = false;
+    private RenderTexture _miniMapTexture;
     public float Offset_Y = 100f;
     public float Offset_X = 100f;
 
@@ -212,10 +213,16 @@ public class 视图_小地图 : BaseViewModel<视图_小地图>
         o_map_height = (int)o_map_height;
 
         // The texture is 20 pixels per map unit, so a 200x100 map gets 4000x2000 with a 24-bit
-        // depth buffer. A new texture is made on every show.
-        var renderTexture = new RenderTexture((int)o_map_width * 20, (int)o_map_height * 20, 24);
-        MiniMapCamera.targetTexture = renderTexture;
-        RawImage.texture = renderTexture;
+        // depth buffer. A new texture is made on every show, and the previous one is destroyed.
+        if (_miniMapTexture != null)
+        {
+            MiniMapCamera.targetTexture = null;
+            RawImage.texture = null;
+            UnityEngine.Object.Destroy(_miniMapTexture);
+        }
+        _miniMapTexture = new RenderTexture((int)o_map_width * 20, (int)o_map_height * 20, 24);
+        MiniMapCamera.targetTexture = _miniMapTexture;
+        RawImage.texture = _miniMapTexture;
 
         // Orthographic size is half the visible height, so the camera frames the full map height
         // from the centre.
