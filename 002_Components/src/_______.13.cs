@@ -275,9 +275,12 @@ public class 视图_武将图鉴 : BaseViewModel<视图_武将图鉴>
             AddStarItem(7, "仙将");
         }
 
-        // If no star tab exists, starItem is null and is passed on as is.
+        // If no star tab exists, starItem is null and no star tab is selected.
         var starItem = StarItemList.FirstOrDefault(p => p.Star == 0);
-        OnClickStarItem(starItem);
+        if (starItem != null)
+        {
+            OnClickStarItem(starItem);
+        }
         UpdateStarSpell();
     }
 
@@ -532,8 +535,11 @@ public class 视图_武将图鉴 : BaseViewModel<视图_武将图鉴>
             }
         }
 
-        // Selects the first general; an empty tab passes null on.
+        // Selects the first general; an empty tab selects nothing.
         var vm1 = ViewModelList.FirstOrDefault();
-        OnClickItem(vm1);
+        if (vm1 != null)
+        {
+            OnClickItem(vm1);
+        }
     }
 }
