@@ -216,7 +216,7 @@ public class 视图_武将队伍: BaseViewModel<视图_武将队伍>
                 if (animal != null)
                 {
                     vm.Sprite = animal.PrefabModel.IconPrefab;
-                    vm.ModelName = animal.PrefabModel.ModelPrefab;
+                    vm.ModelName = animal.PrefabModel.Name;
                 }
 
                 ViewModelList.Add(vm);
