@@ -210,11 +210,11 @@ public class 视图_货币商店 : BaseViewModel<视图_货币商店>
     private void UpdateTotalPrice()
     {
         // TotalAmount and SinglePrice are strings, so both must hold numbers before this runs.
-        // With 99999 items at a price of 30000, the int product overflows.
+        // The product is computed as long and capped at int.MaxValue.
         int a = Convert.ToInt32(TotalAmount);
         int b = Convert.ToInt32(SinglePrice);
         Debug.LogFormat("amount={0},price={1}", a, b);
-        TotalPrice = a * b;
+        TotalPrice = (int)Math.Min((long)a * b, int.MaxValue);
     }
 
     public void OnAmountValueChanged(string v)
