@@ -389,15 +389,23 @@ public class 视图_神兵炼化 : BaseViewModel<视图_神兵炼化>
 
     /// <summary>
     /// Sends the selected weapon with the current mode, where true is super refining and false is
-    /// advanced. _selectedVm stays null until a weapon is selected.
+    /// advanced. Nothing is sent until a weapon is selected.
     /// </summary>
     public void 开始炼化()
     {
+        if (_selectedVm == null)
+        {
+            return;
+        }
         NetworkFactory.SendOperationEvent(OperationEventCode.神兵_开始炼化, _selectedVm.Id, EnhanceRefine);
     }
 
     public void 保存炼化属性()
     {
+        if (_selectedVm == null)
+        {
+            return;
+        }
         NetworkFactory.SendOperationEvent(OperationEventCode.神兵_保存炼化属性, _selectedVm.Id);
     }
 
@@ -626,10 +634,18 @@ public class 视图_神兵炼化 : BaseViewModel<视图_神兵炼化>
         var next = MetaTable<SBObject>.ItemList.FirstOrDefault(p => p.Style == _selectedVm.Meta.Style && p.Name == _selectedVm.Meta.Name && p.Level == _selectedVm.Meta.Level + 1);
         if (next == null)
         {
-            // At top level, the target sprite, label and _targetProp keep the previous weapon's
-            // values, and no refine-needs request is sent, so the need fields also stay unchanged.
+            // At top level, the target and need fields are cleared and no refine-needs request is sent.
+            FullLevel = true;
+            _targetProp = null;
+            SpriteTarget = null;
+            LabelTarget = null;
+            CanRefine = false;
+            HasUnsaved = false;
+            RefineGain.Clear();
+            UnsavedGain.Clear();
             return;
         }
+        FullLevel = false;
 
         _targetProp = MetaTable<PropObject>.ItemList.FirstOrDefault(p => p.Id == next.PropTypeId);
 
