@@ -291,9 +291,12 @@ public class
             _finalAnimals.Add(item);
         }
 
-        // If a new result arrives while a spin is already running, a second coroutine chain starts
-        // alongside it, sharing nextOne and totalCount.
-        StartCoroutine(ShowRing());
+        // If a new result arrives while a spin is already running, the running chain reveals it
+        // instead of a second chain being started.
+        if (!lotterying)
+        {
+            StartCoroutine(ShowRing());
+        }
     }
 
     private void 福利_抽奖_奖品列表(EventData response)
@@ -458,7 +461,7 @@ public class
 
 
     /// <summary>
-    /// This is the slot index the next spin step will highlight. It is kept in the range 0 to 9.
+    /// This is the slot index the next spin step will highlight. It is kept within the list's range.
     /// </summary>
     short nextOne = 0; // 接下来停留在第几个位置 
 
@@ -468,8 +471,8 @@ public class
 
     /// <summary>
     /// Spins the highlight one slot every 0.1 s until it stops on the slot whose Id matches the
-    /// server's result. Slots are visited from index 9 down to 0 and then wrap back to 9, so
-    /// LotteryItemList must hold at least ten entries. Only one spin chain runs at a time; the buy
+    /// server's result. Slots are visited from the last index down to 0 and then wrap back to the
+    /// last. Only one spin chain runs at a time; the buy
     /// buttons are ignored while lotterying is true.
     /// </summary>
     System.Collections.IEnumerator ShowRing()
@@ -494,11 +497,11 @@ public class
         // spin stops.
         totalCount++;
         // The highlight moves backwards through the slots. Example: from slot 0 the next step goes
-        // to 9, then 8, and so on.
+        // to the last slot, then the one before it, and so on.
         nextOne--;
         if (nextOne < 0)
         {
-            nextOne = 9;
+            nextOne = (short)(LotteryItemList.Count - 1);
         }
 
         // The first five steps never check for a match, so the wheel always visibly turns before
