@@ -31,7 +31,8 @@ public class 视图_成长基金 : BaseViewModel<视图_成长基金>
     private void On福利_成长基金_全部信息(EventData response)
     {
 
-        GameUtils.TryReadDic(response.Parameters, 1, out IList data);
+        if (!GameUtils.TryReadDic(response.Parameters, 1, out IList data) || data == null)
+            data = new List<object>();
         Debug.LogFormat("------------ On福利_成长基金_全部信息 {0}", data.Count);
         this.ItemList.Clear();
         foreach (Dictionary<byte, object> item in data)
