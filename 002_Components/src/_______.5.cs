@@ -27,7 +27,7 @@ public class 视图_冒泡消息 : BaseViewModel<视图_冒泡消息>
     void OnOpenMessagePop(EventData eventData)
     {
         var message = (string) eventData.Parameters[1];
-        ShowMessage(message);
+        ShowMessage("{0}", message);
     }
 
     public static void ShowMessage(string str,params object[] args)
@@ -36,7 +36,7 @@ public class 视图_冒泡消息 : BaseViewModel<视图_冒泡消息>
         var msgVm = new MessageViewModel(str);
         Instance.ItemViewModel.Add(msgVm);
         Instance.View.Show();
-        Debug.LogFormat(str);
+        Debug.Log(str);
     }
 
     protected override void OnStart()
