@@ -363,7 +363,8 @@ public class 视图_商品列表 : BaseViewModel<视图_商品列表>
                 existVm.Fav = fav;
                 // showDetail is false so a server refresh does not reopen the item-instance detail
                 // view. The quantity still resets to 1 through SetTotalAmount.
-                OnClickItem(existVm, false);
+                if (existVm == _selectedItem)
+                    OnClickItem(existVm, false);
             }
             
         }
