@@ -210,7 +210,7 @@ public class 视图_升级正式版 : BaseViewModel<视图_升级正式版>
         while (!_webRequest.isDone)
         {
             yield return new WaitForSeconds(.1f);
-            DownloadedSize = GetMbSize(_webRequest.downloadedBytes);
+            DownloadedSize = GetMbSize((long)_webRequest.downloadedBytes);
             if (_webRequest.isNetworkError || _webRequest.isHttpError)
             {
                 Debug.LogFormat("网络错误，下载失败");
