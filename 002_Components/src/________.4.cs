@@ -78,6 +78,8 @@ public class 视图_客户端更新 : BaseViewModel<视图_客户端更新>
     public void 下载安卓版()
     {
         StopAllCoroutines();
+        _webRequest?.Abort();
+        Downloading = false;
         string url = GetAndroidDownloadUrl();
         Debug.LogFormat("更新安卓版 url : " + url);
         string dataPath = Path.Combine(Application.persistentDataPath, "android.apk");
