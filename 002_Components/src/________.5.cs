@@ -49,8 +49,9 @@ public class 视图_武将_改名 : BaseViewModel<视图_武将_改名>
     {
         // Sends the selected general's Id with the edited name; the dialog hides at once without
         // waiting for a server reply.
-        NetworkFactory.SendOperationEvent(Hope.Common.Code.OperationEventCode.Code_141_AnimalModifyName,
-            Assets.Scripts.UiState.SelectedAnimal.Id,PlayerName);
+        if (!(Assets.Scripts.UiState.SelectedAnimal is null))
+            NetworkFactory.SendOperationEvent(Hope.Common.Code.OperationEventCode.Code_141_AnimalModifyName,
+                Assets.Scripts.UiState.SelectedAnimal.Id,PlayerName);
         View.Hide();
     }
 
