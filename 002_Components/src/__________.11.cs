@@ -298,9 +298,9 @@ public class 视图_集市_重新上架 : BaseViewModel<视图_集市_重新上�
         float price =  (int)(Convert.ToSingle(SinglePrice)*100) / 100.0f;
         // Writes the truncated value back only when the text differs, so the price field shows
         // exactly the unit price used in the total.
-        if (SinglePrice != price.ToString(CultureInfo.InvariantCulture))
+        if (SinglePrice != price.ToString())
         {
-            SinglePrice = price.ToString(CultureInfo.InvariantCulture);
+            SinglePrice = price.ToString();
         }
         UnityEngine.Debug.LogFormat("amount={0},price={1}", amount, price);
         // This product is the value the relist request sends, e.g. 3 × 12.34 = 37.02.
