@@ -291,8 +291,8 @@ public class 视图_集市_上架物品 : BaseViewModel<视图_集市_上架物�
     void SetSinglePrice(float v)
     {
         if (v <= 0) v = 1;
-        // This uses the current culture, while UpdateTotalPrice writes the invariant form; the
-        // comparison there puts the text back into invariant form.
+        // This uses the current culture, as UpdateTotalPrice does when it writes the text back, so
+        // the later parses read the same form.
         SinglePrice = v.ToString();
         UpdateTotalPrice();
     }
@@ -417,9 +417,9 @@ public class 视图_集市_上架物品 : BaseViewModel<视图_集市_上架物�
         float price = (int)(Convert.ToSingle(SinglePrice) * 100) / 100.0f;
         // Writes back only when the text differs, so the text field is not reset when it already
         // holds the truncated value.
-        if (SinglePrice != price.ToString(CultureInfo.InvariantCulture))
+        if (SinglePrice != price.ToString())
         {
-            SinglePrice = price.ToString(CultureInfo.InvariantCulture);
+            SinglePrice = price.ToString();
         }
         Debug.LogFormat("amount={0},price={1}", amount, price);
         TotalPrice = amount * price;
