@@ -448,6 +448,10 @@ public class 视图_攻城战_城池详情 : BaseViewModel<视图_攻城战_城�
         NetworkFactory.AddSubEventListener(SubEventCode.攻城战_进攻列表_添加, this.On攻城战_进攻列表_添加);
         NetworkFactory.AddSubEventListener(SubEventCode.攻城战_城池详情, this.On攻城战_城池详情);
         NetworkFactory.AddSubEventListener(SubEventCode.攻城战_城池战报, this.On攻城战_城池战报);
+        if (_countDownStarted)
+        {
+            StartCoroutine(TimeCountDown());
+        }
     }
     private void OnDisable()
     {
@@ -594,8 +598,9 @@ public class 视图_攻城战_城池详情 : BaseViewModel<视图_攻城战_城�
     /// <param name="cityId"></param>
     private void SetupCity(short cityId)
     {
-        this._meta = MetaTable<CityObject>.ItemList.FirstOrDefault(p => p.Id == cityId);
-        if (_meta == null) { return; }
+        CityObject meta = MetaTable<CityObject>.ItemList.FirstOrDefault(p => p.Id == cityId);
+        if (meta == null) { return; }
+        this._meta = meta;
         this.CityName = _meta.Name;
         this.AwardContent = _meta.AwardContent;
         // 不论当前页面 如何 报名武将 都刷新数据
@@ -610,13 +615,14 @@ public class 视图_攻城战_城池详情 : BaseViewModel<视图_攻城战_城�
     }
 
     /// <summary>
-    /// The countdown coroutine is started only once, here. Unity stops coroutines when the object
-    /// is disabled, so after the object is re-enabled the timers do not tick again unless OnStart
-    /// runs again.
+    /// The countdown coroutine is first started here. Unity stops coroutines when the object
+    /// is disabled, so OnEnable starts it again once OnStart has run.
     /// </summary>
+    private bool _countDownStarted;
     protected override void OnStart()
     {
         base.StartCoroutine(TimeCountDown());
+        _countDownStarted = true;
         ViewCommand = new DelegateCommand(OnClickView);
     }
     private void OnClickView()
@@ -857,9 +863,8 @@ public class 视图_攻城战_城池详情 : BaseViewModel<视图_攻城战_城�
         ((Dictionary<byte, object>)response.Parameters).TryReadDic(10, out int power);
         ModelObject model = MetaTable<ModelObject>.ItemList.FirstOrDefault(p => p.Id == mId);
         if (model == null) { return; }
-        // In the object initializer Star is set after the constructor runs, so the star read from
-        // the response is replaced with 1.
-        var vm = new AttackMemberViewModel(star, power) { ModelName = model.Name, AnimalName = aName, OwnerName = ownerName, FactionName = faName, Level = 80, Star = 1, Id = animalId };
+        // The star read from the response is passed to the constructor and kept.
+        var vm = new AttackMemberViewModel(star, power) { ModelName = model.Name, AnimalName = aName, OwnerName = ownerName, FactionName = faName, Level = 80, Id = animalId };
         vm.Status = status;
         vm.RemainSecond = rs;
         AttackList.Add(vm);
@@ -890,8 +895,8 @@ public class 视图_攻城战_城池详情 : BaseViewModel<视图_攻城战_城�
         // place.
         if (model == null) { return; }
 
-        // Star is replaced with 1 here as well, for the same reason as in the add handler.
-        var z = new AttackMemberViewModel(star, power) { ModelName = model.Name, AnimalName = vm?.AnimalName, OwnerName = vm?.OwnerName, FactionName = vm?.FactionName, Level = 80, Star = 1, Id = animalId };
+        // Star keeps the value from the response, as in the add handler.
+        var z = new AttackMemberViewModel(star, power) { ModelName = model.Name, AnimalName = vm?.AnimalName, OwnerName = vm?.OwnerName, FactionName = vm?.FactionName, Level = 80, Id = animalId };
         z.Status = status;
         z.RemainSecond = rs;
         // position comes from the server and is used as the insert index. Insert throws if
