@@ -150,7 +150,7 @@ namespace Hope.Common.Protocol
                     // ndm.Code is read only outside debug mode, where ndm is known not to be null.
                     var uCode = Debuger.debugMode ? propertyCode : ndm.Code;
                     //取得PropertyType是不是屬於List<>類型
-                    var isList = item.PropertyType.GetInterfaces().FirstOrDefault(p => p == typeof(System.Collections.IList)) != null;
+                    var isList = item.PropertyType.IsGenericType && item.PropertyType.GetInterfaces().FirstOrDefault(p => p == typeof(System.Collections.IList)) != null;
                     //如果是<>類別
                     if (isList == true)
                     {
