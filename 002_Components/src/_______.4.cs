@@ -293,17 +293,25 @@ public class 视图_仙器炼化 : BaseViewModel<视图_仙器炼化>
     }
 
     /// <summary>
-    /// Sends the selected artifact and the mode: false = normal, true = superior. Needs a
-    /// selection; _selectedVm is null until an item has been picked.
+    /// Sends the selected artifact and the mode: false = normal, true = superior. Nothing is
+    /// sent until an item has been picked.
     /// </summary>
     public void 开始炼化()
     {
+        if (_selectedVm == null)
+        {
+            return;
+        }
         NetworkFactory.SendOperationEvent(OperationEventCode.开始炼化仙器,
             _selectedVm.Id, EnhanceRefine);
     }
 
     public void 保存炼化属性()
     {
+        if (_selectedVm == null)
+        {
+            return;
+        }
         NetworkFactory.SendOperationEvent(OperationEventCode.保存炼化属性,
            _selectedVm.Id);
     }
