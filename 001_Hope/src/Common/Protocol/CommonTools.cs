@@ -722,8 +722,13 @@ namespace Hope.Common.Protocol
             {
                 // Error statuses raise WebException, and the response is taken from it so the
                 // status can be read. When there is no response, as on DNS or timeout failures,
-                // ex.Response is null and the next line throws.
+                // ex.Response is null and the request fails.
                 response = (HttpWebResponse) ex.Response;
+                if (response == null)
+                {
+                    content = "HTTP请求失败";
+                    return false;
+                }
             }
 
             Stream st = response.GetResponseStream();
