@@ -70,6 +70,7 @@ namespace Components.Events {
                 Expression.Bind(typeof(EventComponent).GetField("EventCode", BindingFlags.NonPublic | BindingFlags.Instance), Expression.Convert(peCode, typeof(EventCode))),
                 Expression.Bind(typeof(EventComponent).GetField("Parameters"), peData));
             LabelTarget target = Expression.Label(readType);
+            if (exps.Count == 0) exps.Add(Expression.Empty());
             BlockExpression block = Expression.Block(exps);
             // The block creates the instance, runs the field steps in property order and returns
             // it. The class must derive from EventComponent, or TypeAs yields null.
