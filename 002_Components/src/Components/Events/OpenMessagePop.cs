@@ -9,8 +9,8 @@ namespace Components.Events
 
         public override void Invoke()
         {
-            // Passes the field 1 text straight to ShowMessage.
-            视图_冒泡消息.ShowMessage(Content);
+            // Passes the field 1 text to ShowMessage as an argument, not as its format.
+            视图_冒泡消息.ShowMessage("{0}", Content);
         }
     }
 }
