@@ -106,7 +106,7 @@ public class 视图_语音消息 : BaseViewModel<视图_语音消息>
 
 	public static void 录音失败(string errorMessage)
 	{
-		视图_冒泡消息.ShowMessage(errorMessage);
+		视图_冒泡消息.ShowMessage("{0}", errorMessage);
 		Instance.View.Hide(true);
 	}
 
