@@ -416,9 +416,9 @@ using UnityEngine.UI;
             var amount = Convert.ToInt32(TotalAmount);
             var price = Convert.ToInt32(SinglePrice);
             Debug.LogFormat($"amount={amount},price={price}");
-            // TotalPrice is quantity times unit price, e.g. 3 × 25 = 75. At the upper limits this
-            // int product can overflow.
-            TotalPrice = amount * price;
+            // TotalPrice is quantity times unit price, e.g. 3 × 25 = 75, computed as long and capped
+            // at int.MaxValue.
+            TotalPrice = (int)Math.Min((long)amount * price, int.MaxValue);
         }
 
         /// <summary>
