@@ -326,8 +326,8 @@ public class 视图_杂货店 : BaseViewModel<视图_杂货店>
         int amount = System.Convert.ToInt32(TotalAmount);
         int price = System.Convert.ToInt32(SinglePrice);
         Debug.LogFormat("amount={0},price={1}", amount, price);
-        // int product; at Amount 99999 any unit price above 21474 overflows and wraps.
-        TotalPrice = amount * price;
+        // The product is computed as long and capped at int.MaxValue.
+        TotalPrice = (int)System.Math.Min((long)amount * price, int.MaxValue);
     }
 
     public void OnAmountValueChanged(string v)
