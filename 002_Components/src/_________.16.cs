@@ -305,8 +305,8 @@ public class 视图_静态货币商店: BaseViewModel<视图_静态货币商店>
     #region 属性 TotalPrice
 
     /// <summary>
-    /// int product of quantity and unit price; for example 5 × 120 = 600. Very large values can
-    /// overflow, because the upper bound of quantity is 99999.
+    /// Product of quantity and unit price; for example 5 × 120 = 600. It is capped at
+    /// int.MaxValue, because the upper bound of quantity is 99999.
     /// </summary>
     public int TotalPrice
     {
@@ -734,7 +734,7 @@ public class 视图_静态货币商店: BaseViewModel<视图_静态货币商店>
         int amount = Convert.ToInt32(TotalAmount);
         int price = Convert.ToInt32(SinglePrice);
         Debug.LogFormat("amount={0},price={1}", amount, price);
-        TotalPrice = amount * price;
+        TotalPrice = (int)Math.Min((long)amount * price, int.MaxValue);
     }
 
     /// <summary>
