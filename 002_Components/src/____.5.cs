@@ -331,15 +331,15 @@ public class 视图_玉石商店 : BaseViewModel<视图_玉石商店>
 
     /// <summary>
     /// Both operands are parsed from strings, so an empty SinglePrice (no item chosen yet) makes
-    /// Convert.ToInt32 return 0. The product is int and can overflow if price times quantity goes
-    /// past the int range; for example, 99999 × 30000.
+    /// Convert.ToInt32 return 0. The product is capped at int.MaxValue, so 99999 × 30000 does not
+    /// wrap.
     /// </summary>
     private void UpdateTotalPrice()
     {
         var amount = Convert.ToInt32(TotalAmount);
         var price = Convert.ToInt32(SinglePrice);
         Debug.LogFormat("amount={0},price={1}", amount, price);
-        TotalPrice = amount * price;
+        TotalPrice = (int)Math.Min((long)amount * price, int.MaxValue);
 
     }
 
