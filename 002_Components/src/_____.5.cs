@@ -662,14 +662,14 @@ public class 视图_商城 : BaseViewModel<视图_商城>
     }
 
     /// <summary>
-    /// Both values are parsed from their strings. int multiplication is unchecked, so a large
-    /// quantity times a large price can wrap. Example: 5 × 30 = 150.
+    /// Both values are parsed from their strings; the product is computed as long and capped at
+    /// int.MaxValue. Example: 5 × 30 = 150.
     /// </summary>
     private void UpdateTotalPrice()
     {
         int num = Convert.ToInt32(TotalAmount);
         int num2 = Convert.ToInt32(SinglePrice);
-        TotalPrice = num * num2;
+        TotalPrice = (int)Math.Min((long)num * num2, int.MaxValue);
     }
 
     /// <summary>
