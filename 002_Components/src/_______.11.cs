@@ -464,14 +464,14 @@ public class 视图_心愿商店 : BaseViewModel<视图_心愿商店>
 
     /// <summary>
     /// Both values are parsed from the bound strings. For example, quantity "5" at price "20" gives
-    /// TotalPrice 100. The int product wraps if it exceeds int.MaxValue.
+    /// TotalPrice 100. The product is capped at int.MaxValue.
     /// </summary>
     private void UpdateTotalPrice()
     {
         var total = Convert.ToInt32(this.TotalAmount);
         var price = Convert.ToInt32(this.SinglePrice);
         Debug.LogFormat("amount={0},price={1}", total, price);
-        this.TotalPrice = total * price;
+        this.TotalPrice = (int)Math.Min((long)total * price, int.MaxValue);
     }
 
     /// <summary>
