@@ -134,7 +134,8 @@ public class 视图_神兵炼化 : BaseViewModel<视图_神兵炼化>
     {
 
         IList list;
-        response.Parameters.TryReadDic(1, out list);
+        if (!response.Parameters.TryReadDic(1, out list) || list == null)
+            list = new List<object>();
         ObjectId id;
         response.Parameters.TryReadDic(2, out id);
         byte luckAmount;
@@ -142,7 +143,7 @@ public class 视图_神兵炼化 : BaseViewModel<视图_神兵炼化>
         LuckAmount = luckAmount;
 
         EquipmentList.Clear();
-        // A missing key 1 leaves list null, and the foreach then throws before any item is added.
+        // A missing key 1 reads as an empty list.
         foreach (Dictionary<byte, object> item in list)
         {
             ObjectId gid;
