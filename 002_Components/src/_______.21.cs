@@ -253,7 +253,8 @@ public class
     private void On福利_抽奖_中奖记录(EventData response)
     {
         LogList.Clear();
-        GameUtils.TryReadDic(response.Parameters, 1, out IList log);
+        if (!GameUtils.TryReadDic(response.Parameters, 1, out IList log) || log == null)
+            log = new List<object>();
         foreach (string newLog in log)
         {
             var logVM = new LotteryLogViewModel();
