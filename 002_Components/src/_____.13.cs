@@ -256,7 +256,8 @@ public class 视图_邮件 : BaseViewModel<视图_邮件>
     {
         ViewModelList.Clear();
         ShowDetail = false;
-        response.Parameters.TryReadDic(1, out IList mailList);
+        if (!response.Parameters.TryReadDic(1, out IList mailList) || mailList == null)
+            mailList = new List<object>();
         response.Parameters.TryReadDic(2, out int totalAmount);
         response.Parameters.TryReadDic(3, out int unreadAmount);
         foreach (Dictionary<byte, object> item in mailList)
