@@ -97,7 +97,7 @@ namespace Peppermint.DataBinding
             // again later reloads it.
             if (this._newModelName == null) //清空模型
             {
-                if (this._modelBox != null) Destroy(this._modelBox.gameObject);
+                if (this._modelBox != null) Addressables.ReleaseInstance(this._modelBox.gameObject);
                 this._loadedModelName = null;
                 return;
             } //可用此機制表達模型停用
@@ -108,7 +108,7 @@ namespace Peppermint.DataBinding
             // one.
             this.StopAllCoroutines();
             if (this._modelBox != null)
-                Destroy(this._modelBox.gameObject); //銷毀舊有模型
+                Addressables.ReleaseInstance(this._modelBox.gameObject); //銷毀舊有模型
 
             this._meta = MetaTable<ModelObject>.ItemList.FirstOrDefault(p => p.Name == this._newModelName);
             if (this._meta != null) //讀取模型
