@@ -37,6 +37,8 @@ namespace Peppermint.DataBinding
         public Text MessageText;
         private Tweener messageTweener;
         private MmoDestinationSetter ai;
+        private int loadVersion;
+        private GameObject currentModel;
 
         private Coroutine _followUpCoroutine;
 
@@ -241,6 +243,7 @@ namespace Peppermint.DataBinding
 
         IEnumerator LoadModelAsync(string modelName)
         {
+            int version = ++loadVersion;
             // An unknown model name loads nothing.
             ModelObject modelMeta = MetaTable<ModelObject>.ItemList.FirstOrDefault(p => p.Name == modelName);
             if (modelMeta == null)
@@ -267,7 +270,15 @@ namespace Peppermint.DataBinding
             {
                 yield break;
             }
+            if (version != loadVersion)
+            {
+                Addressables.ReleaseInstance(asyncHandler.Result);
+                yield break;
+            }
             GameObject obj = asyncHandler.Result;
+            if (currentModel != null)
+                Addressables.ReleaseInstance(currentModel);
+            currentModel = obj;
             obj.transform.localPosition = Vector3.zero;
             ModelBox.Model = obj.GetComponent<CharacterModel>();
             if (modelMeta != null)
