@@ -716,7 +716,7 @@ namespace Hope.Common.Protocol
             var buffer = BitConverter.GetBytes(data);
             byte[] wrapper = new byte[2];
             wrapper[0] = key;
-            wrapper[1] = 6;//(byte)TypeInfo.Int;
+            wrapper[1] = (byte)TypeInfo.Int;
             ms = MergeByteArray(wrapper, buffer);
         }
 
@@ -725,7 +725,7 @@ namespace Hope.Common.Protocol
             var valueBuffer = BitConverter.GetBytes((short)data);
             ms = new byte[6];
             ms[0] = key;
-            ms[1] = 6;//(byte)TypeInfo.Int;
+            ms[1] = (byte)TypeInfo.Int;
             Buffer.BlockCopy(valueBuffer, 0, ms, 2, valueBuffer.Length);            
         }
 
