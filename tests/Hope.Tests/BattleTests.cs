@@ -87,7 +87,20 @@ namespace Hope.Tests
                 // The player presses the manual-order panel's 物理攻击 button, then taps the enemy (the engine's raycast hits its collider).
                 Order<BI_物理攻击>();
                 Assert.Equal("物理攻击", 战斗界面.Instance.ActionName);
-                ClientFixture.Until(() => units[1].Binder != null);
+                ClientFixture.Until(() => units[0].Binder != null && units[1].Binder != null);
+                // Mid-battle the server pushes a full snapshot of the same units (the enemy now at 80), then a replay,
+                // then a speed change: the units are refreshed in place and the replay is refused.
+                var again = new[] { Unit(Hero, "Hero"), Unit(Enemy, "山贼") };
+                again[1][4] = 80;
+                client.WithEvents(new Dictionary<OperationEventCode, Reply> { [OperationEventCode.战斗加速] = new Reply { Events = {
+                    Fight(FightEventCode.全量战斗属性, new Dictionary<byte, object> { { 1, again } }),
+                    client.Replies.SubEvent((short)SubEventCode.战斗_战斗录像, new Dictionary<byte, object> {
+                        { 1, new object[] { new[] { Unit(Enemy, "录像") } } }, { 2, new object[] { new Dictionary<byte, object>[0] } } }),
+                    client.Replies.SubEvent((short)SubEventCode.战斗加速, new Dictionary<byte, object> { { 1, (byte)2 } }) } } },
+                    () => { 战斗界面.Instance.战斗加速(); ClientFixture.Until(() => 战斗界面.Instance.Speed == 2); });
+                Assert.Equal(2, units.Count);
+                Assert.Equal(new[] { ("Hero", 100), ("山贼", 80) }, units.Select(u => (u.MmoName, u.Hp)));
+                Assert.Equal(ClientBattleType.实时战斗, BattleManager.BattleType);
                 BattleManager.Instance.OnClickTarget(new[] { new RaycastHit { collider = units[1].Binder.GetComponent<Collider>() } });
                 ClientFixture.Until(() => client.LastSent(OperationEventCode.战斗指令) != null && !BattleManager.IsBattleActive);
                 var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
@@ -116,6 +129,10 @@ namespace Hope.Tests
         {
             var pill = ObjectId.GenerateNewId();
             var saved = client.Replies.Operations.GetValueOrDefault((byte)OperationCode.PropList);
+            var savedOrder = client.Replies.Events.GetValueOrDefault((short)OperationEventCode.战斗指令);
+            // The server takes an order and asks for the hero's next one.
+            client.Replies.Events[(short)OperationEventCode.战斗指令] = new Reply { Events = {
+                Fight(FightEventCode.下阶段提示输入, new Dictionary<byte, object> { { 1, (byte)InputStageTypeCode.人物 } }) } };
             // The server lists the battle props: three 浑元丹 (item 2 of 29道具, an order of 9战斗指令).
             client.Replies.Operations[(byte)OperationCode.PropList] = new Reply { Parameters = { { 1, new[] { new Dictionary<byte, object> { { 0, pill }, { 1, (short)2 }, { 2, 3 } } } } } };
             try
@@ -136,11 +153,22 @@ namespace Hope.Tests
                 var order = client.LastSent(OperationEventCode.战斗指令).Parameters;
                 Assert.Equal((byte)BattleInstructionType.使用道具, System.Convert.ToByte(order[1]));
                 Assert.Equal((Hero, (short)2), (order[2], order[4]));
+
+                // Asked again, the player presses 道具 and taps the hero without picking a prop: nothing is sent.
+                ClientFixture.Until(() => 视图_战斗_手动指令.Instance.View.IsVisible);
+                orders = client.SentCount(OperationEventCode.战斗指令);
+                Order<BI_道具>();
+                BattleManager.Instance.OnClickTarget(new[] { new RaycastHit { collider = units[0].Binder.GetComponent<Collider>() } });
+                Assert.Equal("先选择道具", ClientFixture.LastBubble);
+                EngineHost.RunUntil(() => false, 0.5f);
+                Assert.Equal(orders, client.SentCount(OperationEventCode.战斗指令));
             }
             finally
             {
                 if (saved == null) client.Replies.Operations.Remove((byte)OperationCode.PropList);
                 else client.Replies.Operations[(byte)OperationCode.PropList] = saved;
+                if (savedOrder == null) client.Replies.Events.Remove((short)OperationEventCode.战斗指令);
+                else client.Replies.Events[(short)OperationEventCode.战斗指令] = savedOrder;
                 BattleManager.Instance.BTEndBattle();
             }
         }
