@@ -67,6 +67,22 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void EnterGame_ASwitchToACrossServerKeepsTheHomeServer()
+        {
+            var cross = new Reply { ReturnCode = ReturnCode.world_swith_to_cross, Parameters = { { 1, 9 }, { 2, "跨服" } } };
+            WithReply(OperationCode.EnterGame, cross, () =>
+            {
+                BootLoggedIn();
+                视图_主页默认界面.Instance.EnterGame();
+                // The client leaves for the cross server (Server1, where nothing listens in the tests).
+                ClientFixture.Until(() => GameManager.DisconnectReason == GameManager.ClientDisconnectReason.进入跨服
+                    && NetworkFactory.StatusCode == StatusCode.ExceptionOnConnect);
+                Assert.Equal((1, "Local"), (GameManager.OriginalServerId, GameManager.OriginalServerName));
+                Assert.Equal((9, "跨服"), (GameManager.ServerId, GameManager.ServerName));
+            });
+        }
+
+        [Fact]
         public void ClientUpdate_TheServersNewVersionPushInTheLevelOpensTheUpdateView()
         {
             var push = new Reply { Events = { client.Replies.SubEvent((short)SubEventCode.客户端文件最新版本,

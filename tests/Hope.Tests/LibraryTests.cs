@@ -78,6 +78,9 @@ namespace Hope.Tests
 
             Assert.False(NetworkFactory.SendGet(Url("userwechat"), out var content));
             Assert.Equal("unauthenticated", content);
+            // No HTTP reply at all (nothing listens there): a failure, not an exception.
+            Assert.False(NetworkFactory.SendGet("http://127.0.0.1:1/x", out content));
+            Assert.Equal("HTTP请求失败", content);
             Assert.False(CommonTools.SendGet(Url("userwechat"), out content));
             Assert.Equal("", content);
             Assert.False(CommonTools.SendPost(Url("loginV2"), new { data = new { attributes = Login(banned.Username, "wrong") } }, out content));

@@ -131,6 +131,11 @@ namespace Hope.Tests
             {
                 [OperationEventCode.攻城战_城池列表] = Cities(), [OperationEventCode.攻城战_城池详情] = detail, [OperationEventCode.攻城战_进攻列表] = attackers,
                 [OperationEventCode.攻城战_我的武将] = mine, [OperationEventCode.攻城战_战报列表] = reports,
+                // The hero sent out joins the attack list: 1 id, 2 position, 3 model, 4 status, 5 seconds, 6 name, 7 faction, 8 owner, 9 star, 10 power.
+                [OperationEventCode.攻城战_出战] = client.Push(SubEventCode.攻城战_进攻列表_添加, new Dictionary<byte, object>
+                {
+                    [1] = hero, [2] = (short)1, [3] = model.Id, [4] = (byte)CityAnimalStatus.进攻中, [5] = (short)30, [6] = "关羽", [7] = "蜀", [8] = "Hero", [9] = (byte)3, [10] = 900,
+                }),
             }, () =>
             {
                 HomeWithCity().CityList[0].ClickCommand.Execute();
@@ -149,6 +154,8 @@ namespace Hope.Tests
                 Assert.Equal(new object[] { City, hero }, new[] { client.LastSent(OperationEventCode.攻城战_出战).Parameters[1], client.LastSent(OperationEventCode.攻城战_出战).Parameters[2] });
                 Assert.Equal(hero, client.LastSent(OperationEventCode.攻城战_撤回).Parameters[1]);
                 Assert.Equal(hero, client.LastSent(OperationEventCode.攻城战_使用加速道具).Parameters[1]);
+                ClientFixture.Until(() => city.AttackList.Count == 2);
+                Assert.Equal(3, city.AttackList[1].Star);
 
                 city.ClickPageTab("战报");
                 ClientFixture.Until(() => city.LogList.Count == 1);

@@ -149,6 +149,9 @@ namespace Hope.Tests
 
                 mail.ReceiveCommand.Execute();
                 ClientFixture.Until(() => item.IsReceived);
+                // The open mail's detail shows it taken too.
+                Assert.True(mail.IsReceived);
+                Assert.True(mail.PropList.Single().IsReceived);
 
                 Assert.Equal(battle, Sends(OperationEventCode.WatchBattle, mail.观战战斗录像).Parameters[1]);
 
