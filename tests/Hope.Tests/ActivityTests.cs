@@ -158,6 +158,10 @@ namespace Hope.Tests
                 视图_礼包码.Instance.SubmitCommand.Execute();
                 Assert.Equal("HOPE2026", InLevel.Sent(client, (short)OperationEventCode.礼包码兑换).Parameters[1]);
                 ClientFixture.Until(() => InLevel.LastBubble == "兑换成功");
+                // An answer holding braces is shown as sent, not read as a format.
+                client.Replies.Events[(short)OperationEventCode.礼包码兑换] = InLevel.Pop("活动{双倍}开启");
+                视图_礼包码.Instance.SubmitCommand.Execute();
+                ClientFixture.Until(() => InLevel.LastBubble == "活动{双倍}开启");
             });
         }
 
@@ -166,20 +170,20 @@ namespace Hope.Tests
             { 1, lotteryId }, { 2, new object[] { new IntIntItem { Id = 802, V = 5 } } }, { 3, new object[0] },
         });
 
-        /// <summary>The lottery view shown with a ten-slot wheel (ids 101..110) and a log of two wins.</summary>
-        void ShowWheel()
+        /// <summary>The lottery view shown with a wheel of the given slots (ids 101 on; ten by default) and a log of two wins.</summary>
+        void ShowWheel(int slots = 10)
         {
             InLevel.Enter(client);
             视图_福利抽奖.Instance.View.Show();
-            ClientFixture.Until(() => 视图_福利抽奖.Instance.LotteryItemList.Count == 10 && 视图_福利抽奖.Instance.LogList.Count == 2);
+            ClientFixture.Until(() => 视图_福利抽奖.Instance.LotteryItemList.Count == slots && 视图_福利抽奖.Instance.LogList.Count == 2);
         }
 
-        Dictionary<short, Reply> WheelReplies(int wonId) => new Dictionary<short, Reply>
+        Dictionary<short, Reply> WheelReplies(int wonId, int slots = 10) => new Dictionary<short, Reply>
         {
             [(short)OperationEventCode.福利_抽奖_奖品列表] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_奖品列表, new Dictionary<byte, object>
             {
                 { 1, 20 }, { 2, 3 }, { 5, true },
-                { 3, Enumerable.Range(101, 10).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)802 } }).ToArray() },
+                { 3, Enumerable.Range(101, slots).Select(id => new Dictionary<byte, object> { { 1, id }, { 2, (short)802 } }).ToArray() },
             }),
             [(short)OperationEventCode.福利_抽奖_中奖记录] = InLevel.Push(client, (short)SubEventCode.福利_抽奖_中奖记录,
                 new Dictionary<byte, object> { { 1, new[] { "甲抽中元宝", "乙抽中元宝" } } }),
@@ -203,6 +207,19 @@ namespace Hope.Tests
                 Assert.Equal(false, InLevel.Sent(client, (short)OperationEventCode.福利_抽奖).Parameters[1]);
                 ClientFixture.Until(() => vm.LotteryItemList[3].Selected && 视图_获得道具提示.Instance.View.IsVisible);
                 Assert.Equal(5, 视图_获得道具提示.Instance.ViewModelList.Single().Amount);
+                Assert.Single(vm.LotteryItemList, i => i.Selected);
+            });
+        }
+
+        [Fact]
+        public void Lottery_AWheelOfEightPrizesStopsOnThePrizeWon()
+        {
+            InLevel.With(client, WheelReplies(106, slots: 8), () =>
+            {
+                ShowWheel(slots: 8);
+                var vm = 视图_福利抽奖.Instance;
+                vm.BuySingleCommand.Execute();
+                ClientFixture.Until(() => vm.LotteryItemList[5].Selected && 视图_获得道具提示.Instance.View.IsVisible);
                 Assert.Single(vm.LotteryItemList, i => i.Selected);
             });
         }

@@ -141,6 +141,11 @@ namespace Hope.Tests
             Assert.Equal("开山斩", info.SpellName);
             Assert.Equal(2, info.Level);
             Assert.Equal("对敌方一个目标连续造成三次110%物理伤害", info.SpellDesc);
+
+            // 30武将 has no enabled 吴 general: the tab opens empty and selects nothing.
+            codex.ClickPageTab("吴");
+            Assert.Equal(CountryTypeCode.吴, codex.PageTab);
+            Assert.Empty(codex.ViewModelList);
         }
     }
 }

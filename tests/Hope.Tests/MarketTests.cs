@@ -16,22 +16,25 @@ namespace Hope.Tests
 
         readonly ObjectId listing = ObjectId.GenerateNewId();
 
-        /// <summary>The market shown, its first category opened: one page of one listing, ten pills at 12.</summary>
-        视图_商品列表 OpenMarket()
+        /// <summary>The market shown, its first category opened: one page of one listing, ten pills at 12 (and, if given, a second listing of five at 15).</summary>
+        视图_商品列表 OpenMarket(ObjectId? second = null)
         {
+            var rows = new List<Dictionary<byte, object>>
+            {
+                new Dictionary<byte, object> { { 1, listing }, { 2, (short)2 }, { 3, 10 }, { 4, 12 }, { 5, ObjectId.Empty }, { 6, false }, { 7, (byte)0 }, { 8, 60 } },
+            };
+            if (second != null)
+                rows.Add(new Dictionary<byte, object> { { 1, second.Value }, { 2, (short)2 }, { 3, 5 }, { 4, 15 }, { 5, ObjectId.Empty }, { 6, false }, { 7, (byte)0 }, { 8, 60 } });
             EnterLevel();
             On(OperationEventCode.交易_请求主分类, Sub(SubEventCode.交易_请求主分类, (1, new[] { new Dictionary<byte, object> { { 1, (short)1 }, { 2, "药品" }, { 3, "" } } })));
             On(OperationEventCode.交易_请求二级分类, Sub(SubEventCode.交易_请求二级分类, (1, "药品"), (2, new Dictionary<byte, object>[0])));
-            On(OperationEventCode.交易_商品列表, Sub(SubEventCode.交易_商品列表, (1, new[]
-            {
-                new Dictionary<byte, object> { { 1, listing }, { 2, (short)2 }, { 3, 10 }, { 4, 12 }, { 5, ObjectId.Empty }, { 6, false }, { 7, (byte)0 }, { 8, 60 } },
-            }), (2, 1), (3, 3)));
+            On(OperationEventCode.交易_商品列表, Sub(SubEventCode.交易_商品列表, (1, rows.ToArray()), (2, 1), (3, 3)));
             var market = 视图_商品列表.Instance;
             market.View.Show();
             ClientFixture.Until(() => market.CategoryList.Count == 3);
             Assert.Equal(new[] { "药品", "公示", "收藏" }, market.CategoryList.Select(c => c.Category));
             market.CategoryList[0].ClickCommand.Execute();
-            ClientFixture.Until(() => market.ViewModelList.Count == 1);
+            ClientFixture.Until(() => market.ViewModelList.Count == rows.Count);
             return market;
         }
 
@@ -55,6 +58,21 @@ namespace Hope.Tests
             market.收藏商品();
             ClientFixture.Until(() => market.Fav);
             Assert.Equal(listing, Sent(OperationEventCode.交易_收藏).Parameters[1]);
+        }
+
+        [Fact]
+        public void G5_Market_ARefreshOfAnotherListingKeepsTheSelectionTheBuyGoesTo()
+        {
+            var second = ObjectId.GenerateNewId();
+            var market = OpenMarket(second);
+            market.ViewModelList[1].ClickCommand.Execute();
+            On(OperationEventCode.交易_商品列表_刷新单个商品, Sub(SubEventCode.交易_商品列表_刷新单个商品, (1, listing), (2, 7), (3, 12), (4, false)));
+            market.BuyCommand.Execute(); // the server answers with a refresh of the first listing
+            ClientFixture.Until(() => market.ViewModelList[0].Amount == 7);
+            int buys = client.SentCount(OperationEventCode.交易_商品列表_刷新单个商品);
+            market.BuyCommand.Execute();
+            ClientFixture.Until(() => client.SentCount(OperationEventCode.交易_商品列表_刷新单个商品) == buys + 1);
+            Assert.Equal(second, Sent(OperationEventCode.交易_商品列表_刷新单个商品).Parameters[1]);
         }
 
         [Fact]
