@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>L6: the ad-points leaderboard game, its scene as the host holds it, the ad server stand-in on 127.0.0.1.</summary>
+    /// <summary>The ad-points leaderboard game, its scene as the host holds it, the ad server stand-in on 127.0.0.1.</summary>
     [Collection("client")]
     public class AdPointsGameTests : IDisposable
     {

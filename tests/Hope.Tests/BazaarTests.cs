@@ -8,14 +8,14 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>The bazaar 集市 (job G8): browse by the categories of the prop table, buy, pay, list an item.</summary>
+    /// <summary>The bazaar 集市: browse by the categories of the prop table, buy, pay, list an item.</summary>
     [Collection("client")]
     public class BazaarTests : LevelTests
     {
         public BazaarTests(ClientFixture client) : base(client) { }
 
         [Fact]
-        public void G8_Bazaar_BrowseBuy_AndOnlyAPaidOrderAsksForItsStatus()
+        public void Bazaar_BrowseBuy_AndOnlyAPaidOrderAsksForItsStatus()
         {
             EnterLevel();
             var bazaar = 视图_集市_商品列表.Instance;
@@ -47,7 +47,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G8_Bazaar_ListAnItem_AndAPriceThatIsNoNumberIsRefused()
+        public void Bazaar_ListAnItem_AndAPriceThatIsNoNumberIsRefused()
         {
             EnterLevel();
             var pill = ObjectId.GenerateNewId();
@@ -72,7 +72,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G8_Bazaar_TheStallListsItsSlots_AFilledSlotOpensRelisting()
+        public void Bazaar_TheStallListsItsSlots_AFilledSlotOpensRelisting()
         {
             EnterLevel();
             On(OperationEventCode.集市_列出摊位, Sub(SubEventCode.集市_列出摊位, (1, new[]

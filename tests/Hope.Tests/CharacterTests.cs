@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Character growth jobs (jobs.md §2 D): the character panel, its equipment and name.</summary>
+    /// <summary>Character growth jobs: the character panel, its equipment and name.</summary>
     [Collection("client")]
     public class CharacterTests : LevelJobTests
     {

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>M3: the developer tools that ship in the client, found in the host's test scene.</summary>
+    /// <summary>The developer tools that ship in the client, found in the host's test scene.</summary>
     [Collection("client")]
     public class DevToolTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Growth jobs: attribute points (jobs.md §2 D5), the gear library (E4), the codex and skill info (E8).</summary>
+    /// <summary>Growth jobs: attribute points, the gear library, the codex and skill info.</summary>
     [Collection("client")]
     public class GrowthTests : LevelJobTests
     {

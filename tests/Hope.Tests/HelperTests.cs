@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>§3 X5: the helpers the client computes with. In the client collection because GameLog's test takes the console.</summary>
+    /// <summary>The helpers the client computes with. In the client collection because GameLog's test takes the console.</summary>
     [Collection("client")]
     public class HelperTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Hero jobs (jobs.md §2 E): the hero panel and its actions, recruiting.</summary>
+    /// <summary>Hero jobs: the hero panel and its actions, recruiting.</summary>
     [Collection("client")]
     public class HeroTests : LevelJobTests
     {

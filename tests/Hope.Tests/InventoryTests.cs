@@ -71,7 +71,7 @@ namespace Hope.Tests
         protected OperationRequest Sent(OperationCode code) => client.Game.Received.Skip(start).LastOrDefault(r => r.OperationCode == (byte)code);
     }
 
-    /// <summary>Inventory, item details, popups and currencies (jobs F1–F4), each from inside the level.</summary>
+    /// <summary>Inventory, item details, popups and currencies, each from inside the level.</summary>
     [Collection("client")]
     public class InventoryTests : LevelTests
     {
@@ -91,7 +91,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F1_Bag_ListsSortsExpandsAndTakesFromTheTemporaryBag()
+        public void Bag_ListsSortsExpandsAndTakesFromTheTemporaryBag()
         {
             var bag = OpenBag();
             Assert.Equal(视图_背包.InventoryNumber.全部, bag.CurrentInventory);
@@ -127,7 +127,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F1_Bag_AnUnknownItemIsLeftOutAndAnAmountOfZeroEmptiesItsSlot()
+        public void Bag_AnUnknownItemIsLeftOutAndAnAmountOfZeroEmptiesItsSlot()
         {
             On(OperationEventCode.道具_列表, Sub(SubEventCode.道具_列表, (1, new[] { Item(pill, 2, 5), Item(sword, 4999, 1) })));
             EnterLevel();
@@ -144,7 +144,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F2_Item_DetailsMenuQuantityBoxUseAndDiscard()
+        public void Item_DetailsMenuQuantityBoxUseAndDiscard()
         {
             var bag = OpenBag();
             On(OperationEventCode.道具_实例_详情, Sub(SubEventCode.道具_实例_详情_Response, (1, "还剩5颗"), (2, new[] { "使用", "丢弃" })));
@@ -180,7 +180,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F2_QuantityBox_ButtonsKeepTheAmountBetweenOneAndWhatIsHeld_AndUnreadableTextUsesOne()
+        public void QuantityBox_ButtonsKeepTheAmountBetweenOneAndWhatIsHeld_AndUnreadableTextUsesOne()
         {
             var bag = OpenBag();
             On(OperationEventCode.道具_实例_详情, Sub(SubEventCode.道具_实例_详情_Response, (1, ""), (2, new[] { "使用" })));
@@ -202,7 +202,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F2_UseOnCharacter_TheCharacterPanelsAddExpButtonListsTheExpPillsAndUsesOne()
+        public void UseOnCharacter_TheCharacterPanelsAddExpButtonListsTheExpPillsAndUsesOne()
         {
             EnterLevel();
             On(OperationEventCode.角色使用道具列表, Sub(SubEventCode.角色使用道具列表, (1, new[] { Item(pill, 16, 5) })));
@@ -221,7 +221,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F3_Popups_GainedItemsGiftAndConfirmBox()
+        public void Popups_GainedItemsGiftAndConfirmBox()
         {
             EnterLevel();
             On(OperationEventCode.道具_使用,
@@ -256,7 +256,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F3_Popups_GainedActivityAlertAndStatRise()
+        public void Popups_GainedActivityAlertAndStatRise()
         {
             EnterLevel();
             CreatureAttribute Stats(int ap) => new CreatureAttribute { Ap = ap, Sp = 5, HpMax = 100, Hp = 100 };
@@ -276,7 +276,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void F4_Currencies_BalancesOnUpdateAndTheIngotLedger()
+        public void Currencies_BalancesOnUpdateAndTheIngotLedger()
         {
             // The update is a CurrencyEntity keyed by PlayerCurrencySegment.
             On(OperationEventCode.货币_更新请求, Sub(SubEventCode.货币_更新, (1, ObjectId.GenerateNewId()),

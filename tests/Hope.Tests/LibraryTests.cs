@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>§3: the HTTP and JSON:API helpers, the Sentry event, the JSON shim and the UI navigation helpers.</summary>
+    /// <summary>The HTTP and JSON:API helpers, the Sentry event, the JSON shim and the UI navigation helpers.</summary>
     [Collection("client")]
     public class LibraryTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>The player market (jobs G5–G7): browse and buy, list an item, re-list or withdraw.</summary>
+    /// <summary>The player market: browse and buy, list an item, re-list or withdraw.</summary>
     [Collection("client")]
     public class MarketTests : LevelTests
     {
@@ -39,7 +39,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G5_Market_BrowseACategoryBuyAndFavourite()
+        public void Market_BrowseACategoryBuyAndFavourite()
         {
             var market = OpenMarket();
             Assert.Equal((1, 3), (market.CurrentPage, market.TotalPage));
@@ -61,7 +61,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G5_Market_ARefreshOfAnotherListingKeepsTheSelectionTheBuyGoesTo()
+        public void Market_ARefreshOfAnotherListingKeepsTheSelectionTheBuyGoesTo()
         {
             var second = ObjectId.GenerateNewId();
             var market = OpenMarket(second);
@@ -76,7 +76,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G5_Market_AListingSoldOutLeavesThePage()
+        public void Market_AListingSoldOutLeavesThePage()
         {
             var market = OpenMarket();
             market.ViewModelList[0].ClickCommand.Execute();
@@ -87,7 +87,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G6_ListForSale_TheStallEventOpensIt_PriceKeptInTheServersRange()
+        public void ListForSale_TheStallEventOpensIt_PriceKeptInTheServersRange()
         {
             EnterLevel();
             var pill = ObjectId.GenerateNewId();
@@ -118,7 +118,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G7_Relist_ListsWhatIsOnSale_RelistsAtTheNewTotalOrTakesItBack()
+        public void Relist_ListsWhatIsOnSale_RelistsAtTheNewTotalOrTakesItBack()
         {
             EnterLevel();
             var sale = ObjectId.GenerateNewId();
@@ -143,7 +143,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G7_HistoryAndStall_TheLogButtonOpensTheSalesLog_TheStallListsItsSlots()
+        public void HistoryAndStall_TheLogButtonOpensTheSalesLog_TheStallListsItsSlots()
         {
             EnterLevel();
             var sold = ObjectId.GenerateNewId();

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Shops (jobs G1–G4), each opened from inside the level as its button or server event opens it.</summary>
+    /// <summary>Shops, each opened from inside the level as its button or server event opens it.</summary>
     [Collection("client")]
     public class ShopTests : LevelTests
     {
@@ -25,7 +25,7 @@ namespace Hope.Tests
             };
 
         [Fact]
-        public void G1_NpcShops_TheSellersGoodsAreListed_AndBought()
+        public void NpcShops_TheSellersGoodsAreListed_AndBought()
         {
             EnterLevel();
 
@@ -52,7 +52,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G1_CurrencyShop_OpenedFromTheCurrencyBar_BuysTheChosenAmount()
+        public void CurrencyShop_OpenedFromTheCurrencyBar_BuysTheChosenAmount()
         {
             EnterLevel();
             视图_货币.Instance.ViewModelList.First(v => v != null && v.ShopName == "帮战积分").ClickExchangeCommand.Execute();
@@ -70,7 +70,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G2_Mall_ListsByOrderAndBuys_TheRemainingAmountFollowsTheServer()
+        public void Mall_ListsByOrderAndBuys_TheRemainingAmountFollowsTheServer()
         {
             EnterLevel();
             On(OperationEventCode.官方商城_获取列表V2, Sub(SubEventCode.官方商城_获取列表V2, (1, new[] { Contract(11, 1002, 2, 300), Contract(10, 2, 1, 30) })));
@@ -89,7 +89,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G3_TokenShop_TheCurrencyButtonAsksTheServerWhichShopToOpen()
+        public void TokenShop_TheCurrencyButtonAsksTheServerWhichShopToOpen()
         {
             EnterLevel();
             On(OperationEventCode.点击代币商店按钮, Sub(SubEventCode.打开货币商店, (1, "威望商店"), (2, (byte)CurrencyTypeCode.威望), (3, false)));
@@ -112,7 +112,7 @@ namespace Hope.Tests
         }
 
         [Fact]
-        public void G4_WishShopAndJadeShop_ListBuyAndShowTheNewBalance()
+        public void WishShopAndJadeShop_ListBuyAndShowTheNewBalance()
         {
             EnterLevel();
             var owner = ObjectId.GenerateNewId();

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Social pieces (jobs.md §2 H11): the share buttons, the links opened in a browser.</summary>
+    /// <summary>Social pieces: the share buttons, the links opened in a browser.</summary>
     [Collection("client")]
     public class SocialPiecesTests
     {

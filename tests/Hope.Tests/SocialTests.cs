@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Social jobs (jobs.md §2 H): chat, friends, mail, teams, factions, sharing.</summary>
+    /// <summary>Social jobs: chat, friends, mail, teams, factions, sharing.</summary>
     [Collection("client")]
     public class SocialTests
     {
