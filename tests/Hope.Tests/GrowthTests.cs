@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>Growth jobs: attribute points (jobs.md §2 D5), the gear library (E4), the codex and skill info (E8).</summary>
+    /// <summary>Growth jobs: attribute points, the gear library, the codex and skill info.</summary>
     [Collection("client")]
     public class GrowthTests : LevelJobTests
     {
@@ -141,6 +141,11 @@ namespace Hope.Tests
             Assert.Equal("开山斩", info.SpellName);
             Assert.Equal(2, info.Level);
             Assert.Equal("对敌方一个目标连续造成三次110%物理伤害", info.SpellDesc);
+
+            // 30武将 has no enabled 吴 general: the tab opens empty and selects nothing.
+            codex.ClickPageTab("吴");
+            Assert.Equal(CountryTypeCode.吴, codex.PageTab);
+            Assert.Empty(codex.ViewModelList);
         }
     }
 }

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Hope.Tests
 {
-    /// <summary>§3: the HTTP and JSON:API helpers, the Sentry event, the JSON shim and the UI navigation helpers.</summary>
+    /// <summary>The HTTP and JSON:API helpers, the Sentry event, the JSON shim and the UI navigation helpers.</summary>
     [Collection("client")]
     public class LibraryTests
     {
@@ -78,6 +78,9 @@ namespace Hope.Tests
 
             Assert.False(NetworkFactory.SendGet(Url("userwechat"), out var content));
             Assert.Equal("unauthenticated", content);
+            // No HTTP reply at all (nothing listens there): a failure, not an exception.
+            Assert.False(NetworkFactory.SendGet("http://127.0.0.1:1/x", out content));
+            Assert.Equal("HTTP请求失败", content);
             Assert.False(CommonTools.SendGet(Url("userwechat"), out content));
             Assert.Equal("", content);
             Assert.False(CommonTools.SendPost(Url("loginV2"), new { data = new { attributes = Login(banned.Username, "wrong") } }, out content));
