@@ -97,9 +97,14 @@ public class 视图_设定密码 : BaseViewModel<视图_设定密码>
 
 	private IEnumerator UpdateAccount(string access_token)
 	{
-		string url = GameManager.Settings.ApiServer + "/account/update?username=123&password=123&password1=123&password2=123";
+		string url = GameManager.Settings.ApiServer + "/account/update";
 		Debug.LogFormat("url is " + url);
-		UnityWebRequest webRequestUser = UnityWebRequest.Get(GameManager.Settings.ApiServer + "/account/update?username=" + UnityWebRequest.EscapeURL(Username ?? "") + "&password=" + UnityWebRequest.EscapeURL(Password ?? "") + "&password1=" + UnityWebRequest.EscapeURL(Password1 ?? "") + "&password2=" + UnityWebRequest.EscapeURL(Password2 ?? ""));
+		WWWForm form = new WWWForm();
+		form.AddField("username", Username ?? "");
+		form.AddField("password", Password ?? "");
+		form.AddField("password1", Password1 ?? "");
+		form.AddField("password2", Password2 ?? "");
+		UnityWebRequest webRequestUser = UnityWebRequest.Post(url, form);
 		webRequestUser.SetRequestHeader("Authorization", "Bearer " + access_token);
 		webRequestUser.SetRequestHeader("Accept", "application/json");
 		yield return webRequestUser.SendWebRequest();

@@ -4,7 +4,7 @@
 // Client routes (POST bodies are {"data":{"attributes":{...}}}; Bearer = header "Authorization: Bearer <access_token>"):
 //   POST loginV2 {username,password}                 GET fast/create?deviceId=&channel=&version=&os=
 //   POST sms/send {mobile,type}  (prints the code)     POST sms/verify {mobile,code,register,type,register_reason}
-//   GET account/update?username=&password=&password1=&password2=  (Bearer)
+//   POST account/update (form username,password,password1,password2)  (Bearer)
 //     these five answer a login: {"data":{"type":"token","id":"<user id>","attributes":{token_type,expires_in,access_token,refresh_token}}}
 //   GET userwechat (Bearer)  {"data":{"type":"users","id":n,"attributes":DiscuzUser}}
 //   GET playersV2 (Bearer)   {"data":[{"type":"players","id":n,"attributes":GamePlayerObject}]}
@@ -106,7 +106,7 @@ namespace Hope.Stubs.ApiServer
                 case "GET fast/create": return FastCreate(query["deviceId"]);
                 case "POST sms/send": return SmsSend(Attributes(request));
                 case "POST sms/verify": return SmsVerify(Attributes(request));
-                case "GET account/update": return WithAccount(request, a => AccountUpdate(a, query));
+                case "POST account/update": return WithAccount(request, a => AccountUpdate(a, HttpUtility.ParseQueryString(Body(request))));
                 case "GET userwechat": return WithAccount(request, UserWechat);
                 case "GET playersV2": return WithAccount(request, a => Json(200, List("players", Store.PlayersOf(a.Id), p => p.id)));
                 case "GET announcementV2":

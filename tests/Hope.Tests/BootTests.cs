@@ -112,6 +112,19 @@ namespace Hope.Tests
         }
     
         [Fact]
+        public void SetPassword_ChangesTheNameAndPasswordOfTheSignedInAccount()
+        {
+            var (account, token) = client.Account("old111");
+            client.Boot(() => { PlayerPrefs.SetInt("UserId", account.Id); PlayerPrefs.SetString("Token", token); });
+            var view = 视图_设定密码.Instance;
+            (view.Username, view.Password, view.Password1, view.Password2) = ("新名字", "old111", "new111", "new111");
+            view.确认修改();
+            ClientFixture.Until(() => TopMessageViewModel.Instance.Message == "恭喜更新成功");
+            Assert.Equal("新名字", account.Username);
+            Assert.True(client.Api.Store.CheckPassword(account, "new111"));
+        }
+
+        [Fact]
         public void Announcement_IsReadFromTheApiServer()
         {
             client.Api.Store.AddAnnouncement("停服维护", "今晚十点维护");
