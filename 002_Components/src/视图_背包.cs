@@ -605,12 +605,12 @@ public class 视图_背包 : BaseViewModel<视图_背包>
         }
         
         /// <summary>
-        /// Combines the id and amount, so a change in either one changes the bag hash. The string
-        /// hash code is only stable within one process.
+        /// Combines the id and amount, so a change in either one changes the bag hash. It is the
+        /// same in every process, as PropEntity.GetHash.
         /// </summary>
         public int GetHash()
         {
-            return 0xFA ^ Id.ToString().GetHashCode() ^ Amount.GetHashCode();
+            return 0xFA ^ Id.GetHashCode() ^ Amount.GetHashCode();
         }
     }
 

@@ -5,6 +5,7 @@ using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Hope.Common.Model
 {
@@ -91,8 +92,8 @@ namespace Hope.Common.Model
         public int GetHash()
         {
             int has = 0;
-            has ^= Id.ToString().GetHashCode();
-            has ^= NickName.GetHashCode();
+            has ^= Id.GetHashCode();
+            has ^= NickName.Aggregate(0, (h, c) => h * 31 + c);
             has ^= Level.GetHashCode();
             has ^= Active.GetHashCode();
             return has;

@@ -57,9 +57,8 @@ namespace Hope.Common.Model
             // value, or the same prop will no longer verify. XOR is order-independent, so swapping
             // the next two lines gives the same result.
             int defva = 250;
-            // The id is hashed through its string form, so the value depends on the runtime's
-            // string hashing and not on the raw ObjectId bytes.
-            defva = defva ^ Id.ToString().GetHashCode();
+            // The id is hashed from its ObjectId fields, so every process gets the same value.
+            defva = defva ^ Id.GetHashCode();
             // An int's hash code is the int itself, so any change to Amount changes the result.
             // For example, going from 5 to 4 flips the low three bits.
             defva = defva ^ Amount.GetHashCode();
