@@ -529,7 +529,7 @@ namespace Hope.Common.Code
         VIP_领取元宝俸禄 = 3902,
 
         VIP_捐献元宝 = 3903,
-        VIP_捐献返还 = 3902,
+        VIP_捐献返还 = 3904,
 
         VIP_当前官职信息 = 3908,
         VIP_指定官职信息 = 3909,
@@ -578,7 +578,7 @@ namespace Hope.Common.Code
 
         新联赛_挑战赛_参赛列表 = 4037,
         新联赛_巅峰赛_对战列表 = 4038,
-        新联赛_挑战赛_参战武将列表 = 4038,
+        新联赛_挑战赛_参战武将列表 = 4039,
 
         /// <summary>
         /// 天梯赛_ sits apart at 6201-6204, well above the 4xxx blocks.
