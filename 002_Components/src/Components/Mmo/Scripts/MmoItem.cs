@@ -359,6 +359,11 @@ namespace Components.Mmo.Scripts
 
         public void SetHeadMessagePop(string content,float second = 2.0f)
         {
+            if (_headTextSet.Text == null)
+            {
+                _headTextSet.DefaultValue = content;
+                return;
+            }
             _headTextSet.Text.text = content;
             // Resets to fully opaque instantly, then fades out over the given seconds. Calling
             // again restarts from opaque, though the earlier fade tween is not killed.
