@@ -239,17 +239,21 @@ namespace Hope.Tests
             // An animal as the server writes it: 0 id, 2 nickname, 3 level, 4 active.
             Dictionary<byte, object> Animal(string id, string name) =>
                 new Dictionary<byte, object> { { 0, new ObjectId(id) }, { 2, name }, { 3, 3 }, { 4, true } };
-            EventData Db(TableOperationCode op, object data) => new EventData { Code = (byte)EventCode.DbEvent,
-                Parameters = new Dictionary<byte, object> { { 0, (byte)TableTypeCode.Animal }, { 1, (byte)op }, { 2, data } } };
+            EventData Db(TableOperationCode op, object data, TableTypeCode table = TableTypeCode.Animal) => new EventData { Code = (byte)EventCode.DbEvent,
+                Parameters = new Dictionary<byte, object> { { 0, (byte)table }, { 1, (byte)op }, { 2, data } } };
             var tables = new Reply { Events = {
                 Db(TableOperationCode.List, new[] { Animal("670000000000000000000001", "小白"), Animal("670000000000000000000002", "小黑") }),
                 Db(TableOperationCode.Add, Animal("670000000000000000000003", "小花")),
-                Db(TableOperationCode.Delete, new ObjectId("670000000000000000000001")) } };
+                Db(TableOperationCode.Delete, new ObjectId("670000000000000000000001")),
+                // The player at level 3, stage 0, with 150 exp: 10经验值 asks 400 for level 4.
+                Db(TableOperationCode.Update, new Dictionary<byte, object> { { 5, 3 }, { 31, (byte)0 }, { 6, 150L } }, TableTypeCode.PlayerEntity) } };
             WithEvent(OperationEventCode.进度通知, tables, () =>
             {
                 EnterLevel();
                 ClientFixture.Until(() => DBManager._AnimalTable.ItemList.Any(a => a.NickName == "小花"));
                 Assert.Equal(new[] { "小黑", "小花" }, DBManager._AnimalTable.ItemList.Select(a => a.NickName));
+                ClientFixture.Until(() => DBManager.Player.Exp == 150);
+                Assert.Equal(0.375f, global::Components.Player.Scripts.PlayerViewModel.Instance.AttributeDataContext.ExpBar);
             });
         }
 

@@ -48,16 +48,20 @@ namespace Components.Player.Scripts
             private int _defense;
             public void SetupModel(PlayerEntity player)
             {
-                // Looks up the row for the next level. When none exists, the max is pinned to a
-                // huge value so the bar stays near empty instead of dividing by zero.
+                // Looks up the row for the next level and takes the max for the player's stage. When
+                // none exists, the max is pinned to a huge value so the bar stays near empty instead
+                // of dividing by zero.
                 var ep = MetaTable<ExpMatrixObject>.ItemList.FirstOrDefault(p => p.Level == player.Level + 1);
                 if (ep == null)
                 {
                     ExpMaxValue = 9999999999999999;
                 }
-                // Computed from the ExpValue and ExpMaxValue already stored, not from the player
-                // passed in. For example, 250 / 1000 gives a fill of 0.25. If ExpMaxValue is still
-                // 0, the float division yields NaN or infinity.
+                else
+                {
+                    ExpMaxValue = ep.CharacterStage[player.Stage];
+                }
+                ExpValue = player.Exp;
+                // For example, 250 / 1000 gives a fill of 0.25.
                 ExpBar = ExpValue / (float)ExpMaxValue;
                 // The Image is driven directly as well as through the bound ExpBar property.
                 PlayerViewModel.Instance.ExpBarImage.fillAmount = ExpBar;
