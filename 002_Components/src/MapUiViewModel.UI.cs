@@ -122,10 +122,6 @@ public class MapUiViewModel : BindableMonoBehaviour
         // old image and size are never shown.
         MiniMapCanvas.enabled = false;
         StartCoroutine(ShowMiniMap(o_map_width, o_map_height));
-        // Markers are placed right after the coroutine starts, before its resize runs, so they use
-        // MiniMapRect's size from before this resize.
-        LoadNpcs();
-        LoadTeleport();
     }
 
     public IEnumerator ShowMiniMap(float o_map_width, float o_map_height)
@@ -162,6 +158,10 @@ public class MapUiViewModel : BindableMonoBehaviour
         }
 
         MiniMapRect.sizeDelta = size;
+
+        // The markers read the rect size to place themselves, so they load after the resize.
+        LoadNpcs();
+        LoadTeleport();
 
         MiniMapCanvas.enabled = true;
     }
