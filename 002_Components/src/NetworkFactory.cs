@@ -26,7 +26,7 @@ public class NetworkFactory : MonoBehaviour, IPhotonPeerListener
     public delegate void ResponseDelegate(OperationResponse response);
     public delegate void EventDelegate(EventData response);
 
-    private PhotonPeer peer;
+    protected PhotonPeer peer;
     /// <summary>
     /// These counters are refreshed from the peer every frame in Update. They are NonSerialized so
     /// no inspector value is saved with the scene.

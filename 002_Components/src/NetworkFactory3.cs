@@ -18,8 +18,6 @@ public class NetworkFactory3 : NetworkFactory
     public LocalGameSettings LocalSettings;
     public string ServerUrl;
 
-    private PhotonPeer peer;
-
     protected override void Start()
     {
         base.Start();
