@@ -88,9 +88,12 @@ public class 视图_武将招募 : BaseViewModel<视图_武将招募>
         IsShowing = false;
         Free = free;
 
-        // This overwrites the value just read from key 4, so the countdown always restarts at 900
-        // seconds, shown as 00:15:00.
-        _second = 900;
+        // The countdown runs from the remaining time read from key 4; a reply without one restarts
+        // it at 900 seconds, shown as 00:15:00.
+        if (_second <= 0)
+        {
+            _second = 900;
+        }
         // HasCountry comes from the server's reply, not from the faction the player picked in
         // 选择阵营.
         if (countryTypeCode == CountryTypeCode.无)

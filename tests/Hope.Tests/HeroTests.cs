@@ -134,6 +134,8 @@ namespace Hope.Tests
                 Assert.Equal(5, view.RemainCount);
                 Assert.True(view.Free);
                 Assert.False(view.HasCountry);
+                // The free-recruit countdown runs from the server's remaining 600 seconds.
+                ClientFixture.Until(() => view.TimeString == "00:09:59");
 
                 view.选择阵营("蜀");
                 Assert.Equal("蜀国阵营", view.RangeName);
@@ -151,7 +153,7 @@ namespace Hope.Tests
                 视图_获得武将提示.Instance.ClickCommand.Execute();
                 Assert.False(视图_获得武将提示.Instance.View.IsVisible);
             },
-            (OperationEventCode.武将_招募_基本信息, SubEventCode.武将_招募_基本信息, P((1, (byte)CountryTypeCode.中立), (3, 2), (5, 10), (7, 5), (8, true))),
+            (OperationEventCode.武将_招募_基本信息, SubEventCode.武将_招募_基本信息, P((1, (byte)CountryTypeCode.中立), (3, 2), (4, (short)600), (5, 10), (7, 5), (8, true))),
             (OperationEventCode.武将_招募_一次, SubEventCode.提示_获得武将, P((1, (short)101), (2, true))),
             (OperationEventCode.武将_招募_一次, SubEventCode.武将_招募_一次, P()));
         }
