@@ -37,8 +37,8 @@ namespace Hope.Common.Protocol
                 //如果此屬性不能寫入就跳過
                 if (item.CanWrite == false) continue;
                 // Copies every writable property, attribute or not; primitives, strings, enums,
-                // ObjectId, other value types and arrays are assigned, anything else is copied
-                // recursively.
+                // ObjectId, other value types, arrays and generic types other than List<> are
+                // assigned, anything else is copied recursively.
                 var ipt = typeof(T).GetProperty(item.Name);
                 //表達式取得TIn的屬性
                 var propOfTIn = Expression.Property(ExTIn, ipt);
@@ -67,7 +67,6 @@ namespace Hope.Common.Protocol
                         //比較<>前面的Type
                         if (item.PropertyType.GetGenericTypeDefinition() == typeof(List<>))
                         {
-                            // Generic properties other than List<> get no copy step at all.
                             Console.WriteLine("copy list property " + item.Name + ",type is " + item.PropertyType);
                             //取得FastDeepCopy<泛型實例>
                             var inGenericType = typeof(FastDeepCopy<>).MakeGenericType(item.PropertyType.GetGenericArguments()[0]);
@@ -78,6 +77,10 @@ namespace Hope.Common.Protocol
                             // also writes into the source object.
                             var blockExpr = Expression.Block(propOfTInIsExistExpr, propOfTOutIsExistExpr, expCallList);
                             list.Add(blockExpr);
+                        }
+                        else
+                        {
+                            list.Add(Expression.Assign(propOfTOut, propOfTIn));
                         }
                     }
                     else
