@@ -62,12 +62,13 @@ public class 视图_货币 : BaseViewModel<视图_货币>
         Color c4;
         GameUtils.FormatMoney(amount4, out s4, out c4);
 
-        // Gold, Balance and Power are never set by this handler, and neither are the amounts of
-        // the items in ViewModelList.
+        // Gold, Balance and Power are never set by this handler. Of the items in ViewModelList,
+        // the 帮战积分 entry takes its amount here.
         Silver = s1;
         Crystal = s2;
         BindCrystal = s3;
         RealCrystal = s4;
+        _factionBattleScoreVm?.SetAmount(currency.FactionBattleScore);
 
         SilverColor = c1;
         CrystalColor = c2;

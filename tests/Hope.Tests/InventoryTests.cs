@@ -281,7 +281,8 @@ namespace Hope.Tests
             // The update is a CurrencyEntity keyed by PlayerCurrencySegment.
             On(OperationEventCode.货币_更新请求, Sub(SubEventCode.货币_更新, (1, ObjectId.GenerateNewId()),
                 ((byte)PlayerCurrencySegment.Silver, 1234567L), ((byte)PlayerCurrencySegment.Crystal, 130),
-                ((byte)PlayerCurrencySegment.BindCrystal, 8), ((byte)PlayerCurrencySegment.RealCrystal, 0)));
+                ((byte)PlayerCurrencySegment.BindCrystal, 8), ((byte)PlayerCurrencySegment.RealCrystal, 0),
+                ((byte)PlayerCurrencySegment.FactionBattleScore, 1500)));
             EnterLevel();
             On(OperationEventCode.货币_元宝变更记录, Sub(SubEventCode.货币_元宝变更记录, (1, new[]
             {
@@ -297,6 +298,7 @@ namespace Hope.Tests
             var currency = 视图_货币.Instance;
             ClientFixture.Until(() => currency.Crystal == "130");
             Assert.Equal(("1,234,567", "8", "0"), (currency.Silver, currency.BindCrystal, currency.RealCrystal));
+            Assert.Equal("1,500", currency.ViewModelList.Single(i => i.CurrencyType == CurrencyTypeCode.帮战积分).AmountString);
             Assert.NotEqual(Color.white, currency.SilverColor);
             Assert.NotNull(Sent(OperationEventCode.货币_更新请求));
             currency.查看其它货币();
