@@ -225,14 +225,14 @@ public class 视图_交易_重新上架 : BaseViewModel<视图_交易_重新上�
     }
 
     /// <summary>
-    /// Sends the listing id and the computed total, not the unit price or quantity.
+    /// Sends the listing id, the computed total (not the unit price) and the quantity.
     /// </summary>
     void OnClickSell()
     {
         if (_selectedItem != null)
         {
             Debug.LogFormat("resell price is " + TotalPrice);
-            NetworkFactory.SendOperationEvent(OperationEventCode.交易_重新上架, _selectedItem.Id, TotalPrice);
+            NetworkFactory.SendOperationEvent(OperationEventCode.交易_重新上架, _selectedItem.Id, TotalPrice, Convert.ToInt32(TotalAmount));
         }
     }
 

@@ -207,8 +207,8 @@ public class 视图_集市_重新上架 : BaseViewModel<视图_集市_重新上�
         if (_selectedItem != null)
         {
             UnityEngine.Debug.LogFormat("resell price is "+TotalPrice);
-            // Sends the total for the chosen amount, not the unit price.
-            NetworkFactory.SendOperationEvent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE, _selectedItem.GoodSn, TotalPrice);
+            // Sends the total for the chosen amount, not the unit price, then the amount.
+            NetworkFactory.SendOperationEvent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE, _selectedItem.GoodSn, TotalPrice, Convert.ToInt32(TotalAmount));
         }
     }
 

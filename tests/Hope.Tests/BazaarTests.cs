@@ -89,10 +89,13 @@ namespace Hope.Tests
             stall.ViewModelList[0].ClickCommand.Execute();
             var relist = 视图_集市_重新上架.Instance;
             ClientFixture.Until(() => relist.View.IsVisible && relist.SelectedName == "浑元丹");
+            relist.ReduceAmountCommand.Execute();
             relist.SellCommand.Execute();
             relist.ReceiveCommand.Execute();
             ClientFixture.Until(() => Sent(OperationEventCode.BAZAAR_OFF_SELL_OPERATION_CODE) != null);
             Assert.Equal("SN7", Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[1]);
+            // Three of the four in stock are relisted, at their total.
+            Assert.Equal((7.5f, 3), (Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[2], Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[3]));
             Assert.Equal("SN7", Sent(OperationEventCode.BAZAAR_OFF_SELL_OPERATION_CODE).Parameters[1]);
         }
     }

@@ -136,6 +136,8 @@ namespace Hope.Tests
             relist.SellCommand.Execute();
             ClientFixture.Until(() => Sent(OperationEventCode.交易_重新上架) != null);
             Assert.Equal((sale, 24), (Sent(OperationEventCode.交易_重新上架).Parameters[1], Sent(OperationEventCode.交易_重新上架).Parameters[2]));
+            // Two of the three in stock are relisted.
+            Assert.Equal(2, Sent(OperationEventCode.交易_重新上架).Parameters[3]);
 
             relist.ReceiveCommand.Execute();
             ClientFixture.Until(() => Sent(OperationEventCode.交易_重新上架_道具取回) != null);
