@@ -94,6 +94,8 @@ namespace Assets.Scripts
 			// Deferred to end of frame, so MmoName set by the caller after Bind returns is used
 			// for the object name.
 			yield return new WaitForEndOfFrame();
+			vm.WorldTargetBinder.TargetTransform = mountPoint;
+			vm.WorldTargetBinder.Offset = offset;
 			vm.WorldTargetBinder.gameObject.name = vm.MmoName;
 		}
 

@@ -105,6 +105,8 @@ namespace Assets.Scripts
         private IEnumerator BindMountPoint(Transform mountPoint, ItemViewModel vm, Vector3 offset)
         {
             yield return new WaitForEndOfFrame();
+            vm.WorldTargetBinder.TargetTransform = mountPoint;
+            vm.WorldTargetBinder.Offset = offset;
             vm.WorldTargetBinder.gameObject.name = vm.MmoName;
         }
 

@@ -93,12 +93,15 @@ namespace Assets.Scripts
         }
 
         /// <summary>
-        /// After the end of the frame, fades the Text alpha to 0 over 1.5 seconds and then destroys
-        /// its GameObject. The item stays in ViewModelList until UnBind removes it.
+        /// After the end of the frame, sets the item's binder on the mount point at the offset, fades
+        /// the Text alpha to 0 over 1.5 seconds and then destroys its GameObject. The item stays in
+        /// ViewModelList until UnBind removes it.
         /// </summary>
         private IEnumerator BindMountPoint(Transform mountPoint, ItemViewModel vm, Vector3 offset)
         {
             yield return new WaitForEndOfFrame();
+            vm.WorldTargetBinder.TargetTransform = mountPoint;
+            vm.WorldTargetBinder.Offset = offset;
             // vm.Text must be set by then; the view assigns it, since Bind never does.
             vm.Text.DOFade(0f, 1.5f).onComplete += () => {
                 Destroy(vm.Text.gameObject);

@@ -93,6 +93,8 @@ namespace Assets.Scripts
         private IEnumerator BindMountPoint(Transform mountPoint, ItemViewModel vm, Vector3 offset)
         {
             yield return new WaitForEndOfFrame();
+            vm.WorldTargetBinder.TargetTransform = mountPoint;
+            vm.WorldTargetBinder.Offset = offset;
         }
 
         public ObservableList<ItemViewModel> ViewModelList { get; set; } = new ObservableList<ItemViewModel>();
