@@ -259,10 +259,21 @@ public class 视图_仙器炼化 : BaseViewModel<视图_仙器炼化>
             p.Style == _selectedVm.Meta.Style && p.Name == _selectedVm.Meta.Name &&
             p.Level == _selectedVm.Meta.Level + 1);
 
-        // At the top tier there is no next entry; the requirements request is not sent, and the
-        // target sprite and label keep their previous values.
+        // At the top tier there is no next entry: the target and need fields are cleared and the
+        // requirements request is not sent.
         if (next == null)
+        {
+            FullLevel = true;
+            _targetProp = null;
+            SpriteTarget = null;
+            LabelTarget = null;
+            CanRefine = false;
+            HasUnsaved = false;
+            RefineGain.Clear();
+            UnsavedGain.Clear();
             return;
+        }
+        FullLevel = false;
 
         _targetProp = MetaTable<PropObject>.ItemList.FirstOrDefault(p => p.Id == next.PropTypeId);
 

@@ -279,6 +279,30 @@ namespace Hope.Tests
         }
 
         [Fact]
+        public void RefineArtifact_ATopTierArtifactPickedAfterAnotherOffersNoRefine()
+        {
+            // The level 1 and level 2 昆仑镜 of 46仙器 (item ids 20001, 20002); level 2 is the top tier.
+            var low = new ObjectId("650000000000000000000041");
+            var top = new ObjectId("650000000000000000000042");
+            WithEvents(() =>
+            {
+                EnterLevel();
+                var view = 视图_仙器炼化.Instance;
+                view.View.Show();
+                ClientFixture.Until(() => view.CanRefine && view.RefineGain.Count == 1);
+                Assert.Equal("二阶仙器", view.LabelTarget);
+
+                view.EquipmentList.Single(i => i.Id == top).SelectCommand.Execute();
+                Assert.True(view.FullLevel);
+                Assert.Equal((false, 0, null), (view.CanRefine, view.RefineGain.Count, view.LabelTarget));
+            },
+            (OperationEventCode.获取可炼化火凤羽, SubEventCode.道具_获取可炼化仙器列表,
+                P((1, new[] { P((1, low), (2, (short)20001)), P((1, top), (2, (short)20002)) }), (2, low), (3, (byte)0))),
+            (OperationEventCode.获取仙器炼化需求, SubEventCode.仙器_炼化需求,
+                P((1, true), (2, 12), (3, new object[] { new IntItem { Id = Attack, V = 15 } }))));
+        }
+
+        [Fact]
         public void CampBonus_ShowsEachCampsBonusAndTheStarsOfItsHeroes()
         {
             WithEvents(() =>
