@@ -202,6 +202,7 @@ public class 视图_武将招募 : BaseViewModel<视图_武将招募>
     protected override void OnShowStart()
     {
         Country = CountryTypeCode.无;
+        RangeName = "全部阵营";
         IsShowing = false;
 
         NetworkFactory.SendOperationEvent(OperationEventCode.武将_招募_基本信息);

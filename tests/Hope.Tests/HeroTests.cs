@@ -152,6 +152,11 @@ namespace Hope.Tests
 
                 视图_获得武将提示.Instance.ClickCommand.Execute();
                 Assert.False(视图_获得武将提示.Instance.View.IsVisible);
+
+                // Reopened, the faction filter and its label are back to all.
+                view.View.Hide();
+                view.View.Show();
+                Assert.Equal((CountryTypeCode.无, "全部阵营"), (view.Country, view.RangeName));
             },
             (OperationEventCode.武将_招募_基本信息, SubEventCode.武将_招募_基本信息, P((1, (byte)CountryTypeCode.中立), (3, 2), (4, (short)600), (5, 10), (7, 5), (8, true))),
             (OperationEventCode.武将_招募_一次, SubEventCode.提示_获得武将, P((1, (short)101), (2, true))),
