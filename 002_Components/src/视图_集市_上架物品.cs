@@ -414,7 +414,7 @@ public class 视图_集市_上架物品 : BaseViewModel<视图_集市_上架物�
     void UpdateTotalPrice()
     {
         int amount = Convert.ToInt32(TotalAmount);
-        float price = (int)(Convert.ToSingle(SinglePrice) * 100) / 100.0f;
+        float price = (int)((decimal)Convert.ToSingle(SinglePrice) * 100) / 100.0f;
         // Writes back only when the text differs, so the text field is not reset when it already
         // holds the truncated value.
         if (SinglePrice != price.ToString())

@@ -295,7 +295,7 @@ public class 视图_集市_重新上架 : BaseViewModel<视图_集市_重新上�
         int amount = Convert.ToInt32(TotalAmount);
         // Truncates to whole cents rather than rounding: 12.349 becomes 1234 / 100 = 12.34, and
         // 0.999 becomes 0.99.
-        float price =  (int)(Convert.ToSingle(SinglePrice)*100) / 100.0f;
+        float price =  (int)((decimal)Convert.ToSingle(SinglePrice)*100) / 100.0f;
         // Writes the truncated value back only when the text differs, so the price field shows
         // exactly the unit price used in the total.
         if (SinglePrice != price.ToString())

@@ -77,7 +77,7 @@ namespace Hope.Tests
             EnterLevel();
             On(OperationEventCode.集市_列出摊位, Sub(SubEventCode.集市_列出摊位, (1, new[]
             {
-                new Dictionary<byte, object> { { 1, "SN7" }, { 2, (short)2 }, { 3, 4 }, { 4, 2.5f }, { 5, (byte)3 }, { 6, (byte)BazaarStatusTypeCode.已上架 } },
+                new Dictionary<byte, object> { { 1, "SN7" }, { 2, (short)2 }, { 3, 4 }, { 4, 2.1f }, { 5, (byte)3 }, { 6, (byte)BazaarStatusTypeCode.已上架 } },
             })));
             var stall = 视图_集市_列出摊位.Instance;
             stall.View.Show();
@@ -90,12 +90,14 @@ namespace Hope.Tests
             var relist = 视图_集市_重新上架.Instance;
             ClientFixture.Until(() => relist.View.IsVisible && relist.SelectedName == "浑元丹");
             relist.ReduceAmountCommand.Execute();
+            // A price of whole cents stays as listed.
+            Assert.Equal("2.1", relist.SinglePrice);
             relist.SellCommand.Execute();
             relist.ReceiveCommand.Execute();
             ClientFixture.Until(() => Sent(OperationEventCode.BAZAAR_OFF_SELL_OPERATION_CODE) != null);
             Assert.Equal("SN7", Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[1]);
             // Three of the four in stock are relisted, at their total.
-            Assert.Equal((7.5f, 3), (Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[2], Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[3]));
+            Assert.Equal((3 * 2.1f, 3), (Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[2], Sent(OperationEventCode.BAZAAR_SELL_OPERATION_CODE).Parameters[3]));
             Assert.Equal("SN7", Sent(OperationEventCode.BAZAAR_OFF_SELL_OPERATION_CODE).Parameters[1]);
         }
     }
